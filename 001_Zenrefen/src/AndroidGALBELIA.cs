@@ -1,0 +1,113 @@
+using System;
+using System.Collections;
+
+using UnityEngine;
+
+class AndroidGALBELIA : UnityGALBELIA
+{
+	/// <summary>
+	/// Plugin methods and fields are addressed by index, and GetMethodName maps each index to one
+	/// lowercase letter, so 0 is "a" and 3 is "d".
+	/// </summary>
+	private const int methodNo_SQMKinit = 0;
+	private const int methodNo_getInfo = 1;
+	private const int methodNo_getDistCode = 2;
+	private const int methodNo_verifyCode = 3;
+
+	private const int memberNo_isDone = 0;
+	private const int memberNo_success = 1;
+	private const int memberNo_responseCode = 2;
+	private const int memberNo_resultMessage = 3;
+
+	private static readonly string GALBELIAPluginClass = "com.evvator.a.a";
+	private static readonly string GALBELIAOperationClass = "com.evvator.a.b";
+	private AndroidJavaClass androidJavaClass;
+	/// <summary>
+	/// Static, so only the first instance runs plugin init, and the flag clears even when init
+	/// throws.
+	/// </summary>
+	private static bool __internal_require_initialize = true;
+
+	public AndroidGALBELIA()
+	{
+		if (__internal_require_initialize)
+		{
+			try
+			{
+				this.androidJavaClass = new AndroidJavaClass(GALBELIAPluginClass);
+				androidJavaClass.CallStatic(GetMethodName(methodNo_SQMKinit));
+			}
+			catch (Exception)
+			{
+			}
+			finally
+			{
+				__internal_require_initialize = false;
+			}
+		}
+	}
+
+	~AndroidGALBELIA()
+	{
+		// Only the first instance ever assigns androidJavaClass, so any later instance holds null
+		// here.
+		androidJavaClass.Dispose();
+	}
+
+	public override GALBELIAOperation GetInfoOperation(int listType)
+	{
+		GALBELIAOperation operation = new GALBELIAOperation();
+		UnitySharedObject.GetSharedObject().StartCoroutine(ExecuteGALBELIAOperation(operation, methodNo_getInfo, listType));
+
+		return operation;
+	}
+
+	public override GALBELIAOperation GetDistCodeOperation(string campaignId)
+	{
+		GALBELIAOperation operation = new GALBELIAOperation();
+		UnitySharedObject.GetSharedObject().StartCoroutine(ExecuteGALBELIAOperation(operation, methodNo_getDistCode, campaignId));
+
+		return operation;
+	}
+
+	public override GALBELIAOperation VerifyCodeOperation(string campaignId, string passCode)
+	{
+		GALBELIAOperation operation = new GALBELIAOperation();
+		UnitySharedObject.GetSharedObject().StartCoroutine(ExecuteGALBELIAOperation(operation, methodNo_verifyCode, campaignId, passCode));
+
+		return operation;
+	}
+
+	private IEnumerator ExecuteGALBELIAOperation(GALBELIAOperation operation, int pluginMethodNameNo, params object[] args)
+	{
+		// The plugin call returns a Java object that is polled each frame until its isDone field
+		// turns true.
+		using (AndroidJavaObject instance = this.androidJavaClass.CallStatic<AndroidJavaObject>(GetMethodName(pluginMethodNameNo), args))
+		{
+			try
+			{
+				while (!instance.Get<bool>(GetMemberName(memberNo_isDone)))
+				{
+					yield return null;
+				}
+			}
+			finally
+			{
+				// Set in finally so callers waiting on isDone are released even when polling
+				// throws; success, responseCode and the message are never copied here.
+				operation.isDone = true;
+			}
+		}
+	}
+
+	private string GetMethodName(int methodNo)
+	{
+		// Index plus 'a' gives a one-letter name, for example 2 becomes "c".
+		return "" + (char)((int)'a' + methodNo);
+	}
+
+	private string GetMemberName(int memberNo)
+	{
+		return GetMethodName(memberNo);
+	}
+}

@@ -1,0 +1,277 @@
+// Stand-in for Unity's object model: Object, GameObject, Component, Transform, Behaviour, MonoBehaviour and coroutines.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		static int s_nextId = 1;
+		internal bool m_destroyed;
+		internal bool m_dontDestroy;
+		readonly int m_id = s_nextId++;
+		string m_name;
+
+		public string name { get { return m_name ?? string.Empty; } set { m_name = value; } }
+		public int GetInstanceID() { return m_id; }
+
+		static bool IsNull(Object o) { return (object)o == null || o.m_destroyed; }
+		public static bool operator ==(Object a, Object b)
+		{
+			bool an = IsNull(a), bn = IsNull(b);
+			return an || bn ? an && bn : ReferenceEquals(a, b);
+		}
+		public static bool operator !=(Object a, Object b) { return !(a == b); }
+		public static implicit operator bool(Object o) { return !IsNull(o); }
+		public override bool Equals(object o) { return this == o as Object; }
+		public override int GetHashCode() { return m_id; }
+		public override string ToString() { return name + " (" + GetType().Name + ")"; }
+
+		// As in Unity, destruction waits for the end of the frame; the object stays usable until then.
+		public static void Destroy(Object o) { Player.DestroyLater(o); }
+		public static void Destroy(Object o, float t) { Player.DestroyLater(o); }
+		public static void DestroyImmediate(Object o) { Player.DestroyNow(o); }
+		public static void DontDestroyOnLoad(Object o)
+		{
+			if (IsNull(o))
+				return;
+			o.m_dontDestroy = true;
+			Component c = o as Component;
+			if (c != null)
+				c.gameObject.m_dontDestroy = true;
+		}
+
+		public static Object Instantiate(Object o)
+		{
+			GameObject go = o as GameObject;
+			if (go != null)
+				return go.CloneTree(null);
+			Component c = o as Component;
+			if (c != null)
+				return c.gameObject.CloneTree(null).GetComponent(c.GetType());
+			Object copy = o.CloneAsset();
+			copy.name = o.name + "(Clone)";
+			return copy;
+		}
+
+		public static Object Instantiate(Object o, Vector3 position, Quaternion rotation)
+		{
+			Object copy = Instantiate(o);
+			Transform t = copy is GameObject ? ((GameObject)copy).transform : ((Component)copy).transform;
+			t.position = position;
+			t.rotation = rotation;
+			return copy;
+		}
+
+		// Assets copy themselves member by member; scene objects override nothing here.
+		internal virtual Object CloneAsset() { return (Object)MemberwiseClone(); }
+		internal virtual void OnDestroyNow() { m_destroyed = true; }
+	}
+
+	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_components = new List<Component>();
+		internal bool m_activeSelf = true;
+		internal bool m_isAsset;
+		public int layer;
+		public string tag = "Untagged";
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, false) { }
+		public GameObject(string name, params Type[] components) : this(name, false)
+		{
+			foreach (Type t in components)
+				AddComponent(t);
+		}
+		internal GameObject(string name, bool asset)
+		{
+			this.name = name;
+			m_isAsset = asset;
+			m_components.Add(new Transform());
+			m_components[0].m_gameObject = this;
+			if (!asset)
+				Player.s_objects.Add(this);
+		}
+
+		public Transform transform { get { return (Transform)m_components[0]; } }
+		public GameObject gameObject { get { return this; } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
+
+		public bool activeSelf { get { return m_activeSelf; } }
+		public bool activeInHierarchy {
+			get {
+				Transform p = transform.parent;
+				return m_activeSelf && ((object)p == null || p.gameObject.activeInHierarchy);
+			}
+		}
+		// Unity 4's obsolete flag: reads the state in the hierarchy, writes this object only.
+		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		public void SetActive(bool value)
+		{
+			bool was = activeInHierarchy;
+			m_activeSelf = value;
+			Player.OnActiveChanged(this, was);
+		}
+		public void SetActiveRecursively(bool value)
+		{
+			bool was = activeInHierarchy;
+			SetActiveTree(transform, value);
+			Player.OnActiveChanged(this, was);
+		}
+		static void SetActiveTree(Transform t, bool value)
+		{
+			t.gameObject.m_activeSelf = value;
+			foreach (Transform c in t.m_children.ToArray())
+				SetActiveTree(c, value);
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(Type type)
+		{
+			Component c = (Component)Activator.CreateInstance(type, true);
+			c.m_gameObject = this;
+			m_components.Add(c);
+			// TextMesh and the primitives draw through a MeshRenderer that Unity adds with them.
+			if (c is TextMesh && GetComponent<MeshRenderer>() == null)
+				AddComponent(typeof(MeshRenderer));
+			Player.OnComponentAdded(c);
+			return c;
+		}
+		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_components)
+				if (type.IsInstanceOfType(c) && !c.m_destroyed)
+					return c;
+			return null;
+		}
+		public T[] GetComponentsInChildren<T>() where T : Component
+		{
+			List<T> list = new List<T>();
+			Collect(transform, list);
+			return list.ToArray();
+		}
+		static void Collect<T>(Transform t, List<T> list) where T : Component
+		{
+			foreach (Component c in t.gameObject.m_components)
+				if (c is T && !c.m_destroyed)
+					list.Add((T)c);
+			foreach (Transform ch in t.m_children)
+				Collect(ch, list);
+		}
+
+		public static GameObject Find(string name)
+		{
+			foreach (GameObject o in Player.s_objects)
+				if (!o.m_destroyed && o.name == name && o.activeInHierarchy)
+					return o;
+			return null;
+		}
+
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject o = new GameObject(type.ToString());
+			o.AddComponent<MeshFilter>().sharedMesh = Mesh.Quad();
+			o.AddComponent<MeshRenderer>();
+			o.AddComponent<MeshCollider>().sharedMesh = o.GetComponent<MeshFilter>().sharedMesh;
+			return o;
+		}
+
+		internal GameObject CloneTree(Transform parent)
+		{
+			GameObject o = new GameObject(m_isAsset || parent == null ? name + "(Clone)" : name);
+			o.layer = layer;
+			o.tag = tag;
+			o.m_activeSelf = m_activeSelf;
+			Transform t = o.transform, src = transform;
+			t.m_localPosition = src.m_localPosition;
+			t.m_localRotation = src.m_localRotation;
+			t.m_localScale = src.m_localScale;
+			if (parent != null) {
+				t.m_parent = parent;
+				parent.m_children.Add(t);
+			}
+			foreach (Component c in m_components)
+				if (!(c is Transform)) {
+					Component copy = c.CloneComponent();
+					copy.m_gameObject = o;
+					o.m_components.Add(copy);
+				}
+			foreach (Transform ch in src.m_children)
+				ch.gameObject.CloneTree(t);
+			foreach (Component c in o.m_components.ToArray())
+				Player.OnComponentAdded(c);
+			return o;
+		}
+	}
+
+	public class Component : Object
+	{
+		internal GameObject m_gameObject;
+		public GameObject gameObject { get { return m_gameObject; } }
+		public Transform transform { get { return m_gameObject.transform; } }
+		public Renderer renderer { get { return m_gameObject.renderer; } }
+		public Collider collider { get { return m_gameObject.collider; } }
+		public Camera camera { get { return m_gameObject.camera; } }
+		public Animation animation { get { return m_gameObject.animation; } }
+		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+		public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
+		public T[] GetComponentsInChildren<T>() where T : Component { return m_gameObject.GetComponentsInChildren<T>(); }
+		internal virtual Component CloneComponent() { return (Component)MemberwiseClone(); }
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool m_enabled = true;
+		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
+	}
+
+	public class YieldInstruction { }
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float m_seconds;
+		public WaitForSeconds(float seconds) { m_seconds = seconds; }
+	}
+
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone { get { return true; } }
+		public float progress { get { return 1f; } }
+	}
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal readonly MonoBehaviour m_owner;
+		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
+		internal object m_wait;
+		internal float m_waitUntil;
+		internal int m_frame;
+		internal bool m_done;
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_stack.Push(routine); }
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool m_awoken, m_started;
+		internal List<Coroutine> m_coroutines = new List<Coroutine>();
+
+		public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
+		public void StopAllCoroutines() { m_coroutines.Clear(); }
+
+		internal override Component CloneComponent()
+		{
+			MonoBehaviour m = (MonoBehaviour)base.CloneComponent();
+			m.m_coroutines = new List<Coroutine>();
+			m.m_awoken = m.m_started = false;
+			return m;
+		}
+	}
+}

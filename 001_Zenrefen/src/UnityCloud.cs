@@ -21,6 +21,14 @@ public class UnityCloud
 	public int errorCode { get; protected set; }
 	public string errorMessage { get; protected set; }
 
+	/// <summary>
+	/// errorCode values; other codes are HTTP-like (401, 404, 408).
+	/// </summary>
+	public static class ErrorCode
+	{
+		public const int SUCCEEDED = 0;
+	}
+
 	protected UnityCloud ()
 	{
 	}

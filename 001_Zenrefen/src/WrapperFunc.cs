@@ -4,7 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// Entry points into the dq6core native library; NoNeon declares the same signatures against
-/// dq6core_n, so the two must be kept in step when either changes.
+/// dq6core_n, so the two must be kept in step when either changes. The entry points that take
+/// arrays of structs pass them through pointers to the arrays themselves, since the marshaller would
+/// hand the core a copy and the core keeps and fills these arrays.
 /// </summary>
 public static class Neon
 {
@@ -52,10 +54,18 @@ public static class Neon
     public static extern int DebugGetValue(int type, int[] opt);
 
     [DllImport("dq6core")]
-    public static extern void DebugCollSetMesh(Vector3[] vtx, Color32[] color, int[] tri);
+    static extern unsafe void DebugCollSetMesh(Vector3* vtx, Color32* color, int[] tri);
+    public static unsafe void DebugCollSetMesh(Vector3[] vtx, Color32[] color, int[] tri)
+    {
+        fixed (Vector3* v = vtx) fixed (Color32* c = color) DebugCollSetMesh(v, c, tri);
+    }
 
     [DllImport("dq6core")]
-    public static extern void FieldSet(Vector2[] dst, int opt);
+    static extern unsafe void FieldSet(Vector2* dst, int opt);
+    public static unsafe void FieldSet(Vector2[] dst, int opt)
+    {
+        fixed (Vector2* d = dst) FieldSet(d, opt);
+    }
 
     /// <summary>
     /// Memory returned here belongs to the native library and is released through FreeFileMemory,
@@ -68,10 +78,18 @@ public static class Neon
     public static extern void FreeFileMemory(IntPtr data);
 
     [DllImport("dq6core")]
-    public static extern void ParticleSystemInit(Vector3[] posScale, int[] indics, Vector3[] vertices, Vector2[] uvs, Color32[] colors);
+    static extern unsafe void ParticleSystemInit(Vector3* posScale, int[] indics, Vector3* vertices, Vector2* uvs, Color32* colors);
+    public static unsafe void ParticleSystemInit(Vector3[] posScale, int[] indics, Vector3[] vertices, Vector2[] uvs, Color32[] colors)
+    {
+        fixed (Vector3* p = posScale) fixed (Vector3* v = vertices) fixed (Vector2* u = uvs) fixed (Color32* c = colors) ParticleSystemInit(p, indics, v, u, c);
+    }
 
     [DllImport("dq6core")]
-    public static extern void ParticleSystemResetNativePacket(Vector3[] posScale, int[] indics, Vector3[] vertices, Vector2[] uvs, Color32[] colors);
+    static extern unsafe void ParticleSystemResetNativePacket(Vector3* posScale, int[] indics, Vector3* vertices, Vector2* uvs, Color32* colors);
+    public static unsafe void ParticleSystemResetNativePacket(Vector3[] posScale, int[] indics, Vector3[] vertices, Vector2[] uvs, Color32[] colors)
+    {
+        fixed (Vector3* p = posScale) fixed (Vector3* v = vertices) fixed (Vector2* u = uvs) fixed (Color32* c = colors) ParticleSystemResetNativePacket(p, indics, v, u, c);
+    }
 
     [DllImport("dq6core")]
     public static extern int IsLoadNativeCode();
@@ -115,10 +133,18 @@ public static class NoNeon
     public static extern int DebugGetValue(int type, int[] opt);
 
     [DllImport("dq6core_n")]
-    public static extern void DebugCollSetMesh(Vector3[] vtx, Color32[] color, int[] tri);
+    static extern unsafe void DebugCollSetMesh(Vector3* vtx, Color32* color, int[] tri);
+    public static unsafe void DebugCollSetMesh(Vector3[] vtx, Color32[] color, int[] tri)
+    {
+        fixed (Vector3* v = vtx) fixed (Color32* c = color) DebugCollSetMesh(v, c, tri);
+    }
 
     [DllImport("dq6core_n")]
-    public static extern void FieldSet(Vector2[] dst, int opt);
+    static extern unsafe void FieldSet(Vector2* dst, int opt);
+    public static unsafe void FieldSet(Vector2[] dst, int opt)
+    {
+        fixed (Vector2* d = dst) FieldSet(d, opt);
+    }
 
     /// <summary>
     /// As in Neon, pass the returned pointer to this class's FreeFileMemory, not to the other
@@ -131,10 +157,18 @@ public static class NoNeon
     public static extern void FreeFileMemory(IntPtr data);
 
     [DllImport("dq6core_n")]
-    public static extern void ParticleSystemInit(Vector3[] posScale, int[] indics, Vector3[] vertices, Vector2[] uvs, Color32[] colors);
+    static extern unsafe void ParticleSystemInit(Vector3* posScale, int[] indics, Vector3* vertices, Vector2* uvs, Color32* colors);
+    public static unsafe void ParticleSystemInit(Vector3[] posScale, int[] indics, Vector3[] vertices, Vector2[] uvs, Color32[] colors)
+    {
+        fixed (Vector3* p = posScale) fixed (Vector3* v = vertices) fixed (Vector2* u = uvs) fixed (Color32* c = colors) ParticleSystemInit(p, indics, v, u, c);
+    }
 
     [DllImport("dq6core_n")]
-    public static extern void ParticleSystemResetNativePacket(Vector3[] posScale, int[] indics, Vector3[] vertices, Vector2[] uvs, Color32[] colors);
+    static extern unsafe void ParticleSystemResetNativePacket(Vector3* posScale, int[] indics, Vector3* vertices, Vector2* uvs, Color32* colors);
+    public static unsafe void ParticleSystemResetNativePacket(Vector3[] posScale, int[] indics, Vector3[] vertices, Vector2[] uvs, Color32[] colors)
+    {
+        fixed (Vector3* p = posScale) fixed (Vector3* v = vertices) fixed (Vector2* u = uvs) fixed (Color32* c = colors) ParticleSystemResetNativePacket(p, indics, v, u, c);
+    }
 
     [DllImport("dq6core_n")]
     public static extern int IsLoadNativeCode();

@@ -20,6 +20,15 @@ static public class Global
 	public const int FLAG_PAUSE					= 1 << 16;
 	public const int FLAG_CLEANER				= 1 << 17;
 	
+	/// <summary>
+	/// The Flag bits under the names Fade and Endroll use. Fades stop on FLAG_CLEANER, not on
+	/// FLAG_PAUSE: ApplicationQuit keeps FLAG_PAUSE set while it waits for its fade to end.
+	/// </summary>
+	public enum Event {
+		Fade		= FLAG_FADE,
+		FadeStop	= FLAG_CLEANER,
+		Pause		= FLAG_PAUSE,
+	}
 
 	/// <summary>
 	/// Starts with only FLAG_PAUSE set.

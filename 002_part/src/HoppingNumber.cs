@@ -45,11 +45,11 @@ public class HoppingNumber : MenuParts
 		int column = c_firstColom;
 		Vector3	drawPos = Vector3.zero;
 		float		add;
-		add = s_info[(int)Param.TYPE.GEMABOO].m_dps;
+		add = s_info[ICON_HOPNUM].m_dps;
 
 		int	delay = 1;
 		
-		m_maker = new MeshMaker( s_info[(int)(m_nowParts = (int)Param.TYPE.GEMABOO)].GetMaterial(false) );
+		m_maker = new MeshMaker( s_info[(int)(m_nowParts = ICON_HOPNUM)].GetMaterial(false) );
 		bool noZero = false;
 		// Leading zeros are skipped, but once a digit is drawn, later zeros are kept: 305 draws 3,
 		// 0, 5. A number of 0 draws nothing, so the object is destroyed on its first update.

@@ -69,7 +69,7 @@ public class MenuMessage : MenuPort
 	public MenuMessage(short port) : base(port)
 	{
 		// The window is static, so every MenuMessage shares it and it survives scene loads.
-		m_window=MenuParts.CreateBuildFrameParts(-1, 4);
+		m_window=MenuParts.CreateBuildFrameParts(-1, 4, 0, 0, 0);
 		m_window.name="MessageWindow";
 		m_window.DontDestroyOnLoad();
 		m_frame=m_window.m_list[0];
@@ -87,7 +87,7 @@ public class MenuMessage : MenuPort
 		m_canvasMaterial.mainTexture=m_tex;
 		m_canvasRenderer.material=m_canvasMaterial;
 		m_canvasRenderer.enabled=false;
-		DontDestroyOnLoad(m_canvas);
+		GameObject.DontDestroyOnLoad(m_canvas);
 
 		m_feed=MenuParts.Create(5, false);
 		m_feed.name="MessageCursor";
@@ -108,7 +108,7 @@ public class MenuMessage : MenuPort
 		m_who.characterSize=10.0f;
 		m_who.anchor=TextAnchor.UpperCenter;
 		m_who.alignment=TextAlignment.Center;
-		MenuParts.SetTextColor(m_who.renderer, MenuParts.ENUM_MENU_COL_TYPE.WHITE);
+		MenuParts.SetTextColor(m_who.renderer, MenuParts.TEXT_COLOR_WHITE);
 		m_who.renderer.enabled=false;
 		}
 

@@ -929,15 +929,15 @@ public class MenuParts : MonoBehaviour
         dy *= s_info[m_nowParts].m_dps;
         switch(indent)
         {
-        case eIndent.BottomLeft:        break;
-        case eIndent.CenterLeftBottom:  pos += new Vector3( -dx * 0.5f, 0, 0 ); break;
-        case eIndent.BottomRight:       pos += new Vector3( -dx, 0, 0 ); break;
-        case eIndent.CenterLeft:        pos += new Vector3( 0, 0,  dy * 0.5f ); break;
+        case eIndent.LeftTop:           break;
+        case eIndent.CenterTop:         pos += new Vector3( -dx * 0.5f, 0, 0 ); break;
+        case eIndent.RightTop:          pos += new Vector3( -dx, 0, 0 ); break;
+        case eIndent.LeftCenter:        pos += new Vector3( 0, 0,  dy * 0.5f ); break;
         case eIndent.Center:            pos += new Vector3( -dx * 0.5f, 0, dy * 0.5f ); break;
-        case eIndent.CenterRight:       pos += new Vector3( -dx, 0, dy * 0.5f ); break;
-        case eIndent.TopLeft:           pos += new Vector3( 0, 0, dy ); break;
-        case eIndent.CenterLeftTop:     pos += new Vector3( -dx * 0.5f, 0, dy ); break;
-        case eIndent.TopRight:          pos += new Vector3( -dx, 0, dy ); break;
+        case eIndent.RightCenter:       pos += new Vector3( -dx, 0, dy * 0.5f ); break;
+        case eIndent.LeftBottom:        pos += new Vector3( 0, 0, dy ); break;
+        case eIndent.CenterBottom:      pos += new Vector3( -dx * 0.5f, 0, dy ); break;
+        case eIndent.RightBottom:       pos += new Vector3( -dx, 0, dy ); break;
         }
 
         return pos;

@@ -447,7 +447,7 @@ public partial class MenuPortItemTable
 		
 		// The text bar is parented to the frame, and both arrow buttons are built under the text
 		// bar, so moving or hiding the bar carries the arrows with it.
-		MenuParts sbar = MenuParts.CreateBuildTextMenu(7, 0, 4, MONSTER_W_HALF_SIZE);
+		MenuParts sbar = MenuParts.CreateBuildTextMenu(7, 0, 4, MONSTER_W_HALF_SIZE, null, 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		sbar.transform.parent = mesh.transform;
 		
 		if (GetLangages.m_langagesNumber != 0)

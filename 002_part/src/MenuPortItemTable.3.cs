@@ -362,7 +362,7 @@ public partial class MenuPortItemTable
 			                                       4.0f, 461f, null, 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		}
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.MONSG_TEXT_ROOT, (short)MenuPortitemDataDef.paramNo.MONSG_TEXT_MONSTER, 
-		                           item.AddParts (parts, false));
+		                           item.AddParts (parts, false), 0);
 
 		MenuParts child = MenuParts.CreateBuildTextMenu (7, -8.5f, 
 		                                                 4.0f, 34f, null, 9.5f, TextAlignment.Center, TextAnchor.MiddleCenter);
@@ -371,7 +371,7 @@ public partial class MenuPortItemTable
 		item.SetTableForCode (0, pNo);
 
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.MONSG_TEXT_ROOT, 
-		                           (short)MenuPortitemDataDef.paramNo.MONSG_TEXT_COMMENT, pNo);
+		                           (short)MenuPortitemDataDef.paramNo.MONSG_TEXT_COMMENT, pNo, 0);
 		// The comment text is parented under the monster text part after it has been added to the
 		// item, so it follows that text's position.
 		child.transform.parent = parts.transform;

@@ -194,7 +194,7 @@ public partial class MenuPortItemTable {
 		Make_ShopBuyInfo,
 		Make_ShopBuyInfo,
 		Make_ShopSellItemList,
-		Make_ShopSellItemInfo,
+		Make_NENE_ItemView,
 		Make_BankDeposit,
 		Make_BankDraw,
 		Make_ChurchRoot,

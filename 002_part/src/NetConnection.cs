@@ -458,8 +458,8 @@ public class NetConnection : MenuPort {
 
 				foreach(UnityGALBELIA.AppCampInfoData info in UnityGALBELIA.AppCampInfoData.Parse(ope.resultMessage))
 				{
-					if(info.campaignType == UnityGALBELIA.AppCampInfoData.CAMPTYPE.PresentCode
-					&& info.status == UnityGALBELIA.AppCampInfoData.STATUS.Present)
+					if(info.campaignType == UnityGALBELIA.CAMPAIGN_TYPE_DISTRIBUTE_PASSCODE
+					&& info.status == UnityGALBELIA.STATUS_CAMPAIGN_EXISTS)
 					{
 						string present_code = null;
 						if(dic.ContainsKey(info.campaignId))
@@ -476,7 +476,7 @@ public class NetConnection : MenuPort {
 							{
 								UnityGALBELIA.AppCampDistCdData[] cdat = UnityGALBELIA.AppCampDistCdData.Parse(send.resultMessage);
 								if(cdat.Length > 0
-								&& cdat[0].status == UnityGALBELIA.AppCampDistCdData.STATUS.Normal)
+								&& cdat[0].status == UnityGALBELIA.STATUS_OK)
 								{
 									var code = new System.Text.StringBuilder(20);
 									int c = 0;
@@ -525,8 +525,8 @@ public class NetConnection : MenuPort {
 							datas.Add(dat);
 						}
 					}
-					else if(info.campaignType == UnityGALBELIA.AppCampInfoData.CAMPTYPE.PostCampaign
-					&& info.status == UnityGALBELIA.AppCampInfoData.STATUS.Present)
+					else if(info.campaignType == UnityGALBELIA.CAMPAIGN_TYPE_CHECK_PASSCODE
+					&& info.status == UnityGALBELIA.STATUS_CAMPAIGN_EXISTS)
 					{
 						bGALBELIA_auth = true;
 					}
@@ -583,7 +583,7 @@ public class NetConnection : MenuPort {
 			{
 				foreach(var data in UnityGALBELIA.AppCampaignData.Parse(ope.resultMessage))
 				{
-					if(data.status == UnityGALBELIA.AppCampaignData.STATUS.Valid)
+					if(data.status == UnityGALBELIA.STATUS_OK)
 					{
 						string[] param = data.returnInfo1.Split(',');
 						short[] prms = new short[param.Length*2];
@@ -597,7 +597,7 @@ public class NetConnection : MenuPort {
 						}
 						Send(prms);
 					}
-					else if(data.status == UnityGALBELIA.AppCampaignData.STATUS.Over)
+					else if(data.status == UnityGALBELIA.STATUS_CAMPAIGN_IS_OVER)
 					{
 						Send(new short[]{1, 803});
 					}

@@ -92,7 +92,7 @@ public class Spotlight : MonoBehaviour {
 		go.transform.localScale = Vector3.one;
 		// The polygon sits 20 units in front of the camera and follows it.
 		go.transform.localPosition = Vector3.forward * 20.0f;
-		go.layer = (int)eUNITY_LAYER.Default;
+		go.layer = CONST.LAYER_DEFAULT;
 
 	}
 

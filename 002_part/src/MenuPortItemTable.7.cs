@@ -1,0 +1,323 @@
+using UnityEngine;
+
+/// <summary>
+/// Builders of the casino, the slime race, slime curling, the temple and the contest.
+/// </summary>
+public partial class MenuPortItemTable
+{
+	/// <summary>
+	/// Item id of the frame texts of the builders in this file. Their buttons take ids from 0, and
+	/// each button's text is param (button id, 0).
+	/// </summary>
+	private const short MINI_ROOT = 8;
+	/// <summary>
+	/// Digit selectors of a coin lot, the ones place first, so a lot runs up to 99999.
+	/// </summary>
+	private const short CASINO_LOT_NUM = 5;
+
+	//-----------------------------------------
+	// Frame at the bottom left with its title at height z. It is added first, so it is part 0, and
+	// the title is param (MINI_ROOT, 0).
+	private static MenuParts Sub_MiniFrame(MenuPortItem item, int frameNo, float z)
+	{
+		MenuParts frame = MenuParts.CreateBuildFrameParts(frameNo, 6, 0, 0, -2.0f, false, false);
+
+		frame.AddTextMesh(new Vector3(11.5f, 4f, z), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
+		item.SetTableForItemParam(MINI_ROOT, 0, item.AddParts(frame, false), 1);
+		return frame;
+	}
+
+	// One more text on the frame (part 0), as param (MINI_ROOT, no).
+	private static void Sub_MiniText(MenuPortItem item, MenuParts frame, short no, float x, float z, TextAlignment alignment, TextAnchor anchor, float lineSpace = 1.0f)
+	{
+		frame.AddTextMesh(new Vector3(x, 4f, z), 9f, alignment, anchor, lineSpace);
+		item.SetTableForItemParam(MINI_ROOT, no, 0, frame.m_list.Count - 1);
+	}
+
+	// Button with one centred text: param (bid, 0) is the text, code bid hides it (0) or shows it.
+	private static void Sub_MiniButton(MenuPortItem item, MenuParts frame, short bid, float x, float z, float w)
+	{
+		MenuParts parts = MenuParts.CreateButton(w, SHOP_BTN_H, bid, PAD_A);
+		short pNo;
+
+		parts.Build(4, 7, x, 4f, z, frame.transform);
+		parts.AddTextMesh(new Vector3(0, 4, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
+		pNo = item.AddParts(parts, false);
+		item.SetTableForItemParam(bid, 0, pNo, 1);
+		item.SetTableForCode(bid, pNo);
+	}
+
+	// List row: a name on the left (param (bid, 0)) and a value on the right (param (bid, 1)), with an
+	// item icon before the name (param (bid, 2)) when bIcon is set. Code bid hides (0) or shows the row.
+	private static void Sub_MiniRow(MenuPortItem item, MenuParts frame, short bid, float z, bool bIcon)
+	{
+		MenuParts parts = MenuParts.CreateButton(360f, SHOP_BTN_H, bid, PAD_A);
+		short no, pNo;
+
+		if (bIcon) {
+			parts.ChangeParts(0, false, false);
+			parts.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
+		}
+		parts.Build(4, 7, 0, 4f, z, frame.transform);
+		no = (short)parts.m_list.Count;
+		parts.AddTextMesh(new Vector3(bIcon ? -140f : -170f, 4f, 0), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
+		parts.AddTextMesh(new Vector3(170f, 4f, 0), TEXT_SIZE, TextAlignment.Right, TextAnchor.MiddleRight);
+
+		pNo = item.AddParts(parts, false);
+		item.SetTableForCode(bid, pNo);
+		item.SetTableForItemParam(bid, 0, pNo, no);
+		item.SetTableForItemParam(bid, 1, pNo, no + 1);
+		if (bIcon) {
+			item.SetTableForItemParam(bid, 2, pNo, 1);
+		}
+	}
+
+	// List of num rows (ids 0 to num - 1) stepping down SHOP_YDIF to the lowest at 70, the title
+	// above them with a second text at its right end (param (MINI_ROOT, 1)), and the back button.
+	private static MenuPortItem Sub_MiniList(short port, short type, int frameNo, short num, bool bIcon)
+	{
+		MenuPortItem item = new MenuPortItem(port, type);
+		float z = 70f + SHOP_YDIF * (num - 1);
+		MenuParts frame = Sub_MiniFrame(item, frameNo, z + 40f);
+
+		Sub_MiniText(item, frame, 1, 438.5f, z + 40f, TextAlignment.Right, TextAnchor.MiddleRight);
+		for (short i = 0; i < num; i++) {
+			Sub_MiniRow(item, frame, i, z - SHOP_YDIF * i, bIcon);
+		}
+		Sub_BackButton(item, false).transform.parent = frame.transform;
+		return item;
+	}
+
+	// Page arrows at the bottom left, button id -1 with PAD_L or PAD_R, and the page text between
+	// them (param (MINI_ROOT, 2)). Params (MINI_ROOT, 3) and (MINI_ROOT, 4) dim the arrows or, with
+	// a negative value, hide them.
+	private static void Sub_MiniPage(MenuPortItem item, MenuParts frame)
+	{
+		Sub_MiniText(item, frame, 2, 81f, 34f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		item.SetTableForItemParam(MINI_ROOT, 3, Sub_Arrow(item, -1, PAD_L, frame.transform, -194f, 34f), 0);
+		item.SetTableForItemParam(MINI_ROOT, 4, Sub_Arrow(item, -1, PAD_R, frame.transform, -94f, 34f), 0);
+	}
+
+	// Root of a mini game, laid out as Make_SlimeTouch_Root on its frame 282: num buttons two to a
+	// row (params (id, SHOP_BUTTON)) and the abort button of the shops.
+	private static MenuPortItem Sub_MiniRoot(short port, short type, short num)
+	{
+		MenuPortItem item = new MenuPortItem(port, type);
+		MenuParts frame = Sub_MiniFrame(item, 282, 240f);
+
+		for (short i = 0; i < num; i++) {
+			// Even ids on the left, odd ids on the right; rows at 170.75, 106.25, ...
+			Sub_SlimeTButton(item, frame, i, (i & 1) == 0 ? -SHOP_XDIF2 : SHOP_XDIF2, 170.75f - 64.5f * (i >> 1));
+		}
+		Sub_ShopAbort(item, frame, TEXT_SIZE3);
+		return item;
+	}
+
+	//=========================================
+	// Coin lot of the coin shop and the fight stadium bet, laid out as Make_BankDraw: the title, the
+	// held coins, the held money (or the odds) and the lot's price, CASINO_LOT_NUM digit selectors,
+	// the decision (CASINO_LOT_NUM) and abort (CASINO_LOT_NUM + 1) buttons and the back button.
+	private static MenuPortItem Sub_CasinoLot(short port, short type, int frameNo)
+	{
+		MenuPortItem item = new MenuPortItem(port, type);
+		MenuParts frame = Sub_MiniFrame(item, frameNo, 240f);
+		short wk = 1;
+
+		Sub_MiniText(item, frame, 1, 433.5f, 240f, TextAlignment.Right, TextAnchor.MiddleRight);
+		Sub_MiniText(item, frame, 2, 345.5f, 150f, TextAlignment.Right, TextAnchor.UpperRight);
+		Sub_MiniText(item, frame, 3, 433.5f, 150f, TextAlignment.Right, TextAnchor.UpperRight);
+
+		Sub_CasinoEnter(item, MINI_ROOT, (short)MenuPortitemDataDef.paramNo.CASINO_ENTER, frame.transform,
+		                CASINO_LOT_NUM, CASINO_LOT_NUM + 1);
+		for (short i = 0; i < CASINO_LOT_NUM; i++) {
+			Sub_CasinoUD(item, i, wk, frame, (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, false, 0f);
+			wk *= 10;
+		}
+		Sub_BackButton(item, false).transform.parent = frame.transform;
+		return item;
+	}
+
+	// Table of the slot and the poker: a message line, the held coins and the bet CASION_BET_X_DIF
+	// apart (params (MINI_ROOT, 0 to 2)), the bet (0) and start (1) buttons, and the back button.
+	private static MenuParts Sub_CasinoTable(MenuPortItem item, int frameNo)
+	{
+		MenuParts frame = Sub_MiniFrame(item, frameNo, 240f);
+
+		Sub_MiniText(item, frame, 1, 11.5f, 210f, TextAlignment.Left, TextAnchor.MiddleLeft);
+		Sub_MiniText(item, frame, 2, 11.5f + CASION_BET_X_DIF, 210f, TextAlignment.Left, TextAnchor.MiddleLeft);
+		Sub_MiniButton(item, frame, 0, -SHOP_XDIF2, 106.25f, SHOP_BTN_W);
+		Sub_MiniButton(item, frame, 1, SHOP_XDIF2, 106.25f, SHOP_BTN_W);
+		Sub_BackButton(item, false).transform.parent = frame.transform;
+		return frame;
+	}
+
+	public static MenuPortItem Make_Casino_CoinShop(short port, short type)
+	{
+		return Sub_CasinoLot(port, type, 222);
+	}
+
+	// Prizes: icon, name and price in coins a row, the held coins at the title's right, and pages.
+	public static MenuPortItem Make_Casino_GiftList(short port, short type)
+	{
+		MenuPortItem item = Sub_MiniList(port, type, 223, 5, true);
+
+		Sub_MiniPage(item, item.m_partsList[0]);
+		return item;
+	}
+
+	// Who receives the prize: the four party target buttons (ids 0 to 3) under the title, param
+	// (4, 0).
+	public static MenuPortItem Make_Casino_GiftTarget(short port, short type)
+	{
+		MenuPortItem item = new MenuPortItem(port, type);
+
+		Sub_TargetCharaList(item, 224, 4);
+		return item;
+	}
+
+	public static MenuPortItem Make_Casino_Slot(short port, short type)
+	{
+		MenuPortItem item = new MenuPortItem(port, type);
+
+		Sub_CasinoTable(item, 225);
+		return item;
+	}
+
+	// The table with a hold button (ids 2 to 6) under each of the five cards.
+	public static MenuPortItem Make_Casino_Poker(short port, short type)
+	{
+		MenuPortItem item = new MenuPortItem(port, type);
+		MenuParts frame = Sub_CasinoTable(item, 226);
+
+		for (short i = 0; i < 5; i++) {
+			Sub_MiniButton(item, frame, (short)(2 + i), -180f + 90f * i, 170.75f, 80f);
+		}
+		return item;
+	}
+
+	public static MenuPortItem Make_Casino_FightStadiumBet(short port, short type)
+	{
+		return Sub_CasinoLot(port, type, 227);
+	}
+
+	// The fighters: name and odds a row.
+	public static MenuPortItem Make_Casino_FightStadiumSelect(short port, short type)
+	{
+		return Sub_MiniList(port, type, 228, 4, false);
+	}
+
+	// The held coins, in the money window.
+	public static MenuPortItem Make_Casino_FightStadiumCoin(short port, short type)
+	{
+		return Make_Money(port, type);
+	}
+
+	//=========================================
+	// The bets placed, one a line, and their total, with the OK button (0) and the back button.
+	public static MenuPortItem Make_SlimeRace_BetB(short port, short type)
+	{
+		MenuPortItem item = new MenuPortItem(port, type);
+		MenuParts frame = Sub_MiniFrame(item, 381, 300f);
+
+		// Wrapped in IBetText as the current bets of Make_SlimeRace_BetA are.
+		item.SetTableForItemParam(MINI_ROOT, 1, new IBetText(frame.AddTextMesh(new Vector3(21f, 4f, 270f), TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft, 1.9f).GetComponent<TextMesh>()));
+		Sub_MiniText(item, frame, 2, 433.5f, 80f, TextAlignment.Right, TextAnchor.MiddleRight);
+		Sub_MiniButton(item, frame, 0, 98.5f, 34f, 68.5f);
+		Sub_BackButton(item, false).transform.parent = frame.transform;
+		return item;
+	}
+
+	public static MenuPortItem Make_SlimeRace_Coin(short port, short type)
+	{
+		return Make_Money(port, type);
+	}
+
+	// The money window with a second line: money (param (0, 0)) over coins (param (0, 1)).
+	public static MenuPortItem Make_SlimeRace_MoneyCoin(short port, short type)
+	{
+		MenuPortItem item = new MenuPortItem(port, type);
+		MenuParts waku = MenuParts.CreateWindow0(148f, 35f * 2f);
+		short pNo;
+
+		waku.Build(2, 2, 2f, 0, 2f, null);
+		waku.AddTextMesh(new Vector3(-12f, 4f, -20f), TEXT_SIZE, TextAlignment.Right, TextAnchor.UpperRight);
+		waku.AddTextMesh(new Vector3(-12f, 4f, -55f), TEXT_SIZE, TextAlignment.Right, TextAnchor.UpperRight);
+		pNo = item.AddParts(waku, false);
+		item.SetTableForItemParam(0, 0, pNo, 1);
+		item.SetTableForItemParam(0, 1, pNo, 2);
+		return item;
+	}
+
+	// The slimes to enter: name and record a row.
+	public static MenuPortItem Make_SlimeRace_Entry(short port, short type)
+	{
+		return Sub_MiniList(port, type, 382, 5, false);
+	}
+
+	// Finishing order in three columns (place, name, odds), the coins paid out and the OK button (0).
+	public static MenuPortItem Make_SlimeRace_Result(short port, short type)
+	{
+		MenuPortItem item = new MenuPortItem(port, type);
+		MenuParts frame = Sub_MiniFrame(item, 383, 420f);
+
+		Sub_MiniText(item, frame, 1, 50f, 390f, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
+		Sub_MiniText(item, frame, 2, 70f, 390f, TextAlignment.Left, TextAnchor.UpperLeft, 1.325f);
+		Sub_MiniText(item, frame, 3, 433.5f, 390f, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
+		Sub_MiniText(item, frame, 4, 433.5f, 80f, TextAlignment.Right, TextAnchor.MiddleRight);
+		Sub_MiniButton(item, frame, 0, 152.5f, 34.5f, 100f);
+		return item;
+	}
+
+	//=========================================
+	public static MenuPortItem Make_CurlingRoot(short port, short type)
+	{
+		return Sub_MiniRoot(port, type, 3);
+	}
+
+	// The rivals: name and prize a row.
+	public static MenuPortItem Make_CurlingSelect(short port, short type)
+	{
+		return Sub_MiniList(port, type, 385, 4, false);
+	}
+
+	// Two lines each, the player's and the rival's: names, the score of every end and the totals.
+	// Type 0 is the board at the top of the screen during play; type 1 the final board at the bottom,
+	// 100 higher in its frame for the prize line and the OK button (0).
+	public static MenuPortItem Make_CurlingScore(short port, short type)
+	{
+		MenuPortItem item = new MenuPortItem(port, type);
+		float z = type * 100f;
+		MenuParts frame = Sub_MiniFrame(item, 386 + type, 70f + z);
+
+		Sub_MiniText(item, frame, 1, 11.5f, 50f + z, TextAlignment.Left, TextAnchor.UpperLeft, 1.325f);
+		Sub_MiniText(item, frame, 2, 150f, 50f + z, TextAlignment.Left, TextAnchor.UpperLeft, 1.325f);
+		Sub_MiniText(item, frame, 3, 438.5f, 50f + z, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
+		if (type == 0) {
+			frame.transform.position = eIndent.CalcScreenPosition(0, 0, 0, -80f);
+		} else {
+			Sub_MiniText(item, frame, 4, 225f, 90f, TextAlignment.Center, TextAnchor.MiddleCenter);
+			Sub_MiniButton(item, frame, 0, 152.5f, 34.5f, 100f);
+		}
+		return item;
+	}
+
+	//=========================================
+	public static MenuPortItem Make_DamaRoot(short port, short type)
+	{
+		return Sub_MiniRoot(port, type, 2);
+	}
+
+	// The classes: name and level a row, and pages.
+	public static MenuPortItem Make_DamaList(short port, short type)
+	{
+		MenuPortItem item = Sub_MiniList(port, type, 384, 5, false);
+
+		Sub_MiniPage(item, item.m_partsList[0]);
+		return item;
+	}
+
+	public static MenuPortItem Make_ContestRoot(short port, short type)
+	{
+		return Sub_MiniRoot(port, type, 2);
+	}
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text.RegularExpressions;
+
+// Runs the start program on a packet script and an input script in a fresh folder and keeps what it
+// printed. Cpu "neon" or "noneon" runs it where /proc/cpuinfo says so, to reach either mode on any machine.
+public sealed class Game
+{
+	public static readonly string Repo = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
+	static string Example {
+		get { return Path.Combine(typeof(Game).Assembly.GetCustomAttribute<AssemblyMetadataAttribute>().Value, "example.dll"); }
+	}
+
+	public readonly string Dir = Directory.CreateTempSubdirectory("game").FullName;
+	public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
+	public string Core = string.Empty, Input = string.Empty, Cpu;
+	public string Output { get; private set; }
+
+	public Game(int frames = 400)
+	{
+		Directory.CreateDirectory(Path.Combine(Dir, "obb"));
+		File.WriteAllText(Path.Combine(Dir, "obb", "main.1.obb"), string.Empty);
+		Settings["DATA_PATH"] = Path.Combine(Dir, "obb", "main.1.obb");
+		Settings["PERSISTENT_DATA_PATH"] = Directory.CreateDirectory(Path.Combine(Dir, "save")).FullName;
+		Settings["APK_PATH"] = Path.Combine(Repo, "StreamingAssets");
+		Settings["RESOURCES_PATH"] = Path.Combine(Repo, "Resources");
+		Settings["NATIVE_SCRIPT"] = Path.Combine(Dir, "core.txt");
+		Settings["INPUT_SCRIPT"] = Path.Combine(Dir, "input.txt");
+		Settings["MAX_FRAMES"] = frames.ToString();
+	}
+
+	public Game Run()
+	{
+		File.WriteAllText(Settings["NATIVE_SCRIPT"], Core);
+		File.WriteAllText(Settings["INPUT_SCRIPT"], Input);
+		List<string> lines = new List<string>();
+		foreach (KeyValuePair<string, string> kv in Settings)
+			lines.Add(kv.Key + "=" + kv.Value);
+		string settings = Path.Combine(Dir, "run.settings");
+		File.WriteAllLines(settings, lines);
+		ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Dir };
+		psi.Environment["LANG"] = "en_US.UTF-8";
+		if (Cpu != null) {
+			string cpuinfo = Path.Combine(Dir, "cpuinfo");
+			File.WriteAllText(cpuinfo, "processor\t: 0\nFeatures\t: half thumb fastmult vfp edsp" + (Cpu == "neon" ? " neon" : string.Empty) + " vfpv3\n");
+			psi.FileName = "unshare";
+			psi.ArgumentList.Add("--mount");
+			psi.ArgumentList.Add("sh");
+			psi.ArgumentList.Add("-c");
+			psi.ArgumentList.Add("mount --bind \"$0\" /proc/cpuinfo && exec dotnet \"$1\" \"$2\"");
+			psi.ArgumentList.Add(cpuinfo);
+		}
+		psi.ArgumentList.Add(Example);
+		psi.ArgumentList.Add(settings);
+		using (Process p = Process.Start(psi)) {
+			string err = p.StandardError.ReadToEndAsync().Result;
+			Output = p.StandardOutput.ReadToEnd() + err;
+			p.WaitForExit();
+		}
+		return this;
+	}
+
+	public bool Has(string pattern) { return Regex.IsMatch(Output, pattern, RegexOptions.Multiline); }
+	public int Count(string pattern) { return Regex.Matches(Output, pattern, RegexOptions.Multiline).Count; }
+	public string Line(string pattern)
+	{
+		Match m = Regex.Match(Output, "^.*" + pattern + ".*$", RegexOptions.Multiline);
+		return m.Success ? m.Value : null;
+	}
+	public override string ToString() { return Output; }
+}

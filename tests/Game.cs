@@ -9,14 +9,12 @@ using System.Text.RegularExpressions;
 // printed. Cpu "neon" or "noneon" runs it where /proc/cpuinfo says so, to reach either mode on any machine.
 public sealed class Game
 {
-	public static readonly string Repo = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
-	static string Example {
-		get { return Path.Combine(typeof(Game).Assembly.GetCustomAttribute<AssemblyMetadataAttribute>().Value, "example.dll"); }
-	}
+	public static readonly string Repo = Path.GetFullPath(typeof(Game).Assembly.GetCustomAttribute<AssemblyMetadataAttribute>().Value);
+	static readonly string Example = Path.Combine(AppContext.BaseDirectory, "example.dll");
 
 	public readonly string Dir = Directory.CreateTempSubdirectory("game").FullName;
 	public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
-	public string Core = string.Empty, Input = string.Empty, Cpu;
+	public string Core = string.Empty, Input = string.Empty, Cpu, Lang = "en_US.UTF-8";
 	public string Output { get; private set; }
 
 	public Game(int frames = 400)
@@ -42,7 +40,7 @@ public sealed class Game
 		string settings = Path.Combine(Dir, "run.settings");
 		File.WriteAllLines(settings, lines);
 		ProcessStartInfo psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Dir };
-		psi.Environment["LANG"] = "en_US.UTF-8";
+		psi.Environment["LANG"] = Lang;
 		if (Cpu != null) {
 			string cpuinfo = Path.Combine(Dir, "cpuinfo");
 			File.WriteAllText(cpuinfo, "processor\t: 0\nFeatures\t: half thumb fastmult vfp edsp" + (Cpu == "neon" ? " neon" : string.Empty) + " vfpv3\n");

@@ -1,17 +1,131 @@
 using System.IO;
 using Xunit;
 
+// The start, the main loop and its bridge to the core, the camera, sound, the touch pad, menu ports
+// and the quit dialog. The main scene's first GameUpdate comes after the two logos (about frame 305,
+// or 320 where the fixed-update mode waits its half second).
 public class StartTests
 {
+	const string Pad = "frame 1\nflag 8\n";
+
 	[Fact]
-	public void BootsToTheMainLoop()
+	public void BootsThroughTheLogosToTheMainLoop()
 	{
-		Game g = new Game(420);
+		Game g = new Game(360) { Lang = "ja_JP.UTF-8", Input = "30 dump\n" };
 		File.WriteAllText(Path.Combine(g.Dir, "obb", "old.obb"), "left by an earlier version");
 		g.Run();
-		Assert.True(g.Has("^log: LoadLevel boot$"), g.Output);
+		Assert.True(g.Has(@"^obj /Boot Camera/Quad on .* tex=logo0\["), g.Output);
+		Assert.True(g.Has(@"^core: DevInit \S+StreamingAssets \S+/save/ 0$"), g.Output);
 		Assert.True(g.Has("^core: update 1 "), g.Output);
+		Assert.False(g.Has(@"dump: frame 360[\s\S]*obj /Boot Camera"), g.Output);
 		Assert.False(File.Exists(Path.Combine(g.Dir, "obb", "old.obb")));
 		Assert.True(File.Exists(Path.Combine(g.Dir, "obb", "main.1.obb")));
+	}
+
+	[Fact]
+	public void RunsInBothModesOnAnyMachine()
+	{
+		Game neon = new Game(360) { Cpu = "neon" }.Run(), plain = new Game(360) { Cpu = "noneon" }.Run();
+		Assert.True(neon.Has("^log: activity: loadFilelistFromAssets$"), neon.Output);
+		Assert.False(plain.Has("loadFilelistFromAssets"), plain.Output);
+		// Without NEON the core's update waits half a second in FixedUpdate.
+		Assert.True(neon.Count("^core: update ") > plain.Count("^core: update ") + 10, neon.Output + plain.Output);
+		Assert.True(plain.Has("^core: update 1 "), plain.Output);
+	}
+
+	[Fact]
+	public void CameraCommandsMoveTheCameraAndReportItBack()
+	{
+		Game g = new Game(360) { Core = "frame 2\ncmd 12 130 ; 0.5\ncmd 11 5 ; 1.5 2.0 -3.0 10.0 20.0 0.0\n" }.Run();
+		Assert.True(g.Has(@"^obj /Main Camera on pos=\(1\.5,2,-3\)"), g.Output);
+		// Position crosses as 12-bit fixed point with z negated.
+		Assert.True(g.Has(@"^core: update 3 .* in 0 6144 8192 12288$"), g.Output);
+	}
+
+	[Fact]
+	public void PlaysAndStopsSoundAndSetsVolumes()
+	{
+		Game g = new Game(360) { Core = "frame 2\ncmd 37 1\ncmd 39 5\nport 0 0 4 100\nport 0 0 5 0\nframe 3\ncmd 38 1\ncmd 39 16384\n" };
+		g.Run();
+		Assert.True(g.Has(@"^sound: CreateSound 1 1 -> 1$"), g.Output);
+		Assert.True(g.Has(@"^sound: CreateSound 2 5 -> 2$"), g.Output);
+		// 100 is the loudest SE step, 0 the softest BGM step.
+		Assert.True(g.Has(@"^sound: SetVolume 1 0\.8\d* 0$"), g.Output);
+		Assert.True(g.Has(@"^sound: SetVolume 2 0 0$"), g.Output);
+		Assert.True(g.Has(@"^sound: Stop 1 0$"), g.Output);
+		Assert.True(g.Has(@"^sound: Stop 2 0$"), g.Output);
+	}
+
+	[Fact]
+	public void ResumeResetsTheNativePackets()
+	{
+		Game g = new Game(362) { Core = "frame 2\nport 0 3 1 1 2\n", Input = "360 pause\n361 resume\n" }.Run();
+		Assert.True(g.Has("^sound: Suspend") && g.Has("^sound: Resume"), g.Output);
+		Assert.True(g.Has("^core: ResetNativePacket$"), g.Output);
+		Assert.True(g.Has("^core: MenuPortResetNativePacket"), g.Output);
+		Assert.True(g.Has("^core: ParticleSystemResetNativePacket$"), g.Output);
+	}
+
+	[Fact]
+	public void TouchPadButtonsReachTheCore()
+	{
+		// The command button sits at the pad's right, 278 above the bottom edge.
+		Game g = new Game(370) { Core = Pad, Input = "360 down 433 297\n362 up\n" }.Run();
+		Assert.True(g.Has(@"^core: update \d+ flag 0x8 pad 2048 2048 in$"), g.Output);
+		Assert.True(g.Has(@"^sound: CreateSound \d+ 300 "), g.Output);
+	}
+
+	[Fact]
+	public void PadPositionAndSizeFollowPortZero()
+	{
+		Game g = new Game(360) { Core = Pad + "frame 2\nport 0 0 8 2 0\n" }.Run();
+		// Right-hand pad at the largest size: its move ring sits 120 - 18 right of centre.
+		Assert.True(g.Has(@"^obj /TouchPad Camera/ColMove on pos=\(102,0,"), g.Output);
+	}
+
+	[Fact]
+	public void MenuPortsOpenShowExchangeAndClose()
+	{
+		Game g = new Game(360) { Input = "340 dump\n" };
+		g.Core = "frame 2\nport 0 3 1 1 2\nport 0 4 1 1 72\nport 0 5 1 9 0\n"
+			+ "frame 3\nport 0 3 3 1\nport 3 11 0 0 0\nport 3 \"G 120\"\nport 3 5\nport 4 12 0 1\nport 4 f:0 f:0 f:-10\n"
+			+ "frame 4\nport 3 8 1\nframe 30\nport 0 3 2\n";
+		g.Run();
+		Assert.True(g.Has("^obj /New Game Object/Text on .* drawn .*text=\"G 120\"$"), g.Output);
+		Assert.False(g.Has("dump: frame 360[\\s\\S]*G 120"), g.Output);
+		// The view check answers with one bit per position in view.
+		Assert.True(g.Has("^core: menu \\d+ port 4 2 1 0$"), g.Output);
+		Assert.True(g.Has("^error: Error. Not Find Unity method. catego:9$"), g.Output);
+	}
+
+	[Fact]
+	public void BackKeyAsksBeforeQuitting()
+	{
+		Game g = new Game(420) { Input = "350 key Escape\n" };
+		g.Settings["DIALOG_ANSWER"] = "1";
+		g.Run();
+		Assert.True(g.Has("^log: dialog: Quit / Quit the game\\? \\[Yes\\] \\[No\\]$"), g.Output);
+		Assert.True(g.Has("^log: Application.Quit$"), g.Output);
+		Assert.False(g.Has("dump: frame 420"), g.Output);
+	}
+
+	[Fact]
+	public void CoreAsksToQuitAndTheAnswerNoGoesOn()
+	{
+		Game g = new Game(400) { Core = "frame 2\nport 0 0 999\n", Input = "330 set DIALOG_ANSWER 2\n" }.Run();
+		Assert.True(g.Has("^log: dialog: Quit "), g.Output);
+		Assert.False(g.Has("Application.Quit"), g.Output);
+		// The core runs again once the dialog is answered.
+		Assert.True(g.Has("^core: update 40 "), g.Output);
+	}
+
+	[Fact]
+	public void BackKeyDuringTheLogosIsGuarded()
+	{
+		Game no = new Game(380) { Input = "30 key Escape\n60 set DIALOG_ANSWER 2\n" }.Run();
+		Assert.True(no.Has("^log: dialog: Quit "), no.Output);
+		Assert.True(no.Has("^core: update 1 "), no.Output);
+		Game yes = new Game(100) { Input = "30 key Escape\n60 set DIALOG_ANSWER 1\n" }.Run();
+		Assert.True(yes.Has("^log: Application.Quit$"), yes.Output);
 	}
 }

@@ -31,9 +31,10 @@ namespace UnityEngine
 		public T Get<T>(string name) { return Convert<T>(Read(name)); }
 		public void Dispose() { }
 
+		// A static call also finds the class's inherited statics, as in Java.
 		protected object Invoke(string name, object[] args)
 		{
-			BindingFlags flags = BindingFlags.Public | (m_object == null ? BindingFlags.Static : BindingFlags.Instance);
+			BindingFlags flags = BindingFlags.Public | (m_object == null ? BindingFlags.Static | BindingFlags.FlattenHierarchy : BindingFlags.Instance);
 			foreach (MethodInfo mi in m_type.GetMethods(flags))
 				if (mi.Name == name && mi.GetParameters().Length == args.Length)
 					try {

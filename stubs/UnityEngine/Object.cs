@@ -13,7 +13,12 @@ namespace UnityEngine
 		readonly int m_id = s_nextId++;
 		string m_name;
 
-		public string name { get { return m_name ?? string.Empty; } set { m_name = value; } }
+		// A component's name is its game object's, as in Unity.
+		public string name
+		{
+			get { return this is Component ? ((Component)this).gameObject.name : m_name ?? string.Empty; }
+			set { if (this is Component) ((Component)this).gameObject.name = value; else m_name = value; }
+		}
 		public int GetInstanceID() { return m_id; }
 
 		static bool IsNull(Object o) { return (object)o == null || o.m_destroyed; }
@@ -140,6 +145,9 @@ namespace UnityEngine
 			// TextMesh and the primitives draw through a MeshRenderer that Unity adds with them.
 			if (c is TextMesh && GetComponent<MeshRenderer>() == null)
 				AddComponent(typeof(MeshRenderer));
+			// A MeshCollider takes the mesh of the object's MeshFilter, as in Unity.
+			if (c is MeshCollider && GetComponent<MeshFilter>() != null)
+				((MeshCollider)c).sharedMesh = GetComponent<MeshFilter>().sharedMesh;
 			Player.OnComponentAdded(c);
 			return c;
 		}

@@ -1,7 +1,7 @@
 // Stand-in for Unity's Resources: assets are files under the folder the RESOURCES_PATH setting names.
 // A .png gives a Texture2D sized from its header, .bytes/.txt a TextAsset, .ttf/.otf/.fontsettings a Font,
 // .fbx/.prefab a model: a blank object, given by its placeholder file's lines "child <name>" (a child with a
-// quad mesh) and "clip <name> <seconds> [loop]" (an animation clip). A missing file gives null, as in Unity.
+// quad mesh and a Diffuse material) and "clip <name> <seconds> [loop]" (an animation clip). A missing file gives null, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -84,7 +84,7 @@ namespace UnityEngine
 					child.transform.m_parent = root.transform;
 					root.transform.m_children.Add(child.transform);
 					child.AddComponent<MeshFilter>().sharedMesh = Mesh.Quad();
-					child.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+					child.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
 				}
 				else if (w.Length > 2 && w[0] == "clip") {
 					Animation anim = root.GetComponent<Animation>() ?? root.AddComponent<Animation>();

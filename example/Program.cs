@@ -76,7 +76,9 @@ static class Program
 		boot.m_logoTexture = new Texture[] { Load<Texture>("boot/logo0"), Load<Texture>("boot/logo1") };
 		boot.m_logoShader = Shader.Find("Unlit/Transparent");
 		boot.m_obbMenuParts = Load<TextAsset>("boot/obbMenuParts");
-		boot.m_obbFont = new Font[] { Load<Font>("boot/obbFont") };
+		// One font for each language (GetLangages.Lang order); the blank placeholder serves all five.
+		Font obbFont = Load<Font>("boot/obbFont");
+		boot.m_obbFont = new Font[] { obbFont, obbFont, obbFont, obbFont, obbFont };
 		boot.m_obbMat = new Material[] { new Material(Shader.Find("Custom/ObbFont")), new Material(Shader.Find("Custom/ObbParts")) };
 		boot.m_obbmsg = Load<TextAsset>("boot/obbmsg");
 		boot.m_quitmsg = Load<TextAsset>("boot/quitmsg");

@@ -64,17 +64,17 @@ public class NetworkTests
 	public void RefusedCodesAndMaintenance()
 	{
 		Game g = Net("frame 3\nport 1 0\nframe 140\nport 1 0\n" + Enter(180, "XY9000003333ZZZZ")
-			+ Enter(220, "XY9000002222ZZZZ") + "frame 270\nport 1 2\n");
+			+ Enter(220, "XY9000002222ZZZZ") + "frame 300\nport 1 2\n");
 		g.Settings["CAMPAIGN_DATA"] = Path.Combine(g.Dir, "maint.txt");
 		g.Input = "410 set DIALOG_ANSWER 1\n410 set CAMPAIGN_DATA " + Path.Combine(g.Dir, "camp.txt")
-			+ "\n560 set CAMPAIGN_DATA " + Path.Combine(g.Dir, "maint.txt") + "\n";
+			+ "\n590 set CAMPAIGN_DATA " + Path.Combine(g.Dir, "maint.txt") + "\n";
 		g.Run();
 		Assert.Equal(2, g.Count(@"^log: dialog: \S+ / Back at 15:00 "));
 		// The port stays busy until the dialog is answered (core frame ~105).
 		Assert.Equal(1, g.Count(@"^core: menu \d\d? port 1 0 2$"));
 		Assert.True(g.Has(@"^core: menu \d+ port 1 1 802$"), g.Output);
 		Assert.True(g.Has(@"^core: menu \d+ port 1 1 803$"), g.Output);
-		Assert.True(g.Has(@"^core: menu 2[789]\d port 1 3$"), g.Output);
+		Assert.Equal(1, g.Count(@"^core: menu \d+ port 1 3$"));
 	}
 
 	static readonly byte[] FirstData = { 0, 0, 0, 0, 0, 0, 0, 0, 0x55, 0x34, 0xB3, 0xE6 };

@@ -90,11 +90,14 @@ class AndroidGALBELIA : UnityGALBELIA
 				{
 					yield return null;
 				}
+				operation.success = instance.Get<bool>(GetMemberName(memberNo_success));
+				operation.responseCode = instance.Get<int>(GetMemberName(memberNo_responseCode));
+				operation.resultMessage = instance.Get<string>(GetMemberName(memberNo_resultMessage));
 			}
 			finally
 			{
 				// Set in finally so callers waiting on isDone are released even when polling
-				// throws; success, responseCode and the message are never copied here.
+				// throws.
 				operation.isDone = true;
 			}
 		}

@@ -239,7 +239,7 @@ public class Endroll : MonoBehaviour {
 		
 		// With a second sheet, each sheet gets its own submesh and material so both textures can
 		// draw from one mesh.
-		if(GetLangages.m_langagesNumber != 0){
+		if(GetLangages.m_langagesNumber != 0 && subListCount != 0){
 			mesh.subMeshCount = 2;
 			mesh.SetTriangles(triangles, 0);
 			mesh.SetTriangles(triangles2, 1);

@@ -201,6 +201,9 @@ public class FldObject {
 	}
 	public class FLD_KEY {
 		public int frame;
+		public FLD_KEY Clone() {
+			return (FLD_KEY)MemberwiseClone();
+		}
 	}
 	public class FLD_EMV_KEY : FLD_KEY {
 		public Vector3 pos;
@@ -215,8 +218,7 @@ public class FldObject {
 	public class FLD_SEQ_KEY : FLD_KEY {
 		public int shape_id;
 	}
-	public class FLD_SEQ_KEY_SRT : FLD_KEY {
-		public int shape_id;
+	public class FLD_SEQ_KEY_SRT : FLD_SEQ_KEY {
 		public Vector3 pos;
 		public Vector3 rot;
 		public Vector3 scl;
@@ -532,10 +534,11 @@ public class FldObject {
 		foreach(Material mtl in obj.model.renderer.materials) {
 			Color col = mtl.GetColor("_OrgColor");
 			col.a *= alpha;
-			// Any reduced alpha switches to the plain transparent shader; fully opaque materials
-			// get their normal shader back through set_shader.
+			// Any reduced alpha switches to the transparent shader (the Z-writing one for
+			// ALPHA_DRAW objects); fully opaque materials get their normal shader back through
+			// set_shader.
 			if(col.a < 1.0f) {
-				mtl.shader = s_shaderTrans;
+				mtl.shader = shader;
 			} else {
 				mtl.color = col;
 				set_shader(mtl);
@@ -1683,12 +1686,10 @@ public class FldObject {
 					// saved first and written back onto the copied key.
 					int frame = mot.key[mot.nkey-1].frame;
 					if(btst(obj.flag, FLD_OBJ_FLAG_LOOP)) {
-						mot.key[mot.nkey-1] = mot.key[0];
+						mot.key[mot.nkey-1] = mot.key[0].Clone();
 					} else {
-						mot.key[mot.nkey-1] = mot.key[mot.nkey-2];
+						mot.key[mot.nkey-1] = mot.key[mot.nkey-2].Clone();
 					}
-					// This writes the frame onto a key that is shared with key[0] or key[nkey-2],
-					// so those keys take on the end frame too.
 					mot.key[mot.nkey-1].frame = frame;
 				} else {
 					int shape_id;

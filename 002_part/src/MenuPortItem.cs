@@ -201,9 +201,8 @@ public class MenuPortItem : MenuPort
 			m_bIgnoreDrawRequset = (prm[1] != 0) ;
 			break;
 		case IUC_setItemParamInt:
-			// The int arrives as two shorts, low half in prm[3] and high half in prm[4]. prm[3] is
-			// sign-extended before the OR, so a low half of 0x8000 or above sets every upper bit.
-			SetItemParam(prm[1], prm[2], (int)(prm[3] | ((prm[4]) << 16)));
+			// The int arrives as two shorts, low half in prm[3] and high half in prm[4].
+			SetItemParam(prm[1], prm[2], (int)((ushort)prm[3] | ((prm[4]) << 16)));
 			break;
 		case IUC_setItemParamString:
 			if (GetLangages.m_langagesNumber != 0) {

@@ -1,15 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// Builders of the casino, the slime race, slime curling, the temple and the contest.
+/// Builders of the casino, the slime race, curling, Dama and the contest.
 /// </summary>
 public partial class MenuPortItemTable
 {
 	/// <summary>
-	/// Item id of the frame texts of the builders in this file. Their buttons take ids from 0, and
-	/// each button's text is param (button id, 0).
+	/// Item id of the frame texts of the builders in this file, that of the shop frames. Their
+	/// buttons take ids from 0, and each button's text is param (button id, 0).
 	/// </summary>
-	private const short MINI_ROOT = 8;
+	private const short MINI_ROOT = 16;
 	/// <summary>
 	/// Digit selectors of a coin lot, the ones place first, so a lot runs up to 99999.
 	/// </summary>
@@ -72,30 +72,41 @@ public partial class MenuPortItemTable
 		}
 	}
 
-	// List of num rows (ids 0 to num - 1) stepping down SHOP_YDIF to the lowest at 70, the title
-	// above them with a second text at its right end (param (MINI_ROOT, 1)), and the back button.
-	private static MenuPortItem Sub_MiniList(short port, short type, int frameNo, short num, bool bIcon)
+	// List of num rows (ids 0 to num - 1) stepping down SHOP_YDIF, the title above them with a second
+	// text at its right end (param (MINI_ROOT, 1)), and the back button. With bPage the shop pager
+	// comes under the rows: the page text is param (MINI_ROOT, 2) and its arrows send id num.
+	private static MenuPortItem Sub_MiniList(short port, short type, int frameNo, short num, bool bIcon, bool bPage)
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
-		float z = 70f + SHOP_YDIF * (num - 1);
+		float z = (bPage ? PAGEING_YPOS + 36f : 70f) + SHOP_YDIF * (num - 1);
 		MenuParts frame = Sub_MiniFrame(item, frameNo, z + 40f);
 
 		Sub_MiniText(item, frame, 1, 438.5f, z + 40f, TextAlignment.Right, TextAnchor.MiddleRight);
 		for (short i = 0; i < num; i++) {
 			Sub_MiniRow(item, frame, i, z - SHOP_YDIF * i, bIcon);
 		}
+		if (bPage) {
+			Sub_ShopPageing(item, frame, 0, MINI_ROOT, 2, num);
+		}
 		Sub_BackButton(item, false).transform.parent = frame.transform;
 		return item;
 	}
 
-	// Page arrows at the bottom left, button id -1 with PAD_L or PAD_R, and the page text between
-	// them (param (MINI_ROOT, 2)). Params (MINI_ROOT, 3) and (MINI_ROOT, 4) dim the arrows or, with
-	// a negative value, hide them.
-	private static void Sub_MiniPage(MenuPortItem item, MenuParts frame)
+	// Board of three columns at height z under the title (params (MINI_ROOT, 1 to 3)): a left column,
+	// a second left-aligned one and a right-aligned one. With bEnd it ends in a centred line (param
+	// (MINI_ROOT, 4)) over the OK button (0).
+	private static MenuParts Sub_MiniBoard(MenuPortItem item, int frameNo, float z, bool bEnd)
 	{
-		Sub_MiniText(item, frame, 2, 81f, 34f, TextAlignment.Center, TextAnchor.MiddleCenter);
-		item.SetTableForItemParam(MINI_ROOT, 3, Sub_Arrow(item, -1, PAD_L, frame.transform, -194f, 34f), 0);
-		item.SetTableForItemParam(MINI_ROOT, 4, Sub_Arrow(item, -1, PAD_R, frame.transform, -94f, 34f), 0);
+		MenuParts frame = Sub_MiniFrame(item, frameNo, z + 20f);
+
+		Sub_MiniText(item, frame, 1, 11.5f, z, TextAlignment.Left, TextAnchor.UpperLeft, 1.325f);
+		Sub_MiniText(item, frame, 2, 150f, z, TextAlignment.Left, TextAnchor.UpperLeft, 1.325f);
+		Sub_MiniText(item, frame, 3, 438.5f, z, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
+		if (bEnd) {
+			Sub_MiniText(item, frame, 4, 225f, 90f, TextAlignment.Center, TextAnchor.MiddleCenter);
+			Sub_MiniButton(item, frame, 0, 152.5f, 34.5f, 100f);
+		}
+		return frame;
 	}
 
 	// Root of a mini game, laid out as Make_SlimeTouch_Root on its frame 282: num buttons two to a
@@ -115,8 +126,9 @@ public partial class MenuPortItemTable
 
 	//=========================================
 	// Coin lot of the coin shop and the fight stadium bet, laid out as Make_BankDraw: the title, the
-	// held coins, the held money (or the odds) and the lot's price, CASINO_LOT_NUM digit selectors,
-	// the decision (CASINO_LOT_NUM) and abort (CASINO_LOT_NUM + 1) buttons and the back button.
+	// held coins, the held money (or the odds) and the lot's price, CASINO_LOT_NUM digit selectors
+	// (their digits params (digit, CASINO_NUMBER_LOT)), the decision (0) and abort (1) buttons
+	// (texts params (MINI_ROOT, CASINO_ENTER) and the next) and the back button.
 	private static MenuPortItem Sub_CasinoLot(short port, short type, int frameNo)
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
@@ -127,8 +139,7 @@ public partial class MenuPortItemTable
 		Sub_MiniText(item, frame, 2, 345.5f, 150f, TextAlignment.Right, TextAnchor.UpperRight);
 		Sub_MiniText(item, frame, 3, 433.5f, 150f, TextAlignment.Right, TextAnchor.UpperRight);
 
-		Sub_CasinoEnter(item, MINI_ROOT, (short)MenuPortitemDataDef.paramNo.CASINO_ENTER, frame.transform,
-		                CASINO_LOT_NUM, CASINO_LOT_NUM + 1);
+		Sub_CasinoEnter(item, MINI_ROOT, (short)MenuPortitemDataDef.paramNo.CASINO_ENTER, frame.transform, 0, 1);
 		for (short i = 0; i < CASINO_LOT_NUM; i++) {
 			Sub_CasinoUD(item, i, wk, frame, (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, false, 0f);
 			wk *= 10;
@@ -159,10 +170,7 @@ public partial class MenuPortItemTable
 	// Prizes: icon, name and price in coins a row, the held coins at the title's right, and pages.
 	public static MenuPortItem Make_Casino_GiftList(short port, short type)
 	{
-		MenuPortItem item = Sub_MiniList(port, type, 223, 5, true);
-
-		Sub_MiniPage(item, item.m_partsList[0]);
-		return item;
+		return Sub_MiniList(port, type, 223, 5, true, true);
 	}
 
 	// Who receives the prize: the four party target buttons (ids 0 to 3) under the title, param
@@ -200,10 +208,10 @@ public partial class MenuPortItemTable
 		return Sub_CasinoLot(port, type, 227);
 	}
 
-	// The fighters: name and odds a row.
+	// The fighters: a name and the odds a row.
 	public static MenuPortItem Make_Casino_FightStadiumSelect(short port, short type)
 	{
-		return Sub_MiniList(port, type, 228, 4, false);
+		return Sub_MiniList(port, type, 228, 4, false, false);
 	}
 
 	// The held coins, in the money window.
@@ -248,23 +256,18 @@ public partial class MenuPortItemTable
 		return item;
 	}
 
-	// The slimes to enter: name and record a row.
+	// The slimes to enter: a name and a value a row.
 	public static MenuPortItem Make_SlimeRace_Entry(short port, short type)
 	{
-		return Sub_MiniList(port, type, 382, 5, false);
+		return Sub_MiniList(port, type, 382, 5, false, false);
 	}
 
-	// Finishing order in three columns (place, name, odds), the coins paid out and the OK button (0).
+	// The finishing order (place and name, record, odds) and the coins paid out, with the OK button.
 	public static MenuPortItem Make_SlimeRace_Result(short port, short type)
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts frame = Sub_MiniFrame(item, 383, 420f);
 
-		Sub_MiniText(item, frame, 1, 50f, 390f, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
-		Sub_MiniText(item, frame, 2, 70f, 390f, TextAlignment.Left, TextAnchor.UpperLeft, 1.325f);
-		Sub_MiniText(item, frame, 3, 433.5f, 390f, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
-		Sub_MiniText(item, frame, 4, 433.5f, 80f, TextAlignment.Right, TextAnchor.MiddleRight);
-		Sub_MiniButton(item, frame, 0, 152.5f, 34.5f, 100f);
+		Sub_MiniBoard(item, 383, 390f, true);
 		return item;
 	}
 
@@ -274,29 +277,22 @@ public partial class MenuPortItemTable
 		return Sub_MiniRoot(port, type, 3);
 	}
 
-	// The rivals: name and prize a row.
+	// The rivals: a name and a value a row.
 	public static MenuPortItem Make_CurlingSelect(short port, short type)
 	{
-		return Sub_MiniList(port, type, 385, 4, false);
+		return Sub_MiniList(port, type, 385, 4, false, false);
 	}
 
 	// Two lines each, the player's and the rival's: names, the score of every end and the totals.
-	// Type 0 is the board at the top of the screen during play; type 1 the final board at the bottom,
-	// 100 higher in its frame for the prize line and the OK button (0).
+	// Type 0 is the board at the top of the screen during play; type 1 the final board at the bottom
+	// with the prize line and the OK button.
 	public static MenuPortItem Make_CurlingScore(short port, short type)
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
-		float z = type * 100f;
-		MenuParts frame = Sub_MiniFrame(item, 386 + type, 70f + z);
+		MenuParts frame = Sub_MiniBoard(item, 386 + type, 50f + 100f * type, type != 0);
 
-		Sub_MiniText(item, frame, 1, 11.5f, 50f + z, TextAlignment.Left, TextAnchor.UpperLeft, 1.325f);
-		Sub_MiniText(item, frame, 2, 150f, 50f + z, TextAlignment.Left, TextAnchor.UpperLeft, 1.325f);
-		Sub_MiniText(item, frame, 3, 438.5f, 50f + z, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
 		if (type == 0) {
 			frame.transform.position = eIndent.CalcScreenPosition(0, 0, 0, -80f);
-		} else {
-			Sub_MiniText(item, frame, 4, 225f, 90f, TextAlignment.Center, TextAnchor.MiddleCenter);
-			Sub_MiniButton(item, frame, 0, 152.5f, 34.5f, 100f);
 		}
 		return item;
 	}
@@ -307,13 +303,10 @@ public partial class MenuPortItemTable
 		return Sub_MiniRoot(port, type, 2);
 	}
 
-	// The classes: name and level a row, and pages.
+	// A name and a value a row, and pages.
 	public static MenuPortItem Make_DamaList(short port, short type)
 	{
-		MenuPortItem item = Sub_MiniList(port, type, 384, 5, false);
-
-		Sub_MiniPage(item, item.m_partsList[0]);
-		return item;
+		return Sub_MiniList(port, type, 384, 5, false, true);
 	}
 
 	public static MenuPortItem Make_ContestRoot(short port, short type)

@@ -5,6 +5,9 @@ using UnityEngine;
 /// </summary>
 public partial class MenuPortItemTable
 {
+	/// <summary>
+	/// Distance between the keys of the entry screens, across and down.
+	/// </summary>
 	private const float ENTRY_KEY_DX = 42f;
 	/// <summary>
 	/// The letters of a present code, one key each, in key id order.

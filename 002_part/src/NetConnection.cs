@@ -701,7 +701,7 @@ public class NetConnection : MenuPort {
 	public NetConnection(short port) : base(port)
 	{
 		// ファイルのバージョン取得
-		byte[] temp = File.ReadAllBytes(NativeCall.m_savePath + c_saveFileList[6]);
+		byte[] temp = File.Exists(NativeCall.m_savePath + c_saveFileList[6]) ? File.ReadAllBytes(NativeCall.m_savePath + c_saveFileList[6]) : null;
 		if(temp != null)
 			m_bFirstData = temp[8] == 0x55 && temp[9] == 0x34 && temp[10] == 0xB3 && temp[11] == 0xE6;
 		else

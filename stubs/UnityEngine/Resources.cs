@@ -1,7 +1,8 @@
 // Stand-in for Unity's Resources: assets are files under the folder the RESOURCES_PATH setting names.
 // A .png gives a Texture2D sized from its header, .bytes/.txt a TextAsset, .ttf/.otf/.fontsettings a Font,
 // .fbx/.prefab a model: a blank object, given by its placeholder file's lines "child <name>" (a child with a
-// quad mesh and a Diffuse material) and "clip <name> <seconds> [loop]" (an animation clip). A missing file gives null, as in Unity.
+// quad mesh and a Diffuse material) and "clip <name> <seconds> [loop]" (an animation clip; the name may hold
+// spaces). A missing file gives null, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,7 +89,10 @@ namespace UnityEngine
 				}
 				else if (w.Length > 2 && w[0] == "clip") {
 					Animation anim = root.GetComponent<Animation>() ?? root.AddComponent<Animation>();
-					anim.m_clips.Add(new AnimationClip { name = w[1], length = float.Parse(w[2]), wrapMode = w.Length > 3 && w[3] == "loop" ? WrapMode.Loop : WrapMode.Once });
+					// The name may hold spaces ("Take 001"): it runs up to the seconds.
+					bool loop = w[w.Length - 1] == "loop";
+					int sec = w.Length - (loop ? 2 : 1);
+					anim.m_clips.Add(new AnimationClip { name = string.Join(" ", w, 1, sec - 1), length = float.Parse(w[sec]), wrapMode = loop ? WrapMode.Loop : WrapMode.Once });
 				}
 			}
 			return root;

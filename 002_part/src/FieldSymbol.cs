@@ -81,6 +81,7 @@ public class FieldSymbol
 		Color c = m_material.color;
 		m_alpha = alpha;
 		c.a = m_alpha;
+		m_material.color = c;
 		// Map x maps to world x and map y to world -z. Only picid 52, the last entry, sits at
 		// height 30; every other icon sits at -47.
 		float height = m_picid == 52 ? 30.0f : -47.0f;

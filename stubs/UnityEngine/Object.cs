@@ -187,7 +187,7 @@ namespace UnityEngine
 			GameObject o = new GameObject(type.ToString());
 			o.AddComponent<MeshFilter>().sharedMesh = Mesh.Quad();
 			o.AddComponent<MeshRenderer>();
-			o.AddComponent<MeshCollider>().sharedMesh = o.GetComponent<MeshFilter>().sharedMesh;
+			o.AddComponent<MeshCollider>();
 			return o;
 		}
 

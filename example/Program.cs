@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime;
 using System.Runtime.InteropServices;
 using System.Text;
 using UnityEngine;
@@ -22,14 +23,15 @@ static class Program
 		Player.SceneLoader = name => { if (name == "boot") BootScene(); else MainScene(); };
 		Player.OnScriptEvent = e => { if (e[0] == "dump") Dump(); };
 
-		// The core keeps pointers to the buffers the game hands it, so the collector must not move them.
-		bool held = GC.TryStartNoGCRegion(240L << 20);
 		int frames = int.Parse(Environment.GetEnvironmentVariable("MAX_FRAMES") ?? "600");
 		Player.LoadLevel("boot");
-		while (Player.frameCount < frames && !Player.quit)
+		while (Player.frameCount < frames && !Player.quit) {
+			// The core keeps pointers to the buffers the game hands it, so the collector must not move
+			// them. The game's own collection (Cleaner) hands them over again before the core reads them.
+			if (GCSettings.LatencyMode != GCLatencyMode.NoGCRegion)
+				GC.TryStartNoGCRegion(240L << 20);
 			Player.Frame();
-		if (held && System.Runtime.GCSettings.LatencyMode != System.Runtime.GCLatencyMode.NoGCRegion)
-			Console.WriteLine("warning: the collector ran during the run");
+		}
 		Dump();
 		return 0;
 	}

@@ -57,13 +57,16 @@ public class StartTests
 	}
 
 	[Fact]
-	public void ResumeResetsTheNativePackets()
+	public void ResumeAndCleaningHandTheBuffersOverAgain()
 	{
-		Game g = new Game(362) { Core = "frame 2\nport 0 3 1 1 2\n", Input = "360 pause\n361 resume\n" }.Run();
+		// Loading a world map starts the cleaner, which holds the core while it collects.
+		Game g = new Game(400) { Core = "frame 2\ncmd 29 0\nframe 3\nport 0 4 1 1 72\nport 4 12 0 0\n", Input = "380 pause\n381 resume\n" }.Run();
 		Assert.True(g.Has("^sound: Suspend") && g.Has("^sound: Resume"), g.Output);
-		Assert.True(g.Has("^core: ResetNativePacket$"), g.Output);
-		Assert.True(g.Has("^core: MenuPortResetNativePacket"), g.Output);
-		Assert.True(g.Has("^core: ParticleSystemResetNativePacket$"), g.Output);
+		Assert.Equal(2, g.Count("^core: ResetNativePacket$"));
+		Assert.Equal(2, g.Count("^core: MenuPortResetNativePacket"));
+		Assert.Equal(2, g.Count("^core: ParticleSystemResetNativePacket$"));
+		Assert.True(g.Has("^core: ResetNativePacket\n[\\s\\S]*^core: update 3 "), g.Output);
+		Assert.True(g.Has("^core: menu \\d+ port 4 2 0 0$"), g.Output);
 	}
 
 	[Fact]

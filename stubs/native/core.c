@@ -376,9 +376,10 @@ void MenuPortResetNativePacket(short *unityBuffer, short *nativeBuffer)
 	fflush(stdout);
 }
 
+// Nothing is drawn; the menu packets are read at the next GameUpdate. It touches no buffer, since the
+// game calls it while the cleaner may have let the collector move them.
 void UnityRenderEvent(int eventId)
 {
-	read_unity();
 }
 
 void DebugSetMapName(const char *map_name)

@@ -21,7 +21,12 @@ static class Program
 		if (args.Length > 0)
 			LoadSettings(args[0]);
 		Player.SceneLoader = name => { if (name == "boot") BootScene(); else MainScene(); };
-		Player.OnScriptEvent = e => { if (e[0] == "dump") Dump(); };
+		Player.OnScriptEvent = e => {
+			if (e[0] == "dump")
+				Dump();
+			else if (e[0] == "collision")
+				DebugDispColl.DispOnOff();
+		};
 
 		int frames = int.Parse(Environment.GetEnvironmentVariable("MAX_FRAMES") ?? "600");
 		Player.LoadLevel("boot");

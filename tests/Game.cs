@@ -54,8 +54,8 @@ public sealed class Game
 		psi.ArgumentList.Add(Example);
 		psi.ArgumentList.Add(settings);
 		using (Process p = Process.Start(psi)) {
-			string err = p.StandardError.ReadToEndAsync().Result;
-			Output = p.StandardOutput.ReadToEnd() + err;
+			System.Threading.Tasks.Task<string> err = p.StandardError.ReadToEndAsync();
+			Output = p.StandardOutput.ReadToEnd() + err.Result;
 			p.WaitForExit();
 		}
 		return this;

@@ -534,9 +534,8 @@ public class FldObject {
 		foreach(Material mtl in obj.model.renderer.materials) {
 			Color col = mtl.GetColor("_OrgColor");
 			col.a *= alpha;
-			// Any reduced alpha switches to the transparent shader (the Z-writing one for
-			// ALPHA_DRAW objects); fully opaque materials get their normal shader back through
-			// set_shader.
+			// Any reduced alpha switches to a transparent shader (fld_transz for ALPHA_DRAW
+			// objects); fully opaque materials get their normal shader back through set_shader.
 			if(col.a < 1.0f) {
 				mtl.shader = shader;
 			} else {

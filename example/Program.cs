@@ -1,9 +1,8 @@
 // The start: plays the host's part. It builds the objects of the two engine scenes (the boot camera with
 // Boot, then the scene Boot loads: the camera with MainLoop and the TouchPad camera), runs the player loop
-// frame by frame until the scripts end or the game quits, then prints a dump of the live objects.
+// frame by frame until MAX_FRAMES or the game quits, then prints a dump of the live objects.
 // Usage: example <settings file>; the file holds NAME=VALUE lines that become environment settings.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Runtime;
 using System.Runtime.InteropServices;

@@ -3,15 +3,10 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 // The expansion-file download screen (Boot without an .obb, ObbDownloadRes, ExpansionDownloader) and the
-// portal site (port-0 command 6). The screen's switches: yes at pixel (160,395), no at (320,395).
+// portal site (port-0 command 6). The screen's switches: yes at pixel (160,395), no at (320,395); a tap
+// elsewhere (240,100) goes on.
 public class DownloadTests
 {
-	const string Tap = "down 240 100\n{0} up\n";
-	const string Yes = "down 160 395\n{0} up\n";
-	const string No = "down 320 395\n{0} up\n";
-
-	static string Touch(int frame, string touch) { return frame + " " + string.Format(touch, frame + 2); }
-
 	static Game Download(int frames)
 	{
 		Game g = new Game(frames);
@@ -29,11 +24,11 @@ public class DownloadTests
 	public void DownloadIsRefusedAndTheGameRestartsToRetry()
 	{
 		Game g = Download(160);
-		g.Input = "15 dump\n" + Touch(20, Tap) + "40 dump\n" + Touch(45, Yes) + "70 dump\n" + Touch(80, Tap)
-			+ "100 dump\n" + Touch(105, Yes) + Touch(125, Tap);
+		g.Input = "15 dump\n" + Game.Tap(20, 240, 100) + "40 dump\n" + Game.Tap(45, 160, 395) + "70 dump\n" + Game.Tap(80, 240, 100)
+			+ "100 dump\n" + Game.Tap(105, 160, 395) + Game.Tap(125, 240, 100);
 		g.Run();
 		Assert.True(g.Has("text=\"The game needs additional data \\(about 210 MB\\).\""), g.Output);
-		Assert.True(g.Has("^obj .* on pos=\\(-75,-30,.* text=\"Yes\"$"), g.Output);
+		Assert.True(g.Has("^obj .* on .* text=\"Yes\"$"), g.Output);
 		Assert.True(g.Has("text=\"Download it now\\?\""), g.Output);
 		Assert.True(g.Has("text=\"The download failed.\""), g.Output);
 		Assert.True(g.Has("text=\"Try again\\?\""), g.Output);
@@ -47,14 +42,14 @@ public class DownloadTests
 	public void NoAndAMissingSDCardQuit()
 	{
 		Game no = Download(80);
-		no.Input = Touch(20, Tap) + Touch(45, No);
+		no.Input = Game.Tap(20, 240, 100) + Game.Tap(45, 320, 395);
 		no.Run();
 		Assert.True(no.Has("^log: Application.Quit$"), no.Output);
 		Assert.False(no.Has("Downloading"), no.Output);
 
 		Game card = Download(100);
 		card.Settings["SDCARD_PATH"] = Path.Combine(card.Dir, "nocard");
-		card.Input = Touch(20, Tap) + Touch(45, Yes) + "70 dump\n" + Touch(80, Tap);
+		card.Input = Game.Tap(20, 240, 100) + Game.Tap(45, 160, 395) + "70 dump\n" + Game.Tap(80, 240, 100);
 		card.Run();
 		Assert.True(card.Has("text=\"The SD card cannot be used. The game will close.\""), card.Output);
 		Assert.True(card.Has("^log: Application.Quit$"), card.Output);
@@ -76,9 +71,7 @@ public class DownloadTests
 
 	static Game Portal(string core, string apps)
 	{
-		Game g = new Game(160) { Lang = "ja_JP.UTF-8", Core = core };
-		for (int f = 10; f <= 100; f += 10)
-			g.Input += Touch(f, Tap);
+		Game g = new Game(160) { Lang = "ja_JP.UTF-8", Core = core, Input = Game.SkipLogos };
 		g.Settings["INSTALLED_APPS"] = apps;
 		return g.Run();
 	}

@@ -6,9 +6,14 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 
 // Runs the start program on a packet script and an input script in a fresh folder and keeps what it
-// printed. Cpu "neon" or "noneon" runs it where /proc/cpuinfo says so, to reach either mode on any machine.
+// printed; a run that logs an exception fails. Cpu "neon" or "noneon" runs it where /proc/cpuinfo says so,
+// to reach either mode on any machine: the core's update N comes at player frame N + 308 with NEON,
+// N + 324 in the fixed-update mode.
 public sealed class Game
 {
+	// Taps both logos away, which brings the core's first update 181 frames sooner.
+	public const string SkipLogos = "10 down 10 10\n11 up\n75 down 10 10\n76 up\n";
+
 	public static readonly string Repo = Path.GetFullPath(typeof(Game).Assembly.GetCustomAttribute<AssemblyMetadataAttribute>().Value);
 	static readonly string Example = Path.Combine(AppContext.BaseDirectory, "example.dll");
 
@@ -58,15 +63,13 @@ public sealed class Game
 			Output = p.StandardOutput.ReadToEnd() + err.Result;
 			p.WaitForExit();
 		}
+		Xunit.Assert.False(Has("^exception:"), Output);
 		return this;
 	}
 
+	// An input-script touch at pixel (x, y), lifted two frames later.
+	public static string Tap(int frame, int x, int y) { return frame + " down " + x + " " + y + "\n" + (frame + 2) + " up\n"; }
+
 	public bool Has(string pattern) { return Regex.IsMatch(Output, pattern, RegexOptions.Multiline); }
 	public int Count(string pattern) { return Regex.Matches(Output, pattern, RegexOptions.Multiline).Count; }
-	public string Line(string pattern)
-	{
-		Match m = Regex.Match(Output, "^.*" + pattern + ".*$", RegexOptions.Multiline);
-		return m.Success ? m.Value : null;
-	}
-	public override string ToString() { return Output; }
 }

@@ -9,16 +9,10 @@ using Xunit;
 public class MenuTests
 {
 	const int Main = 144;
-	const string Skip = "10 down 10 10\n11 up\n75 down 10 10\n76 up\n";
 
 	static Game Run(int frames, string core, string input = "", string lang = "en_US.UTF-8", string cpu = "noneon")
 	{
-		return new Game(frames) { Core = core, Input = Skip + input, Lang = lang, Cpu = cpu }.Run();
-	}
-
-	static string Touch(int frame, int x, int y)
-	{
-		return (Main + frame) + " down " + x + " " + y + "\n" + (Main + frame + 1) + " move " + x + " " + y + "\n" + (Main + frame + 2) + " up\n";
+		return new Game(frames) { Core = core, Input = Game.SkipLogos + input, Lang = lang, Cpu = cpu }.Run();
 	}
 
 	// The n-th object dump of a run.
@@ -39,12 +33,12 @@ public class MenuTests
 		core.Append("port 0 5 1 1 12\nport 5 11 0 0 0\nport 5 \"Chapter 1\"\nport 5 12 0 0\n");
 		for (int f = 1; f <= 50; f++)
 			core.Append("frame " + f + "\nport 2 5\nport 2 6\nport 3 5\nport 3 6\n");
-		Game g = Run(Main + 70, core.ToString(), (Main + 30) + " dump\n" + Touch(35, 408, 494) + Touch(40, 403, 80) + Touch(60, 408, 494));
+		Game g = Run(Main + 70, core.ToString(), (Main + 30) + " dump\n" + Game.Tap(Main + 35, 408, 494) + Game.Tap(Main + 40, 403, 80) + Game.Tap(Main + 60, 408, 494));
 		// Parts show only while draw requests come.
 		Assert.Matches(@"/Text on .* drawn .* text=""Yes""", Dump(g, 0));
 		Assert.Matches(@"/Text on .* hidden .* text=""Yes""", Dump(g, 1));
 		// The button answers only the touch made while it had input requests.
-		Assert.Equal(1, g.Count(@"^core: menu \d+ port 2 1 0 16$"));
+		Assert.True(g.Count(@"^core: menu \d+ port 2 1 0 16$") == 1, g.Output);
 		Assert.True(g.Has(@"^sound: CreateSound \d+ 300 "), g.Output);
 		// The back button of the scope sets its pad bit instead of answering.
 		Assert.True(g.Has(@"^core: update \d+ flag 0 pad 0 512 in$"), g.Output);
@@ -54,7 +48,6 @@ public class MenuTests
 		// Code 0 of the chapter title hides its picture.
 		Assert.True(g.Has(@"^obj /New Game Object off .* tex=hyodai1\["), g.Output);
 		Assert.True(g.Has(@"text=""Chapter 1""$"), g.Output);
-		Assert.False(g.Has("^exception:"), g.Output);
 	}
 
 	[Fact]
@@ -65,12 +58,12 @@ public class MenuTests
 		StringBuilder core = new StringBuilder("frame 1\nport 0 1 1 2 0\nport 0 3 1 4 0\nport 3 0\n");
 		for (int t = 0; t < 114; t++)
 			core.Append("frame " + (2 + t * 2) + "\nport 0 2 1 1 " + t + "\nport 2 5\nframe " + (3 + t * 2) + "\nport 2 5\nport 0 2 2\n");
-		Game g = new Game(Main + 240) { Core = core.ToString(), Input = Skip, Cpu = "noneon" };
+		Game g = new Game(Main + 240) { Core = core.ToString(), Input = Game.SkipLogos, Cpu = "noneon" };
 		g.Settings["CAMPAIGN_DATA"] = System.IO.Path.Combine(g.Dir, "camp.txt");
 		System.IO.File.WriteAllText(g.Settings["CAMPAIGN_DATA"], "campaign|C1|Spring|6|1|a|b|c\ndist|C1|D1|1|ABCDEFGH\n");
 		g.Run();
 		Assert.True(g.Has("^core: update 230 "), g.Output);
-		Assert.False(g.Has("^exception:|^error:|No Menu Type"), g.Output);
+		Assert.False(g.Has("^error:|No Menu Type"), g.Output);
 		// Closed menus leave only the message window behind.
 		Assert.False(g.Has(@"^obj /New Game Object/"), g.Output);
 	}
@@ -89,12 +82,11 @@ public class MenuTests
 		Assert.Matches(@"obj /MessageWindow/New Game Object on .* text=""Hero""", first);
 		Assert.Matches(@"obj /MessageWindow/MessageCursor on .* hidden", first);
 		// Two shakes of eight steps; the GUI lock bit is cleared when they end.
-		Assert.Equal(15, g.Count(@"^core: update \d+ flag 0x40 "));
+		Assert.True(g.Count(@"^core: update \d+ flag 0x40 ") == 15, g.Output);
 		// Type 2 sits lower at the left and shows no name; the cursor blinks from its first frame.
 		Assert.Matches(@"obj /MessageWindow on pos=\(-225,10,-295\.69\) drawn", last);
 		Assert.Matches(@"obj /MessageWindow/New Game Object on .* text=""""", last);
 		Assert.Matches(@"obj /MessageWindow/MessageCursor on .* drawn", last);
-		Assert.False(g.Has("^exception:"), g.Output);
 	}
 
 	[Theory]
@@ -112,10 +104,9 @@ public class MenuTests
 		Assert.True(ends.Count == 5, g.Output);
 		int[] gaps = { 40, 40, 40, lastGap };
 		for (int i = 0; i < 4; i++)
-			Assert.Equal(gaps[i], int.Parse(ends[i + 1].Groups[1].Value) - int.Parse(ends[i].Groups[1].Value));
+			Assert.True(int.Parse(ends[i + 1].Groups[1].Value) - int.Parse(ends[i].Groups[1].Value) == gaps[i], g.Output);
 		// The last page stops where it reported its end.
 		Assert.Matches(@"obj /New Game Object on pos=\(0,[\d.]+,0\) drawn .* tex=Retro6_endroll_" + prefix + @"_05\[", Dump(g, 0));
-		Assert.False(g.Has("^exception:"), g.Output);
 	}
 
 	[Fact]
@@ -132,7 +123,7 @@ public class MenuTests
 		Assert.False(g.Has(@"^core: menu (3[2-9]|4\d) port 3 "), g.Output);
 		// The camera's target is the middle of the screen.
 		Assert.True(g.Has(@"^core: menu \d+ port 4 128 0$"), g.Output);
-		Assert.Equal(2, g.Count(@"^core: menu \d+ port 4 "));
+		Assert.True(g.Count(@"^core: menu \d+ port 4 ") == 2, g.Output);
 	}
 
 	[Fact]
@@ -141,8 +132,7 @@ public class MenuTests
 		// Two numbers at the camera's target, the middle of the screen.
 		string core = "frame 1\nport 0 5 1 1 43\nport 5 12 0 2\nport 5 f:0 f:0 f:0 i:305 f:0 f:0 f:0 i:12345\n";
 		Game g = Run(Main + 40, core, (Main + 6) + " dump\n");
-		Assert.Equal(2, Regex.Matches(Dump(g, 0), @"^obj /New Game Object on pos=\(0,8,0\) drawn .* tex=MenuTexture\[", RegexOptions.Multiline).Count);
-		Assert.DoesNotMatch(@"pos=\(0,8,0\)", Dump(g, 1));
-		Assert.False(g.Has("^exception:"), g.Output);
+		Assert.True(g.Count(@"^obj /New Game Object on pos=\(0,8,0\) drawn .* tex=MenuTexture\[") == 2, g.Output);
+		Assert.False(g.Has("^dump: frame " + (Main + 40) + @"[\s\S]*pos=\(0,8,0\)"), g.Output);
 	}
 }

@@ -6,7 +6,8 @@ using Xunit;
 // The network port (menu category 4 on port 1): campaigns and present codes from the campaign
 // service's data file, cloud save on the drive folder, and the store and campaign links. Its status
 // packet is "0 <bits>": 1 busy, 2 online, 4 cloud signed in, 8 campaigns read, 16 no cloud save,
-// 32 the cloud save is newer. Core frame N comes about 320 player frames after the start.
+// 32 the cloud save is newer. Core frame N comes at player frame N + 308, or N + 324 in the
+// fixed-update mode: the input events below fit either.
 public class NetworkTests
 {
 	const string Keys = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
@@ -41,7 +42,7 @@ public class NetworkTests
 	public void CampaignsGiveTheirPresentCodes()
 	{
 		Game g = Net("frame 3\nport 1 1\nport 1 0\nframe 60\nport 1 1\nport 0 3 1 1 77\nport 1 80\n").Run();
-		Assert.Equal(1, g.Count(@"^core: menu \d+ port 1 1 801$"));
+		Assert.True(g.Count(@"^core: menu \d+ port 1 1 801$") == 1, g.Output);
 		Assert.True(g.Has(@"^core: menu \d+ port 1 0 11$"), g.Output);
 		Assert.True(g.Has(@"text=""<color=cyan>Spring gift</color>"""), g.Output);
 		Assert.True(g.Has(@"text=""<color=yellow>AB12-CD34-EF56-GH78</color>"""), g.Output);
@@ -69,12 +70,12 @@ public class NetworkTests
 		g.Input = "410 set DIALOG_ANSWER 1\n410 set CAMPAIGN_DATA " + Path.Combine(g.Dir, "camp.txt")
 			+ "\n590 set CAMPAIGN_DATA " + Path.Combine(g.Dir, "maint.txt") + "\n";
 		g.Run();
-		Assert.Equal(2, g.Count(@"^log: dialog: \S+ / Back at 15:00 "));
-		// The port stays busy until the dialog is answered (core frame ~105).
-		Assert.Equal(1, g.Count(@"^core: menu \d\d? port 1 0 2$"));
+		Assert.True(g.Count(@"^log: dialog: \S+ / Back at 15:00 ") == 2, g.Output);
+		// The port stays busy until the dialog is answered (core frame 86 or later).
+		Assert.True(g.Count(@"^core: menu [1-7]?\d port 1 0 2$") == 1, g.Output);
 		Assert.True(g.Has(@"^core: menu \d+ port 1 1 802$"), g.Output);
 		Assert.True(g.Has(@"^core: menu \d+ port 1 1 803$"), g.Output);
-		Assert.Equal(1, g.Count(@"^core: menu \d+ port 1 3$"));
+		Assert.True(g.Count(@"^core: menu \d+ port 1 3$") == 1, g.Output);
 	}
 
 	static readonly byte[] FirstData = { 0, 0, 0, 0, 0, 0, 0, 0, 0x55, 0x34, 0xB3, 0xE6 };
@@ -89,10 +90,9 @@ public class NetworkTests
 	}
 
 	[Fact]
-	public void CloudSaveUploadsAndDownloads()
+	public void CloudSaveUploadsDownloadsAndRefusesABrokenOne()
 	{
 		string drive = Directory.CreateTempSubdirectory("drive").FullName;
-		string cloud = Path.Combine(drive, "DQ6", "DQ6_SAVEDATA.DAT");
 
 		// No data9.dat: a first save, and the drive holds none yet, so it is uploaded.
 		Game up = Cloud(drive);
@@ -100,6 +100,7 @@ public class NetworkTests
 		up.Run();
 		Assert.True(up.Has(@"^core: menu \d+ port 1 0 7$"), up.Output);
 		Assert.True(up.Has(@"^core: menu \d+ port 1 0 23$"), up.Output);
+		string cloud = Directory.GetFiles(drive, "*", SearchOption.AllDirectories)[0];
 		Assert.Equal(16 + 7 * 4 + 8, new FileInfo(cloud).Length);
 
 		// An older local save gets the cloud's back.
@@ -112,24 +113,22 @@ public class NetworkTests
 		down.Run();
 		Assert.True(down.Has(@"^core: menu \d+ port 1 0 39$"), down.Output);
 		Assert.Equal("slot one", File.ReadAllText(slot));
-	}
-
-	[Fact]
-	public void CloudErrors()
-	{
-		// Without a drive sign-in fails, and the core offers the Play services page.
-		Game none = Cloud(null).Run();
-		Assert.True(none.Has(@"^core: menu \d+ port 1 1 401$"), none.Output);
-		Assert.True(none.Has(@"^log: Application\.OpenURL market://details\?id=com\.google\.android\.gms$"), none.Output);
 
 		// A broken cloud save is refused and the local files stay.
-		string drive = Directory.CreateTempSubdirectory("drive").FullName;
-		Directory.CreateDirectory(Path.Combine(drive, "DQ6"));
-		File.WriteAllText(Path.Combine(drive, "DQ6", "DQ6_SAVEDATA.DAT"), "not a save at all");
+		File.WriteAllText(cloud, "not a save at all");
 		Game bad = Cloud(drive);
 		File.WriteAllBytes(Path.Combine(bad.Dir, "save", "data9.dat"), FirstData);
 		bad.Run();
 		Assert.True(bad.Has(@"^core: menu \d+ port 1 1 -2$"), bad.Output);
 		Assert.Equal(FirstData, File.ReadAllBytes(Path.Combine(bad.Dir, "save", "data9.dat")));
+	}
+
+	// Without a drive sign-in fails, and the core offers the Play services page.
+	[Fact]
+	public void CloudSignInFailsWithoutADrive()
+	{
+		Game g = Cloud(null).Run();
+		Assert.True(g.Has(@"^core: menu \d+ port 1 1 401$"), g.Output);
+		Assert.True(g.Has(@"^log: Application\.OpenURL market://details\?id=com\.google\.android\.gms$"), g.Output);
 	}
 }

@@ -2,35 +2,29 @@ using System.IO;
 using Xunit;
 
 // The start, the main loop and its bridge to the core, the camera, sound, the touch pad, menu ports
-// and the quit dialog. The main scene's first GameUpdate comes after the two logos (about frame 305,
-// or 320 where the fixed-update mode waits its half second).
+// and the quit dialog. The main scene's first GameUpdate comes after the two logos (player frame 309,
+// or 325 where the fixed-update mode waits its half second).
 public class StartTests
 {
 	const string Pad = "frame 1\nflag 8\n";
 
 	[Fact]
-	public void BootsThroughTheLogosToTheMainLoop()
+	public void BootsThroughTheLogosToTheMainLoopInEitherMode()
 	{
-		Game g = new Game(360) { Lang = "ja_JP.UTF-8", Input = "30 dump\n" };
-		File.WriteAllText(Path.Combine(g.Dir, "obb", "old.obb"), "left by an earlier version");
-		g.Run();
-		Assert.True(g.Has(@"^obj /Boot Camera/Quad on .* tex=logo0\["), g.Output);
-		Assert.True(g.Has(@"^core: DevInit \S+StreamingAssets \S+/save/ 0$"), g.Output);
-		Assert.True(g.Has("^core: update 1 "), g.Output);
-		Assert.False(g.Has(@"dump: frame 360[\s\S]*obj /Boot Camera"), g.Output);
-		Assert.False(File.Exists(Path.Combine(g.Dir, "obb", "old.obb")));
-		Assert.True(File.Exists(Path.Combine(g.Dir, "obb", "main.1.obb")));
-	}
-
-	[Fact]
-	public void RunsInBothModesOnAnyMachine()
-	{
-		Game neon = new Game(360) { Cpu = "neon" }.Run(), plain = new Game(360) { Cpu = "noneon" }.Run();
+		Game neon = new Game(360) { Cpu = "neon", Lang = "ja_JP.UTF-8", Input = "30 dump\n" };
+		File.WriteAllText(Path.Combine(neon.Dir, "obb", "old.obb"), "left by an earlier version");
+		neon.Run();
+		Game plain = new Game(360) { Cpu = "noneon" }.Run();
+		Assert.True(neon.Has(@"^obj /Boot Camera/Quad on .* tex=logo0\["), neon.Output);
+		Assert.True(neon.Has(@"^core: DevInit \S+StreamingAssets \S+/save/ 0$"), neon.Output);
 		Assert.True(neon.Has("^log: activity: loadFilelistFromAssets$"), neon.Output);
-		Assert.False(plain.Has("loadFilelistFromAssets"), plain.Output);
+		Assert.False(neon.Has(@"dump: frame 360[\s\S]*obj /Boot Camera"), neon.Output);
+		Assert.False(File.Exists(Path.Combine(neon.Dir, "obb", "old.obb")));
+		Assert.True(File.Exists(Path.Combine(neon.Dir, "obb", "main.1.obb")));
 		// Without NEON the core's update waits half a second in FixedUpdate.
-		Assert.True(neon.Count("^core: update ") > plain.Count("^core: update ") + 10, neon.Output + plain.Output);
+		Assert.False(plain.Has("loadFilelistFromAssets"), plain.Output);
 		Assert.True(plain.Has("^core: update 1 "), plain.Output);
+		Assert.True(neon.Count("^core: update ") > plain.Count("^core: update ") + 10, neon.Output + plain.Output);
 	}
 
 	[Fact]
@@ -62,9 +56,8 @@ public class StartTests
 		// Loading a world map starts the cleaner, which holds the core while it collects.
 		Game g = new Game(400) { Core = "frame 2\ncmd 29 0\nframe 3\nport 0 4 1 1 72\nport 4 12 0 0\n", Input = "380 pause\n381 resume\n" }.Run();
 		Assert.True(g.Has("^sound: Suspend") && g.Has("^sound: Resume"), g.Output);
-		Assert.Equal(2, g.Count("^core: ResetNativePacket$"));
-		Assert.Equal(2, g.Count("^core: MenuPortResetNativePacket"));
-		Assert.Equal(2, g.Count("^core: ParticleSystemResetNativePacket$"));
+		Assert.True(g.Count("^core: ResetNativePacket$") == 2 && g.Count("^core: MenuPortResetNativePacket") == 2
+			&& g.Count("^core: ParticleSystemResetNativePacket$") == 2, g.Output);
 		Assert.True(g.Has("^core: ResetNativePacket\n[\\s\\S]*^core: update 3 "), g.Output);
 		Assert.True(g.Has("^core: menu \\d+ port 4 2 0 0$"), g.Output);
 	}
@@ -73,7 +66,7 @@ public class StartTests
 	public void TouchPadButtonsReachTheCore()
 	{
 		// The command button sits at the pad's right, 278 above the bottom edge.
-		Game g = new Game(370) { Core = Pad, Input = "360 down 433 297\n362 up\n" }.Run();
+		Game g = new Game(370) { Core = Pad, Input = Game.Tap(360, 433, 297) }.Run();
 		Assert.True(g.Has(@"^core: update \d+ flag 0x8 pad 2048 2048 in$"), g.Output);
 		Assert.True(g.Has(@"^sound: CreateSound \d+ 300 "), g.Output);
 	}
@@ -81,54 +74,47 @@ public class StartTests
 	[Fact]
 	public void PadPositionAndSizeFollowPortZero()
 	{
-		Game g = new Game(360) { Core = Pad + "frame 2\nport 0 0 8 2 0\n" }.Run();
+		Game g = new Game(360) { Core = Pad + "frame 2\nport 0 0 8 2 0\nport 0 0 9 2\n" }.Run();
 		// Right-hand pad at the largest size: its move ring sits 120 - 18 right of centre.
 		Assert.True(g.Has(@"^obj /TouchPad Camera/ColMove on pos=\(102,0,"), g.Output);
+		// Input mode 2 leaves only the pad position button, which moves to the left.
+		Assert.True(g.Count("^obj /TouchPad Camera/New Game Object on ") == 1 && g.Has(@"Object on pos=\(-190,"), g.Output);
 	}
 
 	[Fact]
 	public void MenuPortsOpenShowExchangeAndClose()
 	{
-		Game g = new Game(360) { Input = "340 dump\n" };
+		Game g = new Game(380) { Input = "340 dump\n" };
 		g.Core = "frame 2\nport 0 3 1 1 2\nport 0 4 1 1 72\nport 0 5 1 9 0\n"
 			+ "frame 3\nport 0 3 3 1\nport 3 11 0 0 0\nport 3 \"G 120\"\nport 3 5\nport 4 12 0 1\nport 4 f:0 f:0 f:-10\n"
-			+ "frame 4\nport 3 8 1\nframe 30\nport 0 3 2\n";
+			+ "frame 4\nport 3 8 1\nframe 40\nport 0 3 2\n";
 		g.Run();
 		Assert.True(g.Has("^obj /New Game Object/Text on .* drawn .*text=\"G 120\"$"), g.Output);
-		Assert.False(g.Has("dump: frame 360[\\s\\S]*G 120"), g.Output);
+		Assert.False(g.Has("dump: frame 380[\\s\\S]*G 120"), g.Output);
 		// The view check answers with one bit per position in view.
 		Assert.True(g.Has("^core: menu \\d+ port 4 2 1 0$"), g.Output);
 		Assert.True(g.Has("^error: Error. Not Find Unity method. catego:9$"), g.Output);
 	}
 
+	// The back key during the logos (Boot's guard) and the core's command 999 answered no, then the back
+	// key in the main scene answered yes.
 	[Fact]
-	public void BackKeyAsksBeforeQuitting()
+	public void QuitDialogGoesOnAtNoAndQuitsAtYes()
 	{
-		Game g = new Game(420) { Input = "350 key Escape\n" };
-		g.Settings["DIALOG_ANSWER"] = "1";
+		Game g = new Game(420) { Core = "frame 2\nport 0 0 999\n", Input = "30 key Escape\n370 set DIALOG_ANSWER 1\n371 key Escape\n" };
+		g.Settings["DIALOG_ANSWER"] = "2";
 		g.Run();
-		Assert.True(g.Has("^log: dialog: Quit / Quit the game\\? \\[Yes\\] \\[No\\]$"), g.Output);
+		Assert.True(g.Count("^log: dialog: Quit / Quit the game\\? \\[Yes\\] \\[No\\]$") == 3, g.Output);
+		Assert.True(g.Has("^core: update 40 "), g.Output);
 		Assert.True(g.Has("^log: Application.Quit$"), g.Output);
 		Assert.False(g.Has("dump: frame 420"), g.Output);
 	}
 
 	[Fact]
-	public void CoreAsksToQuitAndTheAnswerNoGoesOn()
+	public void YesDuringTheLogosQuits()
 	{
-		Game g = new Game(400) { Core = "frame 2\nport 0 0 999\n", Input = "330 set DIALOG_ANSWER 2\n" }.Run();
-		Assert.True(g.Has("^log: dialog: Quit "), g.Output);
-		Assert.False(g.Has("Application.Quit"), g.Output);
-		// The core runs again once the dialog is answered.
-		Assert.True(g.Has("^core: update 40 "), g.Output);
-	}
-
-	[Fact]
-	public void BackKeyDuringTheLogosIsGuarded()
-	{
-		Game no = new Game(380) { Input = "30 key Escape\n60 set DIALOG_ANSWER 2\n" }.Run();
-		Assert.True(no.Has("^log: dialog: Quit "), no.Output);
-		Assert.True(no.Has("^core: update 1 "), no.Output);
-		Game yes = new Game(100) { Input = "30 key Escape\n60 set DIALOG_ANSWER 1\n" }.Run();
-		Assert.True(yes.Has("^log: Application.Quit$"), yes.Output);
+		Game g = new Game(100) { Input = "30 key Escape\n" };
+		g.Settings["DIALOG_ANSWER"] = "1";
+		Assert.True(g.Run().Has("^log: Application.Quit$"), g.Output);
 	}
 }

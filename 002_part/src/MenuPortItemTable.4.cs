@@ -102,21 +102,15 @@ public partial class MenuPortItemTable
 	}
 
 	/// <summary>
-	/// Adds the page text to frame (part pNO) as param no of item id, between the left and right
-	/// arrows (icons 34 and 35 of ICON_MENU, as in the battle lists). Both arrows send reserved as
-	/// their id, with PAD_L or PAD_R.
+	/// Adds the page text to frame (part pNO) as param no of item id, between two page arrows that
+	/// send reserved as their id.
 	/// </summary>
 	private static void Sub_ShopPageing(MenuPortItem item, MenuParts frame, short pNO, short id, short no, short reserved) {
 		frame.AddTextMesh(new Vector3(225, 4, PAGEING_YPOS), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam(id, no, pNO, frame.m_list.Count - 1);
 
-		MenuParts parts = MenuParts.CreateButtonIcon(MenuParts.ICON_MENU, 34, 0.9f, reserved, MenuPortItem.PAD_L);
-		parts.Build(4, 7, -194f, 4, PAGEING_YPOS, frame.transform);
-		item.AddParts(parts, false);
-
-		parts = MenuParts.CreateButtonIcon(MenuParts.ICON_MENU, 35, 0.9f, reserved, MenuPortItem.PAD_R);
-		parts.Build(4, 7, 194f, 4, PAGEING_YPOS, frame.transform);
-		item.AddParts(parts, false);
+		Sub_Arrow(item, reserved, PAD_L, frame.transform, -194f, PAGEING_YPOS, 0.9f);
+		Sub_Arrow(item, reserved, PAD_R, frame.transform, 194f, PAGEING_YPOS, 0.9f);
 	}
 
 	/// <summary>

@@ -6,8 +6,8 @@ using UnityEngine;
 /// </summary>
 public partial class MenuPortItemTable {
 	/// <summary>
-	/// Centre x of a command window put in the lower right corner: its width plus the two window
-	/// edges of 12. 225 - (272 + 24) / 2 = 77.
+	/// Centre x of a command window in the lower right corner, its edges of 12 included:
+	/// 225 - (272 + 24) / 2 = 77.
 	/// </summary>
 	private const float MENU_COMMAND_X = eIndent.SCREEN_HALF_WIDTH - (MENU_COMMAND_W + 24) * 0.5f;
 
@@ -57,8 +57,8 @@ public partial class MenuPortItemTable {
 	}
 
 	// A page arrow: menu icon 34 sending PAD_L, or 35 sending PAD_R. Returns its part index.
-	private static short Sub_Arrow(MenuPortItem item, short buttonId, short pad, Transform parent, float x, float z) {
-		MenuParts arrow = MenuParts.CreateButtonIcon(3, pad == PAD_L ? 34 : 35, MENU_SINGLE_ICON_SIZE, buttonId, pad);
+	private static short Sub_Arrow(MenuPortItem item, short buttonId, short pad, Transform parent, float x, float z, float size = MENU_SINGLE_ICON_SIZE) {
+		MenuParts arrow = MenuParts.CreateButtonIcon(MenuParts.ICON_MENU, pad == PAD_L ? 34 : 35, size, buttonId, pad);
 
 		arrow.Build(4, 7, x, 4f, z, parent);
 		return item.AddParts(arrow, false);

@@ -39,11 +39,7 @@ public partial class MenuPortItemTable {
 	/// The frame all maps share, with the title as param (0, 0).
 	/// </summary>
 	private static MenuParts Sub_MapFrame(MenuPortItem item) {
-		MenuParts frame = MenuParts.CreateBuildFrameParts(265, 6, 0, 0, -2.0f, false, false);
-
-		frame.AddTextMesh(new Vector3(11.5f, 4, MAP_TOP + 25f), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
-		item.SetTableForItemParam(0, 0, item.AddParts(frame, false), 1);
-		return frame;
+		return Sub_TitleFrame(item, 265, 0, MAP_TOP + 25f);
 	}
 
 	private static MenuParts Sub_MapPicture(MenuParts frame, string file) {
@@ -182,13 +178,8 @@ public partial class MenuPortItemTable {
 		item.SetTableForItemParam(0, 3, item.AddParts(parts, false), 0);
 
 		// Codes 0 and 1 show the left and right arrows; a code of 0 hides one at an end of the book.
-		parts = MenuParts.CreateButtonIcon(3, 34, MENU_SINGLE_ICON_SIZE, -1, PAD_L);
-		parts.Build(4, 7, -194f, 4, 92f, frame.transform);
-		item.SetTableForCode(0, item.AddParts(parts, false));
-
-		parts = MenuParts.CreateButtonIcon(3, 35, MENU_SINGLE_ICON_SIZE, -1, PAD_R);
-		parts.Build(4, 7, 194f, 4, 92f, frame.transform);
-		item.SetTableForCode(1, item.AddParts(parts, false));
+		item.SetTableForCode(0, Sub_Arrow(item, -1, PAD_L, frame.transform, -194f, 92f));
+		item.SetTableForCode(1, Sub_Arrow(item, -1, PAD_R, frame.transform, 194f, 92f));
 
 		Sub_BackButton(item, false).transform.parent = frame.transform;
 
@@ -296,10 +287,8 @@ public partial class MenuPortItemTable {
 	/// bMessage, a message under it as param (4, 1).
 	/// </summary>
 	private static MenuParts Sub_BattleSlimeFrame(MenuPortItem item, int frameNo, bool bMessage) {
-		MenuParts frame = MenuParts.CreateBuildFrameParts(frameNo, 6, 0, 0, -2.0f, false, false);
+		MenuParts frame = Sub_TitleFrame(item, frameNo, 4, 240f);
 
-		frame.AddTextMesh(new Vector3(11.5f, 4, 240), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
-		item.SetTableForItemParam(4, 0, item.AddParts(frame, false), 1);
 		if (bMessage) {
 			frame.AddTextMesh(new Vector3(11.5f, 4, 215), 9f, TextAlignment.Left, TextAnchor.UpperLeft, 1.25f);
 			item.SetTableForItemParam(4, 1, 0, 2);
@@ -326,20 +315,14 @@ public partial class MenuPortItemTable {
 	public static MenuPortItem Make_BattleSlime_List(short port, short type) {
 		MenuPortItem item = new MenuPortItem(port, type);
 		MenuParts frame = Sub_BattleSlimeFrame(item, 263, false);
-		MenuParts parts;
 
 		for (short i = 0; i < 4; i++) {
 			Sub_SlimeTButton(item, frame, i, (i & 1) == 0 ? -SHOP_XDIF2 : SHOP_XDIF2, i < 2 ? 170.75f : 106.25f);
 			item.SetTableForCode(i, (short)(item.m_partsList.Count - 1));
 		}
 
-		parts = MenuParts.CreateButtonIcon(3, 34, MENU_SINGLE_ICON_SIZE, -1, PAD_L);
-		parts.Build(4, 7, -198f, 4, 138.5f, frame.transform);
-		item.AddParts(parts, false);
-
-		parts = MenuParts.CreateButtonIcon(3, 35, MENU_SINGLE_ICON_SIZE, -1, PAD_R);
-		parts.Build(4, 7, 198f, 4, 138.5f, frame.transform);
-		item.AddParts(parts, false);
+		Sub_Arrow(item, -1, PAD_L, frame.transform, -198f, 138.5f);
+		Sub_Arrow(item, -1, PAD_R, frame.transform, 198f, 138.5f);
 
 		Sub_BackButton(item, false).transform.parent = frame.transform;
 
@@ -364,8 +347,8 @@ public partial class MenuPortItemTable {
 	// 格闘場
 
 	/// <summary>
-	/// The scope's back button, whose button gives the B pad instead, so the back key aborts the
-	/// fight too.
+	/// The scope's back button on pad 1024 instead of 512, the pad the back key gives too, so the
+	/// back key aborts the fight.
 	/// </summary>
 	public static MenuPortItem Make_FightStadiumAbort(short port, short type) {
 		MenuPortItem item = Make_ScopeBack(port, type);

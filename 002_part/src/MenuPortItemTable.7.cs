@@ -6,10 +6,10 @@ using UnityEngine;
 public partial class MenuPortItemTable
 {
 	/// <summary>
-	/// Item id of the frame texts of the builders in this file, that of the shop frames. Their
-	/// buttons take ids from 0, and each button's text is param (button id, 0).
+	/// Item id of the frame texts of the mini games, the entry screens and the network menus: that
+	/// of the shop frames.
 	/// </summary>
-	private const short MINI_ROOT = 16;
+	private const short MINI_ROOT = (short)MenuPortitemDataDef.itemNo.SHOP_ROOT;
 	/// <summary>
 	/// Digit selectors of a coin lot, the ones place first, so a lot runs up to 99999.
 	/// </summary>
@@ -17,13 +17,13 @@ public partial class MenuPortItemTable
 
 	//-----------------------------------------
 	// Frame at the bottom left with its title at height z. It is added first, so it is part 0, and
-	// the title is param (MINI_ROOT, 0).
-	private static MenuParts Sub_MiniFrame(MenuPortItem item, int frameNo, float z)
+	// the title is param (id, 0).
+	private static MenuParts Sub_TitleFrame(MenuPortItem item, int frameNo, short id, float z)
 	{
 		MenuParts frame = MenuParts.CreateBuildFrameParts(frameNo, 6, 0, 0, -2.0f, false, false);
 
 		frame.AddTextMesh(new Vector3(11.5f, 4f, z), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
-		item.SetTableForItemParam(MINI_ROOT, 0, item.AddParts(frame, false), 1);
+		item.SetTableForItemParam(id, 0, item.AddParts(frame, false), 1);
 		return frame;
 	}
 
@@ -79,7 +79,7 @@ public partial class MenuPortItemTable
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
 		float z = (bPage ? PAGEING_YPOS + 36f : 70f) + SHOP_YDIF * (num - 1);
-		MenuParts frame = Sub_MiniFrame(item, frameNo, z + 40f);
+		MenuParts frame = Sub_TitleFrame(item, frameNo, MINI_ROOT, z + 40f);
 
 		Sub_MiniText(item, frame, 1, 438.5f, z + 40f, TextAlignment.Right, TextAnchor.MiddleRight);
 		for (short i = 0; i < num; i++) {
@@ -97,7 +97,7 @@ public partial class MenuPortItemTable
 	// (MINI_ROOT, 4)) over the OK button (0).
 	private static MenuParts Sub_MiniBoard(MenuPortItem item, int frameNo, float z, bool bEnd)
 	{
-		MenuParts frame = Sub_MiniFrame(item, frameNo, z + 20f);
+		MenuParts frame = Sub_TitleFrame(item, frameNo, MINI_ROOT, z + 20f);
 
 		Sub_MiniText(item, frame, 1, 11.5f, z, TextAlignment.Left, TextAnchor.UpperLeft, 1.325f);
 		Sub_MiniText(item, frame, 2, 150f, z, TextAlignment.Left, TextAnchor.UpperLeft, 1.325f);
@@ -114,7 +114,7 @@ public partial class MenuPortItemTable
 	private static MenuPortItem Sub_MiniRoot(short port, short type, short num)
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts frame = Sub_MiniFrame(item, 282, 240f);
+		MenuParts frame = Sub_TitleFrame(item, 282, MINI_ROOT, 240f);
 
 		for (short i = 0; i < num; i++) {
 			// Even ids on the left, odd ids on the right; rows at 170.75, 106.25, ...
@@ -132,7 +132,7 @@ public partial class MenuPortItemTable
 	private static MenuPortItem Sub_CasinoLot(short port, short type, int frameNo)
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts frame = Sub_MiniFrame(item, frameNo, 240f);
+		MenuParts frame = Sub_TitleFrame(item, frameNo, MINI_ROOT, 240f);
 		short wk = 1;
 
 		Sub_MiniText(item, frame, 1, 433.5f, 240f, TextAlignment.Right, TextAnchor.MiddleRight);
@@ -152,7 +152,7 @@ public partial class MenuPortItemTable
 	// apart (params (MINI_ROOT, 0 to 2)), the bet (0) and start (1) buttons, and the back button.
 	private static MenuParts Sub_CasinoTable(MenuPortItem item, int frameNo)
 	{
-		MenuParts frame = Sub_MiniFrame(item, frameNo, 240f);
+		MenuParts frame = Sub_TitleFrame(item, frameNo, MINI_ROOT, 240f);
 
 		Sub_MiniText(item, frame, 1, 11.5f, 210f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		Sub_MiniText(item, frame, 2, 11.5f + CASION_BET_X_DIF, 210f, TextAlignment.Left, TextAnchor.MiddleLeft);
@@ -225,7 +225,7 @@ public partial class MenuPortItemTable
 	public static MenuPortItem Make_SlimeRace_BetB(short port, short type)
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts frame = Sub_MiniFrame(item, 381, 300f);
+		MenuParts frame = Sub_TitleFrame(item, 381, MINI_ROOT, 300f);
 
 		// Wrapped in IBetText as the current bets of Make_SlimeRace_BetA are.
 		item.SetTableForItemParam(MINI_ROOT, 1, new IBetText(frame.AddTextMesh(new Vector3(21f, 4f, 270f), TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft, 1.9f).GetComponent<TextMesh>()));

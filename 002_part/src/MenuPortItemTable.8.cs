@@ -103,7 +103,7 @@ public partial class MenuPortItemTable
 	// and (MINI_ROOT, 1)), num keys ten to a row from y 380 down, and the back button.
 	private static MenuParts Sub_EntryFrame(MenuPortItem item, short num)
 	{
-		MenuParts frame = Sub_MiniFrame(item, 290, 470f);
+		MenuParts frame = Sub_TitleFrame(item, 290, MINI_ROOT, 470f);
 
 		Sub_MiniText(item, frame, 1, 225f, 430f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		for (short i = 0; i < num; i++) {
@@ -133,11 +133,8 @@ public partial class MenuPortItemTable
 	// button of the shops.
 	private static void Sub_ShopRow(MenuPortItem item, params float[] x)
 	{
-		MenuParts frame = MenuParts.CreateBuildFrameParts(243, 6, 0, 0, -2.0f, false, false);
+		MenuParts frame = Sub_TitleFrame(item, 243, MINI_ROOT, 186f);
 
-		frame.AddTextMesh(new Vector3(11.5f, 4, 186), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
-		item.SetTableForItemParam((short)MenuPortitemDataDef.itemNo.SHOP_ROOT, (short)MenuPortitemDataDef.paramNo.SHOP_ROOT,
-		                          item.AddParts(frame, false), (int)MenuPortitemDataDef.anchorNo.SHOP_ROOT);
 		for (short i = 0; i < x.Length; i++) {
 			Sub_ShopButton(item, frame, TEXT_SIZE3, i, x[i], SHOP_YROOT, SHOP_BTN_W);
 		}
@@ -153,12 +150,13 @@ public partial class MenuPortItemTable
 		return item;
 	}
 
-	// Frame frameNo, part 0, of a paged shop list: the title and the gold (params SHOP_ITEM_ROOT and
-	// SHOP_ITEM_GOLD of SHOP_ITEM_ROOT) and the pager (SHOP_ITEM_PAGE, arrows PAGE_RESERVED_0), as
-	// on Make_ChurchWork.
-	private static MenuParts Sub_ShopListFrame(MenuPortItem item, int frameNo)
+	// The goods, four a page, on frame 285 laid out as Make_ChurchWork: the title, the gold and the
+	// pager, rows of icon, name and price (Sub_MiniRow, ids ITEM_0 to ITEM_3) and the back button.
+	// Both variants, the core's two kinds of shop, share the list.
+	public static MenuPortItem Make_ShopBuy(short port, short type)
 	{
-		MenuParts frame = MenuParts.CreateBuildFrameParts(frameNo, 6, 0, 0, -2.0f, false, false);
+		MenuPortItem item = new MenuPortItem(port, type);
+		MenuParts frame = MenuParts.CreateBuildFrameParts(285, 6, 0, 0, -2.0f, false, false);
 		short pNO;
 
 		frame.AddTextMesh(new Vector3(12f, 4, 398.5f), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
@@ -170,15 +168,6 @@ public partial class MenuPortItemTable
 		                          (int)MenuPortitemDataDef.anchorNo.SHOP_ITEM_GOLD);
 		Sub_ShopPageing(item, frame, pNO, (short)MenuPortitemDataDef.itemNo.SHOP_ITEM_ROOT,
 		                (short)MenuPortitemDataDef.paramNo.SHOP_ITEM_PAGE, (short)MenuPortitemDataDef.offNo.PAGE_RESERVED_0);
-		return frame;
-	}
-
-	// The goods, four a page: rows of icon, name and price (Sub_MiniRow, ids ITEM_0 to ITEM_3) on
-	// the shop list, and the back button.
-	private static MenuPortItem Sub_ShopGoods(short port, short type)
-	{
-		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts frame = Sub_ShopListFrame(item, 285);
 
 		for (short i = (short)MenuPortitemDataDef.offNo.ITEM_0; i <= (short)MenuPortitemDataDef.offNo.ITEM_3; i++) {
 			Sub_MiniRow(item, frame, i, 350f - SHOP_YDIF * 2 * i, true);
@@ -187,15 +176,8 @@ public partial class MenuPortItemTable
 		return item;
 	}
 
-	// Both variants, the core's two kinds of shop, share the list.
-	public static MenuPortItem Make_ShopBuy(short port, short type)
-	{
-		return Sub_ShopGoods(port, type);
-	}
-
-	// The item view of Make_NENE_ItemView, which is the sell info itself. Type 1, equipment, adds
-	// the four members' shop buttons in the grid of Make_ChurchWork, ids ITEM_0 to ITEM_3, for
-	// who can equip it and how it changes them.
+	// The item view of Make_NENE_ItemView. Type 1, equipment, adds the members' buttons of
+	// Make_ChurchWork, ids ITEM_0 to ITEM_3: who can equip it and how it changes them.
 	public static MenuPortItem Make_ShopBuyInfo(short port, short type)
 	{
 		MenuPortItem item = Make_NENE_ItemView(port, type);
@@ -213,7 +195,7 @@ public partial class MenuPortItemTable
 	// The party's goods, on the list of the goods for sale.
 	public static MenuPortItem Make_ShopSellItemList(short port, short type)
 	{
-		return Sub_ShopGoods(port, type);
+		return Make_ShopBuy(port, type);
 	}
 
 	// The members with the piece to forge on each one's line, paged, on the list of
@@ -277,20 +259,15 @@ public partial class MenuPortItemTable
 	public static MenuPortItem Make_NetworkPLST(short port, short type)
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts frame = Sub_MiniFrame(item, 291, 447.5f);
-		MenuParts parts;
+		MenuParts frame = Sub_TitleFrame(item, 291, MINI_ROOT, 447.5f);
 		int page = 0;
 
 		frame.AddTextMesh(new Vector3(11.5f, 4f, 410f), TEXT_SIZE2, TextAlignment.Left, TextAnchor.UpperLeft, 1.25f);
 		frame.AddTextMesh(new Vector3(225f, 4f, 200f), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		frame.AddTextMesh(new Vector3(225f, 4f, 93.5f), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 
-		parts = MenuParts.CreateButtonIcon(3, 34, MENU_SINGLE_ICON_SIZE, 0, PAD_L);
-		parts.Build(4, 7, -194f, 4, 92f, frame.transform);
-		item.AddParts(parts, false);
-		parts = MenuParts.CreateButtonIcon(3, 35, MENU_SINGLE_ICON_SIZE, 0, PAD_R);
-		parts.Build(4, 7, 194f, 4, 92f, frame.transform);
-		item.AddParts(parts, false);
+		Sub_Arrow(item, 0, PAD_L, frame.transform, -194f, 92f);
+		Sub_Arrow(item, 0, PAD_R, frame.transform, 194f, 92f);
 
 		Sub_BackButton(item, false).transform.parent = frame.transform;
 
@@ -357,7 +334,7 @@ public partial class MenuPortItemTable
 	public static MenuPortItem Make_NetworkITEM(short port, short type)
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts frame = Sub_MiniFrame(item, 282, 240f);
+		MenuParts frame = Sub_TitleFrame(item, 282, MINI_ROOT, 240f);
 
 		Sub_MiniText(item, frame, 1, 24f, 205f, TextAlignment.Left, TextAnchor.UpperLeft, 1.25f);
 		Sub_ShopAbort(item, frame, TEXT_SIZE3);

@@ -16,17 +16,11 @@ namespace UnityEngine
 		internal object m_object;
 
 		internal AndroidJavaObject() { }
-		public AndroidJavaObject(string className, params object[] args)
-		{
-			m_type = FindClass(className);
-			m_object = Activator.CreateInstance(m_type, Unwrap(args));
-		}
 		internal static AndroidJavaObject Wrap(object o)
 		{
 			return o == null ? null : new AndroidJavaObject { m_type = o.GetType(), m_object = o };
 		}
 
-		public void Call(string name, params object[] args) { Invoke(name, args); }
 		public T Call<T>(string name, params object[] args) { return Convert<T>(Invoke(name, args)); }
 		public T Get<T>(string name) { return Convert<T>(Read(name)); }
 		public void Dispose() { }
@@ -73,19 +67,10 @@ namespace UnityEngine
 		}
 		internal static Type FindClass(string name)
 		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
-				Type t = a.GetType(name);
-				if (t != null)
-					return t;
-			}
-			try {
-				Type t = Assembly.Load("Android").GetType(name);
-				if (t != null)
-					return t;
-			}
-			catch (System.IO.IOException) {
-			}
-			throw new AndroidJavaException("java.lang.ClassNotFoundException: " + name);
+			Type t = Assembly.Load("Android").GetType(name);
+			if (t == null)
+				throw new AndroidJavaException("java.lang.ClassNotFoundException: " + name);
+			return t;
 		}
 	}
 

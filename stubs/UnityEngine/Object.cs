@@ -1,4 +1,4 @@
-// Stand-in for Unity's object model: Object, GameObject, Component, Transform, Behaviour, MonoBehaviour and coroutines.
+// Stand-in for Unity's object model: Object, GameObject, Component, Behaviour, MonoBehaviour and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		static int s_nextId = 1;
 		internal bool m_destroyed;
-		internal bool m_dontDestroy;
 		readonly int m_id = s_nextId++;
 		string m_name;
 
@@ -28,23 +27,18 @@ namespace UnityEngine
 			return an || bn ? an && bn : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return !IsNull(o); }
 		public override bool Equals(object o) { return this == o as Object; }
 		public override int GetHashCode() { return m_id; }
-		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		// As in Unity, destruction waits for the end of the frame; the object stays usable until then.
 		public static void Destroy(Object o) { Player.DestroyLater(o); }
-		public static void Destroy(Object o, float t) { Player.DestroyLater(o); }
 		public static void DestroyImmediate(Object o) { Player.DestroyNow(o); }
+		// Only scene objects are destroyed by a level load; assets need nothing.
 		public static void DontDestroyOnLoad(Object o)
 		{
-			if (IsNull(o))
-				return;
-			o.m_dontDestroy = true;
-			Component c = o as Component;
-			if (c != null)
-				c.gameObject.m_dontDestroy = true;
+			GameObject go = o is Component ? ((Component)o).gameObject : o as GameObject;
+			if (go != null)
+				go.m_dontDestroy = true;
 		}
 
 		public static Object Instantiate(Object o)
@@ -71,16 +65,16 @@ namespace UnityEngine
 
 		// Assets copy themselves member by member; scene objects override nothing here.
 		internal virtual Object CloneAsset() { return (Object)MemberwiseClone(); }
-		internal virtual void OnDestroyNow() { m_destroyed = true; }
 	}
 
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum PrimitiveType { Quad }
 
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> m_components = new List<Component>();
 		internal bool m_activeSelf = true;
 		internal bool m_isAsset;
+		internal bool m_dontDestroy;
 		public int layer;
 		public string tag = "Untagged";
 
@@ -102,13 +96,9 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return (Transform)m_components[0]; } }
-		public GameObject gameObject { get { return this; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 
-		public bool activeSelf { get { return m_activeSelf; } }
 		public bool activeInHierarchy {
 			get {
 				Transform p = transform.parent;
@@ -132,7 +122,7 @@ namespace UnityEngine
 		static void SetActiveTree(Transform t, bool value)
 		{
 			t.gameObject.m_activeSelf = value;
-			foreach (Transform c in t.m_children.ToArray())
+			foreach (Transform c in t.m_children)
 				SetActiveTree(c, value);
 		}
 
@@ -142,7 +132,7 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_gameObject = this;
 			m_components.Add(c);
-			// TextMesh and the primitives draw through a MeshRenderer that Unity adds with them.
+			// A TextMesh draws through a MeshRenderer that Unity adds with it.
 			if (c is TextMesh && GetComponent<MeshRenderer>() == null)
 				AddComponent(typeof(MeshRenderer));
 			// A MeshCollider takes the mesh of the object's MeshFilter, as in Unity.
@@ -177,7 +167,7 @@ namespace UnityEngine
 		public static GameObject Find(string name)
 		{
 			foreach (GameObject o in Player.s_objects)
-				if (!o.m_destroyed && o.name == name && o.activeInHierarchy)
+				if (o.name == name && o.activeInHierarchy)
 					return o;
 			return null;
 		}
@@ -201,10 +191,7 @@ namespace UnityEngine
 			t.m_localPosition = src.m_localPosition;
 			t.m_localRotation = src.m_localRotation;
 			t.m_localScale = src.m_localScale;
-			if (parent != null) {
-				t.m_parent = parent;
-				parent.m_children.Add(t);
-			}
+			t.Attach(parent);
 			foreach (Component c in m_components)
 				if (!(c is Transform)) {
 					Component copy = c.CloneComponent();
@@ -226,11 +213,9 @@ namespace UnityEngine
 		public Transform transform { get { return m_gameObject.transform; } }
 		public Renderer renderer { get { return m_gameObject.renderer; } }
 		public Collider collider { get { return m_gameObject.collider; } }
-		public Camera camera { get { return m_gameObject.camera; } }
-		public Animation animation { get { return m_gameObject.animation; } }
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
 		public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return m_gameObject.GetComponentsInChildren<T>(); }
 		internal virtual Component CloneComponent() { return (Component)MemberwiseClone(); }
 	}
@@ -241,21 +226,16 @@ namespace UnityEngine
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float m_seconds;
 		public WaitForSeconds(float seconds) { m_seconds = seconds; }
 	}
 
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-	}
+	// Ends at once: the coroutine that yields it goes on at the next frame.
+	public class AsyncOperation { }
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal readonly MonoBehaviour m_owner;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
@@ -272,7 +252,6 @@ namespace UnityEngine
 		internal List<Coroutine> m_coroutines = new List<Coroutine>();
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { m_coroutines.Clear(); }
 
 		internal override Component CloneComponent()
 		{

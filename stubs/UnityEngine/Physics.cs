@@ -18,9 +18,7 @@ namespace UnityEngine
 			if (!LocalRaycast(o, d, out t))
 				return false;
 			hit.point = toWorld.MultiplyPoint3x4(o + d * t);
-			hit.distance = Vector3.Distance(ray.origin, hit.point);
-			hit.collider = this;
-			return hit.distance <= maxDistance;
+			return Vector3.Distance(ray.origin, hit.point) <= maxDistance;
 		}
 		internal virtual bool LocalRaycast(Vector3 o, Vector3 d, out float t) { t = 0; return false; }
 	}
@@ -55,13 +53,12 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 
+		// The sphere sits at the local origin.
 		internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t)
 		{
-			Vector3 oc = o - center;
-			float a = Vector3.Dot(d, d), b = Vector3.Dot(oc, d), c = Vector3.Dot(oc, oc) - radius * radius;
+			float a = Vector3.Dot(d, d), b = Vector3.Dot(o, d), c = Vector3.Dot(o, o) - radius * radius;
 			float disc = b * b - a * c;
 			t = 0;
 			if (disc < 0 || a == 0)

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum FilterMode { Point, Bilinear }
+	public enum TextureWrapMode { Clamp = 1 }
+	public enum TextureFormat { Alpha8 = 1, RGBA32 = 4 }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum TextAlignment { Left, Center, Right }
 
@@ -16,15 +16,24 @@ namespace UnityEngine
 		Color[] m_colors = new Color[0];
 		Color32[] m_colors32 = new Color32[0];
 		List<int[]> m_triangles = new List<int[]> { new int[0] };
-		Bounds m_bounds;
 
 		// Unity hands out copies of the mesh arrays.
-		public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
+		public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = (Vector3[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = (Vector2[])value.Clone(); } }
 		public Color[] colors { get { return (Color[])m_colors.Clone(); } set { m_colors = (Color[])value.Clone(); } }
 		public Color32[] colors32 { get { return (Color32[])m_colors32.Clone(); } set { m_colors32 = (Color32[])value.Clone(); } }
 		public int vertexCount { get { return m_vertices.Length; } }
-		public Bounds bounds { get { return m_bounds; } set { m_bounds = value; } }
+		// Worked out from the vertices when read, so RecalculateBounds has nothing to do.
+		public Bounds bounds {
+			get {
+				if (m_vertices.Length == 0)
+					return new Bounds();
+				Bounds b = new Bounds(m_vertices[0], Vector3.zero);
+				foreach (Vector3 v in m_vertices)
+					b.Encapsulate(v);
+				return b;
+			}
+		}
 		public int subMeshCount {
 			get { return m_triangles.Count; }
 			set {
@@ -43,7 +52,6 @@ namespace UnityEngine
 			}
 			set { m_triangles = new List<int[]> { (int[])value.Clone() }; }
 		}
-		public int[] GetTriangles(int submesh) { return (int[])m_triangles[submesh].Clone(); }
 		public void SetTriangles(int[] tri, int submesh)
 		{
 			subMeshCount = Mathf.Max(subMeshCount, submesh + 1);
@@ -56,19 +64,8 @@ namespace UnityEngine
 			m_colors = new Color[0];
 			m_colors32 = new Color32[0];
 			m_triangles = new List<int[]> { new int[0] };
-			m_bounds = new Bounds();
 		}
-		public void RecalculateBounds()
-		{
-			if (m_vertices.Length == 0) {
-				m_bounds = new Bounds();
-				return;
-			}
-			Bounds b = new Bounds(m_vertices[0], Vector3.zero);
-			foreach (Vector3 v in m_vertices)
-				b.Encapsulate(v);
-			m_bounds = b;
-		}
+		public void RecalculateBounds() { }
 		public void MarkDynamic() { }
 		public void Optimize() { }
 
@@ -105,7 +102,7 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		public TextureFormat format = TextureFormat.RGBA32;
+		public TextureFormat format;
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
@@ -271,7 +268,6 @@ namespace UnityEngine
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		float m_aspect = -1f;
 		bool m_customProjection;
 		Matrix4x4 m_projection;
 
@@ -279,8 +275,8 @@ namespace UnityEngine
 		public static Camera main {
 			get {
 				foreach (GameObject o in Player.s_objects)
-					if (!o.m_destroyed && o.tag == "MainCamera" && o.activeInHierarchy) {
-						Camera c = o.camera;
+					if (o.tag == "MainCamera" && o.activeInHierarchy) {
+						Camera c = o.GetComponent<Camera>();
 						if (c != null && c.enabled)
 							return c;
 					}
@@ -289,10 +285,7 @@ namespace UnityEngine
 		}
 		public static Camera mainCamera { get { return main; } }
 
-		public float aspect {
-			get { return m_aspect > 0 ? m_aspect : (Screen.width * rect.width) / (Screen.height * rect.height); }
-			set { m_aspect = value; }
-		}
+		public float aspect { get { return (Screen.width * rect.width) / (Screen.height * rect.height); } }
 		public Matrix4x4 projectionMatrix {
 			get {
 				if (m_customProjection)
@@ -336,7 +329,7 @@ namespace UnityEngine
 		public static void Blit(Texture source, RenderTexture dest, Material mat) { }
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Once = 1, Loop = 2 }
 
 	public class AnimationClip : Object
 	{
@@ -347,9 +340,7 @@ namespace UnityEngine
 	public class AnimationState
 	{
 		internal AnimationClip m_clip;
-		public string name { get { return m_clip.name; } }
-		public WrapMode wrapMode { get { return m_clip.wrapMode; } set { m_clip.wrapMode = value; } }
-		public float length { get { return m_clip.length; } }
+		public WrapMode wrapMode { get { return m_clip.wrapMode; } }
 	}
 
 	// Clips play on the player's clock; a clip that does not loop stops at its length.

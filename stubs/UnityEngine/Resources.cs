@@ -82,8 +82,7 @@ namespace UnityEngine
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 				if (w.Length > 1 && w[0] == "child") {
 					GameObject child = new GameObject(w[1], true);
-					child.transform.m_parent = root.transform;
-					root.transform.m_children.Add(child.transform);
+					child.transform.Attach(root.transform);
 					child.AddComponent<MeshFilter>().sharedMesh = Mesh.Quad();
 					child.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
 				}

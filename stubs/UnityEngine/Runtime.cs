@@ -1,5 +1,5 @@
 // Stand-in for Unity's runtime services: time, screen, input from an input script, application paths and
-// settings, PlayerPrefs in a file, Resources from a folder, logging. Settings are environment variables.
+// settings, PlayerPrefs in a file, logging, the activity indicator. Settings are environment variables.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,13 +34,14 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	public enum KeyCode { None = 0, Escape = 27, Menu = 319 }
+	public enum KeyCode { Escape = 27 }
 
-	// Reads the input script: one event a line, "<frame> <event> [args]", events down x y, move x y, up,
-	// key <KeyCode>, pause, resume, quit, set <setting> <value>, dump; '#' starts a comment.
+	// Reads the input script: one event a line, "<frame> <event> [args]", '#' starts a comment. It plays the
+	// touch and key events (down x y, move x y, up, key <KeyCode>) and hands the others to the player.
 	public static class Input
 	{
 		static Dictionary<int, List<string[]>> s_script;
+		static readonly List<string[]> s_rest = new List<string[]>();
 		static readonly List<KeyCode> s_keys = new List<KeyCode>();
 		static Touch s_touch;
 		static bool s_touching, s_releasing;
@@ -62,10 +63,10 @@ namespace UnityEngine
 			s_touch.deltaTime = Time.deltaTime;
 			if (s_touching)
 				s_touch.phase = TouchPhase.Stationary;
-			List<string[]> rest = new List<string[]>();
+			s_rest.Clear();
 			List<string[]> events;
 			if (!s_script.TryGetValue(frame, out events))
-				return rest;
+				return s_rest;
 			foreach (string[] e in events) {
 				switch (e[0]) {
 				case "down":
@@ -89,11 +90,11 @@ namespace UnityEngine
 					s_keys.Add((KeyCode)Enum.Parse(typeof(KeyCode), e[1]));
 					break;
 				default:
-					rest.Add(e);
+					s_rest.Add(e);
 					break;
 				}
 			}
-			return rest;
+			return s_rest;
 		}
 
 		static Dictionary<int, List<string[]>> Load(string path)
@@ -127,7 +128,7 @@ namespace UnityEngine
 			get { return (NetworkReachability)Enum.Parse(typeof(NetworkReachability), Setting.Get("INTERNET_REACHABILITY", "ReachableViaLocalAreaNetwork")); }
 		}
 		public static void LoadLevel(string name) { Player.s_levelToLoad = name; }
-		public static void Quit() { Debug.Log("Application.Quit"); Player.s_quit = true; }
+		public static void Quit() { Debug.Log("Application.Quit"); Player.quit = true; }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 	}
 
@@ -169,7 +170,7 @@ namespace UnityEngine
 		public static void Break() { }
 	}
 
-	public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+	public enum AndroidActivityIndicatorStyle { Large = 0 }
 
 	public static class Handheld
 	{

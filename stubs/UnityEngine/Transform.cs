@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		internal Vector3 m_localPosition;
@@ -46,11 +44,7 @@ namespace UnityEngine
 			set {
 				Vector3 pos = position, scale = lossyScale;
 				Quaternion rot = rotation;
-				if ((object)m_parent != null)
-					m_parent.m_children.Remove(this);
-				m_parent = value;
-				if ((object)value != null)
-					value.m_children.Add(this);
+				Attach(value);
 				position = pos;
 				rotation = rot;
 				Vector3 ps = (object)value == null ? Vector3.one : value.lossyScale;
@@ -58,16 +52,23 @@ namespace UnityEngine
 			}
 		}
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
+		// Moves this transform under another, its local values unchanged.
+		internal void Attach(Transform parent)
+		{
+			if ((object)m_parent != null)
+				m_parent.m_children.Remove(this);
+			m_parent = parent;
+			if ((object)parent != null)
+				parent.m_children.Add(this);
+		}
 
 		public int childCount { get { return m_children.Count; } }
 		public int GetChildCount() { return m_children.Count; }
 		public Transform GetChild(int i) { return m_children[i]; }
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
-		public void Translate(Vector3 v) { Translate(v, Space.Self); }
-		public void Translate(Vector3 v, Space space) { position += space == Space.Self ? rotation * v : v; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 euler) { Rotate(euler.x, euler.y, euler.z); }
+		// Moves along this transform's own axes.
+		public void Translate(float x, float y, float z) { position += rotation * new Vector3(x, y, z); }
 		public void Rotate(float x, float y, float z) { m_localRotation = m_localRotation * Quaternion.Euler(x, y, z); }
 		public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }
 		// Turns +z toward the target, with +y as close to worldUp as it can be.

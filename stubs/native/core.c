@@ -4,7 +4,7 @@
 #include <stdlib.h>
 #include <string.h>
 
-// Buffers the C# side hands over once and keeps pinned; they are written later.
+// Buffers the C# side hands over at init and again after each of its collections; they are written later.
 static int *s_input, *s_output;
 static float *s_output_float;
 static char **s_str;
@@ -300,13 +300,18 @@ int DevInit(const char *assetsPath, const char *savePath, int langagesNumber)
 	return 1;
 }
 
-void GameInit(int *input, int *output, float *output_float, char **str)
+static void take_packet(int *input, int *output, float *output_float, char **str)
 {
-	const char *path = getenv("NATIVE_SCRIPT");
 	s_input = input;
 	s_output = output;
 	s_output_float = output_float;
 	s_str = str;
+}
+
+void GameInit(int *input, int *output, float *output_float, char **str)
+{
+	const char *path = getenv("NATIVE_SCRIPT");
+	take_packet(input, output, output_float, str);
 	s_script = (path != NULL) ? fopen(path, "r") : NULL;
 	printf("core: GameInit script %s%s\n", path ? path : "(none)", (path && !s_script) ? " missing" : "");
 	// Lines before the first "frame" line are read now.
@@ -344,10 +349,7 @@ void GameUpdate(int pad_press, int pad_toggle)
 
 void ResetNativePacket(int *input, int *output, float *output_float, char **str)
 {
-	s_input = input;
-	s_output = output;
-	s_output_float = output_float;
-	s_str = str;
+	take_packet(input, output, output_float, str);
 	printf("core: ResetNativePacket\n");
 	fflush(stdout);
 }

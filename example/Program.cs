@@ -3,6 +3,7 @@
 // frame by frame until MAX_FRAMES or the game quits, then prints a dump of the live objects.
 // Usage: example <settings file>; the file holds NAME=VALUE lines that become environment settings.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Runtime;
 using System.Runtime.InteropServices;
@@ -146,14 +147,14 @@ static class Program
 		StringBuilder sb = new StringBuilder("obj " + path);
 		sb.Append(o.activeInHierarchy ? " on" : " off");
 		Vector3 p = t.position;
-		sb.AppendFormat(" pos=({0:0.##},{1:0.##},{2:0.##})", p.x, p.y, p.z);
+		sb.AppendFormat(CultureInfo.InvariantCulture, " pos=({0:0.##},{1:0.##},{2:0.##})", p.x, p.y, p.z);
 		Renderer r = o.renderer;
 		if (r != null) {
 			sb.Append(r.enabled ? " drawn" : " hidden");
 			Material m = r.sharedMaterial;
 			if (m != null) {
 				Color c = m.color;
-				sb.AppendFormat(" color=({0:0.##},{1:0.##},{2:0.##},{3:0.##})", c.r, c.g, c.b, c.a);
+				sb.AppendFormat(CultureInfo.InvariantCulture, " color=({0:0.##},{1:0.##},{2:0.##},{3:0.##})", c.r, c.g, c.b, c.a);
 				if (m.mainTexture != null)
 					sb.AppendFormat(" tex={0}[{1}x{2}]", m.mainTexture.name, m.mainTexture.width, m.mainTexture.height);
 			}

@@ -74,9 +74,11 @@ public class StartTests
 	[Fact]
 	public void PadPositionAndSizeFollowPortZero()
 	{
-		Game g = new Game(360) { Core = Pad + "frame 2\nport 0 0 8 2 0\nport 0 0 9 2\n" }.Run();
+		// A touch 91 left of the pad's centre (screen 342, 179) is inside its ring, which stays round.
+		Game g = new Game(360) { Core = Pad + "frame 2\nport 0 0 8 2 0\nport 0 0 9 2\n", Input = "340 down 251 179\n350 up\n" }.Run();
 		// Right-hand pad at the largest size: its move ring sits 120 - 18 right of centre.
 		Assert.True(g.Has(@"^obj /TouchPad Camera/ColMove on pos=\(102,0,"), g.Output);
+		Assert.True(g.Has(@"^core: update \d+ flag 0x8 pad 4 4 in$"), g.Output);
 		// Input mode 2 leaves only the pad position button, which moves to the left.
 		Assert.True(g.Count("^obj /TouchPad Camera/New Game Object on ") == 1 && g.Has(@"Object on pos=\(-190,"), g.Output);
 	}

@@ -53,7 +53,7 @@ public partial class MenuPortItemTable {
 	/// <summary>
 	/// Code 0 picks the town: its picture is "Menu/map/" + prefix + the town number in two digits,
 	/// and replaces the one shown before. The picture hangs under the frame, so it is shown, hidden
-	/// and closed with it.
+	/// and closed with it. Towns 00 to 02 have a (blank placeholder) picture under Resources/Menu/map.
 	/// </summary>
 	private static void Sub_MapTown(MenuPortItem item, MenuParts frame, string prefix) {
 		MenuParts map = null;

@@ -6,8 +6,7 @@ using UnityEngine;
 public partial class MenuPortItemTable
 {
 	/// <summary>
-	/// Item id of the frame texts of the mini games, the entry screens and the network menus: that
-	/// of the shop frames.
+	/// Item id of the frame texts of the mini games and the network menus: that of the shop frames.
 	/// </summary>
 	private const short MINI_ROOT = (short)MenuPortitemDataDef.itemNo.SHOP_ROOT;
 	/// <summary>

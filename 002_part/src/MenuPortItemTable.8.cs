@@ -10,6 +10,10 @@ public partial class MenuPortItemTable
 	/// </summary>
 	private const float ENTRY_KEY_DX = 42f;
 	/// <summary>
+	/// Item id of the entry screens' title and entered text, past every key id (0 to 52).
+	/// </summary>
+	private const short ENTRY_ROOT = 64;
+	/// <summary>
 	/// The letters of a present code, one key each, in key id order.
 	/// </summary>
 	private const string NET_CODE_CHARS = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
@@ -99,13 +103,14 @@ public partial class MenuPortItemTable
 		return key;
 	}
 
-	// The entry frame, part 0, with the title and the text entered so far (params (MINI_ROOT, 0)
-	// and (MINI_ROOT, 1)), num keys ten to a row from y 380 down, and the back button.
+	// The entry frame, part 0, with the title and the text entered so far (params (ENTRY_ROOT, 0)
+	// and (ENTRY_ROOT, 1)), num keys ten to a row from y 380 down, and the back button.
 	private static MenuParts Sub_EntryFrame(MenuPortItem item, short num)
 	{
-		MenuParts frame = Sub_TitleFrame(item, 290, MINI_ROOT, 470f);
+		MenuParts frame = Sub_TitleFrame(item, 290, ENTRY_ROOT, 470f);
 
-		Sub_MiniText(item, frame, 1, 225f, 430f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		frame.AddTextMesh(new Vector3(225f, 4f, 430f), 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		item.SetTableForItemParam(ENTRY_ROOT, 1, 0, frame.m_list.Count - 1);
 		for (short i = 0; i < num; i++) {
 			Sub_EntryKey(item, frame, i, ENTRY_KEY_DX * (i % 10 - 4.5f), 380f - ENTRY_KEY_DX * (i / 10), 8f);
 		}

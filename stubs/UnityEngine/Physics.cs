@@ -11,7 +11,7 @@ namespace UnityEngine
 			if (!enabled || !gameObject.activeInHierarchy)
 				return false;
 			// Intersect in local space, then measure the distance back in world space.
-			Matrix4x4 toWorld = transform.localToWorldMatrix, toLocal = toWorld.inverse;
+			Matrix4x4 toWorld = ToWorld(), toLocal = toWorld.inverse;
 			Vector3 o = toLocal.MultiplyPoint3x4(ray.origin);
 			Vector3 d = toLocal.MultiplyVector(ray.direction);
 			float t;
@@ -21,6 +21,7 @@ namespace UnityEngine
 			return Vector3.Distance(ray.origin, hit.point) <= maxDistance;
 		}
 		internal virtual bool LocalRaycast(Vector3 o, Vector3 d, out float t) { t = 0; return false; }
+		internal virtual Matrix4x4 ToWorld() { return transform.localToWorldMatrix; }
 	}
 
 	public class BoxCollider : Collider
@@ -55,7 +56,13 @@ namespace UnityEngine
 	{
 		public float radius = 0.5f;
 
-		// The sphere sits at the local origin.
+		// The sphere stays round: its centre goes through the transform, its radius scales by the largest scale component.
+		internal override Matrix4x4 ToWorld()
+		{
+			Vector3 s = transform.lossyScale;
+			float m = Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+			return Matrix4x4.TRS(transform.position, transform.rotation, new Vector3(m, m, m));
+		}
 		internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t)
 		{
 			float a = Vector3.Dot(d, d), b = Vector3.Dot(o, d), c = Vector3.Dot(o, o) - radius * radius;

@@ -235,6 +235,7 @@ namespace UnityEngine
 		internal override Component CloneComponent()
 		{
 			Renderer r = (Renderer)base.CloneComponent();
+			r.m_materials = (Material[])m_materials.Clone();
 			r.m_owned = false;
 			return r;
 		}

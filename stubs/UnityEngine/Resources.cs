@@ -1,10 +1,11 @@
 // Stand-in for Unity's Resources: assets are files under the folder the RESOURCES_PATH setting names.
 // A .png gives a Texture2D sized from its header, .bytes/.txt a TextAsset, .ttf/.otf/.fontsettings a Font,
 // .fbx/.prefab a model: a blank object, given by its placeholder file's lines "child <name>" (a child with a
-// quad mesh and a Diffuse material) and "clip <name> <seconds> [loop]" (an animation clip; the name may hold
+// quad mesh and a Diffuse material with a blank texture) and "clip <name> <seconds> [loop]" (an animation clip; the name may hold
 // spaces). A missing file gives null, as in Unity.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -84,14 +85,14 @@ namespace UnityEngine
 					GameObject child = new GameObject(w[1], true);
 					child.transform.Attach(root.transform);
 					child.AddComponent<MeshFilter>().sharedMesh = Mesh.Quad();
-					child.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+					child.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { mainTexture = new Texture2D(1, 1) };
 				}
 				else if (w.Length > 2 && w[0] == "clip") {
 					Animation anim = root.GetComponent<Animation>() ?? root.AddComponent<Animation>();
 					// The name may hold spaces ("Take 001"): it runs up to the seconds.
 					bool loop = w[w.Length - 1] == "loop";
 					int sec = w.Length - (loop ? 2 : 1);
-					anim.m_clips.Add(new AnimationClip { name = string.Join(" ", w, 1, sec - 1), length = float.Parse(w[sec]), wrapMode = loop ? WrapMode.Loop : WrapMode.Once });
+					anim.m_clips.Add(new AnimationClip { name = string.Join(" ", w, 1, sec - 1), length = float.Parse(w[sec], CultureInfo.InvariantCulture), wrapMode = loop ? WrapMode.Loop : WrapMode.Once });
 				}
 			}
 			return root;

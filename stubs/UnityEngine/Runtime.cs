@@ -2,6 +2,7 @@
 // settings, PlayerPrefs in a file, logging, the activity indicator. Settings are environment variables.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -74,10 +75,10 @@ namespace UnityEngine
 					s_touch.fingerId = 0;
 					s_touch.tapCount = 1;
 					s_touch.phase = TouchPhase.Began;
-					s_touch.position = new Vector2(float.Parse(e[1]), float.Parse(e[2]));
+					s_touch.position = new Vector2(float.Parse(e[1], CultureInfo.InvariantCulture), float.Parse(e[2], CultureInfo.InvariantCulture));
 					break;
 				case "move":
-					Vector2 p = new Vector2(float.Parse(e[1]), float.Parse(e[2]));
+					Vector2 p = new Vector2(float.Parse(e[1], CultureInfo.InvariantCulture), float.Parse(e[2], CultureInfo.InvariantCulture));
 					s_touch.deltaPosition = p - s_touch.position;
 					s_touch.position = p;
 					s_touch.phase = TouchPhase.Moved;

@@ -56,7 +56,8 @@ namespace UnityEngine
 	{
 		public float radius = 0.5f;
 
-		// The sphere stays round: its centre goes through the transform, its radius scales by the largest scale component.
+		// The sphere stays round: its centre goes through the transform, and its radius scales by the
+		// largest scale component.
 		internal override Matrix4x4 ToWorld()
 		{
 			Vector3 s = transform.lossyScale;

@@ -1,8 +1,8 @@
 // Stand-in for Unity's Resources: assets are files under the folder the RESOURCES_PATH setting names.
 // A .png gives a Texture2D sized from its header, .bytes/.txt a TextAsset, .ttf/.otf/.fontsettings a Font,
 // .fbx/.prefab a model: a blank object, given by its placeholder file's lines "child <name>" (a child with a
-// quad mesh and a Diffuse material with a blank texture) and "clip <name> <seconds> [loop]" (an animation clip; the name may hold
-// spaces). A missing file gives null, as in Unity.
+// quad mesh and a Diffuse material with a blank texture) and "clip <name> <seconds> [loop]" (an animation
+// clip; the name may hold spaces). A missing file gives null, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -26,11 +26,11 @@ public partial class MenuPortItemTable
 		return frame;
 	}
 
-	// One more text on the frame (part 0), as param (MINI_ROOT, no).
-	private static void Sub_MiniText(MenuPortItem item, MenuParts frame, short no, float x, float z, TextAlignment alignment, TextAnchor anchor, float lineSpace = 1.0f)
+	// One more text on the frame (part 0), as param (id, no).
+	private static void Sub_MiniText(MenuPortItem item, MenuParts frame, short no, float x, float z, TextAlignment alignment, TextAnchor anchor, float lineSpace = 1.0f, short id = MINI_ROOT)
 	{
 		frame.AddTextMesh(new Vector3(x, 4f, z), 9f, alignment, anchor, lineSpace);
-		item.SetTableForItemParam(MINI_ROOT, no, 0, frame.m_list.Count - 1);
+		item.SetTableForItemParam(id, no, 0, frame.m_list.Count - 1);
 	}
 
 	// Button with one centred text: param (bid, 0) is the text, code bid hides it (0) or shows it.

@@ -109,8 +109,7 @@ public partial class MenuPortItemTable
 	{
 		MenuParts frame = Sub_TitleFrame(item, 290, ENTRY_ROOT, 470f);
 
-		frame.AddTextMesh(new Vector3(225f, 4f, 430f), 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
-		item.SetTableForItemParam(ENTRY_ROOT, 1, 0, frame.m_list.Count - 1);
+		Sub_MiniText(item, frame, 1, 225f, 430f, TextAlignment.Center, TextAnchor.MiddleCenter, 1.0f, ENTRY_ROOT);
 		for (short i = 0; i < num; i++) {
 			Sub_EntryKey(item, frame, i, ENTRY_KEY_DX * (i % 10 - 4.5f), 380f - ENTRY_KEY_DX * (i / 10), 8f);
 		}

@@ -23,8 +23,8 @@ class AndroidGALBELIA : UnityGALBELIA
 	private static readonly string GALBELIAOperationClass = "com.evvator.a.b";
 	private AndroidJavaClass androidJavaClass;
 	/// <summary>
-	/// Static, so only the first instance runs plugin init, and the flag clears even when init
-	/// throws.
+	/// Static, so plugin init runs once; the flag clears only when init succeeds, so a failed init
+	/// is run again by the next instance.
 	/// </summary>
 	private static bool __internal_require_initialize = true;
 
@@ -36,22 +36,25 @@ class AndroidGALBELIA : UnityGALBELIA
 			{
 				this.androidJavaClass = new AndroidJavaClass(GALBELIAPluginClass);
 				androidJavaClass.CallStatic(GetMethodName(methodNo_SQMKinit));
+				__internal_require_initialize = false;
 			}
 			catch (Exception)
 			{
 			}
-			finally
-			{
-				__internal_require_initialize = false;
-			}
+		}
+		else
+		{
+			this.androidJavaClass = new AndroidJavaClass(GALBELIAPluginClass);
 		}
 	}
 
 	~AndroidGALBELIA()
 	{
-		// Only the first instance ever assigns androidJavaClass, so any later instance holds null
-		// here.
-		androidJavaClass.Dispose();
+		// androidJavaClass is null when the plugin class could not be found.
+		if (androidJavaClass != null)
+		{
+			androidJavaClass.Dispose();
+		}
 	}
 
 	public override GALBELIAOperation GetInfoOperation(int listType)
@@ -82,9 +85,9 @@ class AndroidGALBELIA : UnityGALBELIA
 	{
 		// The plugin call returns a Java object that is polled each frame until its isDone field
 		// turns true.
-		using (AndroidJavaObject instance = this.androidJavaClass.CallStatic<AndroidJavaObject>(GetMethodName(pluginMethodNameNo), args))
+		try
 		{
-			try
+			using (AndroidJavaObject instance = this.androidJavaClass.CallStatic<AndroidJavaObject>(GetMethodName(pluginMethodNameNo), args))
 			{
 				while (!instance.Get<bool>(GetMemberName(memberNo_isDone)))
 				{
@@ -94,12 +97,12 @@ class AndroidGALBELIA : UnityGALBELIA
 				operation.responseCode = instance.Get<int>(GetMemberName(memberNo_responseCode));
 				operation.resultMessage = instance.Get<string>(GetMemberName(memberNo_resultMessage));
 			}
-			finally
-			{
-				// Set in finally so callers waiting on isDone are released even when polling
-				// throws.
-				operation.isDone = true;
-			}
+		}
+		finally
+		{
+			// Set in finally so callers waiting on isDone are released even when the plugin call
+			// or polling throws.
+			operation.isDone = true;
 		}
 	}
 

@@ -63,25 +63,33 @@ public static class ExpansionDownloader
 	//	RequestDownload wrapper method.
 	private static IEnumerator RequestDownloadOperation(ExpansionOperation operation)
     {
-		using (AndroidJavaClass pluginClass = new AndroidJavaClass(pluginClassName))
+		// Until the plugin's result is read, a throw from the plugin ends as UNKNOWN_ERROR.
+		operation.responseCode = UNKNOWN_ERROR;
+		try
 		{
-			pluginClass.CallStatic(requestDownloadMathod);
-			// The plugin reports state through static fields; progress is copied each frame until
-			// the plugin sets isDone.
-			while (!pluginClass.GetStatic<bool>("isDone"))
+			using (AndroidJavaClass pluginClass = new AndroidJavaClass(pluginClassName))
 			{
+				pluginClass.CallStatic(requestDownloadMathod);
+				// The plugin reports state through static fields; progress is copied each frame until
+				// the plugin sets isDone.
+				while (!pluginClass.GetStatic<bool>("isDone"))
+				{
+					operation.progress = pluginClass.GetStatic<int>("progress");
+					yield return null;
+				}
+				// Final values are read once more after the loop so the last progress and the result
+				// code are not lost between frames.
+				operation.success = pluginClass.GetStatic<bool>("success");
+				operation.responseCode = pluginClass.GetStatic<int>("responseCode");
 				operation.progress = pluginClass.GetStatic<int>("progress");
-				yield return null;
 			}
-			// Final values are read once more after the loop so the last progress and the result
-			// code are not lost between frames.
-			operation.success = pluginClass.GetStatic<bool>("success");
-			operation.responseCode = pluginClass.GetStatic<int>("responseCode");
-			operation.progress = pluginClass.GetStatic<int>("progress");
 		}
-        // Set after the Java class is disposed, so a caller that sees isDone never reads a
-        // half-filled result.
-        operation.isDone = true;
+		finally
+		{
+			// Set after the Java class is disposed, so a caller that sees isDone never reads a
+			// half-filled result; in finally, so a throw from the plugin still ends the wait.
+			operation.isDone = true;
+		}
 	}
 
 	//	Obtain expansion file path.

@@ -289,7 +289,7 @@ class GoogleDriveDriver : UnityCloud
 
 		GoogleDrive.File folder = null;
 
-		ie = GoogleDriveMethod (drive.ListFilesByQueary (string.Format ("mimeType='application/vnd.google-apps.folder' and title='{0}'", folderName)));
+		ie = GoogleDriveMethod (drive.ListFilesByQueary (string.Format ("mimeType='application/vnd.google-apps.folder' and title='{0}' and trashed=false", folderName)));
 		while (ie.MoveNext ()) {
 			yield return 0;
 		}
@@ -313,7 +313,7 @@ class GoogleDriveDriver : UnityCloud
 
 			if (isSucceeded) {
 				foreach (var f in GoogleDrive.GetResult<List<GoogleDrive.File>> (ie)) {
-					if (f.Title == title) {
+					if (f.Title == title && !f.IsTrashed) {
 						file = f;
 						break;
 					}

@@ -25,14 +25,15 @@ public class MenuTests
 	public void MenusTakeParamsAndCodesAndAnswerTouches()
 	{
 		// Yes/no on the message window (port 2), the scope's back button (3), a slime race bet (4), a
-		// chapter title (5), town 1's map (6) and the code entry's title (7). Ports 2 and 3 take draw
-		// and input requests up to update 50.
+		// chapter title (5), town 1's map (6), the code entry's title (7) and the world map with the
+		// first patch's flags (8). Ports 2 and 3 take draw and input requests up to update 50.
 		StringBuilder core = new StringBuilder("frame 1\nport 0 1 1 2 0\nport 0 1 3 1\n");
 		core.Append("port 0 2 1 1 1\nport 2 11 0 0 0\nport 2 \"Yes\"\nport 2 11 1 0 0\nport 2 \"No\"\n");
 		core.Append("port 0 3 1 1 87\nport 3 11 0 0 0\nport 3 \"Back\"\n");
 		core.Append("port 0 4 1 1 90\nport 4 10 27 1 i:40000\n");
 		core.Append("port 0 5 1 1 12\nport 5 11 0 0 0\nport 5 \"Chapter 1\"\nport 5 12 0 0\n");
 		core.Append("port 0 6 1 1 25\nport 6 12 0 1\nport 0 7 1 1 78\nport 7 11 64 0 0\nport 7 \"Enter the code\"\n");
+		core.Append("port 0 8 1 1 26\nport 8 10 0 1 i:3145728\n");
 		for (int f = 1; f <= 50; f++)
 			core.Append("frame " + f + "\nport 2 5\nport 2 6\nport 3 5\nport 3 6\n");
 		Game g = Run(Main + 70, core.ToString(), (Main + 30) + " dump\n" + Game.Tap(Main + 35, 408, 494) + Game.Tap(Main + 40, 403, 80) + Game.Tap(Main + 60, 408, 494));
@@ -54,6 +55,9 @@ public class MenuTests
 		// The entry title sits on the frame; key G keeps its letter.
 		Assert.True(g.Has(@"^obj /New Game Object/Text on pos=\(-213\.5,4,71\.19\) .* text=""Enter the code""$"), g.Output);
 		Assert.True(g.Has(@"^obj /New Game Object/New Game Object/Text on pos=\(63,8,-58\.81\) .* text=""G""$"), g.Output);
+		// Those flags show the first patch of the world map alone.
+		Assert.Matches(@"/New Game Object on pos=\(-98\.44,2\.5,61\.44\) .* color=\(1,1,1,1\) tex=world_diff\[", Dump(g, 0));
+		Assert.True(Regex.Matches(Dump(g, 0), @"color=\(1,1,1,1\) tex=world_diff\[").Count == 1, g.Output);
 	}
 
 	[Fact]

@@ -750,7 +750,7 @@ public class MenuParts : MonoBehaviour
     {
         if(m_textColorTargetBits != 0)
         {
-            for(int i=0,num=m_list.Count;i<num;i++)
+            for(int i=0,num=m_list.Count;i<num && i<32;i++)
             {
                 if((m_textColorTargetBits & (1 << i)) != 0)
                 {
@@ -988,7 +988,7 @@ public class MenuParts : MonoBehaviour
     public void AddIcon(int indent, int no, bool bInBounds, float sizeW, float sizeH)
     {
         m_list.Add( new IIcon( this, m_nowParts, m_maker.GetNowVertexIndex() ) );
-        s_info[m_nowParts].AddParts( m_maker, CalcPartsCenterPosition(indent, sizeW, sizeH), no, bInBounds, sizeW, sizeH );
+        s_info[m_nowParts].AddParts( m_maker, CalcPartsCenterPosition(indent, sizeW / s_info[m_nowParts].m_dps, sizeH / s_info[m_nowParts].m_dps), no, bInBounds, sizeW, sizeH );
     }
 
     public void AddIcon(int indent, float x, float y, float z, int no, bool bInBounds, float size = 1.0f)
@@ -1093,7 +1093,7 @@ public class MenuParts : MonoBehaviour
         m_uol.Adds(render, mesh, obj);
        	// The bit is set at the index the IText is about to take, so this must come before the
        	// Add.
-       	m_textColorTargetBits |= 1u << m_list.Count;
+       	if(m_list.Count < 32)  m_textColorTargetBits |= 1u << m_list.Count;
 		if(GetLangages.m_langagesNumber != 0)
 		{
        		// The name-scaling IText is used only for languages other than index 0.
@@ -1130,7 +1130,7 @@ public class MenuParts : MonoBehaviour
         render.enabled        = false;
 
         m_uol.Adds(render, mesh, obj);
-       	m_textColorTargetBits |= 1u << m_list.Count;
+       	if(m_list.Count < 32)  m_textColorTargetBits |= 1u << m_list.Count;
 		if(GetLangages.m_langagesNumber != 0)
 		{
        		m_list.Add( (APPLY_HERO != 0) ? new IText( mesh, obj.transform, size * BIAS_FONT_SIZE ) : new IText(mesh ) );
@@ -1282,6 +1282,7 @@ public class MenuParts : MonoBehaviour
     {
         Material m  = new Material(l_partsShader);
         m_list.Add( new ITexture( m ) );
+        m_uol.Add(m);
 
         m_maker.DivTriangles(m);
         m_maker.SetVertex(CalcPartsPosition( indent, x, y, z, 1.0f, 1.0f ), size, size);
@@ -1339,6 +1340,7 @@ public class MenuParts : MonoBehaviour
     {
         MenuParts a = new GameObject().AddComponent< MenuParts >( );
         a.m_maker   = new MeshMaker(s_info[a.m_nowParts = PARTS_BUTTON].GetMaterial(true));               //ボタン用メッシュの作成
+        a.m_uol.Add(a.m_maker.GetNowMaterial());
         a.AddButton(Vector3.zero, width, height, buttonId, gamepad, buttonType, color);
         return a;
     }
@@ -1347,6 +1349,7 @@ public class MenuParts : MonoBehaviour
     {
         MenuParts a = new GameObject().AddComponent< MenuParts >( );
         a.m_maker   = new MeshMaker(s_info[a.m_nowParts = partsNo].GetMaterial(true));              //ボタン用メッシュの作成
+        a.m_uol.Add(a.m_maker.GetNowMaterial());
         a.AddButtonIcon(Vector3.zero, no, size, buttonId, gamepad);
         return a;
     }

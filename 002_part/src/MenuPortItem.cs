@@ -293,6 +293,7 @@ public class MenuPortItem : MenuPort
 								Send(new short[] { OUC_Input, parts.m_buttonId, parts.m_gamepad});
 							}
 							TouchPad.m_bToggleESC = false;
+							break;
 						}
 					}
 				}

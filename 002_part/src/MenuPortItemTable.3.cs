@@ -406,10 +406,10 @@ public partial class MenuPortItemTable
 		//ロビーのルイーダお店
 		frame = MenuParts.CreateBuildFrameParts (243, 6, 0, 0, -2.0f, false, false);
 		frame.AddTextMesh (new Vector3 (11.5f, 4, 186), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
-		item.AddParts (frame, false);
+		short pNo = item.AddParts (frame, false);
 		
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.LUIDA_ROOT, (short)MenuPortitemDataDef.paramNo.LUIDA_ROOT, 
-		                           item.AddParts (frame, false),(int)MenuPortitemDataDef.anchorNo.LUIDA_ROOT);
+		                           pNo,(int)MenuPortitemDataDef.anchorNo.LUIDA_ROOT);
 
 		// The three mode buttons share one row at SHOP_YROOT, at x -SHOP_XDIF, 0 and +SHOP_XDIF.
 		Sub_ShopButton (item, frame, TEXT_SIZE3,

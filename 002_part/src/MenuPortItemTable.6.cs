@@ -140,8 +140,7 @@ public partial class MenuPortItemTable {
 			patches[i] = Sub_MapDiff(map, diff, c_mapDiff[i], 450f / diff.width);
 		}
 
-		// Param (0, 1) takes the world flags. A patch shows when every bit of its m_bit is set, so
-		// the first and last entries, which share their bits, change together.
+		// Param (0, 1) takes the world flags. A patch shows when every bit of its m_bit is set.
 		flags.m_intChanger = (flag) => {
 			for (int i = 0; i < c_mapDiff.Length; i++) {
 				patches[i].color = ((flag & c_mapDiff[i].m_bit) == c_mapDiff[i].m_bit) ? Color.white : Color.clear;

@@ -281,8 +281,7 @@ public partial class MenuPortItemTable {
 	}
 
 	/// <summary>
-	/// Entries pair a bit value with a map rectangle. The first and last entries share the same bit
-	/// value but have different rectangles.
+	/// Entries pair a bit value with a map rectangle.
 	/// </summary>
 	private static MAP_DIFF[] c_mapDiff = {
 		new MAP_DIFF( 0x300000,  288, 128, MENU_SINGLE_BUTTON_H, MENU_SINGLE_BUTTON_H ),
@@ -292,7 +291,7 @@ public partial class MenuPortItemTable {
 		new MAP_DIFF( 0x309C00,   96, 448, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
 		new MAP_DIFF( 0x30CC00,  352, 768, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
 		new MAP_DIFF( 0x30FC00,  768, 736, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x300000,  512, 576, MENU_SINGLE_BUTTON_H, MENU_SECOND_BOTTOM )
+		new MAP_DIFF( 0x312C00,  512, 576, MENU_SINGLE_BUTTON_H, MENU_SECOND_BOTTOM )
 	};
 
 	private static NAME_BUTTON_PARAM[] name_button_param = {

@@ -34,6 +34,10 @@ public class StartTests
 		Assert.True(g.Has(@"^obj /Main Camera on pos=\(1\.5,2,-3\)"), g.Output);
 		// Position crosses as 12-bit fixed point with z negated.
 		Assert.True(g.Has(@"^core: update 3 .* in 0 6144 8192 12288$"), g.Output);
+		// A second battle field keeps the battle camera's band, whose aspect moves the map down
+		// when its slot position is fixed.
+		Game b = new Game(360) { Core = "str 0 \"fld01\"\nframe 2\ncmd 0 0x100\nframe 3\ncmd 0 0x100\nframe 4\ncmd 8 4\n" }.Run();
+		Assert.True(b.Has(@"^obj /New Game Object/m000\(Clone\)\(Clone\) on pos=\(0,-7\.95,0\)"), b.Output);
 	}
 
 	[Fact]

@@ -1392,8 +1392,8 @@ public class Capture : MonoBehaviour
 		renderer.enabled	= false;
 		// The mask texture and material are freed before the two effect materials come back, so
 		// SetupMaskEffect can run again.
-		Resources.UnloadAsset( renderer.material.mainTexture );
-		Destroy( renderer.material );
+		Resources.UnloadAsset( renderer.sharedMaterial.mainTexture );
+		Destroy( renderer.sharedMaterial );
 		renderer.material	= null;
 		l_mesh.Clear();
 		renderer.materials	=  new Material[]{ l_capMat, l_blurMat };

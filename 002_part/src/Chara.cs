@@ -170,6 +170,7 @@ public class Chara : BillboardObject
         UnityEngine.Object.Destroy(m_material);
         UnityEngine.Object.Destroy(m_chara.gameObject);
         UnityEngine.Object.Destroy(m_shadow.GetComponent<MeshFilter>());
+        UnityEngine.Object.Destroy(l_shadowMat);
         UnityEngine.Object.Destroy(m_shadow.gameObject);
         // 参照クリア
         m_chara = null;

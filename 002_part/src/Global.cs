@@ -39,7 +39,7 @@ static public class Global
 	
 	// SCRIPT
 	public const int INIT_CAMRA_TOWN	= 0;
-	public const int INIT_CAMRA_BATTLE	= 0;
+	public const int INIT_CAMRA_BATTLE	= 1;
 	
 	public static SceneCamera.InitParam[] CameraInitParams = {
 		new SceneCamera.InitParam( 9.5f, -47f, 0, 0, 39.55f,  5.0f, 100, 1/16.0f, true ),						// ◎INIT_CAMRA_TOWN

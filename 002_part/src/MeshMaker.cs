@@ -99,9 +99,13 @@ public class MeshMaker {
 			l_vtxList.InsertRange(insert, s_vtx);
 			l_uvList.InsertRange(insert, s_uv);
 
-			// Converts the vertex position into an index position, with 4 vertices and 6 indices
-			// per quad; insert must be a multiple of 4.
+			// Converts the vertex position into an index position in the current submesh, with 4
+			// vertices and 6 indices per quad, less the indices of the earlier submeshes; insert
+			// must be a multiple of 4.
 			insert=6*(insert>>2);
+			for(int i=0;i<l_tryList.Count-1;++i) {
+				insert-=l_tryList[i].Count;
+			}
 			// Quads after the inserted one move up by 4 vertices, so their indices are increased
 			// to match.
 			for(int i=insert;i<l_indicList.Count;++i) {

@@ -363,7 +363,9 @@ static class NativeManager
 
 		// スケール
 		if ((flag & 2048) != 0) {
-			o.SetScale(GetFloat());
+			float scale = GetFloat();
+			if (o != null)
+				o.SetScale(scale);
 		}
 
 		// 色
@@ -373,7 +375,8 @@ static class NativeManager
 			col.g = GetFloat();
 			col.b = GetFloat();
 			col.a = GetFloat();
-			o.SetColor(col);
+			if (o != null)
+				o.SetColor(col);
 		}
 
 		// 位置
@@ -398,7 +401,9 @@ static class NativeManager
 
 		// 配置キャラ
 		if ((flag & 32768) != 0) {
-			o.SetFieldPosition(GetVector3());
+			Vector3 v = GetVector3();
+			if (o != null)
+				o.SetFieldPosition(v);
 		}
 	}
 

@@ -36,6 +36,7 @@ public class Spotlight : MonoBehaviour {
 		{
 			// The polygon is destroyed before its materials, so no renderer still refers to them
 			// when they are freed.
+			Destroy(l_self.m_LightPoly.GetComponent<MeshFilter>().sharedMesh);
 			DestroyObject(l_self.m_LightPoly);
 			Resources.UnloadAsset(l_self.m_LightMtl.shader);
 			Resources.UnloadAsset(l_self.m_LightTex);

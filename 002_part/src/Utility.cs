@@ -330,9 +330,11 @@ public class MeshList
 			mesh.Load(br,ref vmax);
 			ret[i] = mesh;
 		}
-		// Shared buffers are resized to the largest mesh, replacing ones made by earlier loads.
-		s_vtx = new Vector3[vmax];
-		s_uv = new Vector2[vmax];
+		// Shared buffers grow to the largest mesh loaded so far, so meshes of earlier loads still fit.
+		if(s_vtx == null || s_vtx.Length < vmax){
+			s_vtx = new Vector3[vmax];
+			s_uv = new Vector2[vmax];
+		}
 		br.Close();
 		
 		return ret;

@@ -106,8 +106,7 @@ public static class SceneCamera
 					verticies[5].Set(1.05f, fBtm, 0.0f);
 					verticies[6].Set(1.05f, -1.05f, 0.0f);
 					verticies[7].Set(-1.05f, -1.05f, 0.0f);
-					// Starts at 1, so vertex 0 keeps the default Color32, which is all zero.
-					for (int i = 1; i < colors.Length; ++i)
+					for (int i = 0; i < colors.Length; ++i)
 					{
 						colors[i] = Color.black;
 					}
@@ -120,6 +119,8 @@ public static class SceneCamera
 			}
 			else if (SceneCamera.s_clearPlane != null)
 			{
+				Object.Destroy(SceneCamera.s_clearPlane.GetComponent<MeshFilter>().sharedMesh);
+				Object.Destroy(SceneCamera.s_clearPlane.renderer.sharedMaterial);
 				Object.Destroy(SceneCamera.s_clearPlane);
 			}
 		}
@@ -380,11 +381,11 @@ public static class SceneCamera
 	public static void SetViewAndCenterY(Rect view, float yOffset)
 	{
 		// A full-height view passes through unchanged. A partial band is rescaled from the 0.5625
-		// reference aspect to the current aspect, anchored at the top edge.
+		// reference aspect to the screen's aspect, anchored at the top edge.
 		if (view.height != 1f)
 		{
-			view.y = 1f - (1f - view.y) * l_camera.aspect / ASPECT_DEF;
-			view.height = view.height * l_camera.aspect / ASPECT_DEF;
+			view.y = 1f - (1f - view.y) * ((float)Screen.width / (float)Screen.height) / ASPECT_DEF;
+			view.height = view.height * ((float)Screen.width / (float)Screen.height) / ASPECT_DEF;
 		}
 
 		l_camera.rect = view;

@@ -472,7 +472,7 @@ public class FldObject {
 		}
 		// Restarting a path resets its repeats, delay and frame, then snaps the camera to the
 		// first key.
-		if (mot != null && mot.repeat_num != 0 && mot.nkey != 0) {
+		if (mot != null && mot._repeat_num != 0 && mot.nkey != 0) {
 			mot.repeat_num = (short)mot._repeat_num;
 			mot.start_delay = (short)mot._start_delay;
 			mot.cur_frame = 0;
@@ -875,7 +875,9 @@ public class FldObject {
 				// active sequence bits.
 				obj.flag |= (FLD_OBJ_FLAG_SEQ_CVS & (int)(obj.flag << FLD_OBJ_FLAG_SEQ2_SHIFT));
 				obj.transbits = obj.cur_seq.transbits;
-				// The mesh is instantiated per object because morphing writes into it directly.
+				// The mesh is instantiated per object because morphing writes into it directly; the
+				// object's previous copy is released.
+				Object.Destroy(obj.meshFilter.mesh);
 				obj.meshFilter.mesh = Object.Instantiate(obj.cur_seq.mesh) as Mesh;
 				if(btst(obj.flag, FLD_OBJ_FLAG_SEQ_CVS)) {
 					obj.meshFilter.mesh.MarkDynamic();
@@ -902,6 +904,7 @@ public class FldObject {
 				obj.flag &= ~FLD_OBJ_FLAG_SEQ_CVS;
 				obj.flag |= (FLD_OBJ_FLAG_SEQ_CVS & (int)(data.flag << FLD_OBJ_FLAG_SEQ2_SHIFT));
 				obj.transbits = obj.cur_seq.transbits;
+				Object.Destroy(obj.meshFilter.mesh);
 				obj.meshFilter.mesh = Object.Instantiate(obj.cur_seq.mesh) as Mesh;
 				obj.model.renderer.sharedMaterials = obj.cur_seq.CloneMaterials();
 				if(btst(obj.flag, FLD_OBJ_FLAG_SEQ_CVS)) {
@@ -943,14 +946,16 @@ public class FldObject {
 		if(obj.ucheck_pmv != null) {
 			obj.ucheck_pmv.Clear();
 		}
-		// Colours are recomputed from _OrgColor for the new materials; alpha is not applied here.
+		// Colours are recomputed from _OrgColor for the new materials, keeping the object's alpha.
 		int i = 0;
 		BitArray bits = obj.transbits;
 		foreach(Material mtl in obj.model.renderer.sharedMaterials) {
+			Color col = mtl.GetColor("_OrgColor");
+			col.a *= obj.alpha/31.0f;
 			if(bits[i++]) {
-				mtl.color = mtl.GetColor("_OrgColor");
+				mtl.color = col;
 			} else {
-				mtl.color = mtl.GetColor("_OrgColor") * m_color;
+				mtl.color = col * m_color;
 			}
 		}
 		obj.canim_no = (short)no;
@@ -975,14 +980,18 @@ public class FldObject {
 	/// </summary>
 	public int IsCommonAnimationEnd(int obj_id) {
 		FLD_MAP_OBJ obj = GetMapObjPtr(obj_id);
-		if(m_canim == null) {
+		if(m_canim == null || obj == null) {
 			return 1;
 		}
 		if(obj.canim_id == -1) {
 			return 1;
 		}
 		if(obj.pmv_id != -1) {
-			FLD_MOTION mot = obj.m_motion;
+			// Only common motions play through the object's clone (see update_pmv_one).
+			FLD_MOTION mot = m_pmv_mot[obj.pmv_id];
+			if(btst(mot.flag, FLD_MOTION_COMMON)) {
+				mot = obj.m_motion;
+			}
 			if(mot.repeat_num != 0) {
 				return 0;
 			}
@@ -1286,6 +1295,7 @@ public class FldObject {
 			m_root_obj = null;
 		}
 		m_flags = 0;
+		m_event_anim_id = 0;
 		m_map_objs = null;
 		m_model_data = null;
 		m_seq_data = null;
@@ -1551,9 +1561,9 @@ public class FldObject {
 			Material mtl = (Material)mot.mtl_list[i];
 			if(mtl.mainTexture != null && mtl.mainTexture.name.IndexOf("tz_") == -1) {
 				mtl.color = rgb;
-				// The result is also stored as _OrgColor so later alpha and colour passes start
-				// from the animated colour.
-				mtl.SetColor("_OrgColor", rgb);
+				// The untinted colour is stored as _OrgColor so later alpha and colour passes
+				// start from the animated colour and tint it once.
+				mtl.SetColor("_OrgColor", col);
 			} else {
 				mtl.color = col;
 				mtl.SetColor("_OrgColor", col);

@@ -660,7 +660,7 @@ public class FldObject {
 			if(m_pmv_mot != null && obj.pmv_id != -1) {
 				FLD_MOTION mot = m_pmv_mot[obj.pmv_id];
 				frame = mot.end_frame;
-			} else if(m_seq_obj != null && obj.seq_obj_id != -1) {
+			} else if(m_seq_obj != null && obj.seq_obj_id != -1 && m_seq_obj[obj.seq_obj_id].seq_id != -1) {
 				FLD_SEQ_OBJ seq_obj = m_seq_obj[obj.seq_obj_id];
 				FLD_MOTION mot = ((FLD_SEQ_DATA)m_seq_data[seq_obj.seq_id]).grp[seq_obj.grp_id];
 				frame = mot.end_frame;

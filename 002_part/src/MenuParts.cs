@@ -1093,7 +1093,7 @@ public class MenuParts : MonoBehaviour
         m_uol.Adds(render, mesh, obj);
        	// The bit is set at the index the IText is about to take, so this must come before the
        	// Add.
-       	if(m_list.Count < 32)  m_textColorTargetBits |= 1u << m_list.Count;
+       	if(m_list.Count < 32) m_textColorTargetBits |= 1u << m_list.Count;
 		if(GetLangages.m_langagesNumber != 0)
 		{
        		// The name-scaling IText is used only for languages other than index 0.
@@ -1130,7 +1130,7 @@ public class MenuParts : MonoBehaviour
         render.enabled        = false;
 
         m_uol.Adds(render, mesh, obj);
-       	if(m_list.Count < 32)  m_textColorTargetBits |= 1u << m_list.Count;
+       	if(m_list.Count < 32) m_textColorTargetBits |= 1u << m_list.Count;
 		if(GetLangages.m_langagesNumber != 0)
 		{
        		m_list.Add( (APPLY_HERO != 0) ? new IText( mesh, obj.transform, size * BIAS_FONT_SIZE ) : new IText(mesh ) );

@@ -384,8 +384,9 @@ public static class SceneCamera
 		// reference aspect to the screen's aspect, anchored at the top edge.
 		if (view.height != 1f)
 		{
-			view.y = 1f - (1f - view.y) * ((float)Screen.width / (float)Screen.height) / ASPECT_DEF;
-			view.height = view.height * ((float)Screen.width / (float)Screen.height) / ASPECT_DEF;
+			float aspect = (float)Screen.width / (float)Screen.height;
+			view.y = 1f - (1f - view.y) * aspect / ASPECT_DEF;
+			view.height = view.height * aspect / ASPECT_DEF;
 		}
 
 		l_camera.rect = view;

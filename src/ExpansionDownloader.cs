@@ -31,7 +31,7 @@ public static class ExpansionDownloader
 	public const int MAX_PROGRESS_VALUE = 100;
 	
 	private static readonly string pluginClassName = "com.evvator.obbdownloadplugin.DownloadPlugin";
-	private static readonly string requestDownloadMathod = "requestDownload";
+	private static readonly string requestDownloadMethod = "requestDownload";
 	private static readonly string getExpansionFilePathMethod = "getExpansionFilePath";
 	private static readonly string getExpansionFileSizeMethod = "getExpansionFileSize";
 	private static readonly string deleteExpansionFileMethod = "deleteExpansionFile";
@@ -69,7 +69,7 @@ public static class ExpansionDownloader
 		{
 			using (AndroidJavaClass pluginClass = new AndroidJavaClass(pluginClassName))
 			{
-				pluginClass.CallStatic(requestDownloadMathod);
+				pluginClass.CallStatic(requestDownloadMethod);
 				// The plugin reports state through static fields; progress is copied each frame until
 				// the plugin sets isDone.
 				while (!pluginClass.GetStatic<bool>("isDone"))

@@ -15,7 +15,7 @@ public static class GetLangages
 	/// <summary>
 	/// Must match the package name exactly, because IsCanOpenScheme compares it with Equals.
 	/// </summary>
-	public const string s_poatalPageageName = "com.lanritix.android_googleplay.dqportal_gp";
+	public const string s_portalPackageName = "com.lanritix.android_googleplay.dqportal_gp";
 	/// <summary>
 	/// ストアURL
 	/// </summary>
@@ -167,7 +167,7 @@ public static class GetLangages
 						{
 							continue;
 						}
-						if (s_poatalPageageName.Equals(packageName))
+						if (s_portalPackageName.Equals(packageName))
 						{
 							isInstallPortalAPP = true;
 							break;

@@ -79,7 +79,7 @@ public class DownloadTests
 	[Fact]
 	public void PortCommand6OpensThePortalApp()
 	{
-		Game g = Portal("frame 3\nport 0 0 6\n", "com.example.mail, " + GetLangages.s_poatalPageageName);
+		Game g = Portal("frame 3\nport 0 0 6\n", "com.example.mail, " + GetLangages.s_portalPackageName);
 		Assert.True(g.Count("^log: Application.OpenURL " + Regex.Escape(GetLangages.s_portal) + "$") == 1, g.Output);
 	}
 

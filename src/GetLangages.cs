@@ -64,15 +64,15 @@ public static class GetLangages
 	{
 		string currentLangage = null;
 		//ロケール取得
-		using (AndroidJavaClass langage = new AndroidJavaClass("java.util.Locale"))
+		using (AndroidJavaClass localeClass = new AndroidJavaClass("java.util.Locale"))
 		{
-			if (langage != null)
+			if (localeClass != null)
 			{
-				using (AndroidJavaObject languageCode = langage.CallStatic<AndroidJavaObject>("getDefault"))
+				using (AndroidJavaObject locale = localeClass.CallStatic<AndroidJavaObject>("getDefault"))
 				{
-					if (languageCode != null)
+					if (locale != null)
 					{
-						currentLangage = languageCode.Call<System.String>("toString");
+						currentLangage = locale.Call<System.String>("toString");
 					}
 				}
 			}

@@ -109,7 +109,7 @@ class AndroidGALBELIA : UnityGALBELIA
 	private string GetMethodName(int methodNo)
 	{
 		// Index plus 'a' gives a one-letter name, for example 2 becomes "c".
-		return "" + (char)((int)'a' + methodNo);
+		return "" + (char)('a' + methodNo);
 	}
 
 	private string GetMemberName(int memberNo)

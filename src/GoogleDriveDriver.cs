@@ -88,7 +88,7 @@ class GoogleDriveDriver : UnityCloud
 		if (isSucceeded) {
 			var items = GoogleDrive.GetResult<List<GoogleDrive.File>> (ie);
 			if (items.Count != 0) {
-				folder = (GoogleDrive.File)items [0];
+				folder = items [0];
 			}
 		}
 
@@ -184,7 +184,7 @@ class GoogleDriveDriver : UnityCloud
 		if (isSucceeded) {
 			var items = GoogleDrive.GetResult<List<GoogleDrive.File>> (ie);
 			if (items.Count != 0) {
-				folder = (GoogleDrive.File)items [0];
+				folder = items [0];
 			} else {
 				// No folder means no save. The coroutine ends with isSucceeded true and bytes
 				// null.
@@ -249,7 +249,7 @@ class GoogleDriveDriver : UnityCloud
 		if (isSucceeded) {
 			var items = GoogleDrive.GetResult<List<GoogleDrive.File>> (ie);
 			if (items.Count != 0) {
-				folder = (GoogleDrive.File)items [0];
+				folder = items [0];
 			} else {
 				// A missing folder or file is a failure, not result false. Check isSucceeded
 				// before reading result.
@@ -297,7 +297,7 @@ class GoogleDriveDriver : UnityCloud
 		if (isSucceeded) {
 			var items = GoogleDrive.GetResult<List<GoogleDrive.File>> (ie);
 			if (items.Count != 0) {
-				folder = (GoogleDrive.File)items [0];
+				folder = items [0];
 			}else{
 				isSucceeded = false;
 			}

@@ -337,21 +337,20 @@ class GoogleDriveDriver : UnityCloud
 	{
 		var timestamp = DateTime.Now;
 
-		var ie = driveMethod;
 		errorCode = 0;
 		errorMessage = null;
 		isSucceeded = true;
 
-		while (ie.MoveNext ()) {
-			yield return ie.Current;
+		while (driveMethod.MoveNext ()) {
+			yield return driveMethod.Current;
 		}
 
-		if (ie.Current is GoogleDrive.Exception) {
-			var e = ie.Current as GoogleDrive.Exception;
+		if (driveMethod.Current is GoogleDrive.Exception) {
+			var e = driveMethod.Current as GoogleDrive.Exception;
 			errorCode = e.Code;
 			errorMessage = e.Message;
 			isSucceeded = false;
-		} else if (ie.Current == null) {
+		} else if (driveMethod.Current == null) {
 			errorCode = -1;
 			errorMessage = "Unknown error.";
 			isSucceeded = false;

@@ -337,7 +337,7 @@ class GoogleDriveDriver : UnityCloud
 	{
 		var timestamp = DateTime.Now;
 
-		errorCode = 0;
+		errorCode = ErrorCode.SUCCEEDED;
 		errorMessage = null;
 		isSucceeded = true;
 
@@ -357,7 +357,7 @@ class GoogleDriveDriver : UnityCloud
 		}
 		// A failure with code 0 that took longer than UnityWebResponse.TIMEOUT seconds is reported
 		// as 408.
-		if (!isSucceeded && errorCode == 0 && timestamp + TimeSpan.FromSeconds(UnityWebResponse.TIMEOUT) < DateTime.Now) {
+		if (!isSucceeded && errorCode == ErrorCode.SUCCEEDED && timestamp + TimeSpan.FromSeconds(UnityWebResponse.TIMEOUT) < DateTime.Now) {
 			errorCode = 408;
 		}
 	}

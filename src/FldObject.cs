@@ -1384,13 +1384,13 @@ public class FldObject {
 				result = mot.updater(key[0], key[0], 0, obj, mot);
 				mot.start_delay -= (short)s_seq_frame_rate_step;
 			} else {
-				FLD_KEY next_key;
 				FLD_KEY prev_key;
+				FLD_KEY next_key;
 				// Binary search below finds the first key whose frame is >= cur_frame; at exactly
 				// end_frame the last key is used directly so the search never runs off the end of
 				// the key array.
 				if(mot.cur_frame == mot.end_frame) {
-					next_key = prev_key = key[mot.nkey-1];
+					prev_key = next_key = key[mot.nkey-1];
 				} else {
 					int start = 0;
 					int end = mot.nkey;
@@ -1402,33 +1402,33 @@ public class FldObject {
 							end = mid;
 						}
 					}
-					// After the search, next_key ends up as the key at or before cur_frame and
-					// prev_key as the key after it. A key that lands exactly on cur_frame is used
+					// After the search, prev_key ends up as the key at or before cur_frame and
+					// next_key as the key after it. A key that lands exactly on cur_frame is used
 					// alone.
-					next_key = prev_key = key[start];
-					if(next_key.frame > mot.cur_frame) {
-						next_key = key[start-1];
-					} else if(next_key.frame < mot.cur_frame) {
-						prev_key = key[start+1];
+					prev_key = next_key = key[start];
+					if(prev_key.frame > mot.cur_frame) {
+						prev_key = key[start-1];
+					} else if(prev_key.frame < mot.cur_frame) {
+						next_key = key[start+1];
 					}
 				}
 				float t;
-				if(object.ReferenceEquals(next_key, prev_key)) {
+				if(object.ReferenceEquals(prev_key, next_key)) {
 					t = 0;
 				} else {
 					// Interpolation weight between the two surrounding keys. Example: keys at
 					// frames 10 and 20 with cur_frame 14 give t = 4 / 10 = 0.4.
-					t = (float)(mot.cur_frame - next_key.frame) / (prev_key.frame - next_key.frame);
+					t = (float)(mot.cur_frame - prev_key.frame) / (next_key.frame - prev_key.frame);
 					// A weight of exactly 1 or 0 collapses to a single key, so updaters see
 					// identical references and skip blending.
 					if(t == 1) {
 						t = 0;
-						next_key = prev_key;
-					} else if(t == 0) {
 						prev_key = next_key;
+					} else if(t == 0) {
+						next_key = prev_key;
 					}
 				}
-				result = mot.updater(next_key, prev_key, t, obj, mot);
+				result = mot.updater(prev_key, next_key, t, obj, mot);
 				if(!btst(mot.flag, FLD_MOTION_PAUSE)) {
 					mot.cur_frame += s_seq_frame_rate_step;
 				}

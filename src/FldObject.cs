@@ -419,9 +419,9 @@ public class FldObject {
 	/// </summary>
 	Quaternion rotateXZY(Vector3 rot) {
 		Quaternion qx = Quaternion.AngleAxis(-rot.x, Vector3.right);
-		Quaternion qz = Quaternion.AngleAxis(rot.y, Vector3.up);
-		Quaternion qy = Quaternion.AngleAxis(-rot.z, Vector3.forward);
-		return qz * qx * qy;
+		Quaternion qy = Quaternion.AngleAxis(rot.y, Vector3.up);
+		Quaternion qz = Quaternion.AngleAxis(-rot.z, Vector3.forward);
+		return qy * qx * qz;
 	}
 	public int GetCameraNoLength() {
 		return m_emv_mot != null ? m_emv_mot.Length : 0;

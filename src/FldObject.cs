@@ -1273,7 +1273,7 @@ public class FldObject {
 		}
 		m_update_color_flag = true;
 	}
-	void ReplaseShader(FLD_MAP_OBJ obj, Shader src, Shader dst) {
+	void ReplaceShader(FLD_MAP_OBJ obj, Shader src, Shader dst) {
 		foreach(Material mtl in obj.model.renderer.materials) {
 			if(mtl.shader == src) {
 				mtl.shader = dst;

@@ -2204,16 +2204,16 @@ public class FldObject {
 			case "FNAM":
 				break;
 			case "FCAN":
-				int cam_num = file.ReadInt32();
-				m_canim = new FLD_COMMON_ANIM_TBL[cam_num];
-				for(int j = 0; j < cam_num; j++) {
+				int canim_num = file.ReadInt32();
+				m_canim = new FLD_COMMON_ANIM_TBL[canim_num];
+				for(int j = 0; j < canim_num; j++) {
 					FLD_COMMON_ANIM_TBL tbl = new FLD_COMMON_ANIM_TBL();
 					m_canim[j] = tbl;
 					tbl.ndata = file.ReadInt32();
 					file.skip(4); //reserv
 					tbl.data = new FLD_COMMON_ANIM_DATA[tbl.ndata];
 				}
-				for(int j = 0; j < cam_num; j++) {
+				for(int j = 0; j < canim_num; j++) {
 					FLD_COMMON_ANIM_TBL tbl = m_canim[j];
 					for(int k = 0; k < tbl.ndata; k++) {
 						FLD_COMMON_ANIM_DATA data = new FLD_COMMON_ANIM_DATA();

@@ -2131,8 +2131,8 @@ public class FldObject {
 				m_pmv_mot = ReadMotion(file, pmv_num, KEY_TYPE.PMV);
 				break;
 			case "FEMV":
-				int _emv_num = file.ReadInt32();
-				m_emv_mot = ReadMotion(file, _emv_num, KEY_TYPE.EMV);
+				int emv_num = file.ReadInt32();
+				m_emv_mot = ReadMotion(file, emv_num, KEY_TYPE.EMV);
 				break;
 			case "FPAM":
 				int pam_num = file.ReadInt32();

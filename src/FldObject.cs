@@ -362,7 +362,7 @@ public class FldObject {
 	public const int FLD_MOTION_EX_SEQ = 1 << 3;
 	int m_flags;
 	int m_vanish_flag;
-	int s_seq_frame_rate_step;
+	int m_seq_frame_rate_step;
 	int m_event_anim_id;
 	FLD_MAP m_map;
 	int[] m_camera_no = new int[2];
@@ -383,7 +383,7 @@ public class FldObject {
 	FLD_EVENT_ANIM_DATA[] m_ean;
 	short[] m_obj_tbl;
 	int m_model_num;
-	public int s_camera_idx = 0;
+	public int m_camera_idx = 0;
 	public bool m_billboard_flag;
 	Color m_color;
 	Vector3 m_scale;
@@ -476,7 +476,7 @@ public class FldObject {
 			mot.repeat_num = (short)mot._repeat_num;
 			mot.start_delay = (short)mot._start_delay;
 			mot.cur_frame = 0;
-			s_camera_idx = idx;
+			m_camera_idx = idx;
 			emv_func(mot.key[0], mot.key[0], 0);
 		} else {
 			SetCameraPos(0, 0, 0, idx);
@@ -1382,7 +1382,7 @@ public class FldObject {
 				// While the start delay counts down, the first key is held, so the object sits at
 				// its starting pose.
 				result = mot.updater(key[0], key[0], 0, obj, mot);
-				mot.start_delay -= (short)s_seq_frame_rate_step;
+				mot.start_delay -= (short)m_seq_frame_rate_step;
 			} else {
 				FLD_KEY prev_key;
 				FLD_KEY next_key;
@@ -1430,7 +1430,7 @@ public class FldObject {
 				}
 				result = mot.updater(prev_key, next_key, t, obj, mot);
 				if(!btst(mot.flag, FLD_MOTION_PAUSE)) {
-					mot.cur_frame += s_seq_frame_rate_step;
+					mot.cur_frame += m_seq_frame_rate_step;
 				}
 				// Overshooting end_frame uses up one repeat. A negative repeat_num is never
 				// decremented, so it loops forever; reaching zero holds on the last frame.
@@ -1457,7 +1457,7 @@ public class FldObject {
 	int emv_func(FLD_KEY _key1, FLD_KEY _key2, float t) {
 		FLD_EMV_KEY key1 = (FLD_EMV_KEY)_key1;
 		FLD_EMV_KEY key2 = (FLD_EMV_KEY)_key2;
-		int idx = s_camera_idx;
+		int idx = m_camera_idx;
 		SetCameraPos(Vector3.Lerp(key1.pos, key2.pos, t), idx);
 		SetCameraCent(Vector3.Lerp(key1.tag, key2.tag, t), idx);
 		SetCameraUp(Vector3.Lerp(key1.vec, key2.vec, t), idx);
@@ -1648,7 +1648,7 @@ public class FldObject {
 			}
 			return;
 		}
-		s_camera_idx = idx;
+		m_camera_idx = idx;
 		m_billboard_flag = true;
 		fld_motion_update(camera_action, null);
 		// Only camera slot 0 moves the main camera.
@@ -1786,7 +1786,7 @@ public class FldObject {
 			// Each palette is shown for its own frame count. Example: frame 8 with a step of 2
 			// advances after four updates, keeping any leftover, and wraps after the last palette.
 			short frame = pam_data.clut[(int)pam_data._cur_key].frame;
-			pam_data._cur_frame += (short)s_seq_frame_rate_step;
+			pam_data._cur_frame += (short)m_seq_frame_rate_step;
 			if(pam_data._cur_frame >= frame) {
 				pam_data._cur_frame -= frame;
 				pam_data._cur_key++;
@@ -1847,8 +1847,8 @@ public class FldObject {
 			m_root_obj.transform.localScale = m_scale;
 		}
 		// Animations advance two frames per update.
-		s_seq_frame_rate_step = 2;
-		s_camera_idx = -1; //vsync 内だと毎回 camera動かしちゃうのでvschの1フレーム目だけ
+		m_seq_frame_rate_step = 2;
+		m_camera_idx = -1; //vsync 内だと毎回 camera動かしちゃうのでvschの1フレーム目だけ
 		update_emv(0);
 		update_pmv();
 		update_seq();

@@ -873,7 +873,7 @@ public class FldObject {
 				obj.flag &= ~FLD_OBJ_FLAG_SEQ_CVS;
 				// Brings the original model's channel flags back from the shifted copy into the
 				// active sequence bits.
-				obj.flag |= (FLD_OBJ_FLAG_SEQ_CVS & (int)(obj.flag << FLD_OBJ_FLAG_SEQ2_SHIFT));
+				obj.flag |= (FLD_OBJ_FLAG_SEQ_CVS & (obj.flag << FLD_OBJ_FLAG_SEQ2_SHIFT));
 				obj.transbits = obj.cur_seq.transbits;
 				// The mesh is instantiated per object because morphing writes into it directly; the
 				// object's previous copy is released.
@@ -902,7 +902,7 @@ public class FldObject {
 			if(obj.mdl_id != data.mdl_id) {
 				obj.cur_seq = data.seq;
 				obj.flag &= ~FLD_OBJ_FLAG_SEQ_CVS;
-				obj.flag |= (FLD_OBJ_FLAG_SEQ_CVS & (int)(data.flag << FLD_OBJ_FLAG_SEQ2_SHIFT));
+				obj.flag |= (FLD_OBJ_FLAG_SEQ_CVS & (data.flag << FLD_OBJ_FLAG_SEQ2_SHIFT));
 				obj.transbits = obj.cur_seq.transbits;
 				Object.Destroy(obj.meshFilter.mesh);
 				obj.meshFilter.mesh = Object.Instantiate(obj.cur_seq.mesh) as Mesh;
@@ -1762,7 +1762,7 @@ public class FldObject {
 			FLD_PAM_DATA pam_data = m_pam_data[plp_data.pam_id];
 			// Palettes tied to an event stay on palette 0 while another event plays. The one
 			// playing is skipped here and set in the second pass below.
-			int key = (int)pam_data._cur_key;
+			int key = pam_data._cur_key;
 			if(plp_data.event_id > 0) {
 				if(plp_data.event_id != m_event_anim_id) {
 					key = 0;
@@ -1785,7 +1785,7 @@ public class FldObject {
 			FLD_PAM_DATA pam_data = m_pam_data[i];
 			// Each palette is shown for its own frame count. Example: frame 8 with a step of 2
 			// advances after four updates, keeping any leftover, and wraps after the last palette.
-			short frame = pam_data.clut[(int)pam_data._cur_key].frame;
+			short frame = pam_data.clut[pam_data._cur_key].frame;
 			pam_data._cur_frame += (short)m_seq_frame_rate_step;
 			if(pam_data._cur_frame >= frame) {
 				pam_data._cur_frame -= frame;

@@ -362,7 +362,7 @@ public class FldObject {
 	public const int FLD_MOTION_EX_SEQ = 1 << 3;
 	int m_flags;
 	int m_vanish_flag;
-	int s_seq_frame_rate_step;
+	int m_seq_frame_rate_step;
 	int m_event_anim_id;
 	FLD_MAP m_map;
 	int[] m_camera_no = new int[2];
@@ -383,7 +383,7 @@ public class FldObject {
 	FLD_EVENT_ANIM_DATA[] m_ean;
 	short[] m_obj_tbl;
 	int m_model_num;
-	public int s_camera_idx = 0;
+	public int m_camera_idx = 0;
 	public bool m_billboard_flag;
 	Color m_color;
 	Vector3 m_scale;
@@ -419,9 +419,9 @@ public class FldObject {
 	/// </summary>
 	Quaternion rotateXZY(Vector3 rot) {
 		Quaternion qx = Quaternion.AngleAxis(-rot.x, Vector3.right);
-		Quaternion qz = Quaternion.AngleAxis(rot.y, Vector3.up);
-		Quaternion qy = Quaternion.AngleAxis(-rot.z, Vector3.forward);
-		return qz * qx * qy;
+		Quaternion qy = Quaternion.AngleAxis(rot.y, Vector3.up);
+		Quaternion qz = Quaternion.AngleAxis(-rot.z, Vector3.forward);
+		return qy * qx * qz;
 	}
 	public int GetCameraNoLength() {
 		return m_emv_mot != null ? m_emv_mot.Length : 0;
@@ -476,7 +476,7 @@ public class FldObject {
 			mot.repeat_num = (short)mot._repeat_num;
 			mot.start_delay = (short)mot._start_delay;
 			mot.cur_frame = 0;
-			s_camera_idx = idx;
+			m_camera_idx = idx;
 			emv_func(mot.key[0], mot.key[0], 0);
 		} else {
 			SetCameraPos(0, 0, 0, idx);
@@ -873,7 +873,7 @@ public class FldObject {
 				obj.flag &= ~FLD_OBJ_FLAG_SEQ_CVS;
 				// Brings the original model's channel flags back from the shifted copy into the
 				// active sequence bits.
-				obj.flag |= (FLD_OBJ_FLAG_SEQ_CVS & (int)(obj.flag << FLD_OBJ_FLAG_SEQ2_SHIFT));
+				obj.flag |= (FLD_OBJ_FLAG_SEQ_CVS & (obj.flag << FLD_OBJ_FLAG_SEQ2_SHIFT));
 				obj.transbits = obj.cur_seq.transbits;
 				// The mesh is instantiated per object because morphing writes into it directly; the
 				// object's previous copy is released.
@@ -902,7 +902,7 @@ public class FldObject {
 			if(obj.mdl_id != data.mdl_id) {
 				obj.cur_seq = data.seq;
 				obj.flag &= ~FLD_OBJ_FLAG_SEQ_CVS;
-				obj.flag |= (FLD_OBJ_FLAG_SEQ_CVS & (int)(data.flag << FLD_OBJ_FLAG_SEQ2_SHIFT));
+				obj.flag |= (FLD_OBJ_FLAG_SEQ_CVS & (data.flag << FLD_OBJ_FLAG_SEQ2_SHIFT));
 				obj.transbits = obj.cur_seq.transbits;
 				Object.Destroy(obj.meshFilter.mesh);
 				obj.meshFilter.mesh = Object.Instantiate(obj.cur_seq.mesh) as Mesh;
@@ -1273,7 +1273,7 @@ public class FldObject {
 		}
 		m_update_color_flag = true;
 	}
-	void ReplaseShader(FLD_MAP_OBJ obj, Shader src, Shader dst) {
+	void ReplaceShader(FLD_MAP_OBJ obj, Shader src, Shader dst) {
 		foreach(Material mtl in obj.model.renderer.materials) {
 			if(mtl.shader == src) {
 				mtl.shader = dst;
@@ -1382,15 +1382,15 @@ public class FldObject {
 				// While the start delay counts down, the first key is held, so the object sits at
 				// its starting pose.
 				result = mot.updater(key[0], key[0], 0, obj, mot);
-				mot.start_delay -= (short)s_seq_frame_rate_step;
+				mot.start_delay -= (short)m_seq_frame_rate_step;
 			} else {
-				FLD_KEY next_key;
 				FLD_KEY prev_key;
+				FLD_KEY next_key;
 				// Binary search below finds the first key whose frame is >= cur_frame; at exactly
 				// end_frame the last key is used directly so the search never runs off the end of
 				// the key array.
 				if(mot.cur_frame == mot.end_frame) {
-					next_key = prev_key = key[mot.nkey-1];
+					prev_key = next_key = key[mot.nkey-1];
 				} else {
 					int start = 0;
 					int end = mot.nkey;
@@ -1402,35 +1402,35 @@ public class FldObject {
 							end = mid;
 						}
 					}
-					// After the search, next_key ends up as the key at or before cur_frame and
-					// prev_key as the key after it. A key that lands exactly on cur_frame is used
+					// After the search, prev_key ends up as the key at or before cur_frame and
+					// next_key as the key after it. A key that lands exactly on cur_frame is used
 					// alone.
-					next_key = prev_key = key[start];
-					if(next_key.frame > mot.cur_frame) {
-						next_key = key[start-1];
-					} else if(next_key.frame < mot.cur_frame) {
-						prev_key = key[start+1];
+					prev_key = next_key = key[start];
+					if(prev_key.frame > mot.cur_frame) {
+						prev_key = key[start-1];
+					} else if(prev_key.frame < mot.cur_frame) {
+						next_key = key[start+1];
 					}
 				}
 				float t;
-				if(object.ReferenceEquals(next_key, prev_key)) {
+				if(object.ReferenceEquals(prev_key, next_key)) {
 					t = 0;
 				} else {
 					// Interpolation weight between the two surrounding keys. Example: keys at
 					// frames 10 and 20 with cur_frame 14 give t = 4 / 10 = 0.4.
-					t = (float)(mot.cur_frame - next_key.frame) / (prev_key.frame - next_key.frame);
+					t = (float)(mot.cur_frame - prev_key.frame) / (next_key.frame - prev_key.frame);
 					// A weight of exactly 1 or 0 collapses to a single key, so updaters see
 					// identical references and skip blending.
 					if(t == 1) {
 						t = 0;
-						next_key = prev_key;
-					} else if(t == 0) {
 						prev_key = next_key;
+					} else if(t == 0) {
+						next_key = prev_key;
 					}
 				}
-				result = mot.updater(next_key, prev_key, t, obj, mot);
+				result = mot.updater(prev_key, next_key, t, obj, mot);
 				if(!btst(mot.flag, FLD_MOTION_PAUSE)) {
-					mot.cur_frame += s_seq_frame_rate_step;
+					mot.cur_frame += m_seq_frame_rate_step;
 				}
 				// Overshooting end_frame uses up one repeat. A negative repeat_num is never
 				// decremented, so it loops forever; reaching zero holds on the last frame.
@@ -1457,7 +1457,7 @@ public class FldObject {
 	int emv_func(FLD_KEY _key1, FLD_KEY _key2, float t) {
 		FLD_EMV_KEY key1 = (FLD_EMV_KEY)_key1;
 		FLD_EMV_KEY key2 = (FLD_EMV_KEY)_key2;
-		int idx = s_camera_idx;
+		int idx = m_camera_idx;
 		SetCameraPos(Vector3.Lerp(key1.pos, key2.pos, t), idx);
 		SetCameraCent(Vector3.Lerp(key1.tag, key2.tag, t), idx);
 		SetCameraUp(Vector3.Lerp(key1.vec, key2.vec, t), idx);
@@ -1648,7 +1648,7 @@ public class FldObject {
 			}
 			return;
 		}
-		s_camera_idx = idx;
+		m_camera_idx = idx;
 		m_billboard_flag = true;
 		fld_motion_update(camera_action, null);
 		// Only camera slot 0 moves the main camera.
@@ -1762,7 +1762,7 @@ public class FldObject {
 			FLD_PAM_DATA pam_data = m_pam_data[plp_data.pam_id];
 			// Palettes tied to an event stay on palette 0 while another event plays. The one
 			// playing is skipped here and set in the second pass below.
-			int key = (int)pam_data._cur_key;
+			int key = pam_data._cur_key;
 			if(plp_data.event_id > 0) {
 				if(plp_data.event_id != m_event_anim_id) {
 					key = 0;
@@ -1785,8 +1785,8 @@ public class FldObject {
 			FLD_PAM_DATA pam_data = m_pam_data[i];
 			// Each palette is shown for its own frame count. Example: frame 8 with a step of 2
 			// advances after four updates, keeping any leftover, and wraps after the last palette.
-			short frame = pam_data.clut[(int)pam_data._cur_key].frame;
-			pam_data._cur_frame += (short)s_seq_frame_rate_step;
+			short frame = pam_data.clut[pam_data._cur_key].frame;
+			pam_data._cur_frame += (short)m_seq_frame_rate_step;
 			if(pam_data._cur_frame >= frame) {
 				pam_data._cur_frame -= frame;
 				pam_data._cur_key++;
@@ -1847,8 +1847,8 @@ public class FldObject {
 			m_root_obj.transform.localScale = m_scale;
 		}
 		// Animations advance two frames per update.
-		s_seq_frame_rate_step = 2;
-		s_camera_idx = -1; //vsync 内だと毎回 camera動かしちゃうのでvschの1フレーム目だけ
+		m_seq_frame_rate_step = 2;
+		m_camera_idx = -1; //vsync 内だと毎回 camera動かしちゃうのでvschの1フレーム目だけ
 		update_emv(0);
 		update_pmv();
 		update_seq();
@@ -2131,8 +2131,8 @@ public class FldObject {
 				m_pmv_mot = ReadMotion(file, pmv_num, KEY_TYPE.PMV);
 				break;
 			case "FEMV":
-				int _emv_num = file.ReadInt32();
-				m_emv_mot = ReadMotion(file, _emv_num, KEY_TYPE.EMV);
+				int emv_num = file.ReadInt32();
+				m_emv_mot = ReadMotion(file, emv_num, KEY_TYPE.EMV);
 				break;
 			case "FPAM":
 				int pam_num = file.ReadInt32();
@@ -2204,16 +2204,16 @@ public class FldObject {
 			case "FNAM":
 				break;
 			case "FCAN":
-				int cam_num = file.ReadInt32();
-				m_canim = new FLD_COMMON_ANIM_TBL[cam_num];
-				for(int j = 0; j < cam_num; j++) {
+				int canim_num = file.ReadInt32();
+				m_canim = new FLD_COMMON_ANIM_TBL[canim_num];
+				for(int j = 0; j < canim_num; j++) {
 					FLD_COMMON_ANIM_TBL tbl = new FLD_COMMON_ANIM_TBL();
 					m_canim[j] = tbl;
 					tbl.ndata = file.ReadInt32();
 					file.skip(4); //reserv
 					tbl.data = new FLD_COMMON_ANIM_DATA[tbl.ndata];
 				}
-				for(int j = 0; j < cam_num; j++) {
+				for(int j = 0; j < canim_num; j++) {
 					FLD_COMMON_ANIM_TBL tbl = m_canim[j];
 					for(int k = 0; k < tbl.ndata; k++) {
 						FLD_COMMON_ANIM_DATA data = new FLD_COMMON_ANIM_DATA();

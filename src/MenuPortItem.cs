@@ -12,7 +12,7 @@ public class MenuPortItem : MenuPort
 	public const short IUC_drawRequest	= 5;
 	public const short IUC_inputRequest	= 6;
 	public const short IUC_Stop			= 7;
-	public const short IUC_ignoreDrawRequset       = 8;
+	public const short IUC_ignoreDrawRequest       = 8;
 	public const short IUC_setItemParamInt			= 10;
 	public const short IUC_setItemParamString		= 11;	
 	public const short IUC_setItemCode	= 12;
@@ -43,10 +43,10 @@ public class MenuPortItem : MenuPort
 	protected bool     m_objectActive;
 	protected bool     m_enableInput;
 	protected bool     m_bHit;
-	protected bool     m_bForuceDrawRequest = false;
+	protected bool     m_bForceDrawRequest = false;
 	protected bool     m_bDraw = false;
 	protected bool     m_bDrawRequest = false;
-	protected bool     m_bIgnoreDrawRequset = false;
+	protected bool     m_bIgnoreDrawRequest = false;
 	protected short    m_active = -1;
 	public delegate void FUNC_SetCode(short code);
 	private MenuParts  m_pushing;
@@ -156,7 +156,7 @@ public class MenuPortItem : MenuPort
 				foreach (MenuParts parts in m_partsList) {
 					parts.gameObject.SetActiveRecursively(true);
 				}
-				m_bForuceDrawRequest = true;
+				m_bForceDrawRequest = true;
 				m_objectActive = true;
 			}
 		}
@@ -197,8 +197,8 @@ public class MenuPortItem : MenuPort
 				m_objectActive = false;
 			} 
 			break;
-		case IUC_ignoreDrawRequset:
-			m_bIgnoreDrawRequset = (prm[1] != 0) ;
+		case IUC_ignoreDrawRequest:
+			m_bIgnoreDrawRequest = (prm[1] != 0) ;
 			break;
 		case IUC_setItemParamInt:
 			// The int arrives as two shorts, low half in prm[3] and high half in prm[4].
@@ -212,7 +212,7 @@ public class MenuPortItem : MenuPort
 			break;
 		case IUC_setItemCode:
 			SetItemCode(prm[1], prm[2]);
-			m_bForuceDrawRequest = true;
+			m_bForceDrawRequest = true;
 			break;
 		case IUC_drawCancelRequest:
 			m_bDrawRequest = false;
@@ -226,9 +226,9 @@ public class MenuPortItem : MenuPort
 	public override void Update(int pushState, ref Ray ray)
 	{
 		// パーツ表示更新
-		if (m_bIgnoreDrawRequset == false) {
-			if (m_bForuceDrawRequest || (m_bDraw != m_bDrawRequest)) {
-				m_bForuceDrawRequest = false;
+		if (m_bIgnoreDrawRequest == false) {
+			if (m_bForceDrawRequest || (m_bDraw != m_bDrawRequest)) {
+				m_bForceDrawRequest = false;
 				// Visibility is re-applied only when the requested state differs from the last
 				// applied one, or after a forced request; while draw requests are ignored, the
 				// last applied state stays as it is.

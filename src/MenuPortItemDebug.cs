@@ -46,6 +46,6 @@ public class MenuPortItemDebug : MenuPortItem
 			return;
 		}
 		// New parts and texts take the current visibility on the next update.
-		m_bForuceDrawRequest = true;
+		m_bForceDrawRequest = true;
 	}
 }

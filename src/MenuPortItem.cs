@@ -245,11 +245,11 @@ public class MenuPortItem : MenuPort
 					if (parts.m_isHit(ref ray)) {
 						// Only a button whose m_gamepad shares a bit with this mask plays the
 						// press sound.
-						int no = parts.m_externalToggle ? 2560 : 2064;
+						int soundMask = parts.m_externalToggle ? 2560 : 2064;
 						
 						m_pushing = parts;
 						m_pushing.SetPush(m_bHit = true);
-						if ((parts.m_gamepad & no) != 0) {
+						if ((parts.m_gamepad & soundMask) != 0) {
 							// ここでサウンド
 							Sound.PlaySE(300);
 						}

@@ -240,7 +240,7 @@ public class MenuPortItem : MenuPort
 		m_bDrawRequest = false;
 		if (m_enableInput) {
 			switch (pushState) {
-			case 1:
+			case PUSH_STATE_BEGIN:
 				foreach (MenuParts parts in m_buttonList) {
 					if (parts.m_isHit(ref ray)) {
 						// Only a button whose m_gamepad shares a bit with this mask plays the
@@ -257,7 +257,7 @@ public class MenuPortItem : MenuPort
 					}
 				}
 				break;
-			case 2:
+			case PUSH_STATE_PRESS:
 				if (m_pushing != null) {
 					// Dragging off the button releases its pressed look, and dragging back on
 					// presses it again; only the hit state at release decides whether input is
@@ -265,7 +265,7 @@ public class MenuPortItem : MenuPort
 					m_pushing.SetPush(m_bHit = m_pushing.m_isHit(ref ray));
 				}
 				break;
-			case 3:
+			case PUSH_STATE_FINISH:
 				if (m_pushing != null) {
 					m_pushing.SetPush(false);
 					if (m_bHit) {
@@ -285,7 +285,7 @@ public class MenuPortItem : MenuPort
 				foreach (MenuParts parts in m_buttonList) {
 					// A button with m_gamepad 32 (PAD_B) or 1024 answers the ESC toggle, and only
 					// while its m_button is enabled.
-					if ((parts.m_gamepad == 32) || (parts.m_gamepad == 1024)) {
+					if ((parts.m_gamepad == PAD_B) || (parts.m_gamepad == 1024)) {
 						if (parts.m_button.m_bEnable) {
 							if (parts.m_externalToggle) {
 								TouchPad.m_externalToggle |= 1024;

@@ -202,7 +202,7 @@ public class MenuPortItem : MenuPort
 			break;
 		case IUC_setItemParamInt:
 			// The int arrives as two shorts, low half in prm[3] and high half in prm[4].
-			SetItemParam(prm[1], prm[2], (int)((ushort)prm[3] | ((prm[4]) << 16)));
+			SetItemParam(prm[1], prm[2], (ushort)prm[3] | ((prm[4]) << 16));
 			break;
 		case IUC_setItemParamString:
 			if (GetLangages.m_langagesNumber != 0) {

@@ -262,11 +262,11 @@ public class MenuParts : MonoBehaviour
 		/// <summary>
 		/// Moves the material's texture offset to tile no. Unlike SetUV, it does not add m_startNo.
 		/// </summary>
-		public void SetPartsOffset(Material m, int no)
+		public void SetPartsOffset(Material material, int no)
 		{
 			float x = m_uvsize * (no % m_widthNum);
 			float y = m_uvsize * (no / m_widthNum) + m_startV;
-			m.SetTextureOffset("_MainTex", new Vector2(x, -y));
+			material.SetTextureOffset("_MainTex", new Vector2(x, -y));
 		}
     }
 
@@ -807,15 +807,15 @@ public class MenuParts : MonoBehaviour
         }
     }
 
-    public static void SetRiseupMaterial(Material m, int partsNo, int no)
+    public static void SetRiseupMaterial(Material material, int partsNo, int no)
     {
-        m.mainTexture = s_info[partsNo].GetTexture();
-        s_info[partsNo].SetPartsOffset(m, no);
+        material.mainTexture = s_info[partsNo].GetTexture();
+        s_info[partsNo].SetPartsOffset(material, no);
     }
 
-    public static void SetTextColor(Renderer a, int color)
+    public static void SetTextColor(Renderer textRenderer, int color)
     {
-        a.sharedMaterial = l_colorFontList[color];
+        textRenderer.sharedMaterial = l_colorFontList[color];
     }
 
 
@@ -1264,27 +1264,27 @@ public class MenuParts : MonoBehaviour
 
     public static MenuParts CreateIconTexture(int indent, float x, float y, float z, float size)
     {
-        MenuParts a = new GameObject().AddComponent< MenuParts >( );
-        Material m  = new Material(l_partsShader);
+        MenuParts parts = new GameObject().AddComponent< MenuParts >( );
+        Material material = new Material(l_partsShader);
 
-        a.m_list.Add( new ITexture( m ) );
-        a.m_uol.Adds(a, m);
+        parts.m_list.Add( new ITexture( material ) );
+        parts.m_uol.Adds(parts, material);
 
-        a.m_maker   = new MeshMaker(m);
-        a.m_maker.SetVertex(a.CalcPartsPosition( indent, x, y, z, size, size ), size, size);
-        a.m_maker.SetUV(0, 0, 1, 1);
-        a.m_maker.Apply( true );
+        parts.m_maker   = new MeshMaker(material);
+        parts.m_maker.SetVertex(parts.CalcPartsPosition( indent, x, y, z, size, size ), size, size);
+        parts.m_maker.SetUV(0, 0, 1, 1);
+        parts.m_maker.Apply( true );
 
-        return a;
+        return parts;
     }
 
     public void AddChangeIconTexture(int indent, float x, float y, float z, float size, bool bInBounds)
     {
-        Material m  = new Material(l_partsShader);
-        m_list.Add( new ITexture( m ) );
-        m_uol.Add(m);
+        Material material = new Material(l_partsShader);
+        m_list.Add( new ITexture( material ) );
+        m_uol.Add(material);
 
-        m_maker.DivTriangles(m);
+        m_maker.DivTriangles(material);
         m_maker.SetVertex(CalcPartsPosition( indent, x, y, z, 1.0f, 1.0f ), size, size);
         m_maker.SetUV(0, 0, 1, 1);
         m_maker.Apply( bInBounds );
@@ -1292,12 +1292,12 @@ public class MenuParts : MonoBehaviour
 
     public static MenuParts CreateBuildVariableWindow(int no, float sizeW, float sizeH, int indent, bool bCloneMaterial)
     {
-        MenuParts a = new GameObject().AddComponent< MenuParts >( );
+        MenuParts parts = new GameObject().AddComponent< MenuParts >( );
 
-        a.m_maker   = new MeshMaker(s_info[a.m_nowParts = PARTS_WINDOW0].GetMaterial(bCloneMaterial));
-        a.AddSquare(Vector3.zero, no, true, sizeW, sizeH);
-        a.m_maker.Build(a.m_uol, a.gameObject, indent);
-        return a;
+        parts.m_maker   = new MeshMaker(s_info[parts.m_nowParts = PARTS_WINDOW0].GetMaterial(bCloneMaterial));
+        parts.AddSquare(Vector3.zero, no, true, sizeW, sizeH);
+        parts.m_maker.Build(parts.m_uol, parts.gameObject, indent);
+        return parts;
     }
 
     //----------------------------------------------
@@ -1310,9 +1310,9 @@ public class MenuParts : MonoBehaviour
 
     public static T Create<T>(int partsNo, bool bCloneMaterial = false) where T : MenuParts
     {
-        T a         = new GameObject().AddComponent< T >( );
-        a.m_maker   = new MeshMaker(s_info[a.m_nowParts = partsNo].GetMaterial(bCloneMaterial));
-        return a;
+        T parts         = new GameObject().AddComponent< T >( );
+        parts.m_maker   = new MeshMaker(s_info[parts.m_nowParts = partsNo].GetMaterial(bCloneMaterial));
+        return parts;
     }
 
     public static MenuParts Create(int partsNo, bool bCloneMaterial = false)
@@ -1322,12 +1322,12 @@ public class MenuParts : MonoBehaviour
 
     public static MenuParts CreateWindow0(float width, float height)
     {
-        MenuParts a = new GameObject().AddComponent< MenuParts >( );
+        MenuParts parts = new GameObject().AddComponent< MenuParts >( );
 
-        a.m_maker   = new MeshMaker(s_info[a.m_nowParts = PARTS_WINDOW0].GetMaterial(false));
-        a.AddSquare(Vector3.zero, 0, true, width, height);
+        parts.m_maker   = new MeshMaker(s_info[parts.m_nowParts = PARTS_WINDOW0].GetMaterial(false));
+        parts.AddSquare(Vector3.zero, 0, true, width, height);
 
-        return a;
+        return parts;
 
     }
 
@@ -1338,20 +1338,20 @@ public class MenuParts : MonoBehaviour
 
     public static MenuParts CreateButton(float width, float height, short buttonId, short gamepad, short buttonType, Color color)
     {
-        MenuParts a = new GameObject().AddComponent< MenuParts >( );
-        a.m_maker   = new MeshMaker(s_info[a.m_nowParts = PARTS_BUTTON].GetMaterial(true));               //ボタン用メッシュの作成
-        a.m_uol.Add(a.m_maker.GetNowMaterial());
-        a.AddButton(Vector3.zero, width, height, buttonId, gamepad, buttonType, color);
-        return a;
+        MenuParts parts = new GameObject().AddComponent< MenuParts >( );
+        parts.m_maker   = new MeshMaker(s_info[parts.m_nowParts = PARTS_BUTTON].GetMaterial(true));               //ボタン用メッシュの作成
+        parts.m_uol.Add(parts.m_maker.GetNowMaterial());
+        parts.AddButton(Vector3.zero, width, height, buttonId, gamepad, buttonType, color);
+        return parts;
     }
 
     public static MenuParts CreateButtonIcon(int partsNo, int no, float size, short buttonId, short gamepad)
     {
-        MenuParts a = new GameObject().AddComponent< MenuParts >( );
-        a.m_maker   = new MeshMaker(s_info[a.m_nowParts = partsNo].GetMaterial(true));              //ボタン用メッシュの作成
-        a.m_uol.Add(a.m_maker.GetNowMaterial());
-        a.AddButtonIcon(Vector3.zero, no, size, buttonId, gamepad);
-        return a;
+        MenuParts parts = new GameObject().AddComponent< MenuParts >( );
+        parts.m_maker   = new MeshMaker(s_info[parts.m_nowParts = partsNo].GetMaterial(true));              //ボタン用メッシュの作成
+        parts.m_uol.Add(parts.m_maker.GetNowMaterial());
+        parts.AddButtonIcon(Vector3.zero, no, size, buttonId, gamepad);
+        return parts;
     }
     
     public static MenuParts CreateBuildTextMenu(int indent, float x, float y, float z, Transform parent, float size, TextAlignment alignemt = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
@@ -1475,7 +1475,7 @@ public class MenuParts : MonoBehaviour
         return parts;
     }
 
-    public static MenuParts CreateFromTextureWindow(Texture2D t, int window_w, int window_h)
+    public static MenuParts CreateFromTextureWindow(Texture2D tex, int window_w, int window_h)
     {
         GameObject obj       = new GameObject();
         MenuParts parts      = obj.AddComponent<MenuParts>();
@@ -1486,7 +1486,7 @@ public class MenuParts : MonoBehaviour
         float w = (window_w * 450f) / window_w;
         float h = (window_h * 450f) / window_w;
 
-        material.mainTexture = t;
+        material.mainTexture = tex;
         parts.m_maker        = maker;
         parts.m_uol.Adds(obj, material);
 

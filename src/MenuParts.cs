@@ -1072,14 +1072,14 @@ public class MenuParts : MonoBehaviour
     // TextMeshオブジェクトを作成する
     // 作った直後は文字が何もないのでなし
     //----------------------------------------------
-    public GameObject AddTextMesh(Vector3 pos, float size, TextAlignment alignemt = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
+    public GameObject AddTextMesh(Vector3 pos, float size, TextAlignment alignment = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
     {
         GameObject obj   = new GameObject();
         TextMesh mesh    = obj.AddComponent<TextMesh>();
         MeshRenderer render = obj.GetComponent<MeshRenderer>();
 
         mesh.font           = l_unityFont;
-        mesh.alignment      = alignemt;
+        mesh.alignment      = alignment;
         mesh.anchor         = anchor;
         // The BIAS values come from the language settings, so SystemInit must have run.
         mesh.lineSpacing    = lineSpace * BIAS_FONT_LINE;
@@ -1113,14 +1113,14 @@ public class MenuParts : MonoBehaviour
         return obj;
     }
 
-    public GameObject AddTextMesh(int indent, float x, float y, float z, float size, TextAlignment alignemt = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
+    public GameObject AddTextMesh(int indent, float x, float y, float z, float size, TextAlignment alignment = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
     {
         GameObject obj   = new GameObject();
         TextMesh mesh    = obj.AddComponent<TextMesh>();
         MeshRenderer render = obj.GetComponent<MeshRenderer>();
 
         mesh.font           = l_unityFont;
-        mesh.alignment      = alignemt;
+        mesh.alignment      = alignment;
         mesh.anchor         = anchor;
         mesh.lineSpacing    = lineSpace * BIAS_FONT_LINE;
         mesh.characterSize  = size * BIAS_FONT_SIZE;
@@ -1354,7 +1354,7 @@ public class MenuParts : MonoBehaviour
         return parts;
     }
     
-    public static MenuParts CreateBuildTextMenu(int indent, float x, float y, float z, Transform parent, float size, TextAlignment alignemt = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
+    public static MenuParts CreateBuildTextMenu(int indent, float x, float y, float z, Transform parent, float size, TextAlignment alignment = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
     {
         Vector3 pos = eIndent.CalcScreenPosition (indent, x, y, z + BIAS_FONT_Y );
         GameObject obj   = new GameObject();
@@ -1363,7 +1363,7 @@ public class MenuParts : MonoBehaviour
         MeshRenderer render = obj.GetComponent<MeshRenderer>();
 
         mesh.font           = l_unityFont;
-        mesh.alignment      = alignemt;
+        mesh.alignment      = alignment;
         mesh.anchor         = anchor;
         mesh.lineSpacing    = lineSpace * BIAS_FONT_LINE;
         mesh.characterSize  = size * BIAS_FONT_SIZE;

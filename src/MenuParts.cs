@@ -552,7 +552,7 @@ public class MenuParts : MonoBehaviour
     {
         private MenuParts m_parts;
         private int m_vtxIndex;
-        private float m_zero;
+        private float m_left;
         private float m_width;
 
         /// <summary>
@@ -584,11 +584,11 @@ public class MenuParts : MonoBehaviour
                 index = m_vtxIndex;
             }
 
-            // value is a percentage of the width captured on first use. For example, if m_zero is
+            // value is a percentage of the width captured on first use. For example, if m_left is
             // 10 and m_width is 200, 50 puts the right edge at x 110. Values outside 0 to 100 are
             // not clamped.
-            float pos = m_zero + m_width * value * (1 / 100.0f);
-            // Only the right-hand vertices, 1 and 2, move, so the left edge stays fixed at m_zero.
+            float pos = m_left + m_width * value * (1 / 100.0f);
+            // Only the right-hand vertices, 1 and 2, move, so the left edge stays fixed at m_left.
             vertex[index + 1].x = pos;
             vertex[index + 2].x = pos;
             mesh.vertices = vertex;
@@ -603,8 +603,8 @@ public class MenuParts : MonoBehaviour
         private void firstFunc(int value)
         {
             Vector3[] vertex = m_parts.GetComponent<MeshFilter>().mesh.vertices;
-            m_zero  = vertex[m_vtxIndex].x;
-            m_width = vertex[m_vtxIndex+1].x - m_zero;
+            m_left  = vertex[m_vtxIndex].x;
+            m_width = vertex[m_vtxIndex+1].x - m_left;
             vertex  = null;
 
             (m_intChanger = normalFunc).Invoke(value);

@@ -115,7 +115,7 @@ public class MenuMessage : MenuPort
 		SetCanvasMesh(0);
 
 		// The last value is 1 when the camera aspect is above 0.74 and 0 otherwise.
-		SendInts(new int[]{ m_tex.GetNativeTextureID(), (int) m_tex.format, m_tex.width, m_tex.height, MainLoop.m_camera.aspect > 0.74f ? (int) 1 : (int) 0 } );
+		SendInts(new int[]{ m_tex.GetNativeTextureID(), (int) m_tex.format, m_tex.width, m_tex.height, MainLoop.m_camera.aspect > 0.74f ? 1 : 0 } );
 	}
 	//================================================================
 	public void SetCanvasMesh(short no)

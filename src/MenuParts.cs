@@ -1225,7 +1225,7 @@ public class MenuParts : MonoBehaviour
         w += (s_info[m_nowParts].m_dps * 2 - adjustX );
         pos.x += adjustX * 0.5f;
         pos.y -= 0.5f;
-        m_maker.SetVertex(pos, (float)w, (float)s_info[m_nowParts].m_dps);
+        m_maker.SetVertex(pos, w, (float)s_info[m_nowParts].m_dps);
         s_info[m_nowParts].SetUV( MeshMaker.s_uv, barNo );
 
         // Passes the vertex index v that was recorded before the frame was added.
@@ -1234,7 +1234,7 @@ public class MenuParts : MonoBehaviour
         if(backNo >= 0)
         {
             pos.y -= 0.5f;
-            m_maker.SetVertex(pos, (float)w, (float)s_info[m_nowParts].m_dps);
+            m_maker.SetVertex(pos, w, (float)s_info[m_nowParts].m_dps);
             s_info[m_nowParts].SetUV( MeshMaker.s_uv, backNo );
             m_maker.Apply( false, v);
             // With a back quad, the fill handle moves four vertices on. A negative IBar value then

@@ -337,17 +337,17 @@ public class MenuParts : MonoBehaviour
             m_intChanger = (value) => {
 
                 bool bInvisible = false;
-                int texColor = 0;
+                int texColor = TEXT_COLOR_WHITE;
                 Shader shader = l_pictureShader;
                 bool bPush   = false;
                 switch(value)
                 {
-                case 0: default: m_bEnable = true;                 break;
-                case 1:          m_bEnable = true; bPush   = true; break;
-                case 2:          m_bEnable = false; bInvisible = true; break;
-                case 3:          m_bEnable = false; shader = l_grayShader;     texColor = 3;                             break;
-                case 4:          m_bEnable = false; shader = l_reverseShader;  bPush = true; texColor = 4;    break;
-                case 5:          m_bEnable = true; shader = l_reverseShader;  bPush = true; texColor = 4;    break;
+                case BUTTON_STATE_NORMAL: default: m_bEnable = true;                 break;
+                case BUTTON_STATE_PUSHED:          m_bEnable = true; bPush   = true; break;
+                case BUTTON_STATE_UNVISIBLE:       m_bEnable = false; bInvisible = true; break;
+                case BUTTON_STATE_GRAY:            m_bEnable = false; shader = l_grayShader;     texColor = TEXT_COLOR_GRAY;                             break;
+                case BUTTON_STATE_REVERSE:         m_bEnable = false; shader = l_reverseShader;  bPush = true; texColor = TEXT_COLOR_BLACK;    break;
+                case BUTTON_STATE_REVERSE2:        m_bEnable = true; shader = l_reverseShader;  bPush = true; texColor = TEXT_COLOR_BLACK;    break;
                 }
 				// texColor is passed to SetTextColor as an index into l_colorFontList. 3 is gray
 				// and 4 is black.

@@ -76,7 +76,7 @@ public class MenuMessage : MenuPort
 
 		m_canvas=new GameObject();
 		m_canvas.transform.parent=m_window.transform;
-		m_canvas.layer=8;
+		m_canvas.layer=CONST.LAYER_MENU;
 		m_canvas.name="TextCanvas";
 		m_canvasMesh=m_canvas.AddComponent<MeshFilter>().mesh;
 		m_canvasRenderer=m_canvas.AddComponent<MeshRenderer>();
@@ -100,7 +100,7 @@ public class MenuMessage : MenuPort
 		if(GetLangages.m_langagesNumber==1){
 		GameObject msgwho=new GameObject();
 		m_who=msgwho.AddComponent<TextMesh>();
-		m_who.gameObject.layer=8;
+		m_who.gameObject.layer=CONST.LAYER_MENU;
 		m_who.transform.Rotate(90f, 0f, 0f);
 		m_who.transform.parent=m_window.transform;
 		m_who.transform.localPosition=new Vector3(-104.5f, 4f, -104.0f);

@@ -1107,7 +1107,7 @@ public class MenuParts : MonoBehaviour
         obj.transform.parent = transform;
         obj.transform.localPosition   = pos;
         obj.transform.Rotate( 90, 0, 0 );
-        obj.layer            = 8; // MenuButton
+        obj.layer            = CONST.LAYER_MENU; // MenuButton
         obj.name             = "Text";
 
         return obj;
@@ -1143,7 +1143,7 @@ public class MenuParts : MonoBehaviour
         obj.transform.parent         = transform;
         obj.transform.position       = eIndent.CalcScreenPosition (indent, x, y, z);
         obj.transform.Rotate( 90, 0, 0 );
-        obj.layer            = 8; // MenuButton
+        obj.layer            = CONST.LAYER_MENU; // MenuButton
         obj.name             = "Text";
 
         return obj;
@@ -1390,7 +1390,7 @@ public class MenuParts : MonoBehaviour
         obj.transform.position = pos;
         obj.transform.parent   = parent;
         obj.transform.Rotate( 90, 0, 0 );
-        obj.layer              = 8; // MenuButton
+        obj.layer              = CONST.LAYER_MENU; // MenuButton
         
         return parts;
     }
@@ -1418,7 +1418,7 @@ public class MenuParts : MonoBehaviour
         }
 
         obj.transform.position = eIndent.CalcScreenPosition (indent, x, y, z);
-        obj.layer              = 8;
+        obj.layer              = CONST.LAYER_MENU;
         obj.renderer.sharedMaterial = s_info[PARTS_WINDOW0].GetMaterial(false);
         obj.renderer.enabled        = false;
 

@@ -89,7 +89,7 @@ public class MenuMessage : MenuPort
 		m_canvasRenderer.enabled=false;
 		GameObject.DontDestroyOnLoad(m_canvas);
 
-		m_feed=MenuParts.Create(5, false);
+		m_feed=MenuParts.Create(MenuParts.ICON_CURSOR, false);
 		m_feed.name="MessageCursor";
 		m_feed.AddIcon(Vector3.zero, 1, true);
 		m_feed.Build(4, Vector3.zero, m_window.transform);
@@ -155,7 +155,7 @@ public class MenuMessage : MenuPort
 		Bounds bounds = m_window.GetComponent<MeshFilter>().mesh.bounds;
 
 		// スクリーンサイズ決定
-		float frameSize=MenuParts.s_info[4].m_dps;
+		float frameSize=MenuParts.s_info[MenuParts.PARTS_WINDOW0].m_dps;
 		// The canvas offset is scaled by 450 over the screen width; with 1.5 on a 900 pixel wide
 		// screen it becomes 0.75.
 		float dify=canvasYDif*450.0f/Screen.width;

@@ -58,10 +58,10 @@ public class MenuMessage : MenuPort
 	/// below the window.
 	/// </summary>
 	public static CANVAS_DATA[] canvas_data = new CANVAS_DATA[] {
-		new CANVAS_DATA(212, 4, new Vector2(0.0f, -235.0f), 1.5f, 1.0f, -90f, false),
-		new CANVAS_DATA(213, 0, new Vector2(225.0f, 15.5f), 0.0f, 1.0f, 758f, false),
-		new CANVAS_DATA(214, 0, new Vector2(225.0f, 15.5f), 0.0f, 0.9f, 692f, false),
-		new CANVAS_DATA(214, 0, new Vector2(225.0f, 15.5f), 0.0f, 0.9f, 692f, true),
+		new CANVAS_DATA(212, eIndent.Center, new Vector2(0.0f, -235.0f), 1.5f, 1.0f, -90f, false),
+		new CANVAS_DATA(213, eIndent.LeftTop, new Vector2(225.0f, 15.5f), 0.0f, 1.0f, 758f, false),
+		new CANVAS_DATA(214, eIndent.LeftTop, new Vector2(225.0f, 15.5f), 0.0f, 0.9f, 692f, false),
+		new CANVAS_DATA(214, eIndent.LeftTop, new Vector2(225.0f, 15.5f), 0.0f, 0.9f, 692f, true),
 	};
 
 	//================================================================
@@ -69,7 +69,7 @@ public class MenuMessage : MenuPort
 	public MenuMessage(short port) : base(port)
 	{
 		// The window is static, so every MenuMessage shares it and it survives scene loads.
-		m_window=MenuParts.CreateBuildFrameParts(-1, 4, 0, 0, 0);
+		m_window=MenuParts.CreateBuildFrameParts(-1, eIndent.Center, 0, 0, 0);
 		m_window.name="MessageWindow";
 		m_window.DontDestroyOnLoad();
 		m_frame=m_window.m_list[0];
@@ -92,7 +92,7 @@ public class MenuMessage : MenuPort
 		m_feed=MenuParts.Create(MenuParts.ICON_CURSOR, false);
 		m_feed.name="MessageCursor";
 		m_feed.AddIcon(Vector3.zero, 1, true);
-		m_feed.Build(4, Vector3.zero, m_window.transform);
+		m_feed.Build(eIndent.Center, Vector3.zero, m_window.transform);
 		m_feed.DontDestroyOnLoad();
 
 		// The speaker name TextMesh exists only when m_langagesNumber is 1; other code paths check

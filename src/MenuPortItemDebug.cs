@@ -31,7 +31,7 @@ public class MenuPortItemDebug : MenuPortItem
 			MenuParts button;
 			if (!m_buttons.TryGetValue(prm[1], out button)) {
 				button = MenuParts.CreateButton(BUTTON_W, BUTTON_H, prm[1], PAD_A);
-				button.Build(4, eIndent.Center, 0f, 4f, TOP_Y - DY * prm[1], null);
+				button.Build(eIndent.Center, eIndent.Center, 0f, 4f, TOP_Y - DY * prm[1], null);
 				button.AddTextMesh(new Vector3(0, 4, 0), MenuPortItemTable.TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 				AddParts(button, false);
 				m_buttons[prm[1]] = button;

@@ -280,8 +280,8 @@ public class MenuMessage : MenuPort
 			m_count+=1;
 		}
 
-		// Each shake runs 8 table steps that cancel out, so the window ends where it started; bit
-		// 0x40 is cleared when all shakes are done.
+		// Each shake runs 8 table steps that cancel out, so the window ends where it started;
+		// FLAG_GUI_LOCK is cleared when all shakes are done.
 		if(m_shakeCount>0) {
 			m_shake-=1;
 			m_window.transform.Translate((float) s_shakeTable[m_shake,0], 0.0f, (float) s_shakeTable[m_shake,1]);
@@ -289,7 +289,7 @@ public class MenuMessage : MenuPort
 				if((m_shakeCount-=1)>0) { m_shake=8; }
 			}
 			if(m_shakeCount<=0) {
-				Global.Flag&=~0x40;
+				Global.Flag&=~Global.FLAG_GUI_LOCK;
 			}
 		}
 	}

@@ -243,9 +243,9 @@ public class MenuPortSystem : MonoBehaviour {
     protected void internalUpdate() {
         bool bRayPress = TouchPad.GetPressRay(ref s_ray);
         NativeCall.UnityRenderEvent(1);
-        // While either bit of 0x30000 is set, no messages are handled and no port is updated; a
-        // press held then must be released before it counts.
-        if ((Global.Flag & 0x30000) != 0) {
+        // While FLAG_PAUSE or FLAG_CLEANER is set, no messages are handled and no port is updated;
+        // a press held then must be released before it counts.
+        if ((Global.Flag & (Global.FLAG_PAUSE | Global.FLAG_CLEANER)) != 0) {
             s_pushState = bRayPress ? MenuPort.PUSH_STATE_UN_PRESS_WAIT : MenuPort.PUSH_STATE_NONE;
             return;
         }

@@ -294,6 +294,6 @@ public class MenuMessage : MenuPort
 		}
 	}
 
-	public static int[,] s_shakeTable=new int[,]{ {-6, 6}, {6, -6}, {6, -6}, {-6, 6}, {6, 6}, {-6, -6}, {-6, -6}, {6, 6} };
+	public static int[,] s_shakeTable=new int[,]{ {-SHAKE_DIST, SHAKE_DIST}, {SHAKE_DIST, -SHAKE_DIST}, {SHAKE_DIST, -SHAKE_DIST}, {-SHAKE_DIST, SHAKE_DIST}, {SHAKE_DIST, SHAKE_DIST}, {-SHAKE_DIST, -SHAKE_DIST}, {-SHAKE_DIST, -SHAKE_DIST}, {SHAKE_DIST, SHAKE_DIST} };
 	//================================================================
 }

@@ -58,10 +58,10 @@ public class MenuMessage : MenuPort
 	/// below the window.
 	/// </summary>
 	public static CANVAS_DATA[] canvas_data = new CANVAS_DATA[] {
-		new CANVAS_DATA(212, 4, new Vector2(0.0f, -235.0f), 1.5f, 1.0f, -90f, false),
-		new CANVAS_DATA(213, 0, new Vector2(225.0f, 15.5f), 0.0f, 1.0f, 758f, false),
-		new CANVAS_DATA(214, 0, new Vector2(225.0f, 15.5f), 0.0f, 0.9f, 692f, false),
-		new CANVAS_DATA(214, 0, new Vector2(225.0f, 15.5f), 0.0f, 0.9f, 692f, true),
+		new CANVAS_DATA(212, eIndent.Center, new Vector2(0.0f, -235.0f), 1.5f, 1.0f, -90f, false),
+		new CANVAS_DATA(213, eIndent.LeftTop, new Vector2(225.0f, 15.5f), 0.0f, 1.0f, 758f, false),
+		new CANVAS_DATA(214, eIndent.LeftTop, new Vector2(225.0f, 15.5f), 0.0f, 0.9f, 692f, false),
+		new CANVAS_DATA(214, eIndent.LeftTop, new Vector2(225.0f, 15.5f), 0.0f, 0.9f, 692f, true),
 	};
 
 	//================================================================
@@ -69,14 +69,14 @@ public class MenuMessage : MenuPort
 	public MenuMessage(short port) : base(port)
 	{
 		// The window is static, so every MenuMessage shares it and it survives scene loads.
-		m_window=MenuParts.CreateBuildFrameParts(-1, 4, 0, 0, 0);
+		m_window=MenuParts.CreateBuildFrameParts(-1, eIndent.Center, 0, 0, 0);
 		m_window.name="MessageWindow";
 		m_window.DontDestroyOnLoad();
 		m_frame=m_window.m_list[0];
 
 		m_canvas=new GameObject();
 		m_canvas.transform.parent=m_window.transform;
-		m_canvas.layer=8;
+		m_canvas.layer=CONST.LAYER_MENU;
 		m_canvas.name="TextCanvas";
 		m_canvasMesh=m_canvas.AddComponent<MeshFilter>().mesh;
 		m_canvasRenderer=m_canvas.AddComponent<MeshRenderer>();
@@ -89,10 +89,10 @@ public class MenuMessage : MenuPort
 		m_canvasRenderer.enabled=false;
 		GameObject.DontDestroyOnLoad(m_canvas);
 
-		m_feed=MenuParts.Create(5, false);
+		m_feed=MenuParts.Create(MenuParts.ICON_CURSOR, false);
 		m_feed.name="MessageCursor";
 		m_feed.AddIcon(Vector3.zero, 1, true);
-		m_feed.Build(4, Vector3.zero, m_window.transform);
+		m_feed.Build(eIndent.Center, Vector3.zero, m_window.transform);
 		m_feed.DontDestroyOnLoad();
 
 		// The speaker name TextMesh exists only when m_langagesNumber is 1; other code paths check
@@ -100,7 +100,7 @@ public class MenuMessage : MenuPort
 		if(GetLangages.m_langagesNumber==1){
 		GameObject msgwho=new GameObject();
 		m_who=msgwho.AddComponent<TextMesh>();
-		m_who.gameObject.layer=8;
+		m_who.gameObject.layer=CONST.LAYER_MENU;
 		m_who.transform.Rotate(90f, 0f, 0f);
 		m_who.transform.parent=m_window.transform;
 		m_who.transform.localPosition=new Vector3(-104.5f, 4f, -104.0f);
@@ -115,7 +115,7 @@ public class MenuMessage : MenuPort
 		SetCanvasMesh(0);
 
 		// The last value is 1 when the camera aspect is above 0.74 and 0 otherwise.
-		SendInts(new int[]{ m_tex.GetNativeTextureID(), (int) m_tex.format, m_tex.width, m_tex.height, MainLoop.m_camera.aspect > 0.74f ? (int) 1 : (int) 0 } );
+		SendInts(new int[]{ m_tex.GetNativeTextureID(), (int) m_tex.format, m_tex.width, m_tex.height, MainLoop.m_camera.aspect > 0.74f ? 1 : 0 } );
 	}
 	//================================================================
 	public void SetCanvasMesh(short no)
@@ -155,7 +155,7 @@ public class MenuMessage : MenuPort
 		Bounds bounds = m_window.GetComponent<MeshFilter>().mesh.bounds;
 
 		// スクリーンサイズ決定
-		float frameSize=MenuParts.s_info[4].m_dps;
+		float frameSize=MenuParts.s_info[MenuParts.PARTS_WINDOW0].m_dps;
 		// The canvas offset is scaled by 450 over the screen width; with 1.5 on a 900 pixel wide
 		// screen it becomes 0.75.
 		float dify=canvasYDif*450.0f/Screen.width;
@@ -280,8 +280,8 @@ public class MenuMessage : MenuPort
 			m_count+=1;
 		}
 
-		// Each shake runs 8 table steps that cancel out, so the window ends where it started; bit
-		// 0x40 is cleared when all shakes are done.
+		// Each shake runs 8 table steps that cancel out, so the window ends where it started;
+		// FLAG_GUI_LOCK is cleared when all shakes are done.
 		if(m_shakeCount>0) {
 			m_shake-=1;
 			m_window.transform.Translate((float) s_shakeTable[m_shake,0], 0.0f, (float) s_shakeTable[m_shake,1]);
@@ -289,11 +289,11 @@ public class MenuMessage : MenuPort
 				if((m_shakeCount-=1)>0) { m_shake=8; }
 			}
 			if(m_shakeCount<=0) {
-				Global.Flag&=~0x40;
+				Global.Flag&=~Global.FLAG_GUI_LOCK;
 			}
 		}
 	}
 
-	public static int[,] s_shakeTable=new int[,]{ {-6, 6}, {6, -6}, {6, -6}, {-6, 6}, {6, 6}, {-6, -6}, {-6, -6}, {6, 6} };
+	public static int[,] s_shakeTable=new int[,]{ {-SHAKE_DIST, SHAKE_DIST}, {SHAKE_DIST, -SHAKE_DIST}, {SHAKE_DIST, -SHAKE_DIST}, {-SHAKE_DIST, SHAKE_DIST}, {SHAKE_DIST, SHAKE_DIST}, {-SHAKE_DIST, -SHAKE_DIST}, {-SHAKE_DIST, -SHAKE_DIST}, {SHAKE_DIST, SHAKE_DIST} };
 	//================================================================
 }

@@ -262,11 +262,11 @@ public class MenuParts : MonoBehaviour
 		/// <summary>
 		/// Moves the material's texture offset to tile no. Unlike SetUV, it does not add m_startNo.
 		/// </summary>
-		public void SetPartsOffset(Material m, int no)
+		public void SetPartsOffset(Material material, int no)
 		{
 			float x = m_uvsize * (no % m_widthNum);
 			float y = m_uvsize * (no / m_widthNum) + m_startV;
-			m.SetTextureOffset("_MainTex", new Vector2(x, -y));
+			material.SetTextureOffset("_MainTex", new Vector2(x, -y));
 		}
     }
 
@@ -337,17 +337,17 @@ public class MenuParts : MonoBehaviour
             m_intChanger = (value) => {
 
                 bool bInvisible = false;
-                int texColor = 0;
+                int texColor = TEXT_COLOR_WHITE;
                 Shader shader = l_pictureShader;
                 bool bPush   = false;
                 switch(value)
                 {
-                case 0: default: m_bEnable = true;                 break;
-                case 1:          m_bEnable = true; bPush   = true; break;
-                case 2:          m_bEnable = false; bInvisible = true; break;
-                case 3:          m_bEnable = false; shader = l_grayShader;     texColor = 3;                             break;
-                case 4:          m_bEnable = false; shader = l_reverseShader;  bPush = true; texColor = 4;    break;
-                case 5:          m_bEnable = true; shader = l_reverseShader;  bPush = true; texColor = 4;    break;
+                case BUTTON_STATE_NORMAL: default: m_bEnable = true;                 break;
+                case BUTTON_STATE_PUSHED:          m_bEnable = true; bPush   = true; break;
+                case BUTTON_STATE_UNVISIBLE:       m_bEnable = false; bInvisible = true; break;
+                case BUTTON_STATE_GRAY:            m_bEnable = false; shader = l_grayShader;     texColor = TEXT_COLOR_GRAY;                             break;
+                case BUTTON_STATE_REVERSE:         m_bEnable = false; shader = l_reverseShader;  bPush = true; texColor = TEXT_COLOR_BLACK;    break;
+                case BUTTON_STATE_REVERSE2:        m_bEnable = true; shader = l_reverseShader;  bPush = true; texColor = TEXT_COLOR_BLACK;    break;
                 }
 				// texColor is passed to SetTextColor as an index into l_colorFontList. 3 is gray
 				// and 4 is black.
@@ -552,7 +552,7 @@ public class MenuParts : MonoBehaviour
     {
         private MenuParts m_parts;
         private int m_vtxIndex;
-        private float m_zero;
+        private float m_left;
         private float m_width;
 
         /// <summary>
@@ -584,11 +584,11 @@ public class MenuParts : MonoBehaviour
                 index = m_vtxIndex;
             }
 
-            // value is a percentage of the width captured on first use. For example, if m_zero is
+            // value is a percentage of the width captured on first use. For example, if m_left is
             // 10 and m_width is 200, 50 puts the right edge at x 110. Values outside 0 to 100 are
             // not clamped.
-            float pos = m_zero + m_width * value * (1 / 100.0f);
-            // Only the right-hand vertices, 1 and 2, move, so the left edge stays fixed at m_zero.
+            float pos = m_left + m_width * value * (1 / 100.0f);
+            // Only the right-hand vertices, 1 and 2, move, so the left edge stays fixed at m_left.
             vertex[index + 1].x = pos;
             vertex[index + 2].x = pos;
             mesh.vertices = vertex;
@@ -603,8 +603,8 @@ public class MenuParts : MonoBehaviour
         private void firstFunc(int value)
         {
             Vector3[] vertex = m_parts.GetComponent<MeshFilter>().mesh.vertices;
-            m_zero  = vertex[m_vtxIndex].x;
-            m_width = vertex[m_vtxIndex+1].x - m_zero;
+            m_left  = vertex[m_vtxIndex].x;
+            m_width = vertex[m_vtxIndex+1].x - m_left;
             vertex  = null;
 
             (m_intChanger = normalFunc).Invoke(value);
@@ -807,15 +807,15 @@ public class MenuParts : MonoBehaviour
         }
     }
 
-    public static void SetRiseupMaterial(Material m, int partsNo, int no)
+    public static void SetRiseupMaterial(Material material, int partsNo, int no)
     {
-        m.mainTexture = s_info[partsNo].GetTexture();
-        s_info[partsNo].SetPartsOffset(m, no);
+        material.mainTexture = s_info[partsNo].GetTexture();
+        s_info[partsNo].SetPartsOffset(material, no);
     }
 
-    public static void SetTextColor(Renderer a, int color)
+    public static void SetTextColor(Renderer textRenderer, int color)
     {
-        a.sharedMaterial = l_colorFontList[color];
+        textRenderer.sharedMaterial = l_colorFontList[color];
     }
 
 
@@ -1072,14 +1072,14 @@ public class MenuParts : MonoBehaviour
     // TextMeshオブジェクトを作成する
     // 作った直後は文字が何もないのでなし
     //----------------------------------------------
-    public GameObject AddTextMesh(Vector3 pos, float size, TextAlignment alignemt = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
+    public GameObject AddTextMesh(Vector3 pos, float size, TextAlignment alignment = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
     {
         GameObject obj   = new GameObject();
         TextMesh mesh    = obj.AddComponent<TextMesh>();
         MeshRenderer render = obj.GetComponent<MeshRenderer>();
 
         mesh.font           = l_unityFont;
-        mesh.alignment      = alignemt;
+        mesh.alignment      = alignment;
         mesh.anchor         = anchor;
         // The BIAS values come from the language settings, so SystemInit must have run.
         mesh.lineSpacing    = lineSpace * BIAS_FONT_LINE;
@@ -1107,20 +1107,20 @@ public class MenuParts : MonoBehaviour
         obj.transform.parent = transform;
         obj.transform.localPosition   = pos;
         obj.transform.Rotate( 90, 0, 0 );
-        obj.layer            = 8; // MenuButton
+        obj.layer            = CONST.LAYER_MENU; // MenuButton
         obj.name             = "Text";
 
         return obj;
     }
 
-    public GameObject AddTextMesh(int indent, float x, float y, float z, float size, TextAlignment alignemt = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
+    public GameObject AddTextMesh(int indent, float x, float y, float z, float size, TextAlignment alignment = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
     {
         GameObject obj   = new GameObject();
         TextMesh mesh    = obj.AddComponent<TextMesh>();
         MeshRenderer render = obj.GetComponent<MeshRenderer>();
 
         mesh.font           = l_unityFont;
-        mesh.alignment      = alignemt;
+        mesh.alignment      = alignment;
         mesh.anchor         = anchor;
         mesh.lineSpacing    = lineSpace * BIAS_FONT_LINE;
         mesh.characterSize  = size * BIAS_FONT_SIZE;
@@ -1143,7 +1143,7 @@ public class MenuParts : MonoBehaviour
         obj.transform.parent         = transform;
         obj.transform.position       = eIndent.CalcScreenPosition (indent, x, y, z);
         obj.transform.Rotate( 90, 0, 0 );
-        obj.layer            = 8; // MenuButton
+        obj.layer            = CONST.LAYER_MENU; // MenuButton
         obj.name             = "Text";
 
         return obj;
@@ -1225,7 +1225,7 @@ public class MenuParts : MonoBehaviour
         w += (s_info[m_nowParts].m_dps * 2 - adjustX );
         pos.x += adjustX * 0.5f;
         pos.y -= 0.5f;
-        m_maker.SetVertex(pos, (float)w, (float)s_info[m_nowParts].m_dps);
+        m_maker.SetVertex(pos, w, (float)s_info[m_nowParts].m_dps);
         s_info[m_nowParts].SetUV( MeshMaker.s_uv, barNo );
 
         // Passes the vertex index v that was recorded before the frame was added.
@@ -1234,7 +1234,7 @@ public class MenuParts : MonoBehaviour
         if(backNo >= 0)
         {
             pos.y -= 0.5f;
-            m_maker.SetVertex(pos, (float)w, (float)s_info[m_nowParts].m_dps);
+            m_maker.SetVertex(pos, w, (float)s_info[m_nowParts].m_dps);
             s_info[m_nowParts].SetUV( MeshMaker.s_uv, backNo );
             m_maker.Apply( false, v);
             // With a back quad, the fill handle moves four vertices on. A negative IBar value then
@@ -1264,27 +1264,27 @@ public class MenuParts : MonoBehaviour
 
     public static MenuParts CreateIconTexture(int indent, float x, float y, float z, float size)
     {
-        MenuParts a = new GameObject().AddComponent< MenuParts >( );
-        Material m  = new Material(l_partsShader);
+        MenuParts parts = new GameObject().AddComponent< MenuParts >( );
+        Material material = new Material(l_partsShader);
 
-        a.m_list.Add( new ITexture( m ) );
-        a.m_uol.Adds(a, m);
+        parts.m_list.Add( new ITexture( material ) );
+        parts.m_uol.Adds(parts, material);
 
-        a.m_maker   = new MeshMaker(m);
-        a.m_maker.SetVertex(a.CalcPartsPosition( indent, x, y, z, size, size ), size, size);
-        a.m_maker.SetUV(0, 0, 1, 1);
-        a.m_maker.Apply( true );
+        parts.m_maker   = new MeshMaker(material);
+        parts.m_maker.SetVertex(parts.CalcPartsPosition( indent, x, y, z, size, size ), size, size);
+        parts.m_maker.SetUV(0, 0, 1, 1);
+        parts.m_maker.Apply( true );
 
-        return a;
+        return parts;
     }
 
     public void AddChangeIconTexture(int indent, float x, float y, float z, float size, bool bInBounds)
     {
-        Material m  = new Material(l_partsShader);
-        m_list.Add( new ITexture( m ) );
-        m_uol.Add(m);
+        Material material = new Material(l_partsShader);
+        m_list.Add( new ITexture( material ) );
+        m_uol.Add(material);
 
-        m_maker.DivTriangles(m);
+        m_maker.DivTriangles(material);
         m_maker.SetVertex(CalcPartsPosition( indent, x, y, z, 1.0f, 1.0f ), size, size);
         m_maker.SetUV(0, 0, 1, 1);
         m_maker.Apply( bInBounds );
@@ -1292,12 +1292,12 @@ public class MenuParts : MonoBehaviour
 
     public static MenuParts CreateBuildVariableWindow(int no, float sizeW, float sizeH, int indent, bool bCloneMaterial)
     {
-        MenuParts a = new GameObject().AddComponent< MenuParts >( );
+        MenuParts parts = new GameObject().AddComponent< MenuParts >( );
 
-        a.m_maker   = new MeshMaker(s_info[a.m_nowParts = PARTS_WINDOW0].GetMaterial(bCloneMaterial));
-        a.AddSquare(Vector3.zero, no, true, sizeW, sizeH);
-        a.m_maker.Build(a.m_uol, a.gameObject, indent);
-        return a;
+        parts.m_maker   = new MeshMaker(s_info[parts.m_nowParts = PARTS_WINDOW0].GetMaterial(bCloneMaterial));
+        parts.AddSquare(Vector3.zero, no, true, sizeW, sizeH);
+        parts.m_maker.Build(parts.m_uol, parts.gameObject, indent);
+        return parts;
     }
 
     //----------------------------------------------
@@ -1310,9 +1310,9 @@ public class MenuParts : MonoBehaviour
 
     public static T Create<T>(int partsNo, bool bCloneMaterial = false) where T : MenuParts
     {
-        T a         = new GameObject().AddComponent< T >( );
-        a.m_maker   = new MeshMaker(s_info[a.m_nowParts = partsNo].GetMaterial(bCloneMaterial));
-        return a;
+        T parts         = new GameObject().AddComponent< T >( );
+        parts.m_maker   = new MeshMaker(s_info[parts.m_nowParts = partsNo].GetMaterial(bCloneMaterial));
+        return parts;
     }
 
     public static MenuParts Create(int partsNo, bool bCloneMaterial = false)
@@ -1322,12 +1322,12 @@ public class MenuParts : MonoBehaviour
 
     public static MenuParts CreateWindow0(float width, float height)
     {
-        MenuParts a = new GameObject().AddComponent< MenuParts >( );
+        MenuParts parts = new GameObject().AddComponent< MenuParts >( );
 
-        a.m_maker   = new MeshMaker(s_info[a.m_nowParts = PARTS_WINDOW0].GetMaterial(false));
-        a.AddSquare(Vector3.zero, 0, true, width, height);
+        parts.m_maker   = new MeshMaker(s_info[parts.m_nowParts = PARTS_WINDOW0].GetMaterial(false));
+        parts.AddSquare(Vector3.zero, 0, true, width, height);
 
-        return a;
+        return parts;
 
     }
 
@@ -1338,23 +1338,23 @@ public class MenuParts : MonoBehaviour
 
     public static MenuParts CreateButton(float width, float height, short buttonId, short gamepad, short buttonType, Color color)
     {
-        MenuParts a = new GameObject().AddComponent< MenuParts >( );
-        a.m_maker   = new MeshMaker(s_info[a.m_nowParts = PARTS_BUTTON].GetMaterial(true));               //ボタン用メッシュの作成
-        a.m_uol.Add(a.m_maker.GetNowMaterial());
-        a.AddButton(Vector3.zero, width, height, buttonId, gamepad, buttonType, color);
-        return a;
+        MenuParts parts = new GameObject().AddComponent< MenuParts >( );
+        parts.m_maker   = new MeshMaker(s_info[parts.m_nowParts = PARTS_BUTTON].GetMaterial(true));               //ボタン用メッシュの作成
+        parts.m_uol.Add(parts.m_maker.GetNowMaterial());
+        parts.AddButton(Vector3.zero, width, height, buttonId, gamepad, buttonType, color);
+        return parts;
     }
 
     public static MenuParts CreateButtonIcon(int partsNo, int no, float size, short buttonId, short gamepad)
     {
-        MenuParts a = new GameObject().AddComponent< MenuParts >( );
-        a.m_maker   = new MeshMaker(s_info[a.m_nowParts = partsNo].GetMaterial(true));              //ボタン用メッシュの作成
-        a.m_uol.Add(a.m_maker.GetNowMaterial());
-        a.AddButtonIcon(Vector3.zero, no, size, buttonId, gamepad);
-        return a;
+        MenuParts parts = new GameObject().AddComponent< MenuParts >( );
+        parts.m_maker   = new MeshMaker(s_info[parts.m_nowParts = partsNo].GetMaterial(true));              //ボタン用メッシュの作成
+        parts.m_uol.Add(parts.m_maker.GetNowMaterial());
+        parts.AddButtonIcon(Vector3.zero, no, size, buttonId, gamepad);
+        return parts;
     }
     
-    public static MenuParts CreateBuildTextMenu(int indent, float x, float y, float z, Transform parent, float size, TextAlignment alignemt = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
+    public static MenuParts CreateBuildTextMenu(int indent, float x, float y, float z, Transform parent, float size, TextAlignment alignment = TextAlignment.Left, TextAnchor anchor = TextAnchor.UpperLeft, float lineSpace = 1.0f)
     {
         Vector3 pos = eIndent.CalcScreenPosition (indent, x, y, z + BIAS_FONT_Y );
         GameObject obj   = new GameObject();
@@ -1363,7 +1363,7 @@ public class MenuParts : MonoBehaviour
         MeshRenderer render = obj.GetComponent<MeshRenderer>();
 
         mesh.font           = l_unityFont;
-        mesh.alignment      = alignemt;
+        mesh.alignment      = alignment;
         mesh.anchor         = anchor;
         mesh.lineSpacing    = lineSpace * BIAS_FONT_LINE;
         mesh.characterSize  = size * BIAS_FONT_SIZE;
@@ -1390,7 +1390,7 @@ public class MenuParts : MonoBehaviour
         obj.transform.position = pos;
         obj.transform.parent   = parent;
         obj.transform.Rotate( 90, 0, 0 );
-        obj.layer              = 8; // MenuButton
+        obj.layer              = CONST.LAYER_MENU; // MenuButton
         
         return parts;
     }
@@ -1418,7 +1418,7 @@ public class MenuParts : MonoBehaviour
         }
 
         obj.transform.position = eIndent.CalcScreenPosition (indent, x, y, z);
-        obj.layer              = 8;
+        obj.layer              = CONST.LAYER_MENU;
         obj.renderer.sharedMaterial = s_info[PARTS_WINDOW0].GetMaterial(false);
         obj.renderer.enabled        = false;
 
@@ -1475,7 +1475,7 @@ public class MenuParts : MonoBehaviour
         return parts;
     }
 
-    public static MenuParts CreateFromTextureWindow(Texture2D t, int window_w, int window_h)
+    public static MenuParts CreateFromTextureWindow(Texture2D tex, int window_w, int window_h)
     {
         GameObject obj       = new GameObject();
         MenuParts parts      = obj.AddComponent<MenuParts>();
@@ -1486,7 +1486,7 @@ public class MenuParts : MonoBehaviour
         float w = (window_w * 450f) / window_w;
         float h = (window_h * 450f) / window_w;
 
-        material.mainTexture = t;
+        material.mainTexture = tex;
         parts.m_maker        = maker;
         parts.m_uol.Adds(obj, material);
 

@@ -28,17 +28,17 @@ public partial class MenuPortItemTable
 	/// The battlefield between the top status frames and the bottom menus, and the cursor shown in
 	/// it (Make_BattleUpStatus).
 	/// </summary>
-	private class bs {
+	private class BattleField {
 		public MenuParts		border;
 		public BattleUpCursor	cursor;
 
 		// A touch on the battlefield counts only while the cursor shows there.
-		public bool wf(ref Ray ray) {
+		public bool IsHit(ref Ray ray) {
 			return cursor.gameObject.active && border.defaultIsHit(ref ray);
 		}
 
 		// A non-zero code shows the cursor, 0 hides it.
-		public void wg(short code) {
+		public void ShowCursor(short code) {
 			cursor.gameObject.active = code != 0;
 		}
 	}

@@ -566,33 +566,33 @@ public partial class MenuPortItemTable {
 	}
 
 	public static MenuPortItem Make_BattleUpStatus(short port, short type) {
-		bs zero = new bs();
+		BattleField field = new BattleField();
 
 		MenuPortItem item = new MenuPortItem(port, type);
-		zero.border = MenuParts.CreateBuildDummy(1);
-		zero.cursor = MenuParts.Create<BattleUpCursor>(0xA, true);
+		field.border = MenuParts.CreateBuildDummy(1);
+		field.cursor = MenuParts.Create<BattleUpCursor>(0xA, true);
 
 		// The hit height grows as the aspect ratio widens. At 16:9 (aspect 1.7778) it gives 150 -
 		// (1 - 0.3164) * 400 = -123.4, which is negative, so at that aspect the collider size
 		// below ends up with a negative depth.
 		float h = 150f - ((1f - 0.5625f / TouchPad.m_camera.aspect) * 800f) / 2f;
-		zero.border.SetButton(-1, 1);
-		zero.border.gameObject.AddComponent<BoxCollider>();
-		((BoxCollider)zero.border.collider).center = new Vector3(0f, 0f, -240f - h);
-		((BoxCollider)zero.border.collider).size = new Vector3(450f, 1f, h * 2f);
-		zero.border.m_isHit = zero.wf;
+		field.border.SetButton(-1, 1);
+		field.border.gameObject.AddComponent<BoxCollider>();
+		((BoxCollider)field.border.collider).center = new Vector3(0f, 0f, -240f - h);
+		((BoxCollider)field.border.collider).size = new Vector3(450f, 1f, h * 2f);
+		field.border.m_isHit = field.IsHit;
 
 		// The border holds the four status frames and the cursor. It must be added before the
 		// Sub_BattleUpStatus calls so that their frames can be parented to its transform.
-		item.SetTableForCode(4, item.AddParts(zero.border, false));
-		Sub_BattleUpStatus(item, 0, zero.border.transform);
-		Sub_BattleUpStatus(item, 1, zero.border.transform);
-		Sub_BattleUpStatus(item, 2, zero.border.transform);
-		Sub_BattleUpStatus(item, 3, zero.border.transform);
-		zero.cursor.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
-		zero.cursor.Build(4, 4, 0f, 0f, 0f, zero.border.transform);
-		item.AddParts(zero.cursor, false);
-		item.SetTableForCode(5, zero.wg);
+		item.SetTableForCode(4, item.AddParts(field.border, false));
+		Sub_BattleUpStatus(item, 0, field.border.transform);
+		Sub_BattleUpStatus(item, 1, field.border.transform);
+		Sub_BattleUpStatus(item, 2, field.border.transform);
+		Sub_BattleUpStatus(item, 3, field.border.transform);
+		field.cursor.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
+		field.cursor.Build(4, 4, 0f, 0f, 0f, field.border.transform);
+		item.AddParts(field.cursor, false);
+		item.SetTableForCode(5, field.ShowCursor);
 		return item;
 	}
 

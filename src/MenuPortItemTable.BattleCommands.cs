@@ -407,7 +407,7 @@ public partial class MenuPortItemTable
 		MenuParts mesh = MenuParts.CreateButton(w, 20.0f, buttonId, 16);
 		mesh.Build(4, 7, x, y, z, parent);
 		
-		var cheat = mesh.AddTextMesh(eIndent.CalcLocalPosition(mesh.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
+		var mainText = mesh.AddTextMesh(eIndent.CalcLocalPosition(mesh.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		// Language 1 places the secondary text left-aligned at x 12 with tab size 8. Other
 		// languages place it right-aligned at x 80. Both use text colour 6.
 		if (GetLangages.m_langagesNumber == 1)
@@ -428,9 +428,9 @@ public partial class MenuPortItemTable
 		item.SetTableForCode(buttonId, delegate(short code_)
 		                     {
 			if (1 == code_)
-				cheat.transform.localPosition = new Vector3(0f, 4f, 0f);
+				mainText.transform.localPosition = new Vector3(0f, 4f, 0f);
 			else if (2 == code_)
-				cheat.transform.localPosition = new Vector3(0f, 4f, GetLangages.m_langagesNumber == 1 ? 10f : 8f);
+				mainText.transform.localPosition = new Vector3(0f, 4f, GetLangages.m_langagesNumber == 1 ? 10f : 8f);
 			mesh.gameObject.SetActiveRecursively(!(0 == code_));
 		});
 		item.SetTableForItemParam(buttonId, 0, code, 1);

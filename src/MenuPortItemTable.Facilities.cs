@@ -33,24 +33,24 @@ public partial class MenuPortItemTable
 		Sub_CasinoEnter (item, (short)MenuPortitemDataDef.itemNo.BANK_DRAW_ROOT, (short)MenuPortitemDataDef.paramNo.CASINO_ENTER, frame.transform,
 		                 (short)MenuPortitemDataDef.btnNo.BANK_DRAW_DECISION, (short)MenuPortitemDataDef.btnNo.BANK_DRAW_ABORT);
 		
-		short wk;
+		short place;
 
-		wk = 1;
+		place = 1;
 		// Each pass builds the selector for one digit, starting with the ones place.
 		for (short i=0; i<(short)MenuPortitemDataDef.btnNo.BANK_DRAW_LOT_AM; i++) {
 			// Digits below BANK_DRAW_LOT_GO are built with the flag on and an offset of 22; the
 			// rest get the flag off and no offset.
 			if( i < (short)MenuPortitemDataDef.btnNo.BANK_DRAW_LOT_GO ){
-				Sub_CasinoUD (item, (short)(i), wk, frame, 
+				Sub_CasinoUD (item, (short)(i), place, frame, 
 				              (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, true, 22.0f);
 			} else {
-				Sub_CasinoUD (item, (short)(i), wk, frame, 
+				Sub_CasinoUD (item, (short)(i), place, frame, 
 				              (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, false, 0f);
 			}
 
-			// wk is the place value handed to the next digit: 1, 10, 100 and so on. It is a short,
+			// place is the place value handed to the next digit: 1, 10, 100 and so on. It is a short,
 			// so it can only hold place values up to 10000.
-			wk *= 10;
+			place *= 10;
 		}
 
 		// The back button is created on its own and then moved under the frame, so it moves and
@@ -215,7 +215,7 @@ public partial class MenuPortItemTable
 		MenuParts parts;
 		MenuParts frame;
 
-		float pos1 = -112.5f;
+		float xpos = -112.5f;
 		short index;
 		short pNo = 0;
 
@@ -269,7 +269,7 @@ public partial class MenuPortItemTable
 				parts = MenuParts.CreateButton (168f, 14, index, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
 				// -((j<<1)-1) gives +1 for j 0 and -1 for j 1, so the columns land at x -112.5 and
 				// 112.5. Rows step down 62 from y 393: 393, 331, 269 and so on.
-				parts.Build (4, 7, pos1 * -(((int)j << 1) - 1), 4, 393 - (62f * i), frame.transform);
+				parts.Build (4, 7, xpos * -(((int)j << 1) - 1), 4, 393 - (62f * i), frame.transform);
 				parts.AddTextMesh (new Vector3 (0, 4, 0), 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
 				
 				pNo = item.AddParts (parts, false);
@@ -622,18 +622,18 @@ public partial class MenuPortItemTable
 	//菌スラBetボタン
 	private static MenuParts Sub_SlimeRace_Bet (MenuPortItem item, MenuParts frame,short bid)
 	{
-		MenuParts parts,wk;
+		MenuParts parts,up;
 		// Rows step down 37.9 from y 442: bid 1 gives 442 and bid 2 gives 404.1. bid is expected
 		// to start at 1.
 		float ypos=442f-(bid-1)*37.9f;
 		
-		wk = MenuParts.CreateButton (26f, 0,
+		up = MenuParts.CreateButton (26f, 0,
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_BUTTON_UP);
-		wk.ChangeParts (8, false, true);
-		wk.AddIcon (4, 0, 4, 0f, 3, false, 0.3f);
-		wk.Build (4, 7, 171.5f, 4.0f, ypos, frame.transform);
+		up.ChangeParts (8, false, true);
+		up.AddIcon (4, 0, 4, 0f, 3, false, 0.3f);
+		up.Build (4, 7, 171.5f, 4.0f, ypos, frame.transform);
 		
-		item.AddParts (wk, false);
+		item.AddParts (up, false);
 		
 		parts = MenuParts.CreateButton (26f, 0,
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_BUTTON_DOWN);
@@ -643,10 +643,10 @@ public partial class MenuPortItemTable
 		parts.AddIcon (4, 0, 4, 0f, 2, false, 0.3f);
 		// The down button is parented to the up button, so x 36.5 is measured from the up button
 		// and not from the frame.
-		parts.Build (4, 7, 36.5f, 4.0f, ypos, wk.transform);
+		parts.Build (4, 7, 36.5f, 4.0f, ypos, up.transform);
 		item.AddParts (parts, false);
 
-		return wk;
+		return up;
 	}
 	public static MenuPortItem Make_SlimeRace_BetA (short port, short type)
 	{
@@ -660,14 +660,14 @@ public partial class MenuPortItemTable
 		
 		// The current-bet text is wrapped in IBetText and passed to SLIME_RACE_BET_NOW as an
 		// object, not as a part and anchor.
-		MenuPortItemTable.IBetText wk = new IBetText (frame.AddTextMesh (6,21, 4, 452, TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft,1.9f).GetComponent<TextMesh>());
+		MenuPortItemTable.IBetText betNow = new IBetText (frame.AddTextMesh (6,21, 4, 452, TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft,1.9f).GetComponent<TextMesh>());
 		frame.AddTextMesh (6, 310, 4, 452, TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft, 1.9f);
 		
 		
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SLIME_RACE_BET_ROOT, 
 		                           (short)MenuPortitemDataDef.paramNo.SLIME_RACE_BET_ROOT, 0, (int)MenuPortitemDataDef.anchorNo.SLIME_RACE_BET_ROOT);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SLIME_RACE_BET_ROOT, 
-		                           (short)MenuPortitemDataDef.paramNo.SLIME_RACE_BET_NOW, wk);
+		                           (short)MenuPortitemDataDef.paramNo.SLIME_RACE_BET_NOW, betNow);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SLIME_RACE_BET_ROOT, 
 		                           (short)MenuPortitemDataDef.paramNo.SLIME_RACE_BET_NEXT, 0, (int)MenuPortitemDataDef.anchorNo.SLIME_RACE_BET_NEXT);
 		

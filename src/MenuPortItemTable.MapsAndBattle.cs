@@ -266,12 +266,12 @@ public partial class MenuPortItemTable {
 		// world position x, y, z (z negated, as for the view volume) and the number, which hops
 		// where that position shows on the screen.
 		item.SetTableForCode(0, delegate(short num) {
-			MenuPort.Param	c = item.Receive();
+			MenuPort.Param	param = item.Receive();
 			Vector3			w;
 
 			for (int i = 0, idx = 0; i < num; i++, idx += 4) {
-				w = MainLoop.m_camera.WorldToViewportPoint(new Vector3(c.GetFloat(idx), c.GetFloat(idx + 1), -c.GetFloat(idx + 2)));
-				HoppingNumber.Create(new Vector3((w.x - 0.5f) * eIndent.SCREEN_WIDTH, 8f, (w.y - 0.5f) * eIndent.SCREEN_HEIGHT), c.GetInt(idx + 3));
+				w = MainLoop.m_camera.WorldToViewportPoint(new Vector3(param.GetFloat(idx), param.GetFloat(idx + 1), -param.GetFloat(idx + 2)));
+				HoppingNumber.Create(new Vector3((w.x - 0.5f) * eIndent.SCREEN_WIDTH, 8f, (w.y - 0.5f) * eIndent.SCREEN_HEIGHT), param.GetInt(idx + 3));
 			}
 		});
 

@@ -132,7 +132,7 @@ public partial class MenuPortItemTable
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
 		MenuParts frame = Sub_TitleFrame(item, frameNo, MINI_ROOT, 240f);
-		short wk = 1;
+		short place = 1;
 
 		Sub_MiniText(item, frame, 1, 433.5f, 240f, TextAlignment.Right, TextAnchor.MiddleRight);
 		Sub_MiniText(item, frame, 2, 345.5f, 150f, TextAlignment.Right, TextAnchor.UpperRight);
@@ -140,8 +140,8 @@ public partial class MenuPortItemTable
 
 		Sub_CasinoEnter(item, MINI_ROOT, (short)MenuPortitemDataDef.paramNo.CASINO_ENTER, frame.transform, 0, 1);
 		for (short i = 0; i < CASINO_LOT_NUM; i++) {
-			Sub_CasinoUD(item, i, wk, frame, (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, false, 0f);
-			wk *= 10;
+			Sub_CasinoUD(item, i, place, frame, (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, false, 0f);
+			place *= 10;
 		}
 		Sub_BackButton(item, false).transform.parent = frame.transform;
 		return item;

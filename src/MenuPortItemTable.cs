@@ -425,7 +425,7 @@ public partial class MenuPortItemTable {
 		item.SetTableForCode(0, delegate(short num) {
 			Camera		camera	= MainLoop.m_camera;
 			Vector3		w		= Vector3.zero;
-			MenuPort.Param	c	= item.Receive();
+			MenuPort.Param	param	= item.Receive();
 			int i, idx = 0;
 			uint		bit = 0;
 
@@ -433,7 +433,7 @@ public partial class MenuPortItemTable {
 			// with z negated before projection. The index advances three per position, so num
 			// positions need 3 * num floats.
 			for (i = 0; i < num; i++) {
-				w.Set(c.GetFloat(idx++), c.GetFloat(idx++), -c.GetFloat(idx++));
+				w.Set(param.GetFloat(idx++), param.GetFloat(idx++), -param.GetFloat(idx++));
 				w = camera.WorldToViewportPoint(w);
 				// A position counts as on screen only strictly inside the viewport, 0 < x < 1 and
 				// 0 < y < 1. Points exactly on an edge are left out.

@@ -41,10 +41,10 @@ public partial class MenuPortItemTable
 			// Digits below BANK_DRAW_LOT_GO are built with the flag on and an offset of 22; the
 			// rest get the flag off and no offset.
 			if( i < (short)MenuPortitemDataDef.btnNo.BANK_DRAW_LOT_GO ){
-				Sub_CasinoUD (item, (short)(i), place, frame, 
+				Sub_CasinoUD (item, i, place, frame, 
 				              (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, true, 22.0f);
 			} else {
-				Sub_CasinoUD (item, (short)(i), place, frame, 
+				Sub_CasinoUD (item, i, place, frame, 
 				              (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, false, 0f);
 			}
 
@@ -269,7 +269,7 @@ public partial class MenuPortItemTable
 				parts = MenuParts.CreateButton (168f, 14, index, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
 				// -((j<<1)-1) gives +1 for j 0 and -1 for j 1, so the columns land at x -112.5 and
 				// 112.5. Rows step down 62 from y 393: 393, 331, 269 and so on.
-				parts.Build (4, 7, xpos * -(((int)j << 1) - 1), 4, 393 - (62f * i), frame.transform);
+				parts.Build (4, 7, xpos * -((j << 1) - 1), 4, 393 - (62f * i), frame.transform);
 				parts.AddTextMesh (new Vector3 (0, 4, 0), 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
 				
 				pNo = item.AddParts (parts, false);

@@ -157,7 +157,7 @@ public partial class MenuPortItemTable
 	
 	static public void Sub_BattleTarget(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z)
 	{
-		MenuParts mesh = MenuParts.CreateButton(142.0f, 20.0f, buttonId, 16);
+		MenuParts mesh = MenuParts.CreateButton(142.0f, 20.0f, buttonId, PAD_A);
 		mesh.ChangeParts(6, true);
 		// Each target button uses icon index 5 plus its button id, so ids 0 to 3 use icons 5 to 8.
 		mesh.AddIcon(3, -26.0f, 0.0f, 0.0f, 5 + buttonId, false, 0.5f);
@@ -235,7 +235,7 @@ public partial class MenuPortItemTable
 	
 	static public void Sub_BattlePartyTarget(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z)
 	{
-		MenuParts mesh = MenuParts.CreateButton(166.0f, 20.0f, buttonId, 16);
+		MenuParts mesh = MenuParts.CreateButton(166.0f, 20.0f, buttonId, PAD_A);
 		mesh.ChangeParts(3, false);
 		mesh.Build(4, 7, x, y, z, parent);
 		
@@ -299,9 +299,9 @@ public partial class MenuPortItemTable
 		MenuParts mesh;
 		// Language 1 widens the item button from 136 to 156.
 		if (GetLangages.m_langagesNumber == 1) {
-			mesh = MenuParts.CreateButton(156.0f, 20.0f, buttonId, 16);
+			mesh = MenuParts.CreateButton(156.0f, 20.0f, buttonId, PAD_A);
 		} else {
-			mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, 16);
+			mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, PAD_A);
 		}
 		mesh.ChangeParts(0, false);
 		mesh.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
@@ -320,7 +320,7 @@ public partial class MenuPortItemTable
 	
 	static public void Sub_BattleTactics(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z)
 	{
-		MenuParts mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, 16);
+		MenuParts mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, PAD_A);
 		mesh.AddChangeIconTexture(3, 41, 4, 15.5f, 26.400002f, false);
 		
 		mesh.ChangeParts(1, false, true);
@@ -404,7 +404,7 @@ public partial class MenuPortItemTable
 	
 	static public void Sub_BattleMagic(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z, int w = 136)
 	{
-		MenuParts mesh = MenuParts.CreateButton(w, 20.0f, buttonId, 16);
+		MenuParts mesh = MenuParts.CreateButton(w, 20.0f, buttonId, PAD_A);
 		mesh.Build(4, 7, x, y, z, parent);
 		
 		var mainText = mesh.AddTextMesh(eIndent.CalcLocalPosition(mesh.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
@@ -483,12 +483,12 @@ public partial class MenuPortItemTable
 		table.SetTableForCode(5, code);
 		
 		// Mem to MemoList
-		MenuParts changeMemListLeftBtn = MenuParts.CreateButtonIcon(3, 34, MENU_SINGLE_ICON_SIZE, -1, 4);
+		MenuParts changeMemListLeftBtn = MenuParts.CreateButtonIcon(3, 34, MENU_SINGLE_ICON_SIZE, -1, PAD_L);
 		changeMemListLeftBtn.Build(4, 7, -198, 4, 87, sbar.transform);
 		table.SetTableForCode(1, table.AddParts(changeMemListLeftBtn));
 		
 		// MemoList to Mem
-		MenuParts changeMemListRightBtn = MenuParts.CreateButtonIcon(3, 35, MENU_SINGLE_ICON_SIZE, -1, 8);
+		MenuParts changeMemListRightBtn = MenuParts.CreateButtonIcon(3, 35, MENU_SINGLE_ICON_SIZE, -1, PAD_R);
 		changeMemListRightBtn.Build(4, 7, 198, 4, 87, sbar.transform);
 		table.SetTableForCode(1, table.AddParts(changeMemListRightBtn));
 		
@@ -544,7 +544,7 @@ public partial class MenuPortItemTable
 		MenuPortItem table = new MenuPortItem(port, type);
 
 		// 左側
-		MenuParts leftSide = MenuParts.CreateButton(120f, 20f, 0, 16);
+		MenuParts leftSide = MenuParts.CreateButton(120f, 20f, 0, PAD_A);
 		leftSide.Build(4, 7, -126f, 4f, 34, null);
 		leftSide.AddTextMesh(eIndent.CalcLocalPosition(leftSide.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		var code = table.AddParts(leftSide);
@@ -552,7 +552,7 @@ public partial class MenuPortItemTable
 		table.SetTableForItemParam(0, 0, code, 1);
 
 		// 右側
-		MenuParts rightSide = MenuParts.CreateButton(120f, 20f, 1, 16);
+		MenuParts rightSide = MenuParts.CreateButton(120f, 20f, 1, PAD_A);
 		rightSide.Build(4, 7, 57f, 4f, 34, null);
 		rightSide.AddTextMesh(eIndent.CalcLocalPosition(leftSide.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		code = table.AddParts(rightSide);

@@ -83,7 +83,7 @@ public partial class MenuPortItemTable
 	/// </summary>
 	private static void Sub_ShopAbort (MenuPortItem item, MenuParts parent, float textSize)
 	{
-		MenuParts parts = MenuParts.CreateButton (100, 24, (short)0, MENU_SINGLE_BUTTON_H);
+		MenuParts parts = MenuParts.CreateButton (100, 24, (short)0, PAD_B);
 		parts.Build (4, 7, 152f + 0.5f, 4, 34f + 0.5f, parent.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), textSize, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SHOP_ABORT, (short)MenuPortitemDataDef.paramNo.SHOP_ABORT, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.SHOP_ABORT);
@@ -234,20 +234,20 @@ public partial class MenuPortItemTable
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_LEARN, 
 		                           pNo, (int)MenuPortitemDataDef.anchorNo.MEMO_LEARN);
 		//左右ボタン
-		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_CHANGE_L, 0.9f, 0, 4);
+		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_CHANGE_L, 0.9f, 0, PAD_L);
 		parts.Build (4, 7, -194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		
-		// Icons 4 and 8 are the left and right arrows. Both sit at y 92 and mirror each other at x
-		// ±194.
-		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_CHANGE_R, 0.9f, 0, 8);
+		// The left and right arrows send PAD_L and PAD_R. Both sit at y 92 and mirror each other
+		// at x ±194.
+		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_CHANGE_R, 0.9f, 0, PAD_R);
 		parts.Build (4, 7, 194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		
 		
 		
 		//表示/消去
-		parts = MenuParts.CreateButton (90.5f, 24, (short)0, MENU_SINGLE_BUTTON_H);
+		parts = MenuParts.CreateButton (90.5f, 24, (short)0, PAD_B);
 		// The extra 7.25 pulls this narrower 90.5-wide button in so that its right edge lines up
 		// with the 100-wide abort buttons on other panels.
 		parts.Build (4, 7, 152f + 0.5f + 7.25f, 4, 34f, frame.transform);
@@ -321,12 +321,12 @@ public partial class MenuPortItemTable
 		page [0] = frame.AddTextMesh (new Vector3 (225, 4 + 0, 93.5f), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_TEXT, pNoRoot, (int)MenuPortitemDataDef.anchorNo.INFO_PAGE_TEXT);
 		
-		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_L, 0.9f, 0, 4);
+		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_L, 0.9f, 0, PAD_L);
 		parts.Build (4, 7, -194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		page [1] = parts.gameObject;
 		
-		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_R, 0.9f, 0, 8);
+		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_R, 0.9f, 0, PAD_R);
 		parts.Build (4, 7, 194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		page [2] = parts.gameObject;
@@ -420,7 +420,7 @@ public partial class MenuPortItemTable
 		                (short)MenuPortitemDataDef.btnNo.LUIDA_MODE_SELECT_2, SHOP_XDIF,    SHOP_YROOT, SHOP_BTN_W);
 
 		//アバウトボタン
-		parts = MenuParts.CreateButton (100, 24, (short)MenuPortitemDataDef.btnNo.LUIDA_ABORT, MENU_SINGLE_BUTTON_H);
+		parts = MenuParts.CreateButton (100, 24, (short)MenuPortitemDataDef.btnNo.LUIDA_ABORT, PAD_B);
 		parts.Build (4, 7, 152f + 0.5f, 4, 33f + 0.5f, frame.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.btnNo.LUIDA_ABORT, (short)MenuPortitemDataDef.paramNo.LUIDA_ABORT, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.LUIDA_ABORT);
@@ -467,7 +467,7 @@ public partial class MenuPortItemTable
 		
 		//アバウトボタン
 		parts = MenuParts.CreateButton (100, 24,
-		                                (short)MenuPortitemDataDef.btnNo.CHANGE_NAME_ABORT, MENU_SINGLE_BUTTON_H);
+		                                (short)MenuPortitemDataDef.btnNo.CHANGE_NAME_ABORT, PAD_B);
 		parts.Build (4, 7, 152f + 0.5f, 4, 33f + 0.5f, frame.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.btnNo.CHANGE_NAME_ABORT, 

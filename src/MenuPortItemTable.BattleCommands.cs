@@ -158,7 +158,7 @@ public partial class MenuPortItemTable
 	static public void Sub_BattleTarget(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z)
 	{
 		MenuParts mesh = MenuParts.CreateButton(142.0f, 20.0f, buttonId, PAD_A);
-		mesh.ChangeParts(6, true);
+		mesh.ChangeParts(MenuParts.ICON_FONT, true);
 		// Each target button uses icon index 5 plus its button id, so ids 0 to 3 use icons 5 to 8.
 		mesh.AddIcon(3, -26.0f, 0.0f, 0.0f, 5 + buttonId, false, 0.5f);
 		mesh.Build(4, 7, x, y, z, parent);
@@ -236,7 +236,7 @@ public partial class MenuPortItemTable
 	static public void Sub_BattlePartyTarget(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z)
 	{
 		MenuParts mesh = MenuParts.CreateButton(166.0f, 20.0f, buttonId, PAD_A);
-		mesh.ChangeParts(3, false);
+		mesh.ChangeParts(MenuParts.ICON_MENU, false);
 		mesh.Build(4, 7, x, y, z, parent);
 		
 		// APPLY_HERO is set to 2 here, while the other builders set it to 1. Language 1 keeps size
@@ -303,9 +303,9 @@ public partial class MenuPortItemTable
 		} else {
 			mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, PAD_A);
 		}
-		mesh.ChangeParts(0, false);
+		mesh.ChangeParts(MenuParts.ICON_ITEM, false);
 		mesh.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
-		mesh.ChangeParts(6, false);
+		mesh.ChangeParts(MenuParts.ICON_FONT, false);
 		mesh.AddIcon(6, 0, 6, 0, 0, false, 0.6f);
 		mesh.Build(4, 7, x, y, z, parent);
 		
@@ -323,7 +323,7 @@ public partial class MenuPortItemTable
 		MenuParts mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, PAD_A);
 		mesh.AddChangeIconTexture(3, 41, 4, 15.5f, 26.400002f, false);
 		
-		mesh.ChangeParts(1, false, true);
+		mesh.ChangeParts(MenuParts.ICON_CHAR, false, true);
 		mesh.AddIcon(4, -42, 4, 4, 24, false, 1.0f);
 		
 		mesh.Build(4, 7, x, y, z, parent);
@@ -384,7 +384,7 @@ public partial class MenuPortItemTable
 		
 		// The status icon part is parented under the button mesh, so hiding the button on code 0
 		// hides the icons too. Its two icons go to param slot 4 through StatusIconChanger.
-		MenuParts status = MenuParts.Create(13, true);
+		MenuParts status = MenuParts.Create(MenuParts.ICON_STATUS, true);
 		
 		var material = status.m_maker.GetNowMaterial();
 		status.AddIcon(0, 0, 4, 0, 0, true, 0.95f);
@@ -483,12 +483,12 @@ public partial class MenuPortItemTable
 		table.SetTableForCode(5, code);
 		
 		// Mem to MemoList
-		MenuParts changeMemListLeftBtn = MenuParts.CreateButtonIcon(3, 34, MENU_SINGLE_ICON_SIZE, -1, PAD_L);
+		MenuParts changeMemListLeftBtn = MenuParts.CreateButtonIcon(MenuParts.ICON_MENU, 34, MENU_SINGLE_ICON_SIZE, -1, PAD_L);
 		changeMemListLeftBtn.Build(4, 7, -198, 4, 87, sbar.transform);
 		table.SetTableForCode(1, table.AddParts(changeMemListLeftBtn));
 		
 		// MemoList to Mem
-		MenuParts changeMemListRightBtn = MenuParts.CreateButtonIcon(3, 35, MENU_SINGLE_ICON_SIZE, -1, PAD_R);
+		MenuParts changeMemListRightBtn = MenuParts.CreateButtonIcon(MenuParts.ICON_MENU, 35, MENU_SINGLE_ICON_SIZE, -1, PAD_R);
 		changeMemListRightBtn.Build(4, 7, 198, 4, 87, sbar.transform);
 		table.SetTableForCode(1, table.AddParts(changeMemListRightBtn));
 		

@@ -300,7 +300,7 @@ public partial class MenuPortItemTable
 
 		// Two icons stacked 4 apart, both at scale 1.25. The second one starts with icon id 0, and
 		// the INFO_MODE param sets what it shows.
-		parts = MenuParts.Create (0, false);
+		parts = MenuParts.Create (MenuParts.ICON_ITEM, false);
 		parts.AddIcon (0, 0f, 0f, 0.0f, 603, true, 1.25f);
 		parts.AddIcon (0, 0f, 4f, 0.0f, 0, true, 1.25f);
 		parts.Build (4, 8, -59f, 4, 368.255f, frame.transform);
@@ -434,9 +434,9 @@ public partial class MenuPortItemTable
 
 		// A 56x32 square with an icon, placed relative to the message window. MenuMessage.m_window
 		// must already exist when this is built.
-		parts = MenuParts.Create (4, false);
+		parts = MenuParts.Create (MenuParts.PARTS_WINDOW0, false);
 		parts.AddSquare (Vector3.zero, 0, true, 56f, 32f);
-		parts.ChangeParts (1, false, false);
+		parts.ChangeParts (MenuParts.ICON_CHAR, false, false);
 		parts.AddIcon (4, 0, 2, 0f, 0, false, 0.95f);
 		// The offset of 54 puts this part just above the message window.
 		parts.Build (0, eIndent.CalcPosition (MenuMessage.m_window.gameObject, 0, -2.0f, 0f, 54f), null);
@@ -510,7 +510,7 @@ public partial class MenuPortItemTable
 		MenuParts
 				parts = MenuParts.CreateButton(160, 27,
 		                                       no, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
-		parts.ChangeParts (1, false, false);
+		parts.ChangeParts (MenuParts.ICON_CHAR, false, false);
 		parts.AddIcon (0, 8, 2, -4f, 0, false, 1f);
 		parts.Build (4, 7, x, 4, y, parent.transform);
 		//頭変数
@@ -629,7 +629,7 @@ public partial class MenuPortItemTable
 		
 		up = MenuParts.CreateButton (26f, 0,
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_BUTTON_UP);
-		up.ChangeParts (8, false, true);
+		up.ChangeParts (MenuParts.ICON_TRIANGLE, false, true);
 		up.AddIcon (4, 0, 4, 0f, 3, false, 0.3f);
 		up.Build (4, 7, 171.5f, 4.0f, ypos, frame.transform);
 		
@@ -639,7 +639,7 @@ public partial class MenuPortItemTable
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_BUTTON_DOWN);
 
 
-		parts.ChangeParts (8, false, true);
+		parts.ChangeParts (MenuParts.ICON_TRIANGLE, false, true);
 		parts.AddIcon (4, 0, 4, 0f, 2, false, 0.3f);
 		// The down button is parented to the up button, so x 36.5 is measured from the up button
 		// and not from the frame.

@@ -69,7 +69,7 @@ public partial class MenuPortItemTable {
 	private static void Sub_CharaButton(MenuPortItem item, short buttonId, Transform parent, float x, float z) {
 		MenuParts chara = MenuParts.CreateButton(CHARA_BUTTON_W, CHARA_BUTTON_H, buttonId, PAD_A);
 
-		chara.ChangeParts(1, false, false);
+		chara.ChangeParts(MenuParts.ICON_CHAR, false, false);
 		chara.AddIcon(3, 8, 2, 0, 0, false, 1f);
 		chara.Build(4, 7, x, 4f, z, parent);
 		if (GetLangages.m_langagesNumber != 0) {
@@ -88,7 +88,7 @@ public partial class MenuPortItemTable {
 	private static void Sub_ItemButton(MenuPortItem item, short buttonId, Transform parent, float x, float z) {
 		MenuParts button = MenuParts.CreateButton(ITEM_BUTTON_W, 16f, buttonId, PAD_A);
 
-		button.ChangeParts(0, false, false);
+		button.ChangeParts(MenuParts.ICON_ITEM, false, false);
 		button.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
 		button.Build(4, 7, x, 4f, z, parent);
 		button.AddTextMesh(new Vector3(-50f, 4f, 0f), TEXT_SIZE3, TextAlignment.Left, TextAnchor.MiddleLeft);
@@ -363,7 +363,7 @@ public partial class MenuPortItemTable {
 	public static MenuPortItem Make_Config(short port, short type) {
 		MenuPortItem item = new MenuPortItem(port, type);
 		MenuParts frame = Sub_Panel(item, 209, 4);
-		MenuParts bars = MenuParts.Create(9, false);
+		MenuParts bars = MenuParts.Create(MenuParts.ICON_BTL_BAR, false);
 
 		// One row per setting: its name, and its value between two arrows over a bar. An arrow
 		// sends the row as the button id, with PAD_L or PAD_R.

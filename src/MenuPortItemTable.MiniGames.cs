@@ -54,7 +54,7 @@ public partial class MenuPortItemTable
 		short no, pNo;
 
 		if (bIcon) {
-			parts.ChangeParts(0, false, false);
+			parts.ChangeParts(MenuParts.ICON_ITEM, false, false);
 			parts.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
 		}
 		parts.Build(4, 7, 0, 4f, z, frame.transform);

@@ -339,7 +339,7 @@ public partial class MenuPortItemTable {
 		// Stores the port of the most recently built yes/no prompt in the shared static, so a
 		// later yes/no build overwrites it.
 		MenuPortItem item = new MenuPortItem(s_yesNoPort = port, type);
-		MenuParts	waku = MenuParts.Create(4, false);
+		MenuParts	waku = MenuParts.Create(MenuParts.PARTS_WINDOW0, false);
 
 		waku.AddSquare(Vector3.zero, 0, true, SHOP_BTN_W, SHOP_BTN_H);
 		waku.AddSquare(waku.CalcBoundsPosition(2, 1f, 0, 0), 0, true, SHOP_BTN_W, SHOP_BTN_H);
@@ -410,7 +410,7 @@ public partial class MenuPortItemTable {
 		MenuParts	back = MenuParts.CreateButton(32f, 23.5f, -1, bExternalToggle ? (short)1024 : PAD_B);
 
 		back.m_externalToggle	= bExternalToggle;
-		back.ChangeParts(3, false, false);
+		back.ChangeParts(MenuParts.ICON_MENU, false, false);
 		back.AddIcon(4, 0, 4, 0, 11, false, 1.3f);
 		back.Build(4, 6, 412.5f, 4f, 34, null);
 
@@ -500,7 +500,7 @@ public partial class MenuPortItemTable {
 			frame = MenuParts.CreateBuildFrameParts<ShakeFrame>(216, 0, x, 0f, 0f);
 		}
 
-		MenuParts	text = MenuParts.Create(9, false);
+		MenuParts	text = MenuParts.Create(MenuParts.ICON_BTL_BAR, false);
 		
 		{
 			// The flag is set again before the last text mesh. It is set at both points so that
@@ -570,7 +570,7 @@ public partial class MenuPortItemTable {
 
 		MenuPortItem item = new MenuPortItem(port, type);
 		field.border = MenuParts.CreateBuildDummy(1);
-		field.cursor = MenuParts.Create<BattleUpCursor>(0xA, true);
+		field.cursor = MenuParts.Create<BattleUpCursor>(MenuParts.ICON_ALLOW, true);
 
 		// The hit height grows as the aspect ratio widens. At 16:9 (aspect 1.7778) it gives 150 -
 		// (1 - 0.3164) * 400 = -123.4, which is negative, so at that aspect the collider size
@@ -601,7 +601,7 @@ public partial class MenuPortItemTable {
 		MenuParts	action = MenuParts.CreateButton(W, H, buttonId, PAD_A);
 		short idx;
 
-		action.ChangeParts(3, false, false);
+		action.ChangeParts(MenuParts.ICON_MENU, false, false);
 		action.AddIcon(4, -49 + ix, 4, 0, icon, false, 0.8f);
 		action.Build(4, 7, x, y, z, parent);
 		action.AddTextMesh(eIndent.CalcLocalPosition(action.gameObject, 7, 24 - ix, 4f, 16f), TEXT_SIZE, TextAlignment.Center, TextAnchor.LowerCenter);
@@ -630,7 +630,7 @@ public partial class MenuPortItemTable {
 	//--------------------------------------------
 	public static Transform Sub_BattleInfo(MenuPortItem item, short buttonId, Transform parent) {
 		MenuParts	info = MenuParts.CreateButton(136, 20f, buttonId, PAD_A);
-		info.ChangeParts(3, false, false);
+		info.ChangeParts(MenuParts.ICON_MENU, false, false);
 		info.Build(4, 7, 0f, 0f, 0f, parent);
 		info.AddTextMesh(new Vector3(0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 

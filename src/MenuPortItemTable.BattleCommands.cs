@@ -29,7 +29,7 @@ public partial class MenuPortItemTable
 			MenuParts.APPLY_HERO = 1;
 		
 		mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
-		mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 
 		mesh.AddTextMesh(new Vector3(191.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		
@@ -188,7 +188,7 @@ public partial class MenuPortItemTable
 			MenuParts.APPLY_HERO = 1;
 		}
 		mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
-		mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 
 		var code = table.AddParts(mesh);
 		table.SetTableForItemParam(4, 0, code, 1);
@@ -213,7 +213,7 @@ public partial class MenuPortItemTable
 			MenuParts.APPLY_HERO = 1;
 		mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		
-		mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		
 		mesh.AddTextMesh(new Vector3(191.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		
@@ -270,7 +270,7 @@ public partial class MenuPortItemTable
 			MenuParts.APPLY_HERO = 1;
 		mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		
-		mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		
 		mesh.AddTextMesh(new Vector3(191.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		
@@ -447,7 +447,7 @@ public partial class MenuPortItemTable
 		
 		// The text bar is parented to the frame, and both arrow buttons are built under the text
 		// bar, so moving or hiding the bar carries the arrows with it.
-		MenuParts sbar = MenuParts.CreateBuildTextMenu(7, 0, 4, MONSTER_W_HALF_SIZE, null, 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		MenuParts sbar = MenuParts.CreateBuildTextMenu(7, 0, 4, 83f, null, 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		sbar.transform.parent = mesh.transform;
 		
 		if (GetLangages.m_langagesNumber != 0)
@@ -456,7 +456,7 @@ public partial class MenuPortItemTable
 			mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 
 			MenuParts.APPLY_HERO = 1;
-			mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+			mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 			
 			
 			MenuParts.APPLY_HERO = 1;
@@ -464,7 +464,7 @@ public partial class MenuPortItemTable
 		else
 		{
 			mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
-			mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+			mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 			
 		}
 		

@@ -226,7 +226,7 @@ public partial class MenuPortItemTable
 		pNo = item.AddParts (frame, false);
 
 		//ページ
-		frame.AddTextMesh (new Vector3 (TEXT_SIZE3, 4, 447.5f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
+		frame.AddTextMesh (new Vector3 (8.5f, 4, 447.5f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_PAGE, 
 		                           pNo, (int)MenuPortitemDataDef.anchorNo.MEMO_PAGE);
 		//知見度
@@ -553,7 +553,7 @@ public partial class MenuPortItemTable
 		parts = MenuParts.CreateButton (130, 24,
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
 		parts.Build (4, 7, x, 4.0f, y, parent.transform);
-		parts.AddTextMesh (new Vector3 (0, 4, -1.5f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleCenter, MENU_SINGLE_ICON_SIZE);
+		parts.AddTextMesh (new Vector3 (0, 4, -1.5f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleCenter, 1.2f);
 		item.SetTableForItemParam (bid, (short)MenuPortitemDataDef.paramNo.SHOP_BUTTON, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.SLIME_TOUCH_SHOP_BUTTON);
 		
 		return parts.transform;

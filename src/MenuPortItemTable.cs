@@ -284,14 +284,14 @@ public partial class MenuPortItemTable {
 	/// Entries pair a bit value with a map rectangle.
 	/// </summary>
 	private static MAP_DIFF[] c_mapDiff = {
-		new MAP_DIFF( 0x300000,  288, 128, MENU_SINGLE_BUTTON_H, MENU_SINGLE_BUTTON_H ),
-		new MAP_DIFF( 0x300C00,  608, 320, MENU_SECOND_BOTTOM , MENU_SINGLE_BUTTON_H ),
-		new MAP_DIFF( 0x302400,  864, 384, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x305400,  160, 160,             96 , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x309C00,   96, 448, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x30CC00,  352, 768, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x30FC00,  768, 736, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x312C00,  512, 576, MENU_SINGLE_BUTTON_H, MENU_SECOND_BOTTOM )
+		new MAP_DIFF( 0x300000,  288, 128,  32,  32 ),
+		new MAP_DIFF( 0x300C00,  608, 320,  64,  32 ),
+		new MAP_DIFF( 0x302400,  864, 384,  64,  64 ),
+		new MAP_DIFF( 0x305400,  160, 160,  96,  64 ),
+		new MAP_DIFF( 0x309C00,   96, 448,  64,  64 ),
+		new MAP_DIFF( 0x30CC00,  352, 768,  64,  64 ),
+		new MAP_DIFF( 0x30FC00,  768, 736,  64,  64 ),
+		new MAP_DIFF( 0x312C00,  512, 576,  32,  64 )
 	};
 
 	private static NAME_BUTTON_PARAM[] name_button_param = {
@@ -521,7 +521,7 @@ public partial class MenuPortItemTable {
 			    MenuParts.APPLY_HERO = 1;
 		    }
 
-			frame.AddTextMesh(new Vector3(START_BTN_DY, 4f, -145f), TEXT_SIZE4, TextAlignment.Center, TextAnchor.UpperCenter, 1.09f);
+			frame.AddTextMesh(new Vector3(57.5f, 4f, -145f), TEXT_SIZE4, TextAlignment.Center, TextAnchor.UpperCenter, 1.09f);
 		}
 
 		int idx = item.AddParts(frame, false);

@@ -92,7 +92,7 @@ public partial class MenuPortItemTable {
 	/// patch starts clear; its material's colour shows it, so showing the menu again does not bring
 	/// back a hidden patch.
 	/// </summary>
-	private static Material Sub_MapDiff(MenuParts map, Texture2D diff, MAP_DIFF d, float scale) {
+	private static Material Sub_MapDiff(MenuParts map, Texture2D diff, MAP_DIFF rect, float scale) {
 		MenuParts	patch = new GameObject().AddComponent<MenuParts>();
 		Material	material = new Material(MenuParts.l_pictureShader);
 
@@ -100,11 +100,11 @@ public partial class MenuPortItemTable {
 		material.color = Color.clear;
 		patch.m_uol.Adds(patch.gameObject, material);
 		patch.m_maker = new MeshMaker(material);
-		patch.m_maker.SetVertex(Vector3.zero, d.m_w * scale, d.m_h * scale);
+		patch.m_maker.SetVertex(Vector3.zero, rect.m_w * scale, rect.m_h * scale);
 		// V runs upward, so the rectangle's bottom edge gives its start.
-		patch.m_maker.SetUV((float)d.m_x / diff.width, 1f - (float)(d.m_y + d.m_h) / diff.height, (float)d.m_w / diff.width, (float)d.m_h / diff.height);
+		patch.m_maker.SetUV((float)rect.m_x / diff.width, 1f - (float)(rect.m_y + rect.m_h) / diff.height, (float)rect.m_w / diff.width, (float)rect.m_h / diff.height);
 		patch.m_maker.Apply(true);
-		patch.Build(0, new Vector3(d.m_x * scale, 0.5f, -d.m_y * scale), map.transform);
+		patch.Build(0, new Vector3(rect.m_x * scale, 0.5f, -rect.m_y * scale), map.transform);
 
 		return material;
 	}

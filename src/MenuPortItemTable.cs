@@ -380,26 +380,26 @@ public partial class MenuPortItemTable {
 		// Code 0 and any unknown code use the default placement. Codes 1 and 2 move the money
 		// window to other screen positions.
 		item.SetTableForCode(1, delegate(short code) {
-			int type_;
+			int indent;
 			float diff_x;
 			switch (code) {
 			case 0:
 			default:
-				type_	= 2;
+				indent	= 2;
 				diff_x	= 2f;
 				break;
 
 			case 1:
-				type_	= 8;
+				indent	= 8;
 				diff_x	= 574.5f;
 				break;
 
 			case 2:
-				type_	= 2;
+				indent	= 2;
 				diff_x	= -242.5f;
 				break;
 			}
-			waku.transform.position = eIndent.CalcScreenPosition(type_, 2f, 0f, diff_x);
+			waku.transform.position = eIndent.CalcScreenPosition(indent, 2f, 0f, diff_x);
 		});
 
 		return item;
@@ -500,7 +500,7 @@ public partial class MenuPortItemTable {
 			frame = MenuParts.CreateBuildFrameParts<ShakeFrame>(216, 0, x, 0f, 0f);
 		}
 
-		MenuParts	text = MenuParts.Create(MenuParts.ICON_BTL_BAR, false);
+		MenuParts	bars = MenuParts.Create(MenuParts.ICON_BTL_BAR, false);
 		
 		{
 			// The flag is set again before the last text mesh. It is set at both points so that
@@ -535,16 +535,16 @@ public partial class MenuPortItemTable {
 		icon.Build(4, 0, 57f + x, 0, -58f + 42.5f, frame.transform);
 		item.SetTableForItemParam(no, 0, item.AddParts(icon, false), 0);
 
-		BattleBar bar_hp = new BattleBar(text.AddBar(0, 4, 8, 0, 0, 28f, 66f, 2f));
-		text.AddBar(0, 6, -1, 0, 0, 0, 66f, 2f);
+		BattleBar bar_hp = new BattleBar(bars.AddBar(0, 4, 8, 0, 0, 28f, 66f, 2f));
+		bars.AddBar(0, 6, -1, 0, 0, 0, 66f, 2f);
 
 		// The HP bar's red part is applied only when the frame's shake ends, so damage is shown
 		// after the shake.
 		frame.m_shakeEndCallback = new ShakeFrame.DAMEGE_APPLY_FUNC(bar_hp.RedApply);
-		text.Build(4, 6, 0f, 0f, 0f, null);
-		text.transform.parent	= frame.transform;
-		text.transform.localPosition	= new Vector3(MONSTER_NAME_UP_SIZE, 4f, -111.915f);
-		idx = item.AddParts(text, false);
+		bars.Build(4, 6, 0f, 0f, 0f, null);
+		bars.transform.parent	= frame.transform;
+		bars.transform.localPosition	= new Vector3(MONSTER_NAME_UP_SIZE, 4f, -111.915f);
+		idx = item.AddParts(bars, false);
 
 		item.SetTableForItemParam(no, 5, bar_hp);
 		item.SetTableForItemParam(no, 6, idx, 1);

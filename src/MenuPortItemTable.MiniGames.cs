@@ -147,14 +147,14 @@ public partial class MenuPortItemTable
 		return item;
 	}
 
-	// Table of the slot and the poker: a message line, the held coins and the bet CASION_BET_X_DIF
+	// Table of the slot and the poker: a message line, the held coins and the bet CASINO_BET_X_DIF
 	// apart (params (MINI_ROOT, 0 to 2)), the bet (0) and start (1) buttons, and the back button.
 	private static MenuParts Sub_CasinoTable(MenuPortItem item, int frameNo)
 	{
 		MenuParts frame = Sub_TitleFrame(item, frameNo, MINI_ROOT, 240f);
 
 		Sub_MiniText(item, frame, 1, 11.5f, 210f, TextAlignment.Left, TextAnchor.MiddleLeft);
-		Sub_MiniText(item, frame, 2, 11.5f + CASION_BET_X_DIF, 210f, TextAlignment.Left, TextAnchor.MiddleLeft);
+		Sub_MiniText(item, frame, 2, 11.5f + CASINO_BET_X_DIF, 210f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		Sub_MiniButton(item, frame, 0, -SHOP_XDIF2, 106.25f, SHOP_BTN_W);
 		Sub_MiniButton(item, frame, 1, SHOP_XDIF2, 106.25f, SHOP_BTN_W);
 		Sub_BackButton(item, false).transform.parent = frame.transform;

@@ -97,7 +97,7 @@ public partial class MenuPortItemTable {
 	//-----------------------------------------
 
 	//-----------------------------------------
-	private const float CASION_BET_X_DIF		= 256f;
+	private const float CASINO_BET_X_DIF		= 256f;
 
 	//=========================================
 	private const float SHOP_CHARA_X			= 104f;

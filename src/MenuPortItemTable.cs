@@ -97,7 +97,7 @@ public partial class MenuPortItemTable {
 	//-----------------------------------------
 
 	//-----------------------------------------
-	private const float CASION_BET_X_DIF		= 256f;
+	private const float CASINO_BET_X_DIF		= 256f;
 
 	//=========================================
 	private const float SHOP_CHARA_X			= 104f;
@@ -284,14 +284,14 @@ public partial class MenuPortItemTable {
 	/// Entries pair a bit value with a map rectangle.
 	/// </summary>
 	private static MAP_DIFF[] c_mapDiff = {
-		new MAP_DIFF( 0x300000,  288, 128, MENU_SINGLE_BUTTON_H, MENU_SINGLE_BUTTON_H ),
-		new MAP_DIFF( 0x300C00,  608, 320, MENU_SECOND_BOTTOM , MENU_SINGLE_BUTTON_H ),
-		new MAP_DIFF( 0x302400,  864, 384, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x305400,  160, 160,             96 , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x309C00,   96, 448, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x30CC00,  352, 768, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x30FC00,  768, 736, MENU_SECOND_BOTTOM , MENU_SECOND_BOTTOM ),
-		new MAP_DIFF( 0x312C00,  512, 576, MENU_SINGLE_BUTTON_H, MENU_SECOND_BOTTOM )
+		new MAP_DIFF( 0x300000,  288, 128,  32,  32 ),
+		new MAP_DIFF( 0x300C00,  608, 320,  64,  32 ),
+		new MAP_DIFF( 0x302400,  864, 384,  64,  64 ),
+		new MAP_DIFF( 0x305400,  160, 160,  96,  64 ),
+		new MAP_DIFF( 0x309C00,   96, 448,  64,  64 ),
+		new MAP_DIFF( 0x30CC00,  352, 768,  64,  64 ),
+		new MAP_DIFF( 0x30FC00,  768, 736,  64,  64 ),
+		new MAP_DIFF( 0x312C00,  512, 576,  32,  64 )
 	};
 
 	private static NAME_BUTTON_PARAM[] name_button_param = {
@@ -339,7 +339,7 @@ public partial class MenuPortItemTable {
 		// Stores the port of the most recently built yes/no prompt in the shared static, so a
 		// later yes/no build overwrites it.
 		MenuPortItem item = new MenuPortItem(s_yesNoPort = port, type);
-		MenuParts	waku = MenuParts.Create(4, false);
+		MenuParts	waku = MenuParts.Create(MenuParts.PARTS_WINDOW0, false);
 
 		waku.AddSquare(Vector3.zero, 0, true, SHOP_BTN_W, SHOP_BTN_H);
 		waku.AddSquare(waku.CalcBoundsPosition(2, 1f, 0, 0), 0, true, SHOP_BTN_W, SHOP_BTN_H);
@@ -380,26 +380,26 @@ public partial class MenuPortItemTable {
 		// Code 0 and any unknown code use the default placement. Codes 1 and 2 move the money
 		// window to other screen positions.
 		item.SetTableForCode(1, delegate(short code) {
-			int type_;
+			int indent;
 			float diff_x;
 			switch (code) {
 			case 0:
 			default:
-				type_	= 2;
+				indent	= 2;
 				diff_x	= 2f;
 				break;
 
 			case 1:
-				type_	= 8;
+				indent	= 8;
 				diff_x	= 574.5f;
 				break;
 
 			case 2:
-				type_	= 2;
+				indent	= 2;
 				diff_x	= -242.5f;
 				break;
 			}
-			waku.transform.position = eIndent.CalcScreenPosition(type_, 2f, 0f, diff_x);
+			waku.transform.position = eIndent.CalcScreenPosition(indent, 2f, 0f, diff_x);
 		});
 
 		return item;
@@ -410,7 +410,7 @@ public partial class MenuPortItemTable {
 		MenuParts	back = MenuParts.CreateButton(32f, 23.5f, -1, bExternalToggle ? (short)1024 : PAD_B);
 
 		back.m_externalToggle	= bExternalToggle;
-		back.ChangeParts(3, false, false);
+		back.ChangeParts(MenuParts.ICON_MENU, false, false);
 		back.AddIcon(4, 0, 4, 0, 11, false, 1.3f);
 		back.Build(4, 6, 412.5f, 4f, 34, null);
 
@@ -425,7 +425,7 @@ public partial class MenuPortItemTable {
 		item.SetTableForCode(0, delegate(short num) {
 			Camera		camera	= MainLoop.m_camera;
 			Vector3		w		= Vector3.zero;
-			MenuPort.Param	c	= item.Receive();
+			MenuPort.Param	param	= item.Receive();
 			int i, idx = 0;
 			uint		bit = 0;
 
@@ -433,7 +433,7 @@ public partial class MenuPortItemTable {
 			// with z negated before projection. The index advances three per position, so num
 			// positions need 3 * num floats.
 			for (i = 0; i < num; i++) {
-				w.Set(c.GetFloat(idx++), c.GetFloat(idx++), -c.GetFloat(idx++));
+				w.Set(param.GetFloat(idx++), param.GetFloat(idx++), -param.GetFloat(idx++));
 				w = camera.WorldToViewportPoint(w);
 				// A position counts as on screen only strictly inside the viewport, 0 < x < 1 and
 				// 0 < y < 1. Points exactly on an edge are left out.
@@ -500,7 +500,7 @@ public partial class MenuPortItemTable {
 			frame = MenuParts.CreateBuildFrameParts<ShakeFrame>(216, 0, x, 0f, 0f);
 		}
 
-		MenuParts	text = MenuParts.Create(9, false);
+		MenuParts	bars = MenuParts.Create(MenuParts.ICON_BTL_BAR, false);
 		
 		{
 			// The flag is set again before the last text mesh. It is set at both points so that
@@ -521,7 +521,7 @@ public partial class MenuPortItemTable {
 			    MenuParts.APPLY_HERO = 1;
 		    }
 
-			frame.AddTextMesh(new Vector3(START_BTN_DY, 4f, -145f), TEXT_SIZE4, TextAlignment.Center, TextAnchor.UpperCenter, 1.09f);
+			frame.AddTextMesh(new Vector3(57.5f, 4f, -145f), TEXT_SIZE4, TextAlignment.Center, TextAnchor.UpperCenter, 1.09f);
 		}
 
 		int idx = item.AddParts(frame, false);
@@ -535,16 +535,16 @@ public partial class MenuPortItemTable {
 		icon.Build(4, 0, 57f + x, 0, -58f + 42.5f, frame.transform);
 		item.SetTableForItemParam(no, 0, item.AddParts(icon, false), 0);
 
-		BattleBar bar_hp = new BattleBar(text.AddBar(0, 4, 8, 0, 0, 28f, 66f, 2f));
-		text.AddBar(0, 6, -1, 0, 0, 0, 66f, 2f);
+		BattleBar bar_hp = new BattleBar(bars.AddBar(0, 4, 8, 0, 0, 28f, 66f, 2f));
+		bars.AddBar(0, 6, -1, 0, 0, 0, 66f, 2f);
 
 		// The HP bar's red part is applied only when the frame's shake ends, so damage is shown
 		// after the shake.
 		frame.m_shakeEndCallback = new ShakeFrame.DAMEGE_APPLY_FUNC(bar_hp.RedApply);
-		text.Build(4, 6, 0f, 0f, 0f, null);
-		text.transform.parent	= frame.transform;
-		text.transform.localPosition	= new Vector3(MONSTER_NAME_UP_SIZE, 4f, -111.915f);
-		idx = item.AddParts(text, false);
+		bars.Build(4, 6, 0f, 0f, 0f, null);
+		bars.transform.parent	= frame.transform;
+		bars.transform.localPosition	= new Vector3(MONSTER_NAME_UP_SIZE, 4f, -111.915f);
+		idx = item.AddParts(bars, false);
 
 		item.SetTableForItemParam(no, 5, bar_hp);
 		item.SetTableForItemParam(no, 6, idx, 1);
@@ -566,33 +566,33 @@ public partial class MenuPortItemTable {
 	}
 
 	public static MenuPortItem Make_BattleUpStatus(short port, short type) {
-		bs zero = new bs();
+		BattleField field = new BattleField();
 
 		MenuPortItem item = new MenuPortItem(port, type);
-		zero.border = MenuParts.CreateBuildDummy(1);
-		zero.cursor = MenuParts.Create<BattleUpCursor>(0xA, true);
+		field.border = MenuParts.CreateBuildDummy(1);
+		field.cursor = MenuParts.Create<BattleUpCursor>(MenuParts.ICON_ALLOW, true);
 
 		// The hit height grows as the aspect ratio widens. At 16:9 (aspect 1.7778) it gives 150 -
 		// (1 - 0.3164) * 400 = -123.4, which is negative, so at that aspect the collider size
 		// below ends up with a negative depth.
 		float h = 150f - ((1f - 0.5625f / TouchPad.m_camera.aspect) * 800f) / 2f;
-		zero.border.SetButton(-1, 1);
-		zero.border.gameObject.AddComponent<BoxCollider>();
-		((BoxCollider)zero.border.collider).center = new Vector3(0f, 0f, -240f - h);
-		((BoxCollider)zero.border.collider).size = new Vector3(450f, 1f, h * 2f);
-		zero.border.m_isHit = zero.wf;
+		field.border.SetButton(-1, 1);
+		field.border.gameObject.AddComponent<BoxCollider>();
+		((BoxCollider)field.border.collider).center = new Vector3(0f, 0f, -240f - h);
+		((BoxCollider)field.border.collider).size = new Vector3(450f, 1f, h * 2f);
+		field.border.m_isHit = field.IsHit;
 
 		// The border holds the four status frames and the cursor. It must be added before the
 		// Sub_BattleUpStatus calls so that their frames can be parented to its transform.
-		item.SetTableForCode(4, item.AddParts(zero.border, false));
-		Sub_BattleUpStatus(item, 0, zero.border.transform);
-		Sub_BattleUpStatus(item, 1, zero.border.transform);
-		Sub_BattleUpStatus(item, 2, zero.border.transform);
-		Sub_BattleUpStatus(item, 3, zero.border.transform);
-		zero.cursor.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
-		zero.cursor.Build(4, 4, 0f, 0f, 0f, zero.border.transform);
-		item.AddParts(zero.cursor, false);
-		item.SetTableForCode(5, zero.wg);
+		item.SetTableForCode(4, item.AddParts(field.border, false));
+		Sub_BattleUpStatus(item, 0, field.border.transform);
+		Sub_BattleUpStatus(item, 1, field.border.transform);
+		Sub_BattleUpStatus(item, 2, field.border.transform);
+		Sub_BattleUpStatus(item, 3, field.border.transform);
+		field.cursor.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
+		field.cursor.Build(4, 4, 0f, 0f, 0f, field.border.transform);
+		item.AddParts(field.cursor, false);
+		item.SetTableForCode(5, field.ShowCursor);
 		return item;
 	}
 
@@ -601,7 +601,7 @@ public partial class MenuPortItemTable {
 		MenuParts	action = MenuParts.CreateButton(W, H, buttonId, PAD_A);
 		short idx;
 
-		action.ChangeParts(3, false, false);
+		action.ChangeParts(MenuParts.ICON_MENU, false, false);
 		action.AddIcon(4, -49 + ix, 4, 0, icon, false, 0.8f);
 		action.Build(4, 7, x, y, z, parent);
 		action.AddTextMesh(eIndent.CalcLocalPosition(action.gameObject, 7, 24 - ix, 4f, 16f), TEXT_SIZE, TextAlignment.Center, TextAnchor.LowerCenter);
@@ -630,7 +630,7 @@ public partial class MenuPortItemTable {
 	//--------------------------------------------
 	public static Transform Sub_BattleInfo(MenuPortItem item, short buttonId, Transform parent) {
 		MenuParts	info = MenuParts.CreateButton(136, 20f, buttonId, PAD_A);
-		info.ChangeParts(3, false, false);
+		info.ChangeParts(MenuParts.ICON_MENU, false, false);
 		info.Build(4, 7, 0f, 0f, 0f, parent);
 		info.AddTextMesh(new Vector3(0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 

@@ -33,24 +33,24 @@ public partial class MenuPortItemTable
 		Sub_CasinoEnter (item, (short)MenuPortitemDataDef.itemNo.BANK_DRAW_ROOT, (short)MenuPortitemDataDef.paramNo.CASINO_ENTER, frame.transform,
 		                 (short)MenuPortitemDataDef.btnNo.BANK_DRAW_DECISION, (short)MenuPortitemDataDef.btnNo.BANK_DRAW_ABORT);
 		
-		short wk;
+		short place;
 
-		wk = 1;
+		place = 1;
 		// Each pass builds the selector for one digit, starting with the ones place.
 		for (short i=0; i<(short)MenuPortitemDataDef.btnNo.BANK_DRAW_LOT_AM; i++) {
 			// Digits below BANK_DRAW_LOT_GO are built with the flag on and an offset of 22; the
 			// rest get the flag off and no offset.
 			if( i < (short)MenuPortitemDataDef.btnNo.BANK_DRAW_LOT_GO ){
-				Sub_CasinoUD (item, (short)(i), wk, frame, 
+				Sub_CasinoUD (item, i, place, frame, 
 				              (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, true, 22.0f);
 			} else {
-				Sub_CasinoUD (item, (short)(i), wk, frame, 
+				Sub_CasinoUD (item, i, place, frame, 
 				              (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, false, 0f);
 			}
 
-			// wk is the place value handed to the next digit: 1, 10, 100 and so on. It is a short,
+			// place is the place value handed to the next digit: 1, 10, 100 and so on. It is a short,
 			// so it can only hold place values up to 10000.
-			wk *= 10;
+			place *= 10;
 		}
 
 		// The back button is created on its own and then moved under the frame, so it moves and
@@ -83,7 +83,7 @@ public partial class MenuPortItemTable
 	/// </summary>
 	private static void Sub_ShopAbort (MenuPortItem item, MenuParts parent, float textSize)
 	{
-		MenuParts parts = MenuParts.CreateButton (100, 24, (short)0, MENU_SINGLE_BUTTON_H);
+		MenuParts parts = MenuParts.CreateButton (100, 24, (short)0, PAD_B);
 		parts.Build (4, 7, 152f + 0.5f, 4, 34f + 0.5f, parent.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), textSize, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SHOP_ABORT, (short)MenuPortitemDataDef.paramNo.SHOP_ABORT, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.SHOP_ABORT);
@@ -215,7 +215,7 @@ public partial class MenuPortItemTable
 		MenuParts parts;
 		MenuParts frame;
 
-		float pos1 = -112.5f;
+		float xpos = -112.5f;
 		short index;
 		short pNo = 0;
 
@@ -226,7 +226,7 @@ public partial class MenuPortItemTable
 		pNo = item.AddParts (frame, false);
 
 		//ページ
-		frame.AddTextMesh (new Vector3 (TEXT_SIZE3, 4, 447.5f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
+		frame.AddTextMesh (new Vector3 (8.5f, 4, 447.5f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_PAGE, 
 		                           pNo, (int)MenuPortitemDataDef.anchorNo.MEMO_PAGE);
 		//知見度
@@ -234,20 +234,20 @@ public partial class MenuPortItemTable
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_LEARN, 
 		                           pNo, (int)MenuPortitemDataDef.anchorNo.MEMO_LEARN);
 		//左右ボタン
-		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_CHANGE_L, 0.9f, 0, 4);
+		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_CHANGE_L, 0.9f, 0, PAD_L);
 		parts.Build (4, 7, -194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		
-		// Icons 4 and 8 are the left and right arrows. Both sit at y 92 and mirror each other at x
-		// ±194.
-		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_CHANGE_R, 0.9f, 0, 8);
+		// The left and right arrows send PAD_L and PAD_R. Both sit at y 92 and mirror each other
+		// at x ±194.
+		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_CHANGE_R, 0.9f, 0, PAD_R);
 		parts.Build (4, 7, 194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		
 		
 		
 		//表示/消去
-		parts = MenuParts.CreateButton (90.5f, 24, (short)0, MENU_SINGLE_BUTTON_H);
+		parts = MenuParts.CreateButton (90.5f, 24, (short)0, PAD_B);
 		// The extra 7.25 pulls this narrower 90.5-wide button in so that its right edge lines up
 		// with the 100-wide abort buttons on other panels.
 		parts.Build (4, 7, 152f + 0.5f + 7.25f, 4, 34f, frame.transform);
@@ -269,7 +269,7 @@ public partial class MenuPortItemTable
 				parts = MenuParts.CreateButton (168f, 14, index, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
 				// -((j<<1)-1) gives +1 for j 0 and -1 for j 1, so the columns land at x -112.5 and
 				// 112.5. Rows step down 62 from y 393: 393, 331, 269 and so on.
-				parts.Build (4, 7, pos1 * -(((int)j << 1) - 1), 4, 393 - (62f * i), frame.transform);
+				parts.Build (4, 7, xpos * -((j << 1) - 1), 4, 393 - (62f * i), frame.transform);
 				parts.AddTextMesh (new Vector3 (0, 4, 0), 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
 				
 				pNo = item.AddParts (parts, false);
@@ -300,7 +300,7 @@ public partial class MenuPortItemTable
 
 		// Two icons stacked 4 apart, both at scale 1.25. The second one starts with icon id 0, and
 		// the INFO_MODE param sets what it shows.
-		parts = MenuParts.Create (0, false);
+		parts = MenuParts.Create (MenuParts.ICON_ITEM, false);
 		parts.AddIcon (0, 0f, 0f, 0.0f, 603, true, 1.25f);
 		parts.AddIcon (0, 0f, 4f, 0.0f, 0, true, 1.25f);
 		parts.Build (4, 8, -59f, 4, 368.255f, frame.transform);
@@ -321,12 +321,12 @@ public partial class MenuPortItemTable
 		page [0] = frame.AddTextMesh (new Vector3 (225, 4 + 0, 93.5f), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_TEXT, pNoRoot, (int)MenuPortitemDataDef.anchorNo.INFO_PAGE_TEXT);
 		
-		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_L, 0.9f, 0, 4);
+		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_L, 0.9f, 0, PAD_L);
 		parts.Build (4, 7, -194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		page [1] = parts.gameObject;
 		
-		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_R, 0.9f, 0, 8);
+		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_R, 0.9f, 0, PAD_R);
 		parts.Build (4, 7, 194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		page [2] = parts.gameObject;
@@ -420,7 +420,7 @@ public partial class MenuPortItemTable
 		                (short)MenuPortitemDataDef.btnNo.LUIDA_MODE_SELECT_2, SHOP_XDIF,    SHOP_YROOT, SHOP_BTN_W);
 
 		//アバウトボタン
-		parts = MenuParts.CreateButton (100, 24, (short)MenuPortitemDataDef.btnNo.LUIDA_ABORT, MENU_SINGLE_BUTTON_H);
+		parts = MenuParts.CreateButton (100, 24, (short)MenuPortitemDataDef.btnNo.LUIDA_ABORT, PAD_B);
 		parts.Build (4, 7, 152f + 0.5f, 4, 33f + 0.5f, frame.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.btnNo.LUIDA_ABORT, (short)MenuPortitemDataDef.paramNo.LUIDA_ABORT, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.LUIDA_ABORT);
@@ -434,9 +434,9 @@ public partial class MenuPortItemTable
 
 		// A 56x32 square with an icon, placed relative to the message window. MenuMessage.m_window
 		// must already exist when this is built.
-		parts = MenuParts.Create (4, false);
+		parts = MenuParts.Create (MenuParts.PARTS_WINDOW0, false);
 		parts.AddSquare (Vector3.zero, 0, true, 56f, 32f);
-		parts.ChangeParts (1, false, false);
+		parts.ChangeParts (MenuParts.ICON_CHAR, false, false);
 		parts.AddIcon (4, 0, 2, 0f, 0, false, 0.95f);
 		// The offset of 54 puts this part just above the message window.
 		parts.Build (0, eIndent.CalcPosition (MenuMessage.m_window.gameObject, 0, -2.0f, 0f, 54f), null);
@@ -467,7 +467,7 @@ public partial class MenuPortItemTable
 		
 		//アバウトボタン
 		parts = MenuParts.CreateButton (100, 24,
-		                                (short)MenuPortitemDataDef.btnNo.CHANGE_NAME_ABORT, MENU_SINGLE_BUTTON_H);
+		                                (short)MenuPortitemDataDef.btnNo.CHANGE_NAME_ABORT, PAD_B);
 		parts.Build (4, 7, 152f + 0.5f, 4, 33f + 0.5f, frame.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.btnNo.CHANGE_NAME_ABORT, 
@@ -510,7 +510,7 @@ public partial class MenuPortItemTable
 		MenuParts
 				parts = MenuParts.CreateButton(160, 27,
 		                                       no, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
-		parts.ChangeParts (1, false, false);
+		parts.ChangeParts (MenuParts.ICON_CHAR, false, false);
 		parts.AddIcon (0, 8, 2, -4f, 0, false, 1f);
 		parts.Build (4, 7, x, 4, y, parent.transform);
 		//頭変数
@@ -553,7 +553,7 @@ public partial class MenuPortItemTable
 		parts = MenuParts.CreateButton (130, 24,
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
 		parts.Build (4, 7, x, 4.0f, y, parent.transform);
-		parts.AddTextMesh (new Vector3 (0, 4, -1.5f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleCenter, MENU_SINGLE_ICON_SIZE);
+		parts.AddTextMesh (new Vector3 (0, 4, -1.5f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleCenter, 1.2f);
 		item.SetTableForItemParam (bid, (short)MenuPortitemDataDef.paramNo.SHOP_BUTTON, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.SLIME_TOUCH_SHOP_BUTTON);
 		
 		return parts.transform;
@@ -622,31 +622,31 @@ public partial class MenuPortItemTable
 	//菌スラBetボタン
 	private static MenuParts Sub_SlimeRace_Bet (MenuPortItem item, MenuParts frame,short bid)
 	{
-		MenuParts parts,wk;
+		MenuParts parts,up;
 		// Rows step down 37.9 from y 442: bid 1 gives 442 and bid 2 gives 404.1. bid is expected
 		// to start at 1.
 		float ypos=442f-(bid-1)*37.9f;
 		
-		wk = MenuParts.CreateButton (26f, 0,
+		up = MenuParts.CreateButton (26f, 0,
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_BUTTON_UP);
-		wk.ChangeParts (8, false, true);
-		wk.AddIcon (4, 0, 4, 0f, 3, false, 0.3f);
-		wk.Build (4, 7, 171.5f, 4.0f, ypos, frame.transform);
+		up.ChangeParts (MenuParts.ICON_TRIANGLE, false, true);
+		up.AddIcon (4, 0, 4, 0f, 3, false, 0.3f);
+		up.Build (4, 7, 171.5f, 4.0f, ypos, frame.transform);
 		
-		item.AddParts (wk, false);
+		item.AddParts (up, false);
 		
 		parts = MenuParts.CreateButton (26f, 0,
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_BUTTON_DOWN);
 
 
-		parts.ChangeParts (8, false, true);
+		parts.ChangeParts (MenuParts.ICON_TRIANGLE, false, true);
 		parts.AddIcon (4, 0, 4, 0f, 2, false, 0.3f);
 		// The down button is parented to the up button, so x 36.5 is measured from the up button
 		// and not from the frame.
-		parts.Build (4, 7, 36.5f, 4.0f, ypos, wk.transform);
+		parts.Build (4, 7, 36.5f, 4.0f, ypos, up.transform);
 		item.AddParts (parts, false);
 
-		return wk;
+		return up;
 	}
 	public static MenuPortItem Make_SlimeRace_BetA (short port, short type)
 	{
@@ -660,14 +660,14 @@ public partial class MenuPortItemTable
 		
 		// The current-bet text is wrapped in IBetText and passed to SLIME_RACE_BET_NOW as an
 		// object, not as a part and anchor.
-		MenuPortItemTable.IBetText wk = new IBetText (frame.AddTextMesh (6,21, 4, 452, TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft,1.9f).GetComponent<TextMesh>());
+		MenuPortItemTable.IBetText betNow = new IBetText (frame.AddTextMesh (6,21, 4, 452, TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft,1.9f).GetComponent<TextMesh>());
 		frame.AddTextMesh (6, 310, 4, 452, TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft, 1.9f);
 		
 		
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SLIME_RACE_BET_ROOT, 
 		                           (short)MenuPortitemDataDef.paramNo.SLIME_RACE_BET_ROOT, 0, (int)MenuPortitemDataDef.anchorNo.SLIME_RACE_BET_ROOT);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SLIME_RACE_BET_ROOT, 
-		                           (short)MenuPortitemDataDef.paramNo.SLIME_RACE_BET_NOW, wk);
+		                           (short)MenuPortitemDataDef.paramNo.SLIME_RACE_BET_NOW, betNow);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SLIME_RACE_BET_ROOT, 
 		                           (short)MenuPortitemDataDef.paramNo.SLIME_RACE_BET_NEXT, 0, (int)MenuPortitemDataDef.anchorNo.SLIME_RACE_BET_NEXT);
 		

@@ -29,7 +29,7 @@ public partial class MenuPortItemTable
 			MenuParts.APPLY_HERO = 1;
 		
 		mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
-		mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 
 		mesh.AddTextMesh(new Vector3(191.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		
@@ -157,8 +157,8 @@ public partial class MenuPortItemTable
 	
 	static public void Sub_BattleTarget(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z)
 	{
-		MenuParts mesh = MenuParts.CreateButton(142.0f, 20.0f, buttonId, 16);
-		mesh.ChangeParts(6, true);
+		MenuParts mesh = MenuParts.CreateButton(142.0f, 20.0f, buttonId, PAD_A);
+		mesh.ChangeParts(MenuParts.ICON_FONT, true);
 		// Each target button uses icon index 5 plus its button id, so ids 0 to 3 use icons 5 to 8.
 		mesh.AddIcon(3, -26.0f, 0.0f, 0.0f, 5 + buttonId, false, 0.5f);
 		mesh.Build(4, 7, x, y, z, parent);
@@ -188,7 +188,7 @@ public partial class MenuPortItemTable
 			MenuParts.APPLY_HERO = 1;
 		}
 		mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
-		mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 
 		var code = table.AddParts(mesh);
 		table.SetTableForItemParam(4, 0, code, 1);
@@ -213,7 +213,7 @@ public partial class MenuPortItemTable
 			MenuParts.APPLY_HERO = 1;
 		mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		
-		mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		
 		mesh.AddTextMesh(new Vector3(191.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		
@@ -235,8 +235,8 @@ public partial class MenuPortItemTable
 	
 	static public void Sub_BattlePartyTarget(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z)
 	{
-		MenuParts mesh = MenuParts.CreateButton(166.0f, 20.0f, buttonId, 16);
-		mesh.ChangeParts(3, false);
+		MenuParts mesh = MenuParts.CreateButton(166.0f, 20.0f, buttonId, PAD_A);
+		mesh.ChangeParts(MenuParts.ICON_MENU, false);
 		mesh.Build(4, 7, x, y, z, parent);
 		
 		// APPLY_HERO is set to 2 here, while the other builders set it to 1. Language 1 keeps size
@@ -270,7 +270,7 @@ public partial class MenuPortItemTable
 			MenuParts.APPLY_HERO = 1;
 		mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		
-		mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		
 		mesh.AddTextMesh(new Vector3(191.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		
@@ -299,13 +299,13 @@ public partial class MenuPortItemTable
 		MenuParts mesh;
 		// Language 1 widens the item button from 136 to 156.
 		if (GetLangages.m_langagesNumber == 1) {
-			mesh = MenuParts.CreateButton(156.0f, 20.0f, buttonId, 16);
+			mesh = MenuParts.CreateButton(156.0f, 20.0f, buttonId, PAD_A);
 		} else {
-			mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, 16);
+			mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, PAD_A);
 		}
-		mesh.ChangeParts(0, false);
+		mesh.ChangeParts(MenuParts.ICON_ITEM, false);
 		mesh.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
-		mesh.ChangeParts(6, false);
+		mesh.ChangeParts(MenuParts.ICON_FONT, false);
 		mesh.AddIcon(6, 0, 6, 0, 0, false, 0.6f);
 		mesh.Build(4, 7, x, y, z, parent);
 		
@@ -320,10 +320,10 @@ public partial class MenuPortItemTable
 	
 	static public void Sub_BattleTactics(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z)
 	{
-		MenuParts mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, 16);
+		MenuParts mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, PAD_A);
 		mesh.AddChangeIconTexture(3, 41, 4, 15.5f, 26.400002f, false);
 		
-		mesh.ChangeParts(1, false, true);
+		mesh.ChangeParts(MenuParts.ICON_CHAR, false, true);
 		mesh.AddIcon(4, -42, 4, 4, 24, false, 1.0f);
 		
 		mesh.Build(4, 7, x, y, z, parent);
@@ -384,7 +384,7 @@ public partial class MenuPortItemTable
 		
 		// The status icon part is parented under the button mesh, so hiding the button on code 0
 		// hides the icons too. Its two icons go to param slot 4 through StatusIconChanger.
-		MenuParts status = MenuParts.Create(13, true);
+		MenuParts status = MenuParts.Create(MenuParts.ICON_STATUS, true);
 		
 		var material = status.m_maker.GetNowMaterial();
 		status.AddIcon(0, 0, 4, 0, 0, true, 0.95f);
@@ -404,10 +404,10 @@ public partial class MenuPortItemTable
 	
 	static public void Sub_BattleMagic(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z, int w = 136)
 	{
-		MenuParts mesh = MenuParts.CreateButton(w, 20.0f, buttonId, 16);
+		MenuParts mesh = MenuParts.CreateButton(w, 20.0f, buttonId, PAD_A);
 		mesh.Build(4, 7, x, y, z, parent);
 		
-		var cheat = mesh.AddTextMesh(eIndent.CalcLocalPosition(mesh.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
+		var mainText = mesh.AddTextMesh(eIndent.CalcLocalPosition(mesh.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		// Language 1 places the secondary text left-aligned at x 12 with tab size 8. Other
 		// languages place it right-aligned at x 80. Both use text colour 6.
 		if (GetLangages.m_langagesNumber == 1)
@@ -428,9 +428,9 @@ public partial class MenuPortItemTable
 		item.SetTableForCode(buttonId, delegate(short code_)
 		                     {
 			if (1 == code_)
-				cheat.transform.localPosition = new Vector3(0f, 4f, 0f);
+				mainText.transform.localPosition = new Vector3(0f, 4f, 0f);
 			else if (2 == code_)
-				cheat.transform.localPosition = new Vector3(0f, 4f, GetLangages.m_langagesNumber == 1 ? 10f : 8f);
+				mainText.transform.localPosition = new Vector3(0f, 4f, GetLangages.m_langagesNumber == 1 ? 10f : 8f);
 			mesh.gameObject.SetActiveRecursively(!(0 == code_));
 		});
 		item.SetTableForItemParam(buttonId, 0, code, 1);
@@ -447,7 +447,7 @@ public partial class MenuPortItemTable
 		
 		// The text bar is parented to the frame, and both arrow buttons are built under the text
 		// bar, so moving or hiding the bar carries the arrows with it.
-		MenuParts sbar = MenuParts.CreateBuildTextMenu(7, 0, 4, MONSTER_W_HALF_SIZE, null, 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		MenuParts sbar = MenuParts.CreateBuildTextMenu(7, 0, 4, 83f, null, 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		sbar.transform.parent = mesh.transform;
 		
 		if (GetLangages.m_langagesNumber != 0)
@@ -456,7 +456,7 @@ public partial class MenuPortItemTable
 			mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 
 			MenuParts.APPLY_HERO = 1;
-			mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+			mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 			
 			
 			MenuParts.APPLY_HERO = 1;
@@ -464,7 +464,7 @@ public partial class MenuPortItemTable
 		else
 		{
 			mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
-			mesh.AddTextMesh(new Vector3(SHOP_YCUR, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+			mesh.AddTextMesh(new Vector3(138.5f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 			
 		}
 		
@@ -483,12 +483,12 @@ public partial class MenuPortItemTable
 		table.SetTableForCode(5, code);
 		
 		// Mem to MemoList
-		MenuParts changeMemListLeftBtn = MenuParts.CreateButtonIcon(3, 34, MENU_SINGLE_ICON_SIZE, -1, 4);
+		MenuParts changeMemListLeftBtn = MenuParts.CreateButtonIcon(MenuParts.ICON_MENU, 34, MENU_SINGLE_ICON_SIZE, -1, PAD_L);
 		changeMemListLeftBtn.Build(4, 7, -198, 4, 87, sbar.transform);
 		table.SetTableForCode(1, table.AddParts(changeMemListLeftBtn));
 		
 		// MemoList to Mem
-		MenuParts changeMemListRightBtn = MenuParts.CreateButtonIcon(3, 35, MENU_SINGLE_ICON_SIZE, -1, 8);
+		MenuParts changeMemListRightBtn = MenuParts.CreateButtonIcon(MenuParts.ICON_MENU, 35, MENU_SINGLE_ICON_SIZE, -1, PAD_R);
 		changeMemListRightBtn.Build(4, 7, 198, 4, 87, sbar.transform);
 		table.SetTableForCode(1, table.AddParts(changeMemListRightBtn));
 		
@@ -544,7 +544,7 @@ public partial class MenuPortItemTable
 		MenuPortItem table = new MenuPortItem(port, type);
 
 		// 左側
-		MenuParts leftSide = MenuParts.CreateButton(120f, 20f, 0, 16);
+		MenuParts leftSide = MenuParts.CreateButton(120f, 20f, 0, PAD_A);
 		leftSide.Build(4, 7, -126f, 4f, 34, null);
 		leftSide.AddTextMesh(eIndent.CalcLocalPosition(leftSide.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		var code = table.AddParts(leftSide);
@@ -552,7 +552,7 @@ public partial class MenuPortItemTable
 		table.SetTableForItemParam(0, 0, code, 1);
 
 		// 右側
-		MenuParts rightSide = MenuParts.CreateButton(120f, 20f, 1, 16);
+		MenuParts rightSide = MenuParts.CreateButton(120f, 20f, 1, PAD_A);
 		rightSide.Build(4, 7, 57f, 4f, 34, null);
 		rightSide.AddTextMesh(eIndent.CalcLocalPosition(leftSide.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		code = table.AddParts(rightSide);

@@ -54,7 +54,7 @@ public partial class MenuPortItemTable
 		short no, pNo;
 
 		if (bIcon) {
-			parts.ChangeParts(0, false, false);
+			parts.ChangeParts(MenuParts.ICON_ITEM, false, false);
 			parts.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
 		}
 		parts.Build(4, 7, 0, 4f, z, frame.transform);
@@ -132,7 +132,7 @@ public partial class MenuPortItemTable
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
 		MenuParts frame = Sub_TitleFrame(item, frameNo, MINI_ROOT, 240f);
-		short wk = 1;
+		short place = 1;
 
 		Sub_MiniText(item, frame, 1, 433.5f, 240f, TextAlignment.Right, TextAnchor.MiddleRight);
 		Sub_MiniText(item, frame, 2, 345.5f, 150f, TextAlignment.Right, TextAnchor.UpperRight);
@@ -140,21 +140,21 @@ public partial class MenuPortItemTable
 
 		Sub_CasinoEnter(item, MINI_ROOT, (short)MenuPortitemDataDef.paramNo.CASINO_ENTER, frame.transform, 0, 1);
 		for (short i = 0; i < CASINO_LOT_NUM; i++) {
-			Sub_CasinoUD(item, i, wk, frame, (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, false, 0f);
-			wk *= 10;
+			Sub_CasinoUD(item, i, place, frame, (int)MenuPortitemDataDef.anchorNo.CASINO_NUMBER_LOT, false, 0f);
+			place *= 10;
 		}
 		Sub_BackButton(item, false).transform.parent = frame.transform;
 		return item;
 	}
 
-	// Table of the slot and the poker: a message line, the held coins and the bet CASION_BET_X_DIF
+	// Table of the slot and the poker: a message line, the held coins and the bet CASINO_BET_X_DIF
 	// apart (params (MINI_ROOT, 0 to 2)), the bet (0) and start (1) buttons, and the back button.
 	private static MenuParts Sub_CasinoTable(MenuPortItem item, int frameNo)
 	{
 		MenuParts frame = Sub_TitleFrame(item, frameNo, MINI_ROOT, 240f);
 
 		Sub_MiniText(item, frame, 1, 11.5f, 210f, TextAlignment.Left, TextAnchor.MiddleLeft);
-		Sub_MiniText(item, frame, 2, 11.5f + CASION_BET_X_DIF, 210f, TextAlignment.Left, TextAnchor.MiddleLeft);
+		Sub_MiniText(item, frame, 2, 11.5f + CASINO_BET_X_DIF, 210f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		Sub_MiniButton(item, frame, 0, -SHOP_XDIF2, 106.25f, SHOP_BTN_W);
 		Sub_MiniButton(item, frame, 1, SHOP_XDIF2, 106.25f, SHOP_BTN_W);
 		Sub_BackButton(item, false).transform.parent = frame.transform;

@@ -1010,7 +1010,7 @@ static class NativeManager
 		// table order is the wire protocol and must not be reordered. A handler must read exactly
 		// the ints and floats its command carries, or every later command in the frame is misread.
 		for (; ; ) {
-			int cmd = (int)GetInt();
+			int cmd = GetInt();
 			if (cmd < 0)
 				break;
 			m_cmd_tbl[cmd]();

@@ -51,9 +51,9 @@ public class ApplicationQuit : MonoBehaviour
 	void Update(){
 		switch( s_quitStatus ){
 		  case 1:
-				if( ( Global.Flag & 0x20000 ) == 0 ){
+				if( ( Global.Flag & Global.FLAG_CLEANER ) == 0 ){
 					ApplicationQuit.OpenQuitDialog();
-					Global.Flag |= 0x10000;
+					Global.Flag |= Global.FLAG_PAUSE;
 					Time.timeScale = 0;
 					++s_quitStatus;
 				}
@@ -64,7 +64,7 @@ public class ApplicationQuit : MonoBehaviour
 						++s_quitStatus;
 						break;
 				  case 2:
-						Global.Flag &= ~0x10000;
+						Global.Flag &= ~Global.FLAG_PAUSE;
 						Time.timeScale = 1;
 						s_quitStatus = 0;
 						Destroy( this.gameObject );

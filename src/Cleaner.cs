@@ -4,7 +4,7 @@ using System;
 
 /// <summary>
 /// Temporary object that waits a few frames, frees unused assets and memory, then removes itself;
-/// flag 0x20000 is set while it runs.
+/// FLAG_CLEANER is set while it runs.
 /// </summary>
 public class Cleaner : MonoBehaviour
 {
@@ -12,7 +12,7 @@ public class Cleaner : MonoBehaviour
 
     public static void Cleaning()
     {
-        Global.Flag |= 0x20000;
+        Global.Flag |= Global.FLAG_CLEANER;
 
         GameObject t = new GameObject();
         t.AddComponent<Cleaner>();
@@ -44,7 +44,7 @@ public class Cleaner : MonoBehaviour
         yield return 0;
 
         // Cleared only after every step, so the flag covers the whole cleanup.
-        Global.Flag &= ~0x20000;
+        Global.Flag &= ~Global.FLAG_CLEANER;
         Destroy(this.gameObject);
     }
 

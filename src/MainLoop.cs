@@ -51,16 +51,16 @@ public class MainLoop : MonoBehaviour
 			gameObject.AddComponent<MainLoopEx>();
 		}
 		else {
-			// Without a fixed-update component, bit 0x10000 is cleared straight away so Update
+			// Without a fixed-update component, FLAG_PAUSE is cleared straight away so Update
 			// stops skipping the native update.
-			Global.Flag &= ~0x10000;
+			Global.Flag &= ~Global.FLAG_PAUSE;
 		}
 	}
 	//================================================================
 	private void Update()
 	{
-		// While bit 0x10000 or 0x20000 of Global.Flag is set, the native update is skipped.
-		if ((Global.Flag & 0x30000) != 0) {
+		// While FLAG_PAUSE or FLAG_CLEANER of Global.Flag is set, the native update is skipped.
+		if ((Global.Flag & (Global.FLAG_PAUSE | Global.FLAG_CLEANER)) != 0) {
 			return;
 		}
 
@@ -94,11 +94,11 @@ public class MainLoopEx : MainLoop
 		// Removes the plain MainLoop so the native update is driven only from FixedUpdate here.
 		Destroy(gameObject.GetComponent<MainLoop>() );
 
-		// Bit 0x10000 stays set for half a second, so FixedUpdate skips the native update for that
+		// FLAG_PAUSE stays set for half a second, so FixedUpdate skips the native update for that
 		// time.
 		yield return new WaitForSeconds(0.5f);
 
-		Global.Flag &= ~0x10000;
+		Global.Flag &= ~Global.FLAG_PAUSE;
 	}
 	//================================================================
 	private new void Update()
@@ -107,7 +107,7 @@ public class MainLoopEx : MainLoop
 	//================================================================
 	private new void FixedUpdate()
 	{
-		if ((Global.Flag & 0x30000) != 0) {
+		if ((Global.Flag & (Global.FLAG_PAUSE | Global.FLAG_CLEANER)) != 0) {
 			return;
 		}
 

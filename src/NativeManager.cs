@@ -1058,7 +1058,7 @@ static class NativeManager
 			}
 		}
 
-		if (Sound.s_bgmState != 0 || (Global.Flag & 512) != 0) {
+		if (Sound.s_bgmState != 0 || (Global.Flag & Global.FLAG_BGM_PLAY) != 0) {
 			Sound.SystemUpdate();
 		}
 	}

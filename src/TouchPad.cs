@@ -240,7 +240,7 @@ public class TouchPad : MonoBehaviour
 	private IEnumerator Start()
 	{
 		// Setup waits, a frame at a time, until this Global.Flag bit is clear.
-		while( (Global.Flag & 0x10000) != 0 )
+		while( (Global.Flag & Global.FLAG_PAUSE) != 0 )
 		{
 			yield return 0;
 		}
@@ -550,7 +550,7 @@ public class TouchPad : MonoBehaviour
 	/// </summary>
 	private void factUpdate()
 	{
-		bool	bSysMsg = ( ( Global.Flag & 0x30003 ) != 0 )
+		bool	bSysMsg = ( ( Global.Flag & ( Global.FLAG_FADE | Global.FLAG_SCREEN_EFFECT | Global.FLAG_PAUSE | Global.FLAG_CLEANER ) ) != 0 )
 		;
 
 		m_pad.Update();

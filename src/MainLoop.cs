@@ -38,8 +38,8 @@ public class MainLoop : MonoBehaviour
 		pos.y = 0.0f;
 		pos.z = 0.0f;
 
-		Global.InitCamera(0);
-		SceneCamera.SetAngleDeg(Global.CameraInitParams[0].GetAngleVector());
+		Global.InitCamera(Global.INIT_CAMRA_TOWN);
+		SceneCamera.SetAngleDeg(Global.CameraInitParams[Global.INIT_CAMRA_TOWN].GetAngleVector());
 		SceneCamera.SetTarget(pos);
 		SceneCamera.Update();
 

@@ -199,7 +199,7 @@ static class NativeManager
 			}
 			if (m_camera_mode != 0) {
 				m_camera_mode = 0;
-				Global.InitCamera(0);
+				Global.InitCamera(Global.INIT_CAMRA_TOWN);
 			}
 			Field.Init(index);
 		}
@@ -685,7 +685,7 @@ static class NativeManager
 	// メッシュキャラクター 射影行列変更
 	static void cmd_mesh_ortho()
 	{
-		m_dssa[GetInt()].m_chara.gameObject.layer = 11;
+		m_dssa[GetInt()].m_chara.gameObject.layer = CONST.LAYER_DSSA_ORTHO;
 	}
 
 	// カメラ 位置、視点 角度指定
@@ -1058,7 +1058,7 @@ static class NativeManager
 			}
 		}
 
-		if (Sound.s_bgmState != 0 || (Global.Flag & Global.FLAG_BGM_PLAY) != 0) {
+		if (Sound.s_bgmState != Sound.BGM_STATE_NONE || (Global.Flag & Global.FLAG_BGM_PLAY) != 0) {
 			Sound.SystemUpdate();
 		}
 	}

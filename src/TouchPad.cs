@@ -366,15 +366,15 @@ public class TouchPad : MonoBehaviour
 
 		l_self.l_btExtra.gameObject.SetActiveRecursively( bExtra );
 
-		l_self.l_btMap.gameObject.SetActiveRecursively( ( Global.Flag & PAD_BR ) != 0 );
+		l_self.l_btMap.gameObject.SetActiveRecursively( ( Global.Flag & Global.FLAG_TOUCH_MAP ) != 0 );
 
-		l_self.l_btCommand.gameObject.SetActiveRecursively( s_InputModeTable[mode,1] != 0 && ( Global.Flag & PAD_ANY ) == 0 );
+		l_self.l_btCommand.gameObject.SetActiveRecursively( s_InputModeTable[mode,1] != 0 && ( Global.Flag & Global.FLAG_MENU_OFF ) == 0 );
 
 		l_self.l_btTalk.gameObject.SetActiveRecursively( s_InputModeTable[mode,2] != 0 );
 
 		l_self.l_btPadPos.gameObject.SetActiveRecursively( true );
 
-		l_self.l_RotBar.gameObject.SetActiveRecursively( ( Global.Flag & PAD_BL ) != 0 );
+		l_self.l_RotBar.gameObject.SetActiveRecursively( ( Global.Flag & Global.FLAG_TOUCH_ROT ) != 0 );
 
 		// The pad is marked enabled when IsTouchDir is false. The mismatch check in factUpdate
 		// then flips it on the next frame and refreshes visibility.
@@ -401,13 +401,13 @@ public class TouchPad : MonoBehaviour
 	}
 
 	/// <summary>
-	/// True only when, among the bits a, PAD_L, PAD_FL and PAD_FR, Global.Flag has exactly the bits
-	/// in a set. The PAD constants are reused here as Global.Flag masks.
+	/// True only when, among the bits a, FLAG_PLAYER_LOCK, FLAG_GUI_LOCK and FLAG_SYSTEM_GUI_LOCK,
+	/// Global.Flag has exactly the bits in a set.
 	/// </summary>
 	private static bool IsEnable( int a=0 )
-	{ return (( Global.Flag & ( a | PAD_L|PAD_FL|PAD_FR ) ) == a ); }
+	{ return (( Global.Flag & ( a | Global.FLAG_PLAYER_LOCK|Global.FLAG_GUI_LOCK|Global.FLAG_SYSTEM_GUI_LOCK ) ) == a ); }
 	private static bool IsTouchDir()
-	{ return IsEnable( PAD_R ); }
+	{ return IsEnable( Global.FLAG_TOUCH_DIR ); }
 
 	private static  float s_MoveRingLimit = c_MoveRingLimit;
 	private static  float s_MoveReversLimit = c_MoveReversLimit;

@@ -256,7 +256,7 @@ public class TouchPad : MonoBehaviour
 		l_btExtra   = CreateMenuButton( PAD_START, 52, 4, 8, c_btnCMD_X, c_btnDepth, c_btnExtraY, 1f, "Extra Button" );
 		l_btMap     = CreateMenuButton( PAD_Y, 3, 1, 2, c_btnCMD_X, c_btnDepth, c_btnUpspc, 1f, "Map Button" );
 		l_btCommand = CreateMenuButton( PAD_X, 4, 4, 8, c_btnCMD_X, c_btnDepth, c_btnCMD_Y, 1f, "Command Button" );
-		l_btTalk    = CreateMenuButton( PAD_B,PAD_UDLR, 4, 8 ,c_btnTalkX, c_btnDepth, c_btnTalkY, c_btnTalkScale,"Talk Button", 1f );
+		l_btTalk    = CreateMenuButton( PAD_B,15, 4, 8 ,c_btnTalkX, c_btnDepth, c_btnTalkY, c_btnTalkScale,"Talk Button", 1f );
 		l_btPadPos  = CreateMenuButton( PAD_NONE,17, 4, 8 ,c_btnSwapX, c_btnDepth, c_btnSwapY, c_btnSwapScale,"PadPos Button", 1f );
 
 		SetPadPos( l_padPos, l_padSize );

@@ -213,7 +213,7 @@ public class TouchPad : MonoBehaviour
 			iconSize = 1.2f;
 		}
 		p.ChangeParts( 3 );
-		p.AddIcon( 4, 0f, 4f, 0f, no, false, iconSize );
+		p.AddIcon( eIndent.Center, 0f, 4f, 0f, no, false, iconSize );
 		p.Build( pivotIndent, eIndent.CalcScreenPosition( posIndent, x, y, z ), null );
 		p.transform.parent = l_self.transform;
 		return p;
@@ -247,17 +247,17 @@ public class TouchPad : MonoBehaviour
 
 		l_RotBar = MenuParts.CreateButton( SCREEN_WIDTH_SIZE, 12f, -1, 0 );
 		l_RotBar.ChangeParts( 3, true );
-		l_RotBar.AddContiguousIcon( 4, 0f, 4f, 1f, 42, 3, 1, false, ROT_ICONSIZE);
-		l_RotBar.AddIcon( 4, -198f, 4f, 1f, 0, false, ROT_ICONSIZE );
-		l_RotBar.AddIcon( 4, 198f, 4f, 1f, 1, false, ROT_ICONSIZE );
-		l_RotBar.Build( 7, eIndent.CalcScreenPosition( 7, 0f, c_btnDepth, -4f ), null );
+		l_RotBar.AddContiguousIcon( eIndent.Center, 0f, 4f, 1f, 42, 3, 1, false, ROT_ICONSIZE);
+		l_RotBar.AddIcon( eIndent.Center, -198f, 4f, 1f, 0, false, ROT_ICONSIZE );
+		l_RotBar.AddIcon( eIndent.Center, 198f, 4f, 1f, 1, false, ROT_ICONSIZE );
+		l_RotBar.Build( eIndent.CenterBottom, eIndent.CalcScreenPosition( eIndent.CenterBottom, 0f, c_btnDepth, -4f ), null );
 		l_RotBar.transform.parent = transform;
 
-		l_btExtra   = CreateMenuButton( PAD_START, 52, 4, 8, c_btnCMD_X, c_btnDepth, c_btnExtraY, 1f, "Extra Button" );
-		l_btMap     = CreateMenuButton( PAD_Y, 3, 1, 2, c_btnCMD_X, c_btnDepth, c_btnUpspc, 1f, "Map Button" );
-		l_btCommand = CreateMenuButton( PAD_X, 4, 4, 8, c_btnCMD_X, c_btnDepth, c_btnCMD_Y, 1f, "Command Button" );
-		l_btTalk    = CreateMenuButton( PAD_B,15, 4, 8 ,c_btnTalkX, c_btnDepth, c_btnTalkY, c_btnTalkScale,"Talk Button", 1f );
-		l_btPadPos  = CreateMenuButton( PAD_NONE,17, 4, 8 ,c_btnSwapX, c_btnDepth, c_btnSwapY, c_btnSwapScale,"PadPos Button", 1f );
+		l_btExtra   = CreateMenuButton( PAD_START, 52, eIndent.Center, eIndent.RightBottom, c_btnCMD_X, c_btnDepth, c_btnExtraY, 1f, "Extra Button" );
+		l_btMap     = CreateMenuButton( PAD_Y, 3, eIndent.CenterTop, eIndent.RightTop, c_btnCMD_X, c_btnDepth, c_btnUpspc, 1f, "Map Button" );
+		l_btCommand = CreateMenuButton( PAD_X, 4, eIndent.Center, eIndent.RightBottom, c_btnCMD_X, c_btnDepth, c_btnCMD_Y, 1f, "Command Button" );
+		l_btTalk    = CreateMenuButton( PAD_B,15, eIndent.Center, eIndent.RightBottom ,c_btnTalkX, c_btnDepth, c_btnTalkY, c_btnTalkScale,"Talk Button", 1f );
+		l_btPadPos  = CreateMenuButton( PAD_NONE,17, eIndent.Center, eIndent.RightBottom ,c_btnSwapX, c_btnDepth, c_btnSwapY, c_btnSwapScale,"PadPos Button", 1f );
 
 		SetPadPos( l_padPos, l_padSize );
 
@@ -282,14 +282,14 @@ public class TouchPad : MonoBehaviour
 		if( pos == PAD_POS_RIGHT || pos == PAD_POS_CENTER_RIGHT )
 		{
 			rX = 1f;
-			c = 0;
-			a = 6;
+			c = eIndent.LeftTop;
+			a = eIndent.LeftBottom;
 		}
 		else
 		{
 			rX = -1f;
-			c = 2;
-			a = 8;
+			c = eIndent.RightTop;
+			a = eIndent.RightBottom;
 		}
 
 		// Bigger pads move outward and up, smaller ones inward and down. Example: size 0 (scl
@@ -332,7 +332,7 @@ public class TouchPad : MonoBehaviour
 			m_siColMove.transform.localScale = new Vector3( scl, scl, 1f/c_PadScaleTBL[size] );
 		}
 
-		m_siColMove.transform.position = eIndent.CalcScreenPosition( 7, padX, 0f,    padY );
+		m_siColMove.transform.position = eIndent.CalcScreenPosition( eIndent.CenterBottom, padX, 0f,    padY );
 		l_btExtra.transform.position   = eIndent.CalcScreenPosition( a,  c_btnCMD_X * rX, c_btnDepth, c_btnExtraY );
 		l_btMap.transform.position     = eIndent.CalcScreenPosition( c,  c_btnCMD_X * rX, c_btnDepth, c_btnUpspc );
       	l_btCommand.transform.position = eIndent.CalcScreenPosition( a,  c_btnCMD_X * rX, c_btnDepth, c_btnCMD_Y );

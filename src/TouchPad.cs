@@ -277,19 +277,19 @@ public class TouchPad : MonoBehaviour
 		// size must be 0..3, or the table lookup throws.
 		float scl = c_PadScaleTBL[size];
 		float spc;
-		int c,a;
+		int topIndent,bottomIndent;
 
 		if( pos == PAD_POS_RIGHT || pos == PAD_POS_CENTER_RIGHT )
 		{
 			rX = 1f;
-			c = eIndent.LeftTop;
-			a = eIndent.LeftBottom;
+			topIndent = eIndent.LeftTop;
+			bottomIndent = eIndent.LeftBottom;
 		}
 		else
 		{
 			rX = -1f;
-			c = eIndent.RightTop;
-			a = eIndent.RightBottom;
+			topIndent = eIndent.RightTop;
+			bottomIndent = eIndent.RightBottom;
 		}
 
 		// Bigger pads move outward and up, smaller ones inward and down. Example: size 0 (scl
@@ -333,11 +333,11 @@ public class TouchPad : MonoBehaviour
 		}
 
 		m_siColMove.transform.position = eIndent.CalcScreenPosition( eIndent.CenterBottom, padX, 0f,    padY );
-		l_btExtra.transform.position   = eIndent.CalcScreenPosition( a,  c_btnCMD_X * rX, c_btnDepth, c_btnExtraY );
-		l_btMap.transform.position     = eIndent.CalcScreenPosition( c,  c_btnCMD_X * rX, c_btnDepth, c_btnUpspc );
-      	l_btCommand.transform.position = eIndent.CalcScreenPosition( a,  c_btnCMD_X * rX, c_btnDepth, c_btnCMD_Y );
-		l_btTalk.transform.position    = eIndent.CalcScreenPosition( a,  c_btnTalkX * rX, c_btnDepth, c_btnTalkY );
-		l_btPadPos.transform.position  = eIndent.CalcScreenPosition( a,  c_btnSwapX * rX, c_btnDepth, c_btnSwapY );
+		l_btExtra.transform.position   = eIndent.CalcScreenPosition( bottomIndent,  c_btnCMD_X * rX, c_btnDepth, c_btnExtraY );
+		l_btMap.transform.position     = eIndent.CalcScreenPosition( topIndent,  c_btnCMD_X * rX, c_btnDepth, c_btnUpspc );
+      	l_btCommand.transform.position = eIndent.CalcScreenPosition( bottomIndent,  c_btnCMD_X * rX, c_btnDepth, c_btnCMD_Y );
+		l_btTalk.transform.position    = eIndent.CalcScreenPosition( bottomIndent,  c_btnTalkX * rX, c_btnDepth, c_btnTalkY );
+		l_btPadPos.transform.position  = eIndent.CalcScreenPosition( bottomIndent,  c_btnSwapX * rX, c_btnDepth, c_btnSwapY );
 	}
 
 	public static void SetPosPadSize( int pos, int size )
@@ -401,11 +401,11 @@ public class TouchPad : MonoBehaviour
 	}
 
 	/// <summary>
-	/// True only when, among the bits a, FLAG_PLAYER_LOCK, FLAG_GUI_LOCK and FLAG_SYSTEM_GUI_LOCK,
-	/// Global.Flag has exactly the bits in a set.
+	/// True only when, among the bits of flags, FLAG_PLAYER_LOCK, FLAG_GUI_LOCK and FLAG_SYSTEM_GUI_LOCK,
+	/// Global.Flag has exactly the bits in flags set.
 	/// </summary>
-	private static bool IsEnable( int a=0 )
-	{ return (( Global.Flag & ( a | Global.FLAG_PLAYER_LOCK|Global.FLAG_GUI_LOCK|Global.FLAG_SYSTEM_GUI_LOCK ) ) == a ); }
+	private static bool IsEnable( int flags=0 )
+	{ return (( Global.Flag & ( flags | Global.FLAG_PLAYER_LOCK|Global.FLAG_GUI_LOCK|Global.FLAG_SYSTEM_GUI_LOCK ) ) == flags ); }
 	private static bool IsTouchDir()
 	{ return IsEnable( Global.FLAG_TOUCH_DIR ); }
 
@@ -510,14 +510,14 @@ public class TouchPad : MonoBehaviour
 				// tighter than &. Example: vd=(1,0) gives 180/22.5=8, then (9&15)>>1=4, and
 				// c_padDirTable[4]=8=PAD_R. vd=(-1,0) gives 16, then (17&15)>>1=0, which maps to
 				// 4=PAD_L.
-				int a = (int)(( Mathf.Atan2(vd.y,vd.x)*Mathf.Rad2Deg + 180f)/22.5f );
-				a = (a + 1 & 15) >> 1;
+				int octant = (int)(( Mathf.Atan2(vd.y,vd.x)*Mathf.Rad2Deg + 180f)/22.5f );
+				octant = (octant + 1 & 15) >> 1;
 
-				prs |= c_padDirTable[a];
+				prs |= c_padDirTable[octant];
 
-				// Turns the octagon highlight to match octant a. Each octant step is 45 degrees,
+				// Turns the octagon highlight to match the octant. Each octant step is 45 degrees,
 				// and the 270 offset lines octant 0 up with the graphic.
-				m_siMoveDirs.localEulerAngles = new Vector3( 0f, 0f, 270f - 45*a );
+				m_siMoveDirs.localEulerAngles = new Vector3( 0f, 0f, 270f - 45*octant );
 				m_siMoveDirLight.enabled = m_bVisible;
 				m_siMoveDirNormal.enabled = false;
 			}
@@ -585,7 +585,7 @@ public class TouchPad : MonoBehaviour
 
 		if( l_bEnablePad != IsTouchDir() )
 		{
-			bool bB = false;
+			bool bShowRotBar = false;
 			l_bEnablePad = !l_bEnablePad;
 
 			if( l_bEnablePad )
@@ -596,7 +596,7 @@ public class TouchPad : MonoBehaviour
 				if( l_state != ePadState.MOVE && l_state != ePadState.MOVE2 )
 				{
 					IconVisible(m_bVisible);
-					bB = m_bVisible;
+					bShowRotBar = m_bVisible;
 				}
 			}
 			else
@@ -612,8 +612,8 @@ public class TouchPad : MonoBehaviour
 			l_btTalk.m_button.m_bEnable    = l_bEnablePad;
 			l_btPadPos.m_button.m_bEnable  = l_bEnablePad;
 
-			l_RotBar.renderer.enabled = bB;
-			l_RotBar.collider.enabled = bB;
+			l_RotBar.renderer.enabled = bShowRotBar;
+			l_RotBar.collider.enabled = bShowRotBar;
 		}
 
 		if( l_bEnablePad & l_padBlink & m_bVisible )

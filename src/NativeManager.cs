@@ -335,14 +335,14 @@ static class NativeManager
 	static void cmd_chara_load()
 	{
 		int no = GetInt();
-		int a = GetInt();
+		int param = GetInt();
 		// A negative value releases the slot; otherwise bit 12 marks a placed character, kept
 		// hidden with its billboard off until positioned.
-		if (a >= 0) {
-			Chara o = new Chara(a);
+		if (param >= 0) {
+			Chara o = new Chara(param);
 
 			// 配置キャラ
-			if ((a & 4096) != 0) {
+			if ((param & 4096) != 0) {
 				o.m_billboard_request = false;
 				o.SetFieldMode();
 				o.SetVisible(false);
@@ -470,15 +470,15 @@ static class NativeManager
 	// fbx読み込み
 	static void cmd_fbx_load()
 	{
-		int a = GetInt();
-		int b = GetInt();
-		if (b >= 0) {
-			m_model[a] = new FbxObject(b);
-			m_model[a].SetRotation(new Vector3(0.0f, 180.0f, 0.0f));
+		int index = GetInt();
+		int param = GetInt();
+		if (param >= 0) {
+			m_model[index] = new FbxObject(param);
+			m_model[index].SetRotation(new Vector3(0.0f, 180.0f, 0.0f));
 		}
 		else {
-			m_model[a].Release();
-			m_model[a] = null;
+			m_model[index].Release();
+			m_model[index] = null;
 		}
 	}
 

@@ -73,9 +73,9 @@ public class Boot : MonoBehaviour
 		return ret;
 	}
 	bool Touch( ref bool prs ){
-		bool c = Input.touchCount > 0;
-		bool res = ( prs ^ c ) & c;
-		prs = c;
+		bool touching = Input.touchCount > 0;
+		bool res = ( prs ^ touching ) & touching;
+		prs = touching;
 		return res;
 	}
 

@@ -14,8 +14,8 @@ public class Cleaner : MonoBehaviour
     {
         Global.Flag |= Global.FLAG_CLEANER;
 
-        GameObject t = new GameObject();
-        t.AddComponent<Cleaner>();
+        GameObject obj = new GameObject();
+        obj.AddComponent<Cleaner>();
     }
 
     void Start()

@@ -18,50 +18,50 @@ public static class CONST
 	public static bool	COLLISION = true;
 
 	//*********************************************************************
-	public static string ToStringArray( params object[] a )
+	public static string ToStringArray( params object[] args )
 	{
 		// A null element throws on ToString; every element, including the last, is followed by one
 		// space, e.g. (1, "a") gives "1 a ".
 		string s = string.Empty;
 
-		foreach (object o in a) {
+		foreach (object o in args) {
 			s += o.ToString() + " ";
 		}
 		return s;
 	}
 
 	//*********************************************************************
-	public static void Log( string a)
+	public static void Log( string msg)
 	{
 		if (LOG) {
-			Debug.Log(a);
+			Debug.Log(msg);
 		}
 	}
 
-	public static void Log( params object[] a)
+	public static void Log( params object[] args)
 	{
 		if (LOG) {
-			Debug.Log(ToStringArray(a));
+			Debug.Log(ToStringArray(args));
 		}
 	}
 
 	/// <summary>
-	/// Logs only when b is false and, because it goes through Log, only while LOG is true.
+	/// Logs only when condition is false and, because it goes through Log, only while LOG is true.
 	/// </summary>
-	public static void Warning( bool b, params object[] a )
+	public static void Warning( bool condition, params object[] args )
 	{
-		if (!b) {
-			Log ("-------------------- Warning ----------------------\n" + ToStringArray( a ) );
+		if (!condition) {
+			Log ("-------------------- Warning ----------------------\n" + ToStringArray( args ) );
 		}
 	}
 	
 	/// <summary>
 	/// Unlike Warning, this ignores LOG and reports through LogError without stopping execution.
 	/// </summary>
-	public static void Assert( bool b, params object[] a )
+	public static void Assert( bool condition, params object[] args )
 	{
-		if (!b) {
-			Debug.LogError ("******************** Assert **********************\n" + ToStringArray( a ) );
+		if (!condition) {
+			Debug.LogError ("******************** Assert **********************\n" + ToStringArray( args ) );
 		}
 	}
 }

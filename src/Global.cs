@@ -3,8 +3,8 @@ using UnityEngine;
 static public class Global
 {
 	/// <summary>
-	/// Each flag is a separate bit so several can be set at once in Flag; 10 through 18 use bits 0
-	/// to 9, and 20 and 21 use bits 16 and 17.
+	/// Each flag is a separate bit so several can be set at once in Flag; FLAG_FADE through
+	/// FLAG_BGM_PLAY use bits 0 to 9, and FLAG_PAUSE and FLAG_CLEANER use bits 16 and 17.
 	/// </summary>
 	public const int FLAG_FADE					= 1;
 	public const int FLAG_SCREEN_EFFECT			= 1 << 1;

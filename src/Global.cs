@@ -38,12 +38,12 @@ static public class Global
 	
 	
 	// SCRIPT
-	public const int INIT_CAMRA_TOWN	= 0;
-	public const int INIT_CAMRA_BATTLE	= 1;
+	public const int INIT_CAMERA_TOWN	= 0;
+	public const int INIT_CAMERA_BATTLE	= 1;
 	
 	public static SceneCamera.InitParam[] CameraInitParams = {
-		new SceneCamera.InitParam( 9.5f, -47f, 0, 0, 39.55f,  5.0f, 100, 1/16.0f, true ),						// ◎INIT_CAMRA_TOWN
-		new SceneCamera.InitParam( 48f, 0,     0, 0, 39.55f,  0.25f, 850, 1/16.0f, false, 0.275f, 0.42f, 0, true ),// ◎INIT_CAMRA_BATTLE
+		new SceneCamera.InitParam( 9.5f, -47f, 0, 0, 39.55f,  5.0f, 100, 1/16.0f, true ),						// ◎INIT_CAMERA_TOWN
+		new SceneCamera.InitParam( 48f, 0,     0, 0, 39.55f,  0.25f, 850, 1/16.0f, false, 0.275f, 0.42f, 0, true ),// ◎INIT_CAMERA_BATTLE
 		new SceneCamera.InitParam( 9.5f, -47f, 0, 0, 39.55f,  5.0f, 100, 1/16.0f, false ),						// ない
 		new SceneCamera.InitParam( 48f, 0,     0, 0, 39.55f,  0.25f, 500, 1/16.0f, false ),							// ない
 	};

@@ -38,8 +38,8 @@ public class MainLoop : MonoBehaviour
 		pos.y = 0.0f;
 		pos.z = 0.0f;
 
-		Global.InitCamera(Global.INIT_CAMRA_TOWN);
-		SceneCamera.SetAngleDeg(Global.CameraInitParams[Global.INIT_CAMRA_TOWN].GetAngleVector());
+		Global.InitCamera(Global.INIT_CAMERA_TOWN);
+		SceneCamera.SetAngleDeg(Global.CameraInitParams[Global.INIT_CAMERA_TOWN].GetAngleVector());
 		SceneCamera.SetTarget(pos);
 		SceneCamera.Update();
 

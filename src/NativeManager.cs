@@ -199,7 +199,7 @@ static class NativeManager
 			}
 			if (m_camera_mode != 0) {
 				m_camera_mode = 0;
-				Global.InitCamera(Global.INIT_CAMRA_TOWN);
+				Global.InitCamera(Global.INIT_CAMERA_TOWN);
 			}
 			Field.Init(index);
 		}

@@ -3,8 +3,8 @@ using UnityEngine;
 static public class Global
 {
 	/// <summary>
-	/// Each flag is a separate bit so several can be set at once in Flag; 10 through 18 use bits 0
-	/// to 9, and 20 and 21 use bits 16 and 17.
+	/// Each flag is a separate bit so several can be set at once in Flag; FLAG_FADE through
+	/// FLAG_BGM_PLAY use bits 0 to 9, and FLAG_PAUSE and FLAG_CLEANER use bits 16 and 17.
 	/// </summary>
 	public const int FLAG_FADE					= 1;
 	public const int FLAG_SCREEN_EFFECT			= 1 << 1;
@@ -38,12 +38,12 @@ static public class Global
 	
 	
 	// SCRIPT
-	public const int INIT_CAMRA_TOWN	= 0;
-	public const int INIT_CAMRA_BATTLE	= 1;
+	public const int INIT_CAMERA_TOWN	= 0;
+	public const int INIT_CAMERA_BATTLE	= 1;
 	
 	public static SceneCamera.InitParam[] CameraInitParams = {
-		new SceneCamera.InitParam( 9.5f, -47f, 0, 0, 39.55f,  5.0f, 100, 1/16.0f, true ),						// ◎INIT_CAMRA_TOWN
-		new SceneCamera.InitParam( 48f, 0,     0, 0, 39.55f,  0.25f, 850, 1/16.0f, false, 0.275f, 0.42f, 0, true ),// ◎INIT_CAMRA_BATTLE
+		new SceneCamera.InitParam( 9.5f, -47f, 0, 0, 39.55f,  5.0f, 100, 1/16.0f, true ),						// ◎INIT_CAMERA_TOWN
+		new SceneCamera.InitParam( 48f, 0,     0, 0, 39.55f,  0.25f, 850, 1/16.0f, false, 0.275f, 0.42f, 0, true ),// ◎INIT_CAMERA_BATTLE
 		new SceneCamera.InitParam( 9.5f, -47f, 0, 0, 39.55f,  5.0f, 100, 1/16.0f, false ),						// ない
 		new SceneCamera.InitParam( 48f, 0,     0, 0, 39.55f,  0.25f, 500, 1/16.0f, false ),							// ない
 	};

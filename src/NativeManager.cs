@@ -199,7 +199,7 @@ static class NativeManager
 			}
 			if (m_camera_mode != 0) {
 				m_camera_mode = 0;
-				Global.InitCamera(0);
+				Global.InitCamera(Global.INIT_CAMERA_TOWN);
 			}
 			Field.Init(index);
 		}
@@ -335,14 +335,14 @@ static class NativeManager
 	static void cmd_chara_load()
 	{
 		int no = GetInt();
-		int a = GetInt();
+		int param = GetInt();
 		// A negative value releases the slot; otherwise bit 12 marks a placed character, kept
 		// hidden with its billboard off until positioned.
-		if (a >= 0) {
-			Chara o = new Chara(a);
+		if (param >= 0) {
+			Chara o = new Chara(param);
 
 			// 配置キャラ
-			if ((a & 4096) != 0) {
+			if ((param & 4096) != 0) {
 				o.m_billboard_request = false;
 				o.SetFieldMode();
 				o.SetVisible(false);
@@ -470,15 +470,15 @@ static class NativeManager
 	// fbx読み込み
 	static void cmd_fbx_load()
 	{
-		int a = GetInt();
-		int b = GetInt();
-		if (b >= 0) {
-			m_model[a] = new FbxObject(b);
-			m_model[a].SetRotation(new Vector3(0.0f, 180.0f, 0.0f));
+		int index = GetInt();
+		int param = GetInt();
+		if (param >= 0) {
+			m_model[index] = new FbxObject(param);
+			m_model[index].SetRotation(new Vector3(0.0f, 180.0f, 0.0f));
 		}
 		else {
-			m_model[a].Release();
-			m_model[a] = null;
+			m_model[index].Release();
+			m_model[index] = null;
 		}
 	}
 
@@ -685,7 +685,7 @@ static class NativeManager
 	// メッシュキャラクター 射影行列変更
 	static void cmd_mesh_ortho()
 	{
-		m_dssa[GetInt()].m_chara.gameObject.layer = 11;
+		m_dssa[GetInt()].m_chara.gameObject.layer = CONST.LAYER_DSSA_ORTHO;
 	}
 
 	// カメラ 位置、視点 角度指定
@@ -1010,7 +1010,7 @@ static class NativeManager
 		// table order is the wire protocol and must not be reordered. A handler must read exactly
 		// the ints and floats its command carries, or every later command in the frame is misread.
 		for (; ; ) {
-			int cmd = (int)GetInt();
+			int cmd = GetInt();
 			if (cmd < 0)
 				break;
 			m_cmd_tbl[cmd]();
@@ -1058,7 +1058,7 @@ static class NativeManager
 			}
 		}
 
-		if (Sound.s_bgmState != 0 || (Global.Flag & 512) != 0) {
+		if (Sound.s_bgmState != Sound.BGM_STATE_NONE || (Global.Flag & Global.FLAG_BGM_PLAY) != 0) {
 			Sound.SystemUpdate();
 		}
 	}

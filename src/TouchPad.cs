@@ -213,7 +213,7 @@ public class TouchPad : MonoBehaviour
 			iconSize = 1.2f;
 		}
 		p.ChangeParts( 3 );
-		p.AddIcon( 4, 0f, 4f, 0f, no, false, iconSize );
+		p.AddIcon( eIndent.Center, 0f, 4f, 0f, no, false, iconSize );
 		p.Build( pivotIndent, eIndent.CalcScreenPosition( posIndent, x, y, z ), null );
 		p.transform.parent = l_self.transform;
 		return p;
@@ -240,24 +240,24 @@ public class TouchPad : MonoBehaviour
 	private IEnumerator Start()
 	{
 		// Setup waits, a frame at a time, until this Global.Flag bit is clear.
-		while( (Global.Flag & 0x10000) != 0 )
+		while( (Global.Flag & Global.FLAG_PAUSE) != 0 )
 		{
 			yield return 0;
 		}
 
 		l_RotBar = MenuParts.CreateButton( SCREEN_WIDTH_SIZE, 12f, -1, 0 );
 		l_RotBar.ChangeParts( 3, true );
-		l_RotBar.AddContiguousIcon( 4, 0f, 4f, 1f, 42, 3, 1, false, ROT_ICONSIZE);
-		l_RotBar.AddIcon( 4, -198f, 4f, 1f, 0, false, ROT_ICONSIZE );
-		l_RotBar.AddIcon( 4, 198f, 4f, 1f, 1, false, ROT_ICONSIZE );
-		l_RotBar.Build( 7, eIndent.CalcScreenPosition( 7, 0f, c_btnDepth, -4f ), null );
+		l_RotBar.AddContiguousIcon( eIndent.Center, 0f, 4f, 1f, 42, 3, 1, false, ROT_ICONSIZE);
+		l_RotBar.AddIcon( eIndent.Center, -198f, 4f, 1f, 0, false, ROT_ICONSIZE );
+		l_RotBar.AddIcon( eIndent.Center, 198f, 4f, 1f, 1, false, ROT_ICONSIZE );
+		l_RotBar.Build( eIndent.CenterBottom, eIndent.CalcScreenPosition( eIndent.CenterBottom, 0f, c_btnDepth, -4f ), null );
 		l_RotBar.transform.parent = transform;
 
-		l_btExtra   = CreateMenuButton( PAD_START, 52, 4, 8, c_btnCMD_X, c_btnDepth, c_btnExtraY, 1f, "Extra Button" );
-		l_btMap     = CreateMenuButton( PAD_Y, 3, 1, 2, c_btnCMD_X, c_btnDepth, c_btnUpspc, 1f, "Map Button" );
-		l_btCommand = CreateMenuButton( PAD_X, 4, 4, 8, c_btnCMD_X, c_btnDepth, c_btnCMD_Y, 1f, "Command Button" );
-		l_btTalk    = CreateMenuButton( PAD_B,PAD_UDLR, 4, 8 ,c_btnTalkX, c_btnDepth, c_btnTalkY, c_btnTalkScale,"Talk Button", 1f );
-		l_btPadPos  = CreateMenuButton( PAD_NONE,17, 4, 8 ,c_btnSwapX, c_btnDepth, c_btnSwapY, c_btnSwapScale,"PadPos Button", 1f );
+		l_btExtra   = CreateMenuButton( PAD_START, 52, eIndent.Center, eIndent.RightBottom, c_btnCMD_X, c_btnDepth, c_btnExtraY, 1f, "Extra Button" );
+		l_btMap     = CreateMenuButton( PAD_Y, 3, eIndent.CenterTop, eIndent.RightTop, c_btnCMD_X, c_btnDepth, c_btnUpspc, 1f, "Map Button" );
+		l_btCommand = CreateMenuButton( PAD_X, 4, eIndent.Center, eIndent.RightBottom, c_btnCMD_X, c_btnDepth, c_btnCMD_Y, 1f, "Command Button" );
+		l_btTalk    = CreateMenuButton( PAD_B,15, eIndent.Center, eIndent.RightBottom ,c_btnTalkX, c_btnDepth, c_btnTalkY, c_btnTalkScale,"Talk Button", 1f );
+		l_btPadPos  = CreateMenuButton( PAD_NONE,17, eIndent.Center, eIndent.RightBottom ,c_btnSwapX, c_btnDepth, c_btnSwapY, c_btnSwapScale,"PadPos Button", 1f );
 
 		SetPadPos( l_padPos, l_padSize );
 
@@ -277,19 +277,19 @@ public class TouchPad : MonoBehaviour
 		// size must be 0..3, or the table lookup throws.
 		float scl = c_PadScaleTBL[size];
 		float spc;
-		int c,a;
+		int topIndent,bottomIndent;
 
 		if( pos == PAD_POS_RIGHT || pos == PAD_POS_CENTER_RIGHT )
 		{
 			rX = 1f;
-			c = 0;
-			a = 6;
+			topIndent = eIndent.LeftTop;
+			bottomIndent = eIndent.LeftBottom;
 		}
 		else
 		{
 			rX = -1f;
-			c = 2;
-			a = 8;
+			topIndent = eIndent.RightTop;
+			bottomIndent = eIndent.RightBottom;
 		}
 
 		// Bigger pads move outward and up, smaller ones inward and down. Example: size 0 (scl
@@ -332,12 +332,12 @@ public class TouchPad : MonoBehaviour
 			m_siColMove.transform.localScale = new Vector3( scl, scl, 1f/c_PadScaleTBL[size] );
 		}
 
-		m_siColMove.transform.position = eIndent.CalcScreenPosition( 7, padX, 0f,    padY );
-		l_btExtra.transform.position   = eIndent.CalcScreenPosition( a,  c_btnCMD_X * rX, c_btnDepth, c_btnExtraY );
-		l_btMap.transform.position     = eIndent.CalcScreenPosition( c,  c_btnCMD_X * rX, c_btnDepth, c_btnUpspc );
-      	l_btCommand.transform.position = eIndent.CalcScreenPosition( a,  c_btnCMD_X * rX, c_btnDepth, c_btnCMD_Y );
-		l_btTalk.transform.position    = eIndent.CalcScreenPosition( a,  c_btnTalkX * rX, c_btnDepth, c_btnTalkY );
-		l_btPadPos.transform.position  = eIndent.CalcScreenPosition( a,  c_btnSwapX * rX, c_btnDepth, c_btnSwapY );
+		m_siColMove.transform.position = eIndent.CalcScreenPosition( eIndent.CenterBottom, padX, 0f,    padY );
+		l_btExtra.transform.position   = eIndent.CalcScreenPosition( bottomIndent,  c_btnCMD_X * rX, c_btnDepth, c_btnExtraY );
+		l_btMap.transform.position     = eIndent.CalcScreenPosition( topIndent,  c_btnCMD_X * rX, c_btnDepth, c_btnUpspc );
+      	l_btCommand.transform.position = eIndent.CalcScreenPosition( bottomIndent,  c_btnCMD_X * rX, c_btnDepth, c_btnCMD_Y );
+		l_btTalk.transform.position    = eIndent.CalcScreenPosition( bottomIndent,  c_btnTalkX * rX, c_btnDepth, c_btnTalkY );
+		l_btPadPos.transform.position  = eIndent.CalcScreenPosition( bottomIndent,  c_btnSwapX * rX, c_btnDepth, c_btnSwapY );
 	}
 
 	public static void SetPosPadSize( int pos, int size )
@@ -366,15 +366,15 @@ public class TouchPad : MonoBehaviour
 
 		l_self.l_btExtra.gameObject.SetActiveRecursively( bExtra );
 
-		l_self.l_btMap.gameObject.SetActiveRecursively( ( Global.Flag & PAD_BR ) != 0 );
+		l_self.l_btMap.gameObject.SetActiveRecursively( ( Global.Flag & Global.FLAG_TOUCH_MAP ) != 0 );
 
-		l_self.l_btCommand.gameObject.SetActiveRecursively( s_InputModeTable[mode,1] != 0 && ( Global.Flag & PAD_ANY ) == 0 );
+		l_self.l_btCommand.gameObject.SetActiveRecursively( s_InputModeTable[mode,1] != 0 && ( Global.Flag & Global.FLAG_MENU_OFF ) == 0 );
 
 		l_self.l_btTalk.gameObject.SetActiveRecursively( s_InputModeTable[mode,2] != 0 );
 
 		l_self.l_btPadPos.gameObject.SetActiveRecursively( true );
 
-		l_self.l_RotBar.gameObject.SetActiveRecursively( ( Global.Flag & PAD_BL ) != 0 );
+		l_self.l_RotBar.gameObject.SetActiveRecursively( ( Global.Flag & Global.FLAG_TOUCH_ROT ) != 0 );
 
 		// The pad is marked enabled when IsTouchDir is false. The mismatch check in factUpdate
 		// then flips it on the next frame and refreshes visibility.
@@ -401,13 +401,13 @@ public class TouchPad : MonoBehaviour
 	}
 
 	/// <summary>
-	/// True only when, among the bits a, PAD_L, PAD_FL and PAD_FR, Global.Flag has exactly the bits
-	/// in a set. The PAD constants are reused here as Global.Flag masks.
+	/// True only when, among the bits of flags, FLAG_PLAYER_LOCK, FLAG_GUI_LOCK and FLAG_SYSTEM_GUI_LOCK,
+	/// Global.Flag has exactly the bits in flags set.
 	/// </summary>
-	private static bool IsEnable( int a=0 )
-	{ return (( Global.Flag & ( a | PAD_L|PAD_FL|PAD_FR ) ) == a ); }
+	private static bool IsEnable( int flags=0 )
+	{ return (( Global.Flag & ( flags | Global.FLAG_PLAYER_LOCK|Global.FLAG_GUI_LOCK|Global.FLAG_SYSTEM_GUI_LOCK ) ) == flags ); }
 	private static bool IsTouchDir()
-	{ return IsEnable( PAD_R ); }
+	{ return IsEnable( Global.FLAG_TOUCH_DIR ); }
 
 	private static  float s_MoveRingLimit = c_MoveRingLimit;
 	private static  float s_MoveReversLimit = c_MoveReversLimit;
@@ -510,14 +510,14 @@ public class TouchPad : MonoBehaviour
 				// tighter than &. Example: vd=(1,0) gives 180/22.5=8, then (9&15)>>1=4, and
 				// c_padDirTable[4]=8=PAD_R. vd=(-1,0) gives 16, then (17&15)>>1=0, which maps to
 				// 4=PAD_L.
-				int a = (int)(( Mathf.Atan2(vd.y,vd.x)*Mathf.Rad2Deg + 180f)/22.5f );
-				a = (a + 1 & 15) >> 1;
+				int octant = (int)(( Mathf.Atan2(vd.y,vd.x)*Mathf.Rad2Deg + 180f)/22.5f );
+				octant = (octant + 1 & 15) >> 1;
 
-				prs |= c_padDirTable[a];
+				prs |= c_padDirTable[octant];
 
-				// Turns the octagon highlight to match octant a. Each octant step is 45 degrees,
+				// Turns the octagon highlight to match the octant. Each octant step is 45 degrees,
 				// and the 270 offset lines octant 0 up with the graphic.
-				m_siMoveDirs.localEulerAngles = new Vector3( 0f, 0f, 270f - 45*a );
+				m_siMoveDirs.localEulerAngles = new Vector3( 0f, 0f, 270f - 45*octant );
 				m_siMoveDirLight.enabled = m_bVisible;
 				m_siMoveDirNormal.enabled = false;
 			}
@@ -550,7 +550,7 @@ public class TouchPad : MonoBehaviour
 	/// </summary>
 	private void factUpdate()
 	{
-		bool	bSysMsg = ( ( Global.Flag & 0x30003 ) != 0 )
+		bool	bSysMsg = ( ( Global.Flag & ( Global.FLAG_FADE | Global.FLAG_SCREEN_EFFECT | Global.FLAG_PAUSE | Global.FLAG_CLEANER ) ) != 0 )
 		;
 
 		m_pad.Update();
@@ -585,7 +585,7 @@ public class TouchPad : MonoBehaviour
 
 		if( l_bEnablePad != IsTouchDir() )
 		{
-			bool bB = false;
+			bool bShowRotBar = false;
 			l_bEnablePad = !l_bEnablePad;
 
 			if( l_bEnablePad )
@@ -596,7 +596,7 @@ public class TouchPad : MonoBehaviour
 				if( l_state != ePadState.MOVE && l_state != ePadState.MOVE2 )
 				{
 					IconVisible(m_bVisible);
-					bB = m_bVisible;
+					bShowRotBar = m_bVisible;
 				}
 			}
 			else
@@ -612,8 +612,8 @@ public class TouchPad : MonoBehaviour
 			l_btTalk.m_button.m_bEnable    = l_bEnablePad;
 			l_btPadPos.m_button.m_bEnable  = l_bEnablePad;
 
-			l_RotBar.renderer.enabled = bB;
-			l_RotBar.collider.enabled = bB;
+			l_RotBar.renderer.enabled = bShowRotBar;
+			l_RotBar.collider.enabled = bShowRotBar;
 		}
 
 		if( l_bEnablePad & l_padBlink & m_bVisible )

@@ -106,11 +106,11 @@ public class Capture : MonoBehaviour
 			// Pegasus returns before Global.Flag bit 2 is set, unlike the effects that break out
 			// of the switch.
 			l_self.gameObject.active	= true;
-			l_self.l_lateUpdate			= new dgLateUpdate( l_self.Caputer );
+			l_self.l_lateUpdate			= new dgLateUpdate( l_self.UpdateEffect );
 			return;
 		case SCREEN_EFFECT_IDO:
 			l_doFunc	= IDO( ( screen_effect & 0x8000 ) != 0 );
-			// One MoveNext runs IDO up to its first yield now, before Caputer's next call. With
+			// One MoveNext runs IDO up to its first yield now, before UpdateEffect's next call. With
 			// bOut set, that starts the fade to black straight away.
 			l_doFunc.MoveNext();
 			break;
@@ -124,14 +124,14 @@ public class Capture : MonoBehaviour
 		default:
 			l_doFunc	= BattleEffect();
 			// Running the coroutine once here sets l_bCapture and l_bBlur before the first
-			// LateUpdate, so Caputer grabs the scene in the same frame.
+			// LateUpdate, so UpdateEffect grabs the scene in the same frame.
 			l_doFunc.MoveNext();
 			break;
 		}
 		
 		l_self.gameObject.active	= true;
-		l_self.l_lateUpdate			= new dgLateUpdate( l_self.Caputer );
-		// Bit 2 of Global.Flag stays set while an effect coroutine runs. Caputer clears it when
+		l_self.l_lateUpdate			= new dgLateUpdate( l_self.UpdateEffect );
+		// Bit 2 of Global.Flag stays set while an effect coroutine runs. UpdateEffect clears it when
 		// the coroutine ends.
 		Global.Flag					|= 2;
 	}
@@ -204,7 +204,7 @@ public class Capture : MonoBehaviour
 	/// Runs after all updates each frame. The scene grab must happen before the coroutine step,
 	/// because the coroutines wait on l_bCapture going false.
 	/// </summary>
-	void Caputer()
+	void UpdateEffect()
 	{
 		if( l_bCapture ) {
 			// Field's camera wins when it exists. Otherwise the main camera is grabbed.
@@ -339,12 +339,12 @@ public class Capture : MonoBehaviour
 		l_capMat.color	= Color.white;
 		
 		l_bBlurFirst	= l_bBlur = l_bCapture = true;
-		// The first yield lets Caputer take the capture and the blur before the mesh replaces what
+		// The first yield lets UpdateEffect take the capture and the blur before the mesh replaces what
 		// is on screen.
 		yield return 0;
 
 		SetMesh( ref vertices, ref colors );
-		// Waits until Caputer has consumed the capture request, so the mesh is never shown with an
+		// Waits until UpdateEffect has consumed the capture request, so the mesh is never shown with an
 		// empty texture.
 		do {
 			yield return 0;

@@ -388,8 +388,8 @@ public class Capture : MonoBehaviour
 					// Cells reached only by the lagging counter move at half speed.
 					if( c || b > n ) {
 						int idx		= idm << 2;
-						float fy	= ( float ) ( a - n + ( m_divX - px ) ) * -0.0015625f + -0.001953125f;
-						float fx	= 0.001f * Mathf.Cos( ( 49152 + ( a * 120 ) ) / 65535.0f );
+						float fy	= ( float ) ( a - n + ( m_divX - px ) ) * c_dropMulY + -0.001953125f;
+						float fx	= c_rotBias * Mathf.Cos( ( c_roty + ( a * c_rota ) ) / 65535.0f );
 						if( !c ) {
 							fy *= 0.5f;
 							fx *= 0.5f;
@@ -398,30 +398,30 @@ public class Capture : MonoBehaviour
 						// vertices of a cell are always changed together. Values below 8 snap to 0
 						// so the byte never wraps to 255.
 						if( colors[ idx ].a != 0 ) {
-							if( colors[ idx ].a < 8 ) {
+							if( colors[ idx ].a < c_decAlpha ) {
 								colors[ idx ]		= c_alpha0;
 								colors[ idx + 1 ]	= c_alpha0;
 								colors[ idx + 2 ]	= c_alpha0;
 								colors[ idx + 3 ]	= c_alpha0;
 							} else {
-								colors[ idx ].a		-= 8;
-								colors[ idx + 1 ].a	-= 8;
-								colors[ idx + 2 ].a	-= 8;
-								colors[ idx + 3 ].a	-= 8;
+								colors[ idx ].a		-= c_decAlpha;
+								colors[ idx + 1 ].a	-= c_decAlpha;
+								colors[ idx + 2 ].a	-= c_decAlpha;
+								colors[ idx + 3 ].a	-= c_decAlpha;
 							}
 						}
-						vertices[ idx ].x			+= -0.001953125f + fx;
+						vertices[ idx ].x			+= c_dropAccX + fx;
 						vertices[ idx ].y			+= fy;
-						vertices[ idx ].z			+= -0.01f;
-						vertices[ idx + 1 ].x		+= -0.001953125f + fx;
+						vertices[ idx ].z			+= c_dropAccZ;
+						vertices[ idx + 1 ].x		+= c_dropAccX + fx;
 						vertices[ idx + 1 ].y		+= fy;
-						vertices[ idx + 1 ].z		+= -0.01f;
-						vertices[ idx + 2 ].x		+= -0.001953125f - fx;
+						vertices[ idx + 1 ].z		+= c_dropAccZ;
+						vertices[ idx + 2 ].x		+= c_dropAccX - fx;
 						vertices[ idx + 2 ].y		+= fy;
-						vertices[ idx + 2 ].z		+= -0.01f;
-						vertices[ idx + 3 ].x		+= -0.001953125f - fx;
+						vertices[ idx + 2 ].z		+= c_dropAccZ;
+						vertices[ idx + 3 ].x		+= c_dropAccX - fx;
 						vertices[ idx + 3 ].y		+= fy;
-						vertices[ idx + 3 ].z		+= -0.01f;
+						vertices[ idx + 3 ].z		+= c_dropAccZ;
 					}
 					++px;
 					++idm;

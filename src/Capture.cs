@@ -133,7 +133,7 @@ public class Capture : MonoBehaviour
 		l_self.l_lateUpdate			= new dgLateUpdate( l_self.UpdateEffect );
 		// Bit 2 of Global.Flag stays set while an effect coroutine runs. UpdateEffect clears it when
 		// the coroutine ends.
-		Global.Flag					|= 2;
+		Global.Flag					|= Global.FLAG_SCREEN_EFFECT;
 	}
 
 	static void DummyFunc()
@@ -158,7 +158,7 @@ public class Capture : MonoBehaviour
 	/// </summary>
 	IEnumerator Start()
 	{
-		while( ( Global.Flag & 0x10000 ) != 0 ) {
+		while( ( Global.Flag & Global.FLAG_PAUSE ) != 0 ) {
 			yield return 0;
 		}
 		MeshRenderer	mr	= gameObject.AddComponent< MeshRenderer >();
@@ -239,7 +239,7 @@ public class Capture : MonoBehaviour
 		// When the coroutine ends, the busy flag is cleared and the delegate goes back to idle, so
 		// an effect runs exactly until its enumerator is exhausted.
 		if( !l_doFunc.MoveNext() ) {
-			Global.Flag &= ~2;
+			Global.Flag &= ~Global.FLAG_SCREEN_EFFECT;
 			
 			l_doFunc		= null;
 			l_lateUpdate	= new dgLateUpdate( DummyFunc );

@@ -170,7 +170,7 @@ public class Capture : MonoBehaviour
 		// screen. The truncation to int can drop a partial row.
 		m_divY				= (int)( (float)m_divX * ( 1.0f / MainLoop.m_camera.aspect ) );
 		l_bCapture			= false;
-		gameObject.layer	= 8;
+		gameObject.layer	= CONST.LAYER_MENU;
 
 		// The capture texture is full resolution. The two blur textures are half size and
 		// bilinear, so repeated ping-pong copies soften the image.

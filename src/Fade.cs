@@ -25,7 +25,7 @@ public class Fade : MonoBehaviour {
 			m_obj = new GameObject();
 			m_obj.transform.parent = camera;
 			m_obj.transform.localPosition = Vector3.forward*20f;
-			m_obj.layer = 8;
+			m_obj.layer = CONST.LAYER_MENU;
 			Mesh msh = m_obj.AddComponent<MeshFilter>().mesh;
 			msh.vertices = vtx;
 			msh.triangles = indic;

@@ -211,7 +211,7 @@ public class MeshMaker {
 		filter.mesh=mesh;
 
 		uol.Adds(new Object[3] { mesh, filter, renderer });
-		obj.layer=8;
+		obj.layer=CONST.LAYER_MENU;
 		renderer.enabled=false;
 	}
 	//================================================================

@@ -60,7 +60,7 @@ internal class ParticleSystem : MonoBehaviour {
 	
 	private static void c01_init_field( int param ) {		// フィールド
 		setup();
-		s_self.gameObject.layer = 9;
+		s_self.gameObject.layer = CONST.LAYER_FIELD;
 		c02_updateWithTriangles(param);
 	}
 	

@@ -114,7 +114,7 @@ public static class SceneCamera
 					mesh.colors32 = colors;
 					mesh.triangles = new int[] { 0, 1, 2, 2, 3, 0, 4, 5, 6, 6, 7, 4 };
 					meshRenderer.material = cMaterial;
-					SceneCamera.s_clearPlane.layer = 8;
+					SceneCamera.s_clearPlane.layer = CONST.LAYER_MENU;
 				}
 			}
 			else if (SceneCamera.s_clearPlane != null)
@@ -204,7 +204,7 @@ public static class SceneCamera
 		// The camera is drawn over the main camera (depth 0.5) and clears only depth, so it
 		// overlays layer 11 objects on the scene.
 		s_DSSAOrthoCamera.clearFlags = CameraClearFlags.Depth;
-		s_DSSAOrthoCamera.cullingMask = 1 << 11;
+		s_DSSAOrthoCamera.cullingMask = 1 << CONST.LAYER_DSSA_ORTHO;
 	}
 
 	public static void SetProjectionFitScreenByWidth()

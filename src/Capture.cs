@@ -254,8 +254,8 @@ public class Capture : MonoBehaviour
 	static void SetMesh( ref Vector3[] vertices, ref Color32[] colors )
 	{
 		int i			= 0;
-		int divZ		= m_divX * m_divY;
-		int vnm			= divZ + 1;
+		int quadNum		= m_divX * m_divY;
+		int vnm			= quadNum + 1;
 		int v4m			= vnm - 1;
 		int[] tri		= new int[ v4m * 6 ];
 		Vector2[] uv	= new Vector2[ vnm * 4 ];
@@ -374,23 +374,23 @@ public class Capture : MonoBehaviour
 				int px	= 0;
 				int n	= py;
 				while( px < m_divX ) {
-					int	a, b;
+					int	cellCounter, otherCounter;
 					// About one cell in three swaps the counters. counterB only starts after frame
 					// 20, so those cells start later and the edge looks ragged.
 					if( Utility.Rand( 3 ) == 0 ) {
-						a	= counterB;
-						b	= counterA;
+						cellCounter		= counterB;
+						otherCounter	= counterA;
 					} else {
-						a	= counterA;
-						b	= counterB;
+						cellCounter		= counterA;
+						otherCounter	= counterB;
 					}
-					bool c	= ( a > n );
+					bool bReached	= ( cellCounter > n );
 					// Cells reached only by the lagging counter move at half speed.
-					if( c || b > n ) {
+					if( bReached || otherCounter > n ) {
 						int idx		= idm << 2;
-						float fy	= ( float ) ( a - n + ( m_divX - px ) ) * c_dropMulY + -0.001953125f;
-						float fx	= c_rotBias * Mathf.Cos( ( c_roty + ( a * c_rota ) ) / 65535.0f );
-						if( !c ) {
+						float fy	= ( float ) ( cellCounter - n + ( m_divX - px ) ) * c_dropMulY + -0.001953125f;
+						float fx	= c_rotBias * Mathf.Cos( ( c_roty + ( cellCounter * c_rota ) ) / 65535.0f );
+						if( !bReached ) {
 							fy *= 0.5f;
 							fx *= 0.5f;
 						}

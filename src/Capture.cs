@@ -372,7 +372,6 @@ public class Capture : MonoBehaviour
 			int idm	= 0;
 			while( py < m_divY ) {
 				int px	= 0;
-				int n	= py;
 				while( px < m_divX ) {
 					int	cellCounter, otherCounter;
 					// About one cell in three swaps the counters. counterB only starts after frame
@@ -384,11 +383,11 @@ public class Capture : MonoBehaviour
 						cellCounter		= counterA;
 						otherCounter	= counterB;
 					}
-					bool bReached	= ( cellCounter > n );
+					bool bReached	= ( cellCounter > py );
 					// Cells reached only by the lagging counter move at half speed.
-					if( bReached || otherCounter > n ) {
+					if( bReached || otherCounter > py ) {
 						int idx		= idm << 2;
-						float fy	= ( float ) ( cellCounter - n + ( m_divX - px ) ) * c_dropMulY + -0.001953125f;
+						float fy	= ( float ) ( cellCounter - py + ( m_divX - px ) ) * c_dropMulY + -0.001953125f;
 						float fx	= c_rotBias * Mathf.Cos( ( c_roty + ( cellCounter * c_rota ) ) / 65535.0f );
 						if( !bReached ) {
 							fy *= 0.5f;

@@ -87,7 +87,7 @@ public static class SceneCamera
 				{
 					Mesh mesh = (SceneCamera.s_clearPlane = new GameObject()).AddComponent<MeshFilter>().mesh;
 					MeshRenderer meshRenderer = SceneCamera.s_clearPlane.AddComponent<MeshRenderer>();
-					Vector3[] verticies = new Vector3[8];
+					Vector3[] vertices = new Vector3[8];
 					Color32[] colors = new Color32[8];
 					float fScreenOne = 1f / (float)Screen.height;
 					// Converts the viewport band to clip space (0..1 becomes -1..1), pulled in by
@@ -98,19 +98,19 @@ public static class SceneCamera
 					Material cMaterial = new Material(Shader.Find("BackColor"));
 					// Two quads cover the parts of the screen above and below the camera rect. The
 					// ±1.05 extent overshoots clip space so the screen edges stay covered.
-					verticies[0].Set(-1.05f, 1.05f, 0.0f);
-					verticies[1].Set(1.05f, 1.05f, 0.0f);
-					verticies[2].Set(1.05f, fTop, 0.0f);
-					verticies[3].Set(-1.05f, fTop, 0.0f);
-					verticies[4].Set(-1.05f, fBtm, 0.0f);
-					verticies[5].Set(1.05f, fBtm, 0.0f);
-					verticies[6].Set(1.05f, -1.05f, 0.0f);
-					verticies[7].Set(-1.05f, -1.05f, 0.0f);
+					vertices[0].Set(-1.05f, 1.05f, 0.0f);
+					vertices[1].Set(1.05f, 1.05f, 0.0f);
+					vertices[2].Set(1.05f, fTop, 0.0f);
+					vertices[3].Set(-1.05f, fTop, 0.0f);
+					vertices[4].Set(-1.05f, fBtm, 0.0f);
+					vertices[5].Set(1.05f, fBtm, 0.0f);
+					vertices[6].Set(1.05f, -1.05f, 0.0f);
+					vertices[7].Set(-1.05f, -1.05f, 0.0f);
 					for (int i = 0; i < colors.Length; ++i)
 					{
 						colors[i] = Color.black;
 					}
-					mesh.vertices = verticies;
+					mesh.vertices = vertices;
 					mesh.colors32 = colors;
 					mesh.triangles = new int[] { 0, 1, 2, 2, 3, 0, 4, 5, 6, 6, 7, 4 };
 					meshRenderer.material = cMaterial;

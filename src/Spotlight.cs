@@ -20,14 +20,14 @@ public class Spotlight : MonoBehaviour {
 
 	private static Spotlight l_self = null;
 
-	public static void Create(bool bTouchMode, float x, float y, float z)
+	public static void Create(bool bTorchMode, float x, float y, float z)
 	{
 		// Only one instance exists. A second Create before Release is ignored, including its
 		// position and mode.
 		if(l_self == null)
 		{
 			l_self = new GameObject().AddComponent<Spotlight>();
-			l_self.Setup(bTouchMode, x, y, z);
+			l_self.Setup(bTorchMode, x, y, z);
 		}
 	}
 	public static void Release()

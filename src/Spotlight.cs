@@ -193,8 +193,8 @@ public class Spotlight : MonoBehaviour {
 	{
 		// With size 64, (64+10)/256 ≈ 0.289. That is the horizontal half-extent, and the vertical
 		// one is that times the aspect.
-		float distY = (radius + 10.0f) * c_1_div_by_256;
-		float distX = distY * MainLoop.m_camera.aspect;
+		float distX = (radius + 10.0f) * c_1_div_by_256;
+		float distY = distX * MainLoop.m_camera.aspect;
 		float posX = pos.x;
 		float posY = pos.y;
 
@@ -206,15 +206,15 @@ public class Spotlight : MonoBehaviour {
 			new Vector3( 1.0f, -1.0f),
 			new Vector3(-1.0f, -1.0f),
 
-			new Vector3(-distY + posX, distX + posY),
-			new Vector3( distY + posX, distX + posY),
-			new Vector3( distY + posX, -distX + posY),
-			new Vector3(-distY + posX, -distX + posY),
+			new Vector3(-distX + posX, distY + posY),
+			new Vector3( distX + posX, distY + posY),
+			new Vector3( distX + posX, -distY + posY),
+			new Vector3(-distX + posX, -distY + posY),
 
-			new Vector3(-distY + posX, distX + posY),
-			new Vector3( distY + posX, distX + posY),
-			new Vector3( distY + posX, -distX + posY),
-			new Vector3(-distY + posX, -distX + posY),
+			new Vector3(-distX + posX, distY + posY),
+			new Vector3( distX + posX, distY + posY),
+			new Vector3( distX + posX, -distY + posY),
+			new Vector3(-distX + posX, -distY + posY),
 		};
 	}
 

@@ -64,7 +64,7 @@ public class Fade : MonoBehaviour {
 			if(frame > 0 ){
 				 float alpha = m_obj.renderer.material.color.a;
 				m_color.a = alpha;
-				if((cmd & 0x4) != 0){
+				if((cmd & IN) != 0){
 					 m_endAlpha = 0.0f;
 					 // From alpha 1 over 30 frames this step is about -0.033 per frame.
 					 m_addAlpha = -alpha/frame;
@@ -75,7 +75,7 @@ public class Fade : MonoBehaviour {
 				m_count= frame;
 				m_obj.active = true;
 			}else {
-				if((cmd & 0x4) != 0){
+				if((cmd & IN) != 0){
 					m_color.a = 0.0f;
 					m_obj.active = false;
 				}else{

@@ -118,8 +118,8 @@ public class Fade : MonoBehaviour {
 	/// <summary>
 	/// Chooses which plane the SetFade calls act on; only 0 or 1 is a valid index.
 	/// </summary>
-	public static void SetLayer(int bBGLayer){
-		l_targetLayer = bBGLayer;
+	public static void SetLayer(int layer){
+		l_targetLayer = layer;
 	}
 	
 	public static void SetFadeOutColor  (int frame,Color color){ l_fade[l_targetLayer].Command(OUT,frame,color); }

@@ -350,14 +350,14 @@ public class LinkList
 	
 	public class Node
 	{
-		public Node m_befor, m_after;
+		public Node m_before, m_after;
 		public Node(){}
 		public void RemoveList()
 		{
-			// A null m_befor marks a node not in any list, so removing it again is harmless.
-			if(m_befor != null){
-				(m_befor.m_after = m_after).m_befor = m_befor;
-				m_befor = null;
+			// A null m_before marks a node not in any list, so removing it again is harmless.
+			if(m_before != null){
+				(m_before.m_after = m_after).m_before = m_before;
+				m_before = null;
 				m_after = null;
 			}
 		}
@@ -365,7 +365,7 @@ public class LinkList
 
 	public LinkList()
 	{
-			(m_front.m_after = m_tail).m_befor = m_front;
+			(m_front.m_after = m_tail).m_before = m_front;
 	}
 	
 	public Node GetTop()
@@ -374,23 +374,23 @@ public class LinkList
 	}
 	public Node GetTail()
 	{
-		return m_tail.m_befor;
+		return m_tail.m_before;
 	}
 	public void SetTop(Node node)
 	{
 		// Unlinked first so a node already in a list is moved, not duplicated.
 		node.RemoveList();
-		node.m_befor = m_front;
+		node.m_before = m_front;
 		node.m_after = m_front.m_after;
-		m_front.m_after.m_befor = node;
+		m_front.m_after.m_before = node;
 		m_front.m_after = node;
 	}
 	public void SetTail(Node node)
 	{
 		node.RemoveList();
-		node.m_befor = m_tail.m_befor;
+		node.m_before = m_tail.m_before;
 		node.m_after = m_tail;
-		m_tail.m_befor.m_after = node;
-		m_tail.m_befor = node;
+		m_tail.m_before.m_after = node;
+		m_tail.m_before = node;
 	}
 }

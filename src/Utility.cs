@@ -68,15 +68,15 @@ public class TaskStack
 	//実行時に予定したように一番下からコルーチンの予定として入れる
 	public void Execute()
 	{
-		IEnumerator o = l_stack[l_stack.Count-1];//リスト最後を取得
+		IEnumerator task = l_stack[l_stack.Count-1];//リスト最後を取得
 
 		// Popped before MoveNext; a finished task is simply not re-added.
 		l_stack.RemoveAt(l_stack.Count-1);//スタックから最後のコルーチンを削除
 		
-		if(o.MoveNext()){
-			object action = o.Current; 
+		if(task.MoveNext()){
+			object action = task.Current; 
 			
-			l_stack.Add(o);
+			l_stack.Add(task);
 			// Pushed tasks land above the current task and run before it continues.
 			foreach(IEnumerator[] request in l_request)
 				l_stack.AddRange(request);

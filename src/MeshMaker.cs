@@ -13,7 +13,7 @@ public class MeshMaker {
 	/// The last entry is always the list that Apply writes to; each DivTriangles call starts a new
 	/// one.
 	/// </summary>
-	List<List<int>>l_tryList=new List<List<int>>();
+	List<List<int>>l_triList=new List<List<int>>();
 	public Material[] m_materials=new Material[3];
 
 	public static Vector3[] s_vtx=new Vector3[4];
@@ -31,7 +31,7 @@ public class MeshMaker {
 	public MeshMaker(Material material)
 	{
 		m_materials[0]=material;
-		l_tryList.Add(l_indicList);
+		l_triList.Add(l_indicList);
 	}
 	//================================================================
 	public void Clear()
@@ -39,8 +39,8 @@ public class MeshMaker {
 		l_vtxList.Clear();
 		l_uvList.Clear();
 		l_indicList.Clear();
-		l_tryList.Clear();
-		l_tryList.Add(l_indicList);
+		l_triList.Clear();
+		l_triList.Add(l_indicList);
 		for( int i=0; i<3; ++i ) {
 			m_materials[i]=null;
 		}
@@ -51,7 +51,7 @@ public class MeshMaker {
 	//================================================================
 	public int GetDivNum()
 	{
-		return l_tryList.Count-1;
+		return l_triList.Count-1;
 	}
 	//================================================================
 	public int GetNowVertexIndex()
@@ -103,8 +103,8 @@ public class MeshMaker {
 			// vertices and 6 indices per quad, less the indices of the earlier submeshes; insert
 			// must be a multiple of 4.
 			insert=6*(insert>>2);
-			for(int i=0;i<l_tryList.Count-1;++i) {
-				insert-=l_tryList[i].Count;
+			for(int i=0;i<l_triList.Count-1;++i) {
+				insert-=l_triList[i].Count;
 			}
 			// Quads after the inserted one move up by 4 vertices, so their indices are increased
 			// to match.
@@ -127,8 +127,8 @@ public class MeshMaker {
 	public void DivTriangles(Material newMaterial)
 	{
 		// A fourth submesh would go past the three-entry material array.
-		m_materials[l_tryList.Count]=newMaterial;
-		l_tryList.Add(l_indicList=new List<int>());
+		m_materials[l_triList.Count]=newMaterial;
+		l_triList.Add(l_indicList=new List<int>());
 	}
 	//================================================================
 	public Vector3 CalcBoundsPosition(int indent, float x=0, float y=0, float z=0)
@@ -156,7 +156,7 @@ public class MeshMaker {
 		// origin.
 		Vector3 addPos=CalcBoundsPosition(indent);
 		Vector3[] vtx=l_vtxList.ToArray();
-		int subMeshNum=l_tryList.Count;
+		int subMeshNum=l_triList.Count;
 
 		for(int i=0;i<vtx.Length;++i) {
 			vtx[i]-=addPos;
@@ -167,7 +167,7 @@ public class MeshMaker {
 		mesh.uv=l_uvList.ToArray();
 		mesh.subMeshCount=subMeshNum;
 		for(int i=0;i<subMeshNum;++i) {
-			mesh.SetTriangles(l_tryList[i].ToArray(), i);
+			mesh.SetTriangles(l_triList[i].ToArray(), i);
 		}
 		mesh.RecalculateBounds();
 	}
@@ -186,13 +186,13 @@ public class MeshMaker {
 		}
 		mesh.vertices=vtx;
 		mesh.uv=uv;
-		mesh.subMeshCount=l_tryList.Count;
-		for(int i=0;i<l_tryList.Count;++i) {
-			mesh.SetTriangles(l_tryList[i].ToArray(), i);
+		mesh.subMeshCount=l_triList.Count;
+		for(int i=0;i<l_triList.Count;++i) {
+			mesh.SetTriangles(l_triList[i].ToArray(), i);
 		}
 		// More than three submeshes cannot happen once DivTriangles has already failed at the
 		// array bound.
-		switch(l_tryList.Count) {
+		switch(l_triList.Count) {
 		case 1:
 			renderer.material=m_materials[0];
 			break;

@@ -135,15 +135,15 @@ public class MeshMaker {
 	{
 		Vector3 addPos=Vector3.zero;
 		switch(indent) {
-		case 0: break;
-		case 1: addPos=new Vector3(m_max.x*0.5f+x, y, 0.0f+z); break;
-		case 2: addPos=new Vector3(m_max.x+x, y, 0.0f+z); break;
-		case 3: addPos=new Vector3(0.0f+x, y, m_max.y*0.5f+z); break;
-		case 4: addPos=new Vector3(m_max.x*0.5f+x, y, m_max.y*0.5f+z); break;
-		case 5: addPos=new Vector3(m_max.x+x, y, m_max.y*0.5f+z); break;
-		case 6: addPos=new Vector3(0.0f+x, y, m_max.y+z); break;
-		case 7: addPos=new Vector3(m_max.x*0.5f+x, y, m_max.y+z); break;
-		case 8: addPos=new Vector3(m_max.x+x, y, m_max.y+z); break;
+		case eIndent.LeftTop: break;
+		case eIndent.CenterTop: addPos=new Vector3(m_max.x*0.5f+x, y, 0.0f+z); break;
+		case eIndent.RightTop: addPos=new Vector3(m_max.x+x, y, 0.0f+z); break;
+		case eIndent.LeftCenter: addPos=new Vector3(0.0f+x, y, m_max.y*0.5f+z); break;
+		case eIndent.Center: addPos=new Vector3(m_max.x*0.5f+x, y, m_max.y*0.5f+z); break;
+		case eIndent.RightCenter: addPos=new Vector3(m_max.x+x, y, m_max.y*0.5f+z); break;
+		case eIndent.LeftBottom: addPos=new Vector3(0.0f+x, y, m_max.y+z); break;
+		case eIndent.CenterBottom: addPos=new Vector3(m_max.x*0.5f+x, y, m_max.y+z); break;
+		case eIndent.RightBottom: addPos=new Vector3(m_max.x+x, y, m_max.y+z); break;
 		}
 
 		return addPos;

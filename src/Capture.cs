@@ -106,11 +106,11 @@ public class Capture : MonoBehaviour
 			// Pegasus returns before Global.Flag bit 2 is set, unlike the effects that break out
 			// of the switch.
 			l_self.gameObject.active	= true;
-			l_self.l_lateUpdate			= new dgLateUpdate( l_self.Caputer );
+			l_self.l_lateUpdate			= new dgLateUpdate( l_self.UpdateEffect );
 			return;
 		case SCREEN_EFFECT_IDO:
 			l_doFunc	= IDO( ( screen_effect & 0x8000 ) != 0 );
-			// One MoveNext runs IDO up to its first yield now, before Caputer's next call. With
+			// One MoveNext runs IDO up to its first yield now, before UpdateEffect's next call. With
 			// bOut set, that starts the fade to black straight away.
 			l_doFunc.MoveNext();
 			break;
@@ -124,16 +124,16 @@ public class Capture : MonoBehaviour
 		default:
 			l_doFunc	= BattleEffect();
 			// Running the coroutine once here sets l_bCapture and l_bBlur before the first
-			// LateUpdate, so Caputer grabs the scene in the same frame.
+			// LateUpdate, so UpdateEffect grabs the scene in the same frame.
 			l_doFunc.MoveNext();
 			break;
 		}
 		
 		l_self.gameObject.active	= true;
-		l_self.l_lateUpdate			= new dgLateUpdate( l_self.Caputer );
-		// Bit 2 of Global.Flag stays set while an effect coroutine runs. Caputer clears it when
+		l_self.l_lateUpdate			= new dgLateUpdate( l_self.UpdateEffect );
+		// Bit 2 of Global.Flag stays set while an effect coroutine runs. UpdateEffect clears it when
 		// the coroutine ends.
-		Global.Flag					|= 2;
+		Global.Flag					|= Global.FLAG_SCREEN_EFFECT;
 	}
 
 	static void DummyFunc()
@@ -158,7 +158,7 @@ public class Capture : MonoBehaviour
 	/// </summary>
 	IEnumerator Start()
 	{
-		while( ( Global.Flag & 0x10000 ) != 0 ) {
+		while( ( Global.Flag & Global.FLAG_PAUSE ) != 0 ) {
 			yield return 0;
 		}
 		MeshRenderer	mr	= gameObject.AddComponent< MeshRenderer >();
@@ -170,7 +170,7 @@ public class Capture : MonoBehaviour
 		// screen. The truncation to int can drop a partial row.
 		m_divY				= (int)( (float)m_divX * ( 1.0f / MainLoop.m_camera.aspect ) );
 		l_bCapture			= false;
-		gameObject.layer	= 8;
+		gameObject.layer	= CONST.LAYER_MENU;
 
 		// The capture texture is full resolution. The two blur textures are half size and
 		// bilinear, so repeated ping-pong copies soften the image.
@@ -204,7 +204,7 @@ public class Capture : MonoBehaviour
 	/// Runs after all updates each frame. The scene grab must happen before the coroutine step,
 	/// because the coroutines wait on l_bCapture going false.
 	/// </summary>
-	void Caputer()
+	void UpdateEffect()
 	{
 		if( l_bCapture ) {
 			// Field's camera wins when it exists. Otherwise the main camera is grabbed.
@@ -239,7 +239,7 @@ public class Capture : MonoBehaviour
 		// When the coroutine ends, the busy flag is cleared and the delegate goes back to idle, so
 		// an effect runs exactly until its enumerator is exhausted.
 		if( !l_doFunc.MoveNext() ) {
-			Global.Flag &= ~2;
+			Global.Flag &= ~Global.FLAG_SCREEN_EFFECT;
 			
 			l_doFunc		= null;
 			l_lateUpdate	= new dgLateUpdate( DummyFunc );
@@ -254,8 +254,8 @@ public class Capture : MonoBehaviour
 	static void SetMesh( ref Vector3[] vertices, ref Color32[] colors )
 	{
 		int i			= 0;
-		int divZ		= m_divX * m_divY;
-		int vnm			= divZ + 1;
+		int quadNum		= m_divX * m_divY;
+		int vnm			= quadNum + 1;
 		int v4m			= vnm - 1;
 		int[] tri		= new int[ v4m * 6 ];
 		Vector2[] uv	= new Vector2[ vnm * 4 ];
@@ -339,12 +339,12 @@ public class Capture : MonoBehaviour
 		l_capMat.color	= Color.white;
 		
 		l_bBlurFirst	= l_bBlur = l_bCapture = true;
-		// The first yield lets Caputer take the capture and the blur before the mesh replaces what
+		// The first yield lets UpdateEffect take the capture and the blur before the mesh replaces what
 		// is on screen.
 		yield return 0;
 
 		SetMesh( ref vertices, ref colors );
-		// Waits until Caputer has consumed the capture request, so the mesh is never shown with an
+		// Waits until UpdateEffect has consumed the capture request, so the mesh is never shown with an
 		// empty texture.
 		do {
 			yield return 0;
@@ -372,25 +372,24 @@ public class Capture : MonoBehaviour
 			int idm	= 0;
 			while( py < m_divY ) {
 				int px	= 0;
-				int n	= py;
 				while( px < m_divX ) {
-					int	a, b;
+					int	cellCounter, otherCounter;
 					// About one cell in three swaps the counters. counterB only starts after frame
 					// 20, so those cells start later and the edge looks ragged.
 					if( Utility.Rand( 3 ) == 0 ) {
-						a	= counterB;
-						b	= counterA;
+						cellCounter		= counterB;
+						otherCounter	= counterA;
 					} else {
-						a	= counterA;
-						b	= counterB;
+						cellCounter		= counterA;
+						otherCounter	= counterB;
 					}
-					bool c	= ( a > n );
+					bool bReached	= ( cellCounter > py );
 					// Cells reached only by the lagging counter move at half speed.
-					if( c || b > n ) {
+					if( bReached || otherCounter > py ) {
 						int idx		= idm << 2;
-						float fy	= ( float ) ( a - n + ( m_divX - px ) ) * -0.0015625f + -0.001953125f;
-						float fx	= 0.001f * Mathf.Cos( ( 49152 + ( a * 120 ) ) / 65535.0f );
-						if( !c ) {
+						float fy	= ( float ) ( cellCounter - py + ( m_divX - px ) ) * c_dropMulY + -0.001953125f;
+						float fx	= c_rotBias * Mathf.Cos( ( c_roty + ( cellCounter * c_rota ) ) / 65535.0f );
+						if( !bReached ) {
 							fy *= 0.5f;
 							fx *= 0.5f;
 						}
@@ -398,30 +397,30 @@ public class Capture : MonoBehaviour
 						// vertices of a cell are always changed together. Values below 8 snap to 0
 						// so the byte never wraps to 255.
 						if( colors[ idx ].a != 0 ) {
-							if( colors[ idx ].a < 8 ) {
+							if( colors[ idx ].a < c_decAlpha ) {
 								colors[ idx ]		= c_alpha0;
 								colors[ idx + 1 ]	= c_alpha0;
 								colors[ idx + 2 ]	= c_alpha0;
 								colors[ idx + 3 ]	= c_alpha0;
 							} else {
-								colors[ idx ].a		-= 8;
-								colors[ idx + 1 ].a	-= 8;
-								colors[ idx + 2 ].a	-= 8;
-								colors[ idx + 3 ].a	-= 8;
+								colors[ idx ].a		-= c_decAlpha;
+								colors[ idx + 1 ].a	-= c_decAlpha;
+								colors[ idx + 2 ].a	-= c_decAlpha;
+								colors[ idx + 3 ].a	-= c_decAlpha;
 							}
 						}
-						vertices[ idx ].x			+= -0.001953125f + fx;
+						vertices[ idx ].x			+= c_dropAccX + fx;
 						vertices[ idx ].y			+= fy;
-						vertices[ idx ].z			+= -0.01f;
-						vertices[ idx + 1 ].x		+= -0.001953125f + fx;
+						vertices[ idx ].z			+= c_dropAccZ;
+						vertices[ idx + 1 ].x		+= c_dropAccX + fx;
 						vertices[ idx + 1 ].y		+= fy;
-						vertices[ idx + 1 ].z		+= -0.01f;
-						vertices[ idx + 2 ].x		+= -0.001953125f - fx;
+						vertices[ idx + 1 ].z		+= c_dropAccZ;
+						vertices[ idx + 2 ].x		+= c_dropAccX - fx;
 						vertices[ idx + 2 ].y		+= fy;
-						vertices[ idx + 2 ].z		+= -0.01f;
-						vertices[ idx + 3 ].x		+= -0.001953125f - fx;
+						vertices[ idx + 2 ].z		+= c_dropAccZ;
+						vertices[ idx + 3 ].x		+= c_dropAccX - fx;
 						vertices[ idx + 3 ].y		+= fy;
-						vertices[ idx + 3 ].z		+= -0.01f;
+						vertices[ idx + 3 ].z		+= c_dropAccZ;
 					}
 					++px;
 					++idm;

@@ -25,7 +25,7 @@ public class Fade : MonoBehaviour {
 			m_obj = new GameObject();
 			m_obj.transform.parent = camera;
 			m_obj.transform.localPosition = Vector3.forward*20f;
-			m_obj.layer = 8;
+			m_obj.layer = CONST.LAYER_MENU;
 			Mesh msh = m_obj.AddComponent<MeshFilter>().mesh;
 			msh.vertices = vtx;
 			msh.triangles = indic;
@@ -64,7 +64,7 @@ public class Fade : MonoBehaviour {
 			if(frame > 0 ){
 				 float alpha = m_obj.renderer.material.color.a;
 				m_color.a = alpha;
-				if((cmd & 0x4) != 0){
+				if((cmd & IN) != 0){
 					 m_endAlpha = 0.0f;
 					 // From alpha 1 over 30 frames this step is about -0.033 per frame.
 					 m_addAlpha = -alpha/frame;
@@ -75,7 +75,7 @@ public class Fade : MonoBehaviour {
 				m_count= frame;
 				m_obj.active = true;
 			}else {
-				if((cmd & 0x4) != 0){
+				if((cmd & IN) != 0){
 					m_color.a = 0.0f;
 					m_obj.active = false;
 				}else{
@@ -118,8 +118,8 @@ public class Fade : MonoBehaviour {
 	/// <summary>
 	/// Chooses which plane the SetFade calls act on; only 0 or 1 is a valid index.
 	/// </summary>
-	public static void SetLayer(int bBGLayer){
-		l_targetLayer = bBGLayer;
+	public static void SetLayer(int layer){
+		l_targetLayer = layer;
 	}
 	
 	public static void SetFadeOutColor  (int frame,Color color){ l_fade[l_targetLayer].Command(OUT,frame,color); }

@@ -20,14 +20,14 @@ public class Spotlight : MonoBehaviour {
 
 	private static Spotlight l_self = null;
 
-	public static void Create(bool bTouchMode, float x, float y, float z)
+	public static void Create(bool bTorchMode, float x, float y, float z)
 	{
 		// Only one instance exists. A second Create before Release is ignored, including its
 		// position and mode.
 		if(l_self == null)
 		{
 			l_self = new GameObject().AddComponent<Spotlight>();
-			l_self.Setup(bTouchMode, x, y, z);
+			l_self.Setup(bTorchMode, x, y, z);
 		}
 	}
 	public static void Release()
@@ -193,8 +193,8 @@ public class Spotlight : MonoBehaviour {
 	{
 		// With size 64, (64+10)/256 ≈ 0.289. That is the horizontal half-extent, and the vertical
 		// one is that times the aspect.
-		float distY = (radius + 10.0f) * c_1_div_by_256;
-		float distX = distY * MainLoop.m_camera.aspect;
+		float distX = (radius + 10.0f) * c_1_div_by_256;
+		float distY = distX * MainLoop.m_camera.aspect;
 		float posX = pos.x;
 		float posY = pos.y;
 
@@ -206,15 +206,15 @@ public class Spotlight : MonoBehaviour {
 			new Vector3( 1.0f, -1.0f),
 			new Vector3(-1.0f, -1.0f),
 
-			new Vector3(-distY + posX, distX + posY),
-			new Vector3( distY + posX, distX + posY),
-			new Vector3( distY + posX, -distX + posY),
-			new Vector3(-distY + posX, -distX + posY),
+			new Vector3(-distX + posX, distY + posY),
+			new Vector3( distX + posX, distY + posY),
+			new Vector3( distX + posX, -distY + posY),
+			new Vector3(-distX + posX, -distY + posY),
 
-			new Vector3(-distY + posX, distX + posY),
-			new Vector3( distY + posX, distX + posY),
-			new Vector3( distY + posX, -distX + posY),
-			new Vector3(-distY + posX, -distX + posY),
+			new Vector3(-distX + posX, distY + posY),
+			new Vector3( distX + posX, distY + posY),
+			new Vector3( distX + posX, -distY + posY),
+			new Vector3(-distX + posX, -distY + posY),
 		};
 	}
 

@@ -68,15 +68,15 @@ public class TaskStack
 	//実行時に予定したように一番下からコルーチンの予定として入れる
 	public void Execute()
 	{
-		IEnumerator o = l_stack[l_stack.Count-1];//リスト最後を取得
+		IEnumerator task = l_stack[l_stack.Count-1];//リスト最後を取得
 
 		// Popped before MoveNext; a finished task is simply not re-added.
 		l_stack.RemoveAt(l_stack.Count-1);//スタックから最後のコルーチンを削除
 		
-		if(o.MoveNext()){
-			object action = o.Current; 
+		if(task.MoveNext()){
+			object action = task.Current; 
 			
-			l_stack.Add(o);
+			l_stack.Add(task);
 			// Pushed tasks land above the current task and run before it continues.
 			foreach(IEnumerator[] request in l_request)
 				l_stack.AddRange(request);
@@ -350,14 +350,14 @@ public class LinkList
 	
 	public class Node
 	{
-		public Node m_befor, m_after;
+		public Node m_before, m_after;
 		public Node(){}
 		public void RemoveList()
 		{
-			// A null m_befor marks a node not in any list, so removing it again is harmless.
-			if(m_befor != null){
-				(m_befor.m_after = m_after).m_befor = m_befor;
-				m_befor = null;
+			// A null m_before marks a node not in any list, so removing it again is harmless.
+			if(m_before != null){
+				(m_before.m_after = m_after).m_before = m_before;
+				m_before = null;
 				m_after = null;
 			}
 		}
@@ -365,7 +365,7 @@ public class LinkList
 
 	public LinkList()
 	{
-			(m_front.m_after = m_tail).m_befor = m_front;
+			(m_front.m_after = m_tail).m_before = m_front;
 	}
 	
 	public Node GetTop()
@@ -374,23 +374,23 @@ public class LinkList
 	}
 	public Node GetTail()
 	{
-		return m_tail.m_befor;
+		return m_tail.m_before;
 	}
 	public void SetTop(Node node)
 	{
 		// Unlinked first so a node already in a list is moved, not duplicated.
 		node.RemoveList();
-		node.m_befor = m_front;
+		node.m_before = m_front;
 		node.m_after = m_front.m_after;
-		m_front.m_after.m_befor = node;
+		m_front.m_after.m_before = node;
 		m_front.m_after = node;
 	}
 	public void SetTail(Node node)
 	{
 		node.RemoveList();
-		node.m_befor = m_tail.m_befor;
+		node.m_before = m_tail.m_before;
 		node.m_after = m_tail;
-		m_tail.m_befor.m_after = node;
-		m_tail.m_befor = node;
+		m_tail.m_before.m_after = node;
+		m_tail.m_before = node;
 	}
 }

@@ -116,13 +116,13 @@ public static class Field {
 		 Vector3[] vtxs = new Vector3[ c_vtxsNum ];
 		 int[] tris = new int[ c_trisNum ];
 		
-		int zero = 0;
+		int hCount = 0;
 		int vPos = 0;
 		int tPos = 0;
 		int vZ = 0;
 		// Builds a grid 25 quads wide and 40 deep of 16-unit quads running in +x and -z. UVs are
 		// left empty here and filled in later by SetIndexList.
-		while( zero < c_sizeH ) {
+		while( hCount < c_sizeH ) {
 			int wCount = 0;
 			int vX = 0;
 			while( wCount < c_sizeW )
@@ -140,7 +140,7 @@ public static class Field {
 				wCount++;
 				vX+=c_vtxOne;
 			}
-			zero++;
+			hCount++;
 			vZ-=c_vtxOne;
 		}
 		

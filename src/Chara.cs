@@ -378,8 +378,8 @@ public class Chara : BillboardObject
     public override void SetFieldMode()
     {
         // Field mode draws on layer 9 with field-specific rotation and scale.
-        m_chara.gameObject.layer = 9;
-        m_shadow.gameObject.layer = 9;
+        m_chara.gameObject.layer = Field.c_layer;
+        m_shadow.gameObject.layer = Field.c_layer;
         m_chara.localRotation = Field.m_objRot;
         m_shadow.localRotation = Quaternion.Euler(s_fieldRotX, 0f, 0f);
         // Negative X mirrors the sprite horizontally in field space.

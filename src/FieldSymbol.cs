@@ -138,7 +138,7 @@ public class FieldSymbol
 		// The two triangles share the 1-3 diagonal.
 		mesh.triangles = new int[]{0,1,3,1,2,3};
 		// Layer 9 lets a camera choose to draw these icons.
-		m_symbol.layer = 9;
+		m_symbol.layer = Field.c_layer;
 		m_mesh = mesh;
 		m_picid = picid;
 	}

@@ -72,7 +72,7 @@ public class Riseup : BillboardObject {
 	//*************************************************************************
 	// フィールドモードに移行
 	public override void SetFieldMode() {
-		m_riseup.gameObject.layer = 9;
+		m_riseup.gameObject.layer = Field.c_layer;
 		// Field mode puts the object on layer 9, the same layer field particles use, and scales it
 		// by 28.8.
 		m_riseup.localScale = Vector3.one * 28.8f;

@@ -384,7 +384,7 @@ public class Chara : BillboardObject
         m_shadow.localRotation = Quaternion.Euler(s_fieldRotX, 0f, 0f);
         // Negative X mirrors the sprite horizontally in field space.
         m_chara.localScale = s_FieldScale;
-        m_shadow.localScale = s_shadowDefScale * 28.8f;
+        m_shadow.localScale = s_shadowDefScale * Field.c_objScale;
     }
 
     public override void SetFieldPosition(Vector3 pos)

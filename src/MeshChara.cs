@@ -91,7 +91,7 @@ public class MeshChara : BillboardObject {
 
     public override void SetFieldMode() {
         m_chara.gameObject.layer = Field.c_layer;
-        m_chara.localScale = Vector3.one * 28.8f;
+        m_chara.localScale = Vector3.one * Field.c_objScale;
         m_chara.localRotation = Field.m_objRot;
     }
 

@@ -75,7 +75,7 @@ public class Riseup : BillboardObject {
 		m_riseup.gameObject.layer = Field.c_layer;
 		// Field mode puts the object on layer 9, the same layer field particles use, and scales it
 		// by 28.8.
-		m_riseup.localScale = Vector3.one * 28.8f;
+		m_riseup.localScale = Vector3.one * Field.c_objScale;
 	}
 	//*************************************************************************
 	// フィールド用の位置を設定する

@@ -84,7 +84,7 @@ public class FieldSymbol
 		m_material.color = c;
 		// Map x maps to world x and map y to world -z. Only picid 52, the last entry, sits at
 		// height 30; every other icon sits at -47.
-		float height = m_picid == 52 ? 30.0f : -47.0f;
+		float height = m_picid == 52 ? 30.0f : Field.c_symbolZ;
 		m_symbol.transform.position = new Vector3(x, height, -y);
 	}
 
@@ -109,8 +109,8 @@ public class FieldSymbol
 		Rect rect = s_symbols[picid];
 		// Size is the corner span times 512. For entry 1: (2/8 - 1/8) * 512 = 64 units wide, and
 		// (1/8 - 0) * 512 = 64 deep.
-		float w = (rect.width - rect.x) * 512.0f;
-		float h = (rect.height - rect.y) * 512.0f;
+		float w = (rect.width - rect.x) * Field.c_symbolSize;
+		float h = (rect.height - rect.y) * Field.c_symbolSize;
 		m_symbol = new GameObject();
 		m_material = new Material(baseMaterial);
 		m_material.color = Field.m_color;
@@ -167,8 +167,8 @@ public class FieldSymbol
 		{
 			m_picid = picid;
 			Rect rect = s_symbols[picid];
-			float w = (rect.width - rect.x) * 512.0f;
-			float h = (rect.height - rect.y) * 512.0f;
+			float w = (rect.width - rect.x) * Field.c_symbolSize;
+			float h = (rect.height - rect.y) * Field.c_symbolSize;
 			m_mesh.vertices = new Vector3[]{
 				new Vector3(0.0f,0.0f,  0.0f),
 				new Vector3(w,0.0f,	 0.0f),

@@ -54,7 +54,7 @@ public class DebugDispColl : MonoBehaviour
     void Update()
     {
         // Drops the debug mesh while the cleanup flag is set so its assets can be released.
-        if ((Global.Flag & 0x20000) != 0)
+        if ((Global.Flag & Global.FLAG_CLEANER) != 0)
         {
             Release();
         }

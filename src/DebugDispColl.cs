@@ -27,17 +27,17 @@ public class DebugDispColl : MonoBehaviour
 
                 NativeCall.DebugCollSetMesh(vertices, colors, triangles);
                  
-                MeshColl l = new MeshColl();
+                MeshColl coll = new MeshColl();
 
                 // メッシュ設定
-                Mesh m = l.m_meshFilter.mesh;
+                Mesh mesh = coll.m_meshFilter.mesh;
 
-                m.Clear();
-                m.vertices = vertices;
-                m.colors32 = colors;
-                m.triangles = triangles;
+                mesh.Clear();
+                mesh.vertices = vertices;
+                mesh.colors32 = colors;
+                mesh.triangles = triangles;
 
-                m_coll = l;
+                m_coll = coll;
                 m_coll.SetVisible(true);
                 // The field root is hidden while the collision mesh is shown and restored on
                 // toggle off.

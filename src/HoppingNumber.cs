@@ -4,8 +4,8 @@ public class HoppingNumber : MenuParts
 {
 	int[]	m_waits = new int[4];
 	int		m_num = 0;
-	const int	c_firstColom = 1000;
-	const int	c_maxColom = 4;		// 文字数
+	const int	c_firstColumn = 1000;
+	const int	c_maxColumn = 4;		// 文字数
 	const float	c_scale = 0.8f;		// スケール値
 
 	MeshFilter m_meshFilter;
@@ -42,7 +42,7 @@ public class HoppingNumber : MenuParts
 	{
 		// Reads digits from the thousands place down, so only four digits show; 12345 displays
 		// "2345".
-		int column = c_firstColom;
+		int column = c_firstColumn;
 		Vector3	drawPos = Vector3.zero;
 		float		add;
 		add = s_info[ICON_HOPNUM].m_dps;
@@ -66,7 +66,7 @@ public class HoppingNumber : MenuParts
 				noZero = true;
 			}
 		}
-		Build(c_maxColom, Vector3.zero, null);
+		Build(c_maxColumn, Vector3.zero, null);
 		m_meshFilter = gameObject.GetComponent<MeshFilter>();
 		m_mesh = Instantiate( m_meshFilter.mesh ) as Mesh;
 		m_vertices = m_mesh.vertices;

@@ -49,7 +49,7 @@ public class HoppingNumber : MenuParts
 
 		int	delay = 1;
 		
-		m_maker = new MeshMaker( s_info[(int)(m_nowParts = ICON_HOPNUM)].GetMaterial(false) );
+		m_maker = new MeshMaker( s_info[m_nowParts = ICON_HOPNUM].GetMaterial(false) );
 		bool noZero = false;
 		// Leading zeros are skipped, but once a digit is drawn, later zeros are kept: 305 draws 3,
 		// 0, 5. A number of 0 draws nothing, so the object is destroyed on its first update.

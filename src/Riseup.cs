@@ -29,7 +29,7 @@ public class Riseup : BillboardObject {
 		SetTexture(no);
 
 		// 表示用のレンダラーをアタッチして、さっきの処理で得たマテリアルを登録
-		(m_riseup.gameObject.AddComponent<MeshRenderer>() as Renderer).material = m_material;
+		m_riseup.gameObject.AddComponent<MeshRenderer>().material = m_material;
 	}
 	///////////////////////////////////////////////////////////////////////
 	private static Mesh s_mesh = new Mesh();					// 共通メッシュ

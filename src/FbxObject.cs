@@ -33,14 +33,14 @@ public class FbxObject{
 
 	}
 	
-	public void MaterialScan(List<Material> list, Transform a){
-		if(a.renderer != null && a.renderer.materials != null){
-			foreach(Material m in a.renderer.materials){
+	public void MaterialScan(List<Material> list, Transform node){
+		if(node.renderer != null && node.renderer.materials != null){
+			foreach(Material m in node.renderer.materials){
 				list.Add(m);
 			}
 		}
 
-		foreach(Transform child in a){
+		foreach(Transform child in node){
 			MaterialScan(list, child);
 		}
 	}

@@ -477,17 +477,17 @@ public class Chara : BillboardObject
 
     private static void SetSharedMesh(int index, float w_vtx, float h_vtx, float u, float v, float pu, float pv, float v_adjust = 0)
     {
-        Mesh m = new Mesh();
+        Mesh mesh = new Mesh();
 
-        m.vertices = new Vector3[] { new Vector3(-w_vtx, 0, s_vtxDepthD), new Vector3(w_vtx, 0, s_vtxDepthD), new Vector3(w_vtx, h_vtx, s_vtxDepthU), new Vector3(-w_vtx, h_vtx, s_vtxDepthU) };
+        mesh.vertices = new Vector3[] { new Vector3(-w_vtx, 0, s_vtxDepthD), new Vector3(w_vtx, 0, s_vtxDepthD), new Vector3(w_vtx, h_vtx, s_vtxDepthU), new Vector3(-w_vtx, h_vtx, s_vtxDepthU) };
         // Shrinks the V extent slightly, e.g. v=1/4 with 0.002 becomes 0.248.
         v -= v_adjust;
         // U starts at u on vertex 0, which mirrors the texture horizontally across the quad.
-        m.uv = new Vector2[] { new Vector2(u, 0), new Vector2(0, 0), new Vector2(0, v), new Vector2(u, v) };
-        m.subMeshCount = 1;
-        m.triangles = c_triangles;
+        mesh.uv = new Vector2[] { new Vector2(u, 0), new Vector2(0, 0), new Vector2(0, v), new Vector2(u, v) };
+        mesh.subMeshCount = 1;
+        mesh.triangles = c_triangles;
         // 共有メッシュを作成
-        GameObject.DontDestroyOnLoad(s_meshList[index] = m);
+        GameObject.DontDestroyOnLoad(s_meshList[index] = mesh);
         // Per-frame UV step used by SetPattern for this size type.
         s_uvSizeList[index] = new Vector2(pu, pv);
     }

@@ -73,10 +73,10 @@ public class HoppingNumber : MenuParts
 		m_uv = m_mesh.uv;
 		
 		Vector2[]	uv = m_meshFilter.mesh.uv;
-		int v = m_num*4;
+		int vtxCount = m_num*4;
 		// Each digit has 4 vertices; zeroing the UV y values hides every digit until its wait
 		// reaches 0.
-		for( int i = 0; i < v; i++ ){
+		for( int i = 0; i < vtxCount; i++ ){
 			uv[i].y = 0.0f;
 		}
 		m_meshFilter.mesh.uv = uv;

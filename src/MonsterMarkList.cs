@@ -14,7 +14,7 @@ public class MonsterMarkList
 			MenuParts mark = MenuParts.Create(MenuParts.ICON_ALLOW, false);
 
 			mark.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
-			mark.Build(4, eIndent.CenterTop, 0f, 0f, MenuPortItemTable.MONSTER_MARK_Y, null);
+			mark.Build(eIndent.Center, eIndent.CenterTop, 0f, 0f, MenuPortItemTable.MONSTER_MARK_Y, null);
 			mark.gameObject.SetActiveRecursively(false);
 			item.AddParts(mark, false);
 			m_marks[i] = mark;

@@ -42,7 +42,7 @@ public class MonsterNamePlate
 
 		m_plate = MenuParts.CreateWindow0(MenuPortItemTable.MONSTER_NAME_W, MenuPortItemTable.MONSTER_NAME_H);
 		m_plate.SetButton((short)no, MenuPortItem.PAD_A);
-		m_plate.Build(4, eIndent.CenterTop, 0f, 0f, MenuPortItemTable.MONSTER_MARK_Y + MenuPortItemTable.MONSTER_Y0_LIMIT, null);
+		m_plate.Build(eIndent.Center, eIndent.CenterTop, 0f, 0f, MenuPortItemTable.MONSTER_MARK_Y + MenuPortItemTable.MONSTER_Y0_LIMIT, null);
 		m_plate.AddTextMesh(new Vector3(0, 4, 0), MenuPortItemTable.TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.AddParts(m_plate, false);
 

@@ -13,7 +13,7 @@ public class MonsterMarkList
 		for (int i = 0; i < m_marks.Length; i++) {
 			MenuParts mark = MenuParts.Create(MenuParts.ICON_ALLOW, false);
 
-			mark.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
+			mark.AddIcon(eIndent.LeftTop, 0f, 0f, 0f, 2, true, 0.5f);
 			mark.Build(eIndent.Center, eIndent.CenterTop, 0f, 0f, MenuPortItemTable.MONSTER_MARK_Y, null);
 			mark.gameObject.SetActiveRecursively(false);
 			item.AddParts(mark, false);

@@ -63,7 +63,7 @@ public class Chara : BillboardObject
     // 三角形定義
     private static int[] c_triangles = { 0, 1, 3, 3, 1, 2 };
     // 寝た時の補正値
-    private static Vector3[] c_lieOffset = new Vector3[] { new Vector3(0, 0, c_lieOffsetBaseZ), new Vector3(-c_lieOffsetBaseX, 0, 0), new Vector3(0, 0, -c_lieOffsetBaseZ), new Vector3(c_lieOffsetBaseX, 0, 0) };
+    private static Vector3[] s_lieOffset = new Vector3[] { new Vector3(0, 0, c_lieOffsetBaseZ), new Vector3(-c_lieOffsetBaseX, 0, 0), new Vector3(0, 0, -c_lieOffsetBaseZ), new Vector3(c_lieOffsetBaseX, 0, 0) };
     // フィールドのスケール
     private static Vector3 s_FieldScale = new Vector3(-c_FieldScale, c_FieldScale, c_FieldScale);
     // 影大きさ定義
@@ -81,10 +81,10 @@ public class Chara : BillboardObject
         float vzo = (offset == 0) ? c_lieDefOffset : offset / 4096f;
         s_lieCamNear = (defNear == 0) ? c_lieDefNear : defNear / 4096f;
 
-        for (int i = 0; i < c_lieOffset.Length; i++)
+        for (int i = 0; i < s_lieOffset.Length; i++)
         {
             // Only the height of every lie offset changes; the X/Z corrections stay as built.
-            c_lieOffset[i].y = vzo;
+            s_lieOffset[i].y = vzo;
         }
     }
 
@@ -358,7 +358,7 @@ public class Chara : BillboardObject
     {
         float fd = s_lieTiltOffsets[l_sleepDigitalDir & 1];
 
-        m_chara.position = m_position + c_lieOffset[l_sleepDigitalDir];
+        m_chara.position = m_position + s_lieOffset[l_sleepDigitalDir];
         m_chara.rotation = s_lieBillboardRot * l_sleepRotation;
         m_chara.Translate(0, s_lieCamNear + fd, 0);
 

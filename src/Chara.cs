@@ -63,7 +63,7 @@ public class Chara : BillboardObject
     // 三角形定義
     private static int[] c_triangles = { 0, 1, 3, 3, 1, 2 };
     // 寝た時の補正値
-    private static Vector3[] c_lieOffset = new Vector3[] { new Vector3(0, 0, c_lieOffsetBaseZ), new Vector3(-c_lieOffsetBaseX, 0, 0), new Vector3(0, 0, -c_lieOffsetBaseZ), new Vector3(c_lieOffsetBaseX, 0, 0) };
+    private static Vector3[] s_lieOffset = new Vector3[] { new Vector3(0, 0, c_lieOffsetBaseZ), new Vector3(-c_lieOffsetBaseX, 0, 0), new Vector3(0, 0, -c_lieOffsetBaseZ), new Vector3(c_lieOffsetBaseX, 0, 0) };
     // フィールドのスケール
     private static Vector3 s_FieldScale = new Vector3(-c_FieldScale, c_FieldScale, c_FieldScale);
     // 影大きさ定義
@@ -81,10 +81,10 @@ public class Chara : BillboardObject
         float vzo = (offset == 0) ? c_lieDefOffset : offset / 4096f;
         s_lieCamNear = (defNear == 0) ? c_lieDefNear : defNear / 4096f;
 
-        for (int i = 0; i < c_lieOffset.Length; i++)
+        for (int i = 0; i < s_lieOffset.Length; i++)
         {
             // Only the height of every lie offset changes; the X/Z corrections stay as built.
-            c_lieOffset[i].y = vzo;
+            s_lieOffset[i].y = vzo;
         }
     }
 
@@ -358,7 +358,7 @@ public class Chara : BillboardObject
     {
         float fd = s_lieTiltOffsets[l_sleepDigitalDir & 1];
 
-        m_chara.position = m_position + c_lieOffset[l_sleepDigitalDir];
+        m_chara.position = m_position + s_lieOffset[l_sleepDigitalDir];
         m_chara.rotation = s_lieBillboardRot * l_sleepRotation;
         m_chara.Translate(0, s_lieCamNear + fd, 0);
 
@@ -378,13 +378,13 @@ public class Chara : BillboardObject
     public override void SetFieldMode()
     {
         // Field mode draws on layer 9 with field-specific rotation and scale.
-        m_chara.gameObject.layer = 9;
-        m_shadow.gameObject.layer = 9;
+        m_chara.gameObject.layer = Field.c_layer;
+        m_shadow.gameObject.layer = Field.c_layer;
         m_chara.localRotation = Field.m_objRot;
         m_shadow.localRotation = Quaternion.Euler(s_fieldRotX, 0f, 0f);
         // Negative X mirrors the sprite horizontally in field space.
         m_chara.localScale = s_FieldScale;
-        m_shadow.localScale = s_shadowDefScale * 28.8f;
+        m_shadow.localScale = s_shadowDefScale * Field.c_objScale;
     }
 
     public override void SetFieldPosition(Vector3 pos)
@@ -477,17 +477,17 @@ public class Chara : BillboardObject
 
     private static void SetSharedMesh(int index, float w_vtx, float h_vtx, float u, float v, float pu, float pv, float v_adjust = 0)
     {
-        Mesh m = new Mesh();
+        Mesh mesh = new Mesh();
 
-        m.vertices = new Vector3[] { new Vector3(-w_vtx, 0, s_vtxDepthD), new Vector3(w_vtx, 0, s_vtxDepthD), new Vector3(w_vtx, h_vtx, s_vtxDepthU), new Vector3(-w_vtx, h_vtx, s_vtxDepthU) };
+        mesh.vertices = new Vector3[] { new Vector3(-w_vtx, 0, s_vtxDepthD), new Vector3(w_vtx, 0, s_vtxDepthD), new Vector3(w_vtx, h_vtx, s_vtxDepthU), new Vector3(-w_vtx, h_vtx, s_vtxDepthU) };
         // Shrinks the V extent slightly, e.g. v=1/4 with 0.002 becomes 0.248.
         v -= v_adjust;
         // U starts at u on vertex 0, which mirrors the texture horizontally across the quad.
-        m.uv = new Vector2[] { new Vector2(u, 0), new Vector2(0, 0), new Vector2(0, v), new Vector2(u, v) };
-        m.subMeshCount = 1;
-        m.triangles = c_triangles;
+        mesh.uv = new Vector2[] { new Vector2(u, 0), new Vector2(0, 0), new Vector2(0, v), new Vector2(u, v) };
+        mesh.subMeshCount = 1;
+        mesh.triangles = c_triangles;
         // 共有メッシュを作成
-        GameObject.DontDestroyOnLoad(s_meshList[index] = m);
+        GameObject.DontDestroyOnLoad(s_meshList[index] = mesh);
         // Per-frame UV step used by SetPattern for this size type.
         s_uvSizeList[index] = new Vector2(pu, pv);
     }

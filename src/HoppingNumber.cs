@@ -4,8 +4,8 @@ public class HoppingNumber : MenuParts
 {
 	int[]	m_waits = new int[4];
 	int		m_num = 0;
-	const int	c_firstColom = 1000;
-	const int	c_maxColom = 4;		// 文字数
+	const int	c_firstColumn = 1000;
+	const int	c_maxColumn = 4;		// 文字数
 	const float	c_scale = 0.8f;		// スケール値
 
 	MeshFilter m_meshFilter;
@@ -42,14 +42,14 @@ public class HoppingNumber : MenuParts
 	{
 		// Reads digits from the thousands place down, so only four digits show; 12345 displays
 		// "2345".
-		int column = c_firstColom;
+		int column = c_firstColumn;
 		Vector3	drawPos = Vector3.zero;
 		float		add;
 		add = s_info[ICON_HOPNUM].m_dps;
 
 		int	delay = 1;
 		
-		m_maker = new MeshMaker( s_info[(int)(m_nowParts = ICON_HOPNUM)].GetMaterial(false) );
+		m_maker = new MeshMaker( s_info[m_nowParts = ICON_HOPNUM].GetMaterial(false) );
 		bool noZero = false;
 		// Leading zeros are skipped, but once a digit is drawn, later zeros are kept: 305 draws 3,
 		// 0, 5. A number of 0 draws nothing, so the object is destroyed on its first update.
@@ -66,17 +66,17 @@ public class HoppingNumber : MenuParts
 				noZero = true;
 			}
 		}
-		Build(c_maxColom, Vector3.zero, null);
+		Build(c_maxColumn, Vector3.zero, null);
 		m_meshFilter = gameObject.GetComponent<MeshFilter>();
 		m_mesh = Instantiate( m_meshFilter.mesh ) as Mesh;
 		m_vertices = m_mesh.vertices;
 		m_uv = m_mesh.uv;
 		
 		Vector2[]	uv = m_meshFilter.mesh.uv;
-		int v = m_num*4;
+		int vtxCount = m_num*4;
 		// Each digit has 4 vertices; zeroing the UV y values hides every digit until its wait
 		// reaches 0.
-		for( int i = 0; i < v; i++ ){
+		for( int i = 0; i < vtxCount; i++ ){
 			uv[i].y = 0.0f;
 		}
 		m_meshFilter.mesh.uv = uv;

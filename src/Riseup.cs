@@ -29,7 +29,7 @@ public class Riseup : BillboardObject {
 		SetTexture(no);
 
 		// 表示用のレンダラーをアタッチして、さっきの処理で得たマテリアルを登録
-		(m_riseup.gameObject.AddComponent<MeshRenderer>() as Renderer).material = m_material;
+		m_riseup.gameObject.AddComponent<MeshRenderer>().material = m_material;
 	}
 	///////////////////////////////////////////////////////////////////////
 	private static Mesh s_mesh = new Mesh();					// 共通メッシュ
@@ -72,10 +72,10 @@ public class Riseup : BillboardObject {
 	//*************************************************************************
 	// フィールドモードに移行
 	public override void SetFieldMode() {
-		m_riseup.gameObject.layer = 9;
+		m_riseup.gameObject.layer = Field.c_layer;
 		// Field mode puts the object on layer 9, the same layer field particles use, and scales it
 		// by 28.8.
-		m_riseup.localScale = Vector3.one * 28.8f;
+		m_riseup.localScale = Vector3.one * Field.c_objScale;
 	}
 	//*************************************************************************
 	// フィールド用の位置を設定する

@@ -442,12 +442,12 @@ public class NetConnection : MenuPort {
 						{
 							int size = br.ReadInt32();
 							int pos = (int)ms.Seek(0, SeekOrigin.Current);
-							for(int i = 0; i<size; ++i) dat[pos+i] ^= 0xA5;
+							for(int i = 0; i<size; ++i) dat[pos+i] ^= c_dicXor;
 							string a_key = System.Text.Encoding.ASCII.GetString(dat, pos, size);
 							ms.Seek(size, SeekOrigin.Current);
 							size = br.ReadInt32();
 							pos = (int)ms.Seek(0, SeekOrigin.Current);
-							for(int i = 0; i<size; ++i) dat[pos+i] ^= 0xA5;
+							for(int i = 0; i<size; ++i) dat[pos+i] ^= c_dicXor;
 							string a_code = System.Text.Encoding.ASCII.GetString(dat, pos, size);
 							ms.Seek(size, SeekOrigin.Current);
 							dic[a_key] = a_code;
@@ -494,7 +494,7 @@ public class NetConnection : MenuPort {
 							}
 							else
 							{
-								if(send.responseCode == 6) // メンテナンス
+								if(send.responseCode == UnityGALBELIA.RESULT_MAINTENANCE) // メンテナンス
 								{
 									IEnumerator ie = MaintenanceDialogTask(send.resultMessage);
 									while(ie.MoveNext()) yield return 0;
@@ -542,8 +542,8 @@ public class NetConnection : MenuPort {
 					{
 						byte[] kb = System.Text.Encoding.ASCII.GetBytes(key[i]);
 						byte[] id = System.Text.Encoding.ASCII.GetBytes(lst[i]);
-						for(int j = 0; j<kb.Length; ++j) kb[j] ^= 0xA5;
-						for(int j = 0; j<id.Length; ++j) id[j] ^= 0xA5;
+						for(int j = 0; j<kb.Length; ++j) kb[j] ^= c_dicXor;
+						for(int j = 0; j<id.Length; ++j) id[j] ^= c_dicXor;
 						bw.Write(kb.Length);
 						bw.Write(kb);
 						bw.Write(id.Length);
@@ -560,7 +560,7 @@ public class NetConnection : MenuPort {
 			else
 			{
 				SetStatus(S_GALBELIA_AUTHED, false);
-				if(ope.responseCode == 6) // メンテナンス
+				if(ope.responseCode == UnityGALBELIA.RESULT_MAINTENANCE) // メンテナンス
 				{
 					IEnumerator ie = MaintenanceDialogTask(ope.resultMessage);
 					while(ie.MoveNext()) yield return 0;
@@ -610,7 +610,7 @@ public class NetConnection : MenuPort {
 			}
 			else
 			{
-				if(ope.responseCode == 6) // メンテナンス
+				if(ope.responseCode == UnityGALBELIA.RESULT_MAINTENANCE) // メンテナンス
 				{
 					IEnumerator ie = MaintenanceDialogTask(ope.resultMessage);
 					while(ie.MoveNext()) yield return 0;
@@ -701,7 +701,7 @@ public class NetConnection : MenuPort {
 	public NetConnection(short port) : base(port)
 	{
 		// ファイルのバージョン取得
-		byte[] temp = File.Exists(NativeCall.m_savePath + c_saveFileList[6]) ? File.ReadAllBytes(NativeCall.m_savePath + c_saveFileList[6]) : null;
+		byte[] temp = File.Exists(NativeCall.m_savePath + c_saveFileList[c_saveSystemFileNo]) ? File.ReadAllBytes(NativeCall.m_savePath + c_saveFileList[c_saveSystemFileNo]) : null;
 		if(temp != null)
 			m_bFirstData = temp[8] == 0x55 && temp[9] == 0x34 && temp[10] == 0xB3 && temp[11] == 0xE6;
 		else

@@ -250,7 +250,7 @@ public class NetConnection : MenuPort {
 			}
 		}
 
-		for(int i = 0, e = (int)byteArySize-4; i < e; ++i)
+		for(int i = 0, e = byteArySize-4; i < e; ++i)
 		{
 			checksum += byteAry[i];
 		}
@@ -274,7 +274,7 @@ public class NetConnection : MenuPort {
 			// チェックサム確認
 			int checksum = 0;
 			long headerSize = ms.Seek(0, SeekOrigin.Current);
-			for(int i = 0, e = (int)src.Length-4; i < e; ++i)
+			for(int i = 0, e = src.Length-4; i < e; ++i)
 			{
 				checksum += src[i];
 			}

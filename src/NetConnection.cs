@@ -211,7 +211,7 @@ public class NetConnection : MenuPort {
 
 	private const int c_saveBinaryMagic   = 0x7c12a6de;
 	private const int c_saveBinaryVersion = 0x000000001;
-	private string c_cloudSaveName = "DQ6J_SAVEDATA.DAT";
+	private string m_cloudSaveName = "DQ6J_SAVEDATA.DAT";
 
 	private byte[] MakeSaveBinary()
 	{
@@ -335,7 +335,7 @@ public class NetConnection : MenuPort {
 	{
 		// クラウド上がよりどれだけ新しいかを聞く
 		System.DateTime myTime = GetLastWriteDateTime();
-		IEnumerator ie = m_cloud.IsNewer(c_cloudSaveName, myTime);
+		IEnumerator ie = m_cloud.IsNewer(m_cloudSaveName, myTime);
 		while(ie.MoveNext()) yield return ie.Current;
 		if(CloudErrorCheck()) yield break;
 		
@@ -354,7 +354,7 @@ public class NetConnection : MenuPort {
 	{
 		if(m_bCloudIsNew)
 		{
-			IEnumerator ie = m_cloud.Download(c_cloudSaveName);
+			IEnumerator ie = m_cloud.Download(m_cloudSaveName);
 			while(ie.MoveNext()) yield return ie.Current;
 			if(CloudErrorCheck()) yield break;
 			
@@ -382,7 +382,7 @@ public class NetConnection : MenuPort {
 		else
 		{
 			byte[] data = MakeSaveBinary();
-			IEnumerator ie = m_cloud.Upload(c_cloudSaveName, data);
+			IEnumerator ie = m_cloud.Upload(m_cloudSaveName, data);
 			while(ie.MoveNext()) yield return ie.Current;
 			data = null;
 			if(CloudErrorCheck()) yield break;
@@ -541,14 +541,14 @@ public class NetConnection : MenuPort {
 					while(i < key.Count)
 					{
 						byte[] kb = System.Text.Encoding.ASCII.GetBytes(key[i]);
-						byte[] id = System.Text.Encoding.ASCII.GetBytes(lst[i]);
+						byte[] cb = System.Text.Encoding.ASCII.GetBytes(lst[i]);
 						for(int j = 0; j<kb.Length; ++j) kb[j] ^= c_dicXor;
-						for(int j = 0; j<id.Length; ++j) id[j] ^= c_dicXor;
+						for(int j = 0; j<cb.Length; ++j) cb[j] ^= c_dicXor;
 						bw.Write(kb.Length);
 						bw.Write(kb);
-						bw.Write(id.Length);
-						bw.Write(id);
-						writeSize += 8 + kb.Length + id.Length;
+						bw.Write(cb.Length);
+						bw.Write(cb);
+						writeSize += 8 + kb.Length + cb.Length;
 						i++;
 					}
 					bw.Write(writeSize+4);
@@ -710,7 +710,7 @@ public class NetConnection : MenuPort {
 
 		if(GetLangages.m_langagesNumber != 0)
 		{
-			c_cloudSaveName = "DQ6_SAVEDATA.DAT";
+			m_cloudSaveName = "DQ6_SAVEDATA.DAT";
 		}
 	}
 

@@ -22,7 +22,7 @@ public class Sound
 	public const int BGM_STATE_NONE = 0;
 	public const int BGM_STATE_RESTART = 1;
 	public const int BGM_STATE_CHANGE = 2;
-	public static int s_bgmState = 0;
+	public static int s_bgmState = BGM_STATE_NONE;
 	public static int s_bgmLayer = 0;
 	public static int s_bgmParam = 0;
 
@@ -191,7 +191,7 @@ public class Sound
 			}
 			if ((no & 4096) != 0)
 			{
-				s_bgmState = 1;
+				s_bgmState = BGM_STATE_RESTART;
 			}
 		}
 		else
@@ -207,7 +207,7 @@ public class Sound
 				else
 				{
 					SdSoundSystem_SoundCtrl_Stop(s_bgm.m_soundID, (no >> 8 & 0xF) * 100);
-					s_bgmState = 2;
+					s_bgmState = BGM_STATE_CHANGE;
 					s_bgmParam = no;
 				}
 				return;
@@ -282,32 +282,32 @@ public class Sound
 	{
 		switch (s_bgmState)
 		{
-		case 1:
+		case BGM_STATE_RESTART:
 			if (SdSoundSystem_SoundCtrl_IsExist(s_bgm2.m_soundID) == 0)
 			{
 				s_bgm = s_bgm1;
 				s_bgm2.Stop();
 				s_bgm.Pause(0);
-				s_bgmState = 0;
+				s_bgmState = BGM_STATE_NONE;
 				s_bgmLayer = 0;
 				// Clears bit 9 of Global.Flag once the music ends.
-				Global.Flag &= -513;
+				Global.Flag &= ~Global.FLAG_BGM_PLAY;
 			}
 			break;
-		case 2:
+		case BGM_STATE_CHANGE:
 			if (SdSoundSystem_SoundCtrl_IsExist(s_bgm.m_soundID) == 0)
 			{
 				// Only the low byte is replayed, so the pending change does not loop back into
 				// fading.
 				PlayBGM(s_bgmParam & 0xFF);
-				s_bgmState = 0;
+				s_bgmState = BGM_STATE_NONE;
 				s_bgmParam = 0;
 			}
 			break;
 		default:
 			if (SdSoundSystem_SoundCtrl_IsExist(s_bgm.m_soundID) == 0)
 			{
-				Global.Flag &= -513;
+				Global.Flag &= ~Global.FLAG_BGM_PLAY;
 			}
 			break;
 		}

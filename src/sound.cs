@@ -111,8 +111,7 @@ public class Sound
 	{
 		s_bgm1.Stop();
 		s_bgm2.Stop();
-		SoundControl[] array = s_se;
-		foreach (SoundControl soundControl in array)
+		foreach (SoundControl soundControl in s_se)
 		{
 			soundControl.Stop();
 		}
@@ -150,8 +149,7 @@ public class Sound
 	public static void SetVolumeSE(int vol)
 	{
 		s_seVolume = (float)(vol + 1) * 0.2f;
-		SoundControl[] array = s_se;
-		foreach (SoundControl soundControl in array)
+		foreach (SoundControl soundControl in s_se)
 		{
 			soundControl.SetVolume(s_seVolume);
 		}
@@ -266,8 +264,7 @@ public class Sound
 
 	public static void StopSE(int no)
 	{
-		SoundControl[] array = s_se;
-		foreach (SoundControl soundControl in array)
+		foreach (SoundControl soundControl in s_se)
 		{
 			if (soundControl.m_no == no && SdSoundSystem_SoundCtrl_IsExist(soundControl.m_soundID) != 0)
 			{

@@ -75,17 +75,17 @@ public class Sound
 	/// </summary>
 	private static SoundControl GetSEControl()
 	{
-		SoundControl soundControl = s_seList.GetTop() as SoundControl;
-		SoundControl soundControl2 = soundControl;
-		while (soundControl2 != null)
+		SoundControl top = s_seList.GetTop() as SoundControl;
+		SoundControl node = top;
+		while (node != null)
 		{
-			if (soundControl2.m_soundID == 0 || SdSoundSystem_SoundCtrl_IsExist(soundControl2.m_soundID) == 0)
+			if (node.m_soundID == 0 || SdSoundSystem_SoundCtrl_IsExist(node.m_soundID) == 0)
 			{
-				return soundControl2;
+				return node;
 			}
-			soundControl2 = soundControl2.m_after as SoundControl;
+			node = node.m_after as SoundControl;
 		}
-		return soundControl;
+		return top;
 	}
 
 	private static bool InitializePlugin()
@@ -94,8 +94,8 @@ public class Sound
 		{
 			return true;
 		}
-		int num = SdSoundSystem_Create(string.Empty);
-		if (num < 0)
+		int result = SdSoundSystem_Create(string.Empty);
+		if (result < 0)
 		{
 			return false;
 		}
@@ -163,16 +163,16 @@ public class Sound
 			s_se[i] = new SoundControl();
 			s_seList.SetTail(s_se[i]);
 		}
-		string text = Application.streamingAssetsPath;
+		string path = Application.streamingAssetsPath;
 		// Strips the first 11 and the last 8 characters of the streaming assets path to get the
 		// file path that the native library reads.
-		text = text.Substring(11, text.Length - 11 - 8);
-		SoundControl.s_streamPath = text + "/sound/";
-		IntPtr value = NativeCall.FileReadAllBytes("sound/snd_vol.dat");
+		path = path.Substring(11, path.Length - 11 - 8);
+		SoundControl.s_streamPath = path + "/sound/";
+		IntPtr volData = NativeCall.FileReadAllBytes("sound/snd_vol.dat");
 		// Fills s_volume, one factor per sound number; the file is assumed to hold at least 1214
 		// floats.
-		Marshal.Copy(value, SoundControl.s_volume, 0, SoundControl.s_volume.Length);
-		NativeCall.FreeFileMemory(value);
+		Marshal.Copy(volData, SoundControl.s_volume, 0, SoundControl.s_volume.Length);
+		NativeCall.FreeFileMemory(volData);
 	}
 
 	public static void PlayBGM(int no)
@@ -232,15 +232,15 @@ public class Sound
 	{
 		if ((fade & 4096) != 0)
 		{
-			float vol2 = s_bgmVolume;
+			float vol = s_bgmVolume;
 			// Bit 12 sets the volume instead of stopping. The low byte is a 0..127 scale, and 4223
 			// (0x107F) is the first value that takes full volume. Note that the comparison uses
 			// the whole value, so values with higher bits set also take full volume.
 			if (fade < 4223)
 			{
-				vol2 = s_bgmVolume * (fade & 0xFF) / 127f;
+				vol = s_bgmVolume * (fade & 0xFF) / 127f;
 			}
-			s_bgm.SetVolume(vol2);
+			s_bgm.SetVolume(vol);
 		}
 		else
 		{
@@ -256,10 +256,10 @@ public class Sound
 
 	public static void PlaySE(int no)
 	{
-		SoundControl sEControl = GetSEControl();
+		SoundControl seControl = GetSEControl();
 		// Moving the slot to the tail keeps the least recently used slot at the head.
-		s_seList.SetTail(sEControl);
-		sEControl.Play("SE" + no.ToString("D4"), no, s_seVolume);
+		s_seList.SetTail(seControl);
+		seControl.Play("SE" + no.ToString("D4"), no, s_seVolume);
 	}
 
 	public static void StopSE(int no)
@@ -361,25 +361,25 @@ public class Sound
 			if (m_no != no)
 			{
 				Stop();
-				IntPtr intPtr = NativeCall.FileReadAllBytes("sound/" + fname + ".akb");
+				IntPtr addr = NativeCall.FileReadAllBytes("sound/" + fname + ".akb");
 				// If the read fails, the control stays fully reset (m_no = -1) after Stop.
-				if (intPtr == IntPtr.Zero)
+				if (addr == IntPtr.Zero)
 				{
 					return;
 				}
-				m_bankID = SdSoundSystem_AddData(intPtr);
-				m_addr = intPtr;
+				m_bankID = SdSoundSystem_AddData(addr);
+				m_addr = addr;
 			}
 			else if (m_soundID != 0)
 			{
 				SdSoundSystem_SoundCtrl_Stop(m_soundID, 0);
 			}
-			int num = SdSoundSystem_CreateSound(m_bankID, no);
-			if (num != 0)
+			int soundID = SdSoundSystem_CreateSound(m_bankID, no);
+			if (soundID != 0)
 			{
-				SdSoundSystem_SoundCtrl_Start(num, 0);
-				SdSoundSystem_SoundCtrl_SetVolume(num, vol * s_volume[no], 0);
-				m_soundID = num;
+				SdSoundSystem_SoundCtrl_Start(soundID, 0);
+				SdSoundSystem_SoundCtrl_SetVolume(soundID, vol * s_volume[no], 0);
+				m_soundID = soundID;
 				m_no = no;
 			}
 		}
@@ -389,12 +389,12 @@ public class Sound
 			Stop();
 			// Stream banks have no m_addr, so Stop frees only the bank.
 			m_bankID = SdSoundSystem_AddStreamDataFromPath(s_streamPath + fname + ".akb");
-			int num = SdSoundSystem_CreateSound(m_bankID, no);
-			if (num != 0)
+			int soundID = SdSoundSystem_CreateSound(m_bankID, no);
+			if (soundID != 0)
 			{
-				SdSoundSystem_SoundCtrl_Start(num, 0);
-				SdSoundSystem_SoundCtrl_SetVolume(num, vol * s_volume[no], 0);
-				m_soundID = num;
+				SdSoundSystem_SoundCtrl_Start(soundID, 0);
+				SdSoundSystem_SoundCtrl_SetVolume(soundID, vol * s_volume[no], 0);
+				m_soundID = soundID;
 				m_no = no;
 			}
 		}

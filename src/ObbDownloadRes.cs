@@ -328,21 +328,21 @@ public class ObbDownloadRes : MonoBehaviour {
 		} while( service.isDone == false );
 
 		switch( service.responseCode ) {
-		case 0:												// DLに成功
-			SetPrograss(100);
+		case ExpansionDownloader.NO_ERROR:												// DLに成功
+			SetPrograss(ExpansionDownloader.MAX_PROGRESS_VALUE);
 			for( IEnumerator sub = Task_Message(0, 6) ; sub.MoveNext() ; ) yield return 0;
 			break;
-		case 1:												// キャンセルされたので終了
+		case ExpansionDownloader.SD_NOMOUNT_ERROR:												// キャンセルされたので終了
 			for( IEnumerator sub = Task_Message(0, 8) ; sub.MoveNext() ; ) yield return 0;
 			for( IEnumerator sub = Task_AppQuit() ; sub.MoveNext() ; ) yield return 0;
 			// end... no return!
 			break;
-		case 2:												// 容量がたりない
+		case ExpansionDownloader.SD_CAPACITY_ERROR:												// 容量がたりない
 			for( IEnumerator sub = Task_Message(0, 7) ; sub.MoveNext() ; ) yield return 0;
 			for( IEnumerator sub = Task_AppQuit() ; sub.MoveNext() ; ) yield return 0;
 			// end... no return!
 			break;
-		case 4:												// 継続不可
+		case ExpansionDownloader.CRC_NOT_MATCH_ERROR:												// 継続不可
 			for( IEnumerator sub = Task_Message(1, 10) ; sub.MoveNext() ; ) yield return 0;
 			if( s_selectYN == 2 ) {
 				for( IEnumerator sub = Task_AppQuit() ; sub.MoveNext() ; ) yield return 0;

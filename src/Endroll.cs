@@ -249,7 +249,7 @@ public class Endroll : MonoBehaviour {
 			mr.material = m_material;
 		}
 		
-		gameObject.layer = 11;
+		gameObject.layer = CONST.LAYER_DSSA_ORTHO;
 		
 		// The mesh is built in page pixels; this scale converts it to screen units.
 		transform.localScale = Vector3.one * m_scale;

@@ -111,7 +111,7 @@ public class Endroll : MonoBehaviour {
 
 		// Half the page width, subtracted from every x so the page is centered horizontally on the
 		// object.
-		int u = m_width >> 1;
+		int halfWidth = m_width >> 1;
 
 		int centerX = textureW >> 1;
 
@@ -129,30 +129,30 @@ public class Endroll : MonoBehaviour {
            ushort textureOffsetX = binReader.ReadUInt16();
            ushort textureOffsetY = binReader.ReadUInt16();
 			
-			int x = counter << 2;
-			int idx2 = x + 2;
-			int idx3 = x + 3;
+			int idx0 = counter << 2;
+			int idx2 = idx0 + 2;
+			int idx3 = idx0 + 3;
 			
 			// Quad corners go clockwise from top-left, and y is negated so that rows further down
 			// the page sit lower on screen.
-			vertices[x]= new Vector3(offsetX - u,  -offsetY);
-			vertices[x + 1] = new Vector3(offsetX + texWidth - u ,  -offsetY);
-			vertices[idx2] = new Vector3(offsetX + texWidth - u, -(offsetY + texHeight));
-			vertices[idx3] = new Vector3(offsetX - u, -(offsetY+ texHeight));
+			vertices[idx0]= new Vector3(offsetX - halfWidth,  -offsetY);
+			vertices[idx0 + 1] = new Vector3(offsetX + texWidth - halfWidth ,  -offsetY);
+			vertices[idx2] = new Vector3(offsetX + texWidth - halfWidth, -(offsetY + texHeight));
+			vertices[idx3] = new Vector3(offsetX - halfWidth, -(offsetY+ texHeight));
 			
 		
 			// V is flipped because the layout counts pixels from the texture's top, while UVs
 			// count from its bottom.
-			uvs[x] = new Vector2(textureOffsetX * xRatio, (textureH - textureOffsetY) * zRatio);
-			uvs[x + 1] = new Vector2((textureOffsetX + texWidth) * xRatio, (textureH - textureOffsetY) * zRatio);
+			uvs[idx0] = new Vector2(textureOffsetX * xRatio, (textureH - textureOffsetY) * zRatio);
+			uvs[idx0 + 1] = new Vector2((textureOffsetX + texWidth) * xRatio, (textureH - textureOffsetY) * zRatio);
 			uvs[idx2] = new Vector2((textureOffsetX + texWidth) * xRatio, (textureH - (textureOffsetY + texHeight )) * zRatio);
 			uvs[idx3] = new Vector2((textureOffsetX) * xRatio,(textureH - (textureOffsetY + texHeight )) * zRatio);
 
 			// Entries with bit 2 of the type set are tinted; the rest stay white.
-			colors[x] = ((type & 2) != 0) ? new Color32(94, 255, 255, 255) : Color.white;
-			colors[x + 1] = colors[x];
-			colors[idx2] = colors[x];
-			colors[idx3] = colors[x];      
+			colors[idx0] = ((type & 2) != 0) ? new Color32(94, 255, 255, 255) : Color.white;
+			colors[idx0 + 1] = colors[idx0];
+			colors[idx2] = colors[idx0];
+			colors[idx3] = colors[idx0];      
 		}
 
 		Resources.UnloadAsset(binHandle);
@@ -175,25 +175,25 @@ public class Endroll : MonoBehaviour {
                    ushort textureOffsetX = subBinReader.ReadUInt16();
                    ushort textureOffsetY = subBinReader.ReadUInt16();
 				
-				int x = counter << 2;
-				int idx2 = x + 2;
-				int idx3 = x+ 3;
+				int idx0 = counter << 2;
+				int idx2 = idx0 + 2;
+				int idx3 = idx0+ 3;
 
 				
-				vertices[x] = new Vector3(offsetX - u, -offsetY);
-				vertices[x + 1] = new Vector3(offsetX + texWidth - u, -offsetY);
-				vertices[idx2] = new Vector3(offsetX + texWidth - u, -(offsetY + texHeight));
-				vertices[idx3] = new Vector3(offsetX - u,  -(offsetY + texHeight));
+				vertices[idx0] = new Vector3(offsetX - halfWidth, -offsetY);
+				vertices[idx0 + 1] = new Vector3(offsetX + texWidth - halfWidth, -offsetY);
+				vertices[idx2] = new Vector3(offsetX + texWidth - halfWidth, -(offsetY + texHeight));
+				vertices[idx3] = new Vector3(offsetX - halfWidth,  -(offsetY + texHeight));
 				
-				uvs[x] = new Vector2(textureOffsetX * xRatio, (textureH - textureOffsetY) * zRatio);
-				uvs[x + 1] = new Vector2((textureOffsetX + texWidth)  * xRatio,(textureH - textureOffsetY) * zRatio) ;
+				uvs[idx0] = new Vector2(textureOffsetX * xRatio, (textureH - textureOffsetY) * zRatio);
+				uvs[idx0 + 1] = new Vector2((textureOffsetX + texWidth)  * xRatio,(textureH - textureOffsetY) * zRatio) ;
 				uvs[idx2] = new Vector2((textureOffsetX + texWidth) * xRatio,(textureH - (textureOffsetY + texHeight)) * zRatio);
 				uvs[idx3] = new Vector2(textureOffsetX * xRatio,(textureH - (textureOffsetY + texHeight)) * zRatio);
 				
-				colors[x] = ((type & 2)!= 0)? new Color32(94, 255, 255, 255) : Color.white;
-				colors[x + 1] = colors[x];
-				colors[idx2] = colors[x];
-				colors[idx3] = colors[x];      
+				colors[idx0] = ((type & 2)!= 0)? new Color32(94, 255, 255, 255) : Color.white;
+				colors[idx0 + 1] = colors[idx0];
+				colors[idx2] = colors[idx0];
+				colors[idx3] = colors[idx0];      
 			}
 			
 			Resources.UnloadAsset(subBinHandle);
@@ -313,7 +313,7 @@ public class Endroll : MonoBehaviour {
 	/// Resource name is the language prefix, the 1-based page number padded to two digits, then an
 	/// optional "_n" sheet suffix and extension; index 0 becomes "..._01".
 	/// </summary>
-	Object LoadResource(int _index, int _index2, string _ext){
+	Object LoadResource(int _index, int _sheet, string _ext){
 		
 		string str = null;
 		
@@ -323,9 +323,9 @@ public class Endroll : MonoBehaviour {
 			str = "endroll/Retro6_endroll_en_" + (_index + 1).ToString("D2");
 		}
 
-		if (_index2 != 0)
+		if (_sheet != 0)
 		{
-			str = str + "_" + _index2;
+			str = str + "_" + _sheet;
 		}
 
 		if(_ext != null){
@@ -335,11 +335,11 @@ public class Endroll : MonoBehaviour {
 		return Resources.Load(str);
 	}
 
-	Texture2D LoadTexture(int index, int index2 = 0){
-		return LoadResource(index, index2, null) as Texture2D;
+	Texture2D LoadTexture(int index, int sheet = 0){
+		return LoadResource(index, sheet, null) as Texture2D;
 	}
 	
-	TextAsset LoadText(int index, int index2 = 0){
-		return LoadResource(index, index2, ".bin") as TextAsset;
+	TextAsset LoadText(int index, int sheet = 0){
+		return LoadResource(index, sheet, ".bin") as TextAsset;
 	}
 }

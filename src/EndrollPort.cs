@@ -68,9 +68,9 @@ public class EndrollPort : MenuPort {
 	void SetupCamera(){
 		PushCamera(MainLoop.m_camera);
 
-		Camera _S_Ortho = MainLoop.m_camera;
+		Camera mainCamera = MainLoop.m_camera;
 
-		_S_Ortho.enabled = false;
+		mainCamera.enabled = false;
 
 		PushCamera(SceneCamera.s_DSSAOrthoCamera);
 

@@ -55,10 +55,10 @@ public class SlimeCurling__Behaviour : MonoBehaviour
 	/// </summary>
 	protected static SlimeCurling__Behaviour Create__internal<Type>(SlimeCurlingPort curling) where Type : SlimeCurling__Behaviour
 	{
-		Type type = new GameObject().AddComponent<Type>();
-		type.port = curling;
+		Type behaviour = new GameObject().AddComponent<Type>();
+		behaviour.port = curling;
 
-		return type as SlimeCurling__Behaviour;
+		return behaviour as SlimeCurling__Behaviour;
 	}
 
 	public virtual void Awake ()

@@ -58,7 +58,7 @@ public class SlimeCurling__Behaviour : MonoBehaviour
 		Type behaviour = new GameObject().AddComponent<Type>();
 		behaviour.port = curling;
 
-		return behaviour as SlimeCurling__Behaviour;
+		return behaviour;
 	}
 
 	public virtual void Awake ()

@@ -83,7 +83,7 @@ class SlimeCurling__TouchPanel : SlimeCurling__Behaviour
 		bool bTouch = false;
 		Vector3 touch = Vector3.zero;
 		// While bit 16 of Global.Flag is set, nothing is sent that frame.
-		if ((Global.Flag & 65536) != 0) return;
+		if ((Global.Flag & Global.FLAG_PAUSE) != 0) return;
 
 		if (bTouch = (Input.touchCount != 0))
 		{

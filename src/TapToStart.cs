@@ -15,7 +15,7 @@ public class TapToStart : MenuParts
 	//======================================
 	public static TapToStart Create()
 	{
-		TapToStart tap = CreateBuildFrameParts<TapToStart>(TAP_FRAME, 6, 0f, 0f, -2f);
+		TapToStart tap = CreateBuildFrameParts<TapToStart>(TAP_FRAME, eIndent.LeftBottom, 0f, 0f, -2f);
 
 		// Its own material, so the fade leaves the other frames alone.
 		tap.m_material = s_info[PARTS_WINDOW0].GetMaterial(true);

@@ -211,7 +211,7 @@ public class NetConnection : MenuPort {
 
 	private const int c_saveBinaryMagic   = 0x7c12a6de;
 	private const int c_saveBinaryVersion = 0x000000001;
-	private string c_cloudSaveName = "DQ6J_SAVEDATA.DAT";
+	private string m_cloudSaveName = "DQ6J_SAVEDATA.DAT";
 
 	private byte[] MakeSaveBinary()
 	{
@@ -250,7 +250,7 @@ public class NetConnection : MenuPort {
 			}
 		}
 
-		for(int i = 0, e = (int)byteArySize-4; i < e; ++i)
+		for(int i = 0, e = byteArySize-4; i < e; ++i)
 		{
 			checksum += byteAry[i];
 		}
@@ -274,7 +274,7 @@ public class NetConnection : MenuPort {
 			// チェックサム確認
 			int checksum = 0;
 			long headerSize = ms.Seek(0, SeekOrigin.Current);
-			for(int i = 0, e = (int)src.Length-4; i < e; ++i)
+			for(int i = 0, e = src.Length-4; i < e; ++i)
 			{
 				checksum += src[i];
 			}
@@ -335,7 +335,7 @@ public class NetConnection : MenuPort {
 	{
 		// クラウド上がよりどれだけ新しいかを聞く
 		System.DateTime myTime = GetLastWriteDateTime();
-		IEnumerator ie = m_cloud.IsNewer(c_cloudSaveName, myTime);
+		IEnumerator ie = m_cloud.IsNewer(m_cloudSaveName, myTime);
 		while(ie.MoveNext()) yield return ie.Current;
 		if(CloudErrorCheck()) yield break;
 		
@@ -354,7 +354,7 @@ public class NetConnection : MenuPort {
 	{
 		if(m_bCloudIsNew)
 		{
-			IEnumerator ie = m_cloud.Download(c_cloudSaveName);
+			IEnumerator ie = m_cloud.Download(m_cloudSaveName);
 			while(ie.MoveNext()) yield return ie.Current;
 			if(CloudErrorCheck()) yield break;
 			
@@ -382,7 +382,7 @@ public class NetConnection : MenuPort {
 		else
 		{
 			byte[] data = MakeSaveBinary();
-			IEnumerator ie = m_cloud.Upload(c_cloudSaveName, data);
+			IEnumerator ie = m_cloud.Upload(m_cloudSaveName, data);
 			while(ie.MoveNext()) yield return ie.Current;
 			data = null;
 			if(CloudErrorCheck()) yield break;
@@ -442,12 +442,12 @@ public class NetConnection : MenuPort {
 						{
 							int size = br.ReadInt32();
 							int pos = (int)ms.Seek(0, SeekOrigin.Current);
-							for(int i = 0; i<size; ++i) dat[pos+i] ^= 0xA5;
+							for(int i = 0; i<size; ++i) dat[pos+i] ^= c_dicXor;
 							string a_key = System.Text.Encoding.ASCII.GetString(dat, pos, size);
 							ms.Seek(size, SeekOrigin.Current);
 							size = br.ReadInt32();
 							pos = (int)ms.Seek(0, SeekOrigin.Current);
-							for(int i = 0; i<size; ++i) dat[pos+i] ^= 0xA5;
+							for(int i = 0; i<size; ++i) dat[pos+i] ^= c_dicXor;
 							string a_code = System.Text.Encoding.ASCII.GetString(dat, pos, size);
 							ms.Seek(size, SeekOrigin.Current);
 							dic[a_key] = a_code;
@@ -494,7 +494,7 @@ public class NetConnection : MenuPort {
 							}
 							else
 							{
-								if(send.responseCode == 6) // メンテナンス
+								if(send.responseCode == UnityGALBELIA.RESULT_MAINTENANCE) // メンテナンス
 								{
 									IEnumerator ie = MaintenanceDialogTask(send.resultMessage);
 									while(ie.MoveNext()) yield return 0;
@@ -541,14 +541,14 @@ public class NetConnection : MenuPort {
 					while(i < key.Count)
 					{
 						byte[] kb = System.Text.Encoding.ASCII.GetBytes(key[i]);
-						byte[] id = System.Text.Encoding.ASCII.GetBytes(lst[i]);
-						for(int j = 0; j<kb.Length; ++j) kb[j] ^= 0xA5;
-						for(int j = 0; j<id.Length; ++j) id[j] ^= 0xA5;
+						byte[] cb = System.Text.Encoding.ASCII.GetBytes(lst[i]);
+						for(int j = 0; j<kb.Length; ++j) kb[j] ^= c_dicXor;
+						for(int j = 0; j<cb.Length; ++j) cb[j] ^= c_dicXor;
 						bw.Write(kb.Length);
 						bw.Write(kb);
-						bw.Write(id.Length);
-						bw.Write(id);
-						writeSize += 8 + kb.Length + id.Length;
+						bw.Write(cb.Length);
+						bw.Write(cb);
+						writeSize += 8 + kb.Length + cb.Length;
 						i++;
 					}
 					bw.Write(writeSize+4);
@@ -560,7 +560,7 @@ public class NetConnection : MenuPort {
 			else
 			{
 				SetStatus(S_GALBELIA_AUTHED, false);
-				if(ope.responseCode == 6) // メンテナンス
+				if(ope.responseCode == UnityGALBELIA.RESULT_MAINTENANCE) // メンテナンス
 				{
 					IEnumerator ie = MaintenanceDialogTask(ope.resultMessage);
 					while(ie.MoveNext()) yield return 0;
@@ -610,7 +610,7 @@ public class NetConnection : MenuPort {
 			}
 			else
 			{
-				if(ope.responseCode == 6) // メンテナンス
+				if(ope.responseCode == UnityGALBELIA.RESULT_MAINTENANCE) // メンテナンス
 				{
 					IEnumerator ie = MaintenanceDialogTask(ope.resultMessage);
 					while(ie.MoveNext()) yield return 0;
@@ -701,7 +701,7 @@ public class NetConnection : MenuPort {
 	public NetConnection(short port) : base(port)
 	{
 		// ファイルのバージョン取得
-		byte[] temp = File.Exists(NativeCall.m_savePath + c_saveFileList[6]) ? File.ReadAllBytes(NativeCall.m_savePath + c_saveFileList[6]) : null;
+		byte[] temp = File.Exists(NativeCall.m_savePath + c_saveFileList[c_saveSystemFileNo]) ? File.ReadAllBytes(NativeCall.m_savePath + c_saveFileList[c_saveSystemFileNo]) : null;
 		if(temp != null)
 			m_bFirstData = temp[8] == 0x55 && temp[9] == 0x34 && temp[10] == 0xB3 && temp[11] == 0xE6;
 		else
@@ -710,7 +710,7 @@ public class NetConnection : MenuPort {
 
 		if(GetLangages.m_langagesNumber != 0)
 		{
-			c_cloudSaveName = "DQ6_SAVEDATA.DAT";
+			m_cloudSaveName = "DQ6_SAVEDATA.DAT";
 		}
 	}
 

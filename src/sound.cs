@@ -22,7 +22,7 @@ public class Sound
 	public const int BGM_STATE_NONE = 0;
 	public const int BGM_STATE_RESTART = 1;
 	public const int BGM_STATE_CHANGE = 2;
-	public static int s_bgmState = 0;
+	public static int s_bgmState = BGM_STATE_NONE;
 	public static int s_bgmLayer = 0;
 	public static int s_bgmParam = 0;
 
@@ -75,17 +75,17 @@ public class Sound
 	/// </summary>
 	private static SoundControl GetSEControl()
 	{
-		SoundControl soundControl = s_seList.GetTop() as SoundControl;
-		SoundControl soundControl2 = soundControl;
-		while (soundControl2 != null)
+		SoundControl top = s_seList.GetTop() as SoundControl;
+		SoundControl node = top;
+		while (node != null)
 		{
-			if (soundControl2.m_soundID == 0 || SdSoundSystem_SoundCtrl_IsExist(soundControl2.m_soundID) == 0)
+			if (node.m_soundID == 0 || SdSoundSystem_SoundCtrl_IsExist(node.m_soundID) == 0)
 			{
-				return soundControl2;
+				return node;
 			}
-			soundControl2 = soundControl2.m_after as SoundControl;
+			node = node.m_after as SoundControl;
 		}
-		return soundControl;
+		return top;
 	}
 
 	private static bool InitializePlugin()
@@ -94,8 +94,8 @@ public class Sound
 		{
 			return true;
 		}
-		int num = SdSoundSystem_Create(string.Empty);
-		if (num < 0)
+		int result = SdSoundSystem_Create(string.Empty);
+		if (result < 0)
 		{
 			return false;
 		}
@@ -111,8 +111,7 @@ public class Sound
 	{
 		s_bgm1.Stop();
 		s_bgm2.Stop();
-		SoundControl[] array = s_se;
-		foreach (SoundControl soundControl in array)
+		foreach (SoundControl soundControl in s_se)
 		{
 			soundControl.Stop();
 		}
@@ -150,8 +149,7 @@ public class Sound
 	public static void SetVolumeSE(int vol)
 	{
 		s_seVolume = (float)(vol + 1) * 0.2f;
-		SoundControl[] array = s_se;
-		foreach (SoundControl soundControl in array)
+		foreach (SoundControl soundControl in s_se)
 		{
 			soundControl.SetVolume(s_seVolume);
 		}
@@ -165,16 +163,16 @@ public class Sound
 			s_se[i] = new SoundControl();
 			s_seList.SetTail(s_se[i]);
 		}
-		string text = Application.streamingAssetsPath;
+		string path = Application.streamingAssetsPath;
 		// Strips the first 11 and the last 8 characters of the streaming assets path to get the
 		// file path that the native library reads.
-		text = text.Substring(11, text.Length - 11 - 8);
-		SoundControl.s_streamPath = text + "/sound/";
-		IntPtr value = NativeCall.FileReadAllBytes("sound/snd_vol.dat");
+		path = path.Substring(11, path.Length - 11 - 8);
+		SoundControl.s_streamPath = path + "/sound/";
+		IntPtr volData = NativeCall.FileReadAllBytes("sound/snd_vol.dat");
 		// Fills s_volume, one factor per sound number; the file is assumed to hold at least 1214
 		// floats.
-		Marshal.Copy(value, SoundControl.s_volume, 0, SoundControl.s_volume.Length);
-		NativeCall.FreeFileMemory(value);
+		Marshal.Copy(volData, SoundControl.s_volume, 0, SoundControl.s_volume.Length);
+		NativeCall.FreeFileMemory(volData);
 	}
 
 	public static void PlayBGM(int no)
@@ -191,7 +189,7 @@ public class Sound
 			}
 			if ((no & 4096) != 0)
 			{
-				s_bgmState = 1;
+				s_bgmState = BGM_STATE_RESTART;
 			}
 		}
 		else
@@ -207,7 +205,7 @@ public class Sound
 				else
 				{
 					SdSoundSystem_SoundCtrl_Stop(s_bgm.m_soundID, (no >> 8 & 0xF) * 100);
-					s_bgmState = 2;
+					s_bgmState = BGM_STATE_CHANGE;
 					s_bgmParam = no;
 				}
 				return;
@@ -234,15 +232,15 @@ public class Sound
 	{
 		if ((fade & 4096) != 0)
 		{
-			float vol2 = s_bgmVolume;
+			float vol = s_bgmVolume;
 			// Bit 12 sets the volume instead of stopping. The low byte is a 0..127 scale, and 4223
 			// (0x107F) is the first value that takes full volume. Note that the comparison uses
 			// the whole value, so values with higher bits set also take full volume.
 			if (fade < 4223)
 			{
-				vol2 = s_bgmVolume * (fade & 0xFF) / 127f;
+				vol = s_bgmVolume * (fade & 0xFF) / 127f;
 			}
-			s_bgm.SetVolume(vol2);
+			s_bgm.SetVolume(vol);
 		}
 		else
 		{
@@ -258,16 +256,15 @@ public class Sound
 
 	public static void PlaySE(int no)
 	{
-		SoundControl sEControl = GetSEControl();
+		SoundControl seControl = GetSEControl();
 		// Moving the slot to the tail keeps the least recently used slot at the head.
-		s_seList.SetTail(sEControl);
-		sEControl.Play("SE" + no.ToString("D4"), no, s_seVolume);
+		s_seList.SetTail(seControl);
+		seControl.Play("SE" + no.ToString("D4"), no, s_seVolume);
 	}
 
 	public static void StopSE(int no)
 	{
-		SoundControl[] array = s_se;
-		foreach (SoundControl soundControl in array)
+		foreach (SoundControl soundControl in s_se)
 		{
 			if (soundControl.m_no == no && SdSoundSystem_SoundCtrl_IsExist(soundControl.m_soundID) != 0)
 			{
@@ -282,32 +279,32 @@ public class Sound
 	{
 		switch (s_bgmState)
 		{
-		case 1:
+		case BGM_STATE_RESTART:
 			if (SdSoundSystem_SoundCtrl_IsExist(s_bgm2.m_soundID) == 0)
 			{
 				s_bgm = s_bgm1;
 				s_bgm2.Stop();
 				s_bgm.Pause(0);
-				s_bgmState = 0;
+				s_bgmState = BGM_STATE_NONE;
 				s_bgmLayer = 0;
 				// Clears bit 9 of Global.Flag once the music ends.
-				Global.Flag &= -513;
+				Global.Flag &= ~Global.FLAG_BGM_PLAY;
 			}
 			break;
-		case 2:
+		case BGM_STATE_CHANGE:
 			if (SdSoundSystem_SoundCtrl_IsExist(s_bgm.m_soundID) == 0)
 			{
 				// Only the low byte is replayed, so the pending change does not loop back into
 				// fading.
 				PlayBGM(s_bgmParam & 0xFF);
-				s_bgmState = 0;
+				s_bgmState = BGM_STATE_NONE;
 				s_bgmParam = 0;
 			}
 			break;
 		default:
 			if (SdSoundSystem_SoundCtrl_IsExist(s_bgm.m_soundID) == 0)
 			{
-				Global.Flag &= -513;
+				Global.Flag &= ~Global.FLAG_BGM_PLAY;
 			}
 			break;
 		}
@@ -364,25 +361,25 @@ public class Sound
 			if (m_no != no)
 			{
 				Stop();
-				IntPtr intPtr = NativeCall.FileReadAllBytes("sound/" + fname + ".akb");
+				IntPtr addr = NativeCall.FileReadAllBytes("sound/" + fname + ".akb");
 				// If the read fails, the control stays fully reset (m_no = -1) after Stop.
-				if (intPtr == IntPtr.Zero)
+				if (addr == IntPtr.Zero)
 				{
 					return;
 				}
-				m_bankID = SdSoundSystem_AddData(intPtr);
-				m_addr = intPtr;
+				m_bankID = SdSoundSystem_AddData(addr);
+				m_addr = addr;
 			}
 			else if (m_soundID != 0)
 			{
 				SdSoundSystem_SoundCtrl_Stop(m_soundID, 0);
 			}
-			int num = SdSoundSystem_CreateSound(m_bankID, no);
-			if (num != 0)
+			int soundID = SdSoundSystem_CreateSound(m_bankID, no);
+			if (soundID != 0)
 			{
-				SdSoundSystem_SoundCtrl_Start(num, 0);
-				SdSoundSystem_SoundCtrl_SetVolume(num, vol * s_volume[no], 0);
-				m_soundID = num;
+				SdSoundSystem_SoundCtrl_Start(soundID, 0);
+				SdSoundSystem_SoundCtrl_SetVolume(soundID, vol * s_volume[no], 0);
+				m_soundID = soundID;
 				m_no = no;
 			}
 		}
@@ -392,12 +389,12 @@ public class Sound
 			Stop();
 			// Stream banks have no m_addr, so Stop frees only the bank.
 			m_bankID = SdSoundSystem_AddStreamDataFromPath(s_streamPath + fname + ".akb");
-			int num = SdSoundSystem_CreateSound(m_bankID, no);
-			if (num != 0)
+			int soundID = SdSoundSystem_CreateSound(m_bankID, no);
+			if (soundID != 0)
 			{
-				SdSoundSystem_SoundCtrl_Start(num, 0);
-				SdSoundSystem_SoundCtrl_SetVolume(num, vol * s_volume[no], 0);
-				m_soundID = num;
+				SdSoundSystem_SoundCtrl_Start(soundID, 0);
+				SdSoundSystem_SoundCtrl_SetVolume(soundID, vol * s_volume[no], 0);
+				m_soundID = soundID;
 				m_no = no;
 			}
 		}

@@ -11,7 +11,7 @@ public partial class MenuPortItemTable
 		
 		// Two text meshes share BATTLE_UP_INFO_Y and a third sits at x 191.5. Item param slots 0
 		// to 4 of table 2 refer to them in order as text indices 1 to 5.
-		MenuParts mesh = MenuParts.CreateBuildFrameParts(220, 6, 0.0f, 0.0f, -2.0f);
+		MenuParts mesh = MenuParts.CreateBuildFrameParts(220, eIndent.LeftBottom, 0.0f, 0.0f, -2.0f);
 		Transform[] buttons = new Transform[2];
 		
 		// This array is allocated only for language 1. The code-3 handler that reads it is also
@@ -103,7 +103,7 @@ public partial class MenuPortItemTable
 	{
 		MenuPortItem table = new MenuPortItem(port, type);
 		
-		MenuParts mesh = MenuParts.CreateBuildFrameParts(218, 6, 0.0f, 0.0f, -2.0f);
+		MenuParts mesh = MenuParts.CreateBuildFrameParts(218, eIndent.LeftBottom, 0.0f, 0.0f, -2.0f);
 		
 		if (GetLangages.m_langagesNumber != 0)
 			MenuParts.APPLY_HERO = 1;
@@ -161,7 +161,7 @@ public partial class MenuPortItemTable
 		mesh.ChangeParts(MenuParts.ICON_FONT, true);
 		// Each target button uses icon index 5 plus its button id, so ids 0 to 3 use icons 5 to 8.
 		mesh.AddIcon(3, -26.0f, 0.0f, 0.0f, 5 + buttonId, false, 0.5f);
-		mesh.Build(4, 7, x, y, z, parent);
+		mesh.Build(eIndent.Center, eIndent.CenterBottom, x, y, z, parent);
 		
 		// For languages other than 0, the name text gets a tab size of MONSTER_NAME_TAB. Language
 		// 0 keeps the default tab size.
@@ -183,7 +183,7 @@ public partial class MenuPortItemTable
 	{
 		MenuPortItem table = new MenuPortItem(port, type);
 		
-		MenuParts mesh = MenuParts.CreateBuildFrameParts(219,6, 0.0f, 0.0f, -2.0f);
+		MenuParts mesh = MenuParts.CreateBuildFrameParts(219,eIndent.LeftBottom, 0.0f, 0.0f, -2.0f);
 		if (GetLangages.m_langagesNumber != 0) {
 			MenuParts.APPLY_HERO = 1;
 		}
@@ -208,7 +208,7 @@ public partial class MenuPortItemTable
 	{
 		MenuPortItem table = new MenuPortItem(port, type);
 		
-		MenuParts mesh = MenuParts.CreateBuildFrameParts(221, 6, 0.0f, 0.0f, -2.0f);
+		MenuParts mesh = MenuParts.CreateBuildFrameParts(221, eIndent.LeftBottom, 0.0f, 0.0f, -2.0f);
 		if (GetLangages.m_langagesNumber != 0)
 			MenuParts.APPLY_HERO = 1;
 		mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
@@ -237,7 +237,7 @@ public partial class MenuPortItemTable
 	{
 		MenuParts mesh = MenuParts.CreateButton(166.0f, 20.0f, buttonId, PAD_A);
 		mesh.ChangeParts(MenuParts.ICON_MENU, false);
-		mesh.Build(4, 7, x, y, z, parent);
+		mesh.Build(eIndent.Center, eIndent.CenterBottom, x, y, z, parent);
 		
 		// APPLY_HERO is set to 2 here, while the other builders set it to 1. Language 1 keeps size
 		// 9 and other non-zero languages use 7.05. Language 0 uses left alignment with a centre
@@ -265,7 +265,7 @@ public partial class MenuPortItemTable
 	{
 		MenuPortItem table = new MenuPortItem(port, type);
 		
-		MenuParts mesh = MenuParts.CreateBuildFrameParts(221, 6, 0.0f, 0.0f, -2.0f);
+		MenuParts mesh = MenuParts.CreateBuildFrameParts(221, eIndent.LeftBottom, 0.0f, 0.0f, -2.0f);
 		if (GetLangages.m_langagesNumber != 0)
 			MenuParts.APPLY_HERO = 1;
 		mesh.AddTextMesh(new Vector3(48.0f, 4.0f, BATTLE_UP_INFO_Y), 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
@@ -307,7 +307,7 @@ public partial class MenuPortItemTable
 		mesh.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
 		mesh.ChangeParts(MenuParts.ICON_FONT, false);
 		mesh.AddIcon(6, 0, 6, 0, 0, false, 0.6f);
-		mesh.Build(4, 7, x, y, z, parent);
+		mesh.Build(eIndent.Center, eIndent.CenterBottom, x, y, z, parent);
 		
 		mesh.AddTextMesh(new Vector3(-36, 4, 0), TEXT_SIZE3, TextAlignment.Left, TextAnchor.MiddleLeft, 1.05f);
 		
@@ -326,7 +326,7 @@ public partial class MenuPortItemTable
 		mesh.ChangeParts(MenuParts.ICON_CHAR, false, true);
 		mesh.AddIcon(4, -42, 4, 4, 24, false, 1.0f);
 		
-		mesh.Build(4, 7, x, y, z, parent);
+		mesh.Build(eIndent.Center, eIndent.CenterBottom, x, y, z, parent);
 		
 		if (GetLangages.m_langagesNumber != 0)
 			MenuParts.APPLY_HERO = 1;
@@ -390,7 +390,7 @@ public partial class MenuPortItemTable
 		status.AddIcon(0, 0, 4, 0, 0, true, 0.95f);
 		status.AddIcon(0, 0, 4, -16, 0, true, 0.95f);
 		
-		status.Build(4, new Vector3(-53, 4, 8), mesh.transform);
+		status.Build(eIndent.Center, new Vector3(-53, 4, 8), mesh.transform);
 		
 		item.AddParts(status);
 		// Param slots 0 to 2 map to text indices 1, 3 and 4 of the button. Slot 3 is the text
@@ -405,9 +405,9 @@ public partial class MenuPortItemTable
 	static public void Sub_BattleMagic(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z, int w = 136)
 	{
 		MenuParts mesh = MenuParts.CreateButton(w, 20.0f, buttonId, PAD_A);
-		mesh.Build(4, 7, x, y, z, parent);
+		mesh.Build(eIndent.Center, eIndent.CenterBottom, x, y, z, parent);
 		
-		var mainText = mesh.AddTextMesh(eIndent.CalcLocalPosition(mesh.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
+		var mainText = mesh.AddTextMesh(eIndent.CalcLocalPosition(mesh.gameObject, eIndent.Center, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		// Language 1 places the secondary text left-aligned at x 12 with tab size 8. Other
 		// languages place it right-aligned at x 80. Both use text colour 6.
 		if (GetLangages.m_langagesNumber == 1)
@@ -443,11 +443,11 @@ public partial class MenuPortItemTable
 		MenuPortItem table = new MenuPortItem(port, type);
 		
 		// Type 2 (tactics) uses frame 218; magic, items and any other type use frame 219.
-		MenuParts mesh = MenuParts.CreateBuildFrameParts(type == 2 ? 218 : 219, 6, 0.0f, 0.0f, -2.0f, false, true);
+		MenuParts mesh = MenuParts.CreateBuildFrameParts(type == 2 ? 218 : 219, eIndent.LeftBottom, 0.0f, 0.0f, -2.0f, false, true);
 		
 		// The text bar is parented to the frame, and both arrow buttons are built under the text
 		// bar, so moving or hiding the bar carries the arrows with it.
-		MenuParts sbar = MenuParts.CreateBuildTextMenu(7, 0, 4, 83f, null, 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		MenuParts sbar = MenuParts.CreateBuildTextMenu(eIndent.CenterBottom, 0, 4, 83f, null, 9.0f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		sbar.transform.parent = mesh.transform;
 		
 		if (GetLangages.m_langagesNumber != 0)
@@ -484,12 +484,12 @@ public partial class MenuPortItemTable
 		
 		// Mem to MemoList
 		MenuParts changeMemListLeftBtn = MenuParts.CreateButtonIcon(MenuParts.ICON_MENU, 34, MENU_SINGLE_ICON_SIZE, -1, PAD_L);
-		changeMemListLeftBtn.Build(4, 7, -198, 4, 87, sbar.transform);
+		changeMemListLeftBtn.Build(eIndent.Center, eIndent.CenterBottom, -198, 4, 87, sbar.transform);
 		table.SetTableForCode(1, table.AddParts(changeMemListLeftBtn));
 		
 		// MemoList to Mem
 		MenuParts changeMemListRightBtn = MenuParts.CreateButtonIcon(MenuParts.ICON_MENU, 35, MENU_SINGLE_ICON_SIZE, -1, PAD_R);
-		changeMemListRightBtn.Build(4, 7, 198, 4, 87, sbar.transform);
+		changeMemListRightBtn.Build(eIndent.Center, eIndent.CenterBottom, 198, 4, 87, sbar.transform);
 		table.SetTableForCode(1, table.AddParts(changeMemListRightBtn));
 		
 		Sub_BackButton(table, false).transform.parent = mesh.transform;
@@ -545,16 +545,16 @@ public partial class MenuPortItemTable
 
 		// 左側
 		MenuParts leftSide = MenuParts.CreateButton(120f, 20f, 0, PAD_A);
-		leftSide.Build(4, 7, -126f, 4f, 34, null);
-		leftSide.AddTextMesh(eIndent.CalcLocalPosition(leftSide.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
+		leftSide.Build(eIndent.Center, eIndent.CenterBottom, -126f, 4f, 34, null);
+		leftSide.AddTextMesh(eIndent.CalcLocalPosition(leftSide.gameObject, eIndent.Center, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		var code = table.AddParts(leftSide);
 		table.SetTableForCode(0, code);
 		table.SetTableForItemParam(0, 0, code, 1);
 
 		// 右側
 		MenuParts rightSide = MenuParts.CreateButton(120f, 20f, 1, PAD_A);
-		rightSide.Build(4, 7, 57f, 4f, 34, null);
-		rightSide.AddTextMesh(eIndent.CalcLocalPosition(leftSide.gameObject, 4, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
+		rightSide.Build(eIndent.Center, eIndent.CenterBottom, 57f, 4f, 34, null);
+		rightSide.AddTextMesh(eIndent.CalcLocalPosition(leftSide.gameObject, eIndent.Center, 0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		code = table.AddParts(rightSide);
 		table.SetTableForCode(1, code);
 		table.SetTableForItemParam(1, 0, code, 1);

@@ -11,7 +11,7 @@ public partial class MenuPortItemTable
 		MenuPortItem item = new MenuPortItem (port, type);
 		MenuParts frame;
 
-		frame = MenuParts.CreateBuildFrameParts (281, 6, 0, 0, -2.0f, false, false);
+		frame = MenuParts.CreateBuildFrameParts (281, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		frame.AddTextMesh (new Vector3 (11.5f, 4f, 240f), 9f, TextAlignment.Left, TextAnchor.MiddleLeft, 1.1f);
 		frame.AddTextMesh (new Vector3 (260, 4f, 240f), 9f, TextAlignment.Right, TextAnchor.MiddleRight);
 		frame.AddTextMesh (new Vector3 (443f, 4f, 240f), 9f, TextAlignment.Left, TextAnchor.MiddleRight);//闇ガメ金貨
@@ -70,7 +70,7 @@ public partial class MenuPortItemTable
 		// Every shop button is 24 high and uses the MENU_M_ITEM function. Only the width changes,
 		// and it defaults to 110.
 		MenuParts parts = MenuParts.CreateButton (w, 24, bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
-		parts.Build (4, 7, x, 4.0f, y, parent.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, x, 4.0f, y, parent.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), fontSize, TextAlignment.Left, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam (bid, (short)MenuPortitemDataDef.paramNo.SHOP_BUTTON, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.SHOP_BUTTON);
 
@@ -84,7 +84,7 @@ public partial class MenuPortItemTable
 	private static void Sub_ShopAbort (MenuPortItem item, MenuParts parent, float textSize)
 	{
 		MenuParts parts = MenuParts.CreateButton (100, 24, (short)0, PAD_B);
-		parts.Build (4, 7, 152f + 0.5f, 4, 34f + 0.5f, parent.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, 152f + 0.5f, 4, 34f + 0.5f, parent.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), textSize, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SHOP_ABORT, (short)MenuPortitemDataDef.paramNo.SHOP_ABORT, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.SHOP_ABORT);
 	}
@@ -103,10 +103,10 @@ public partial class MenuPortItemTable
 		// other language uses frame 282.
 		if(GetLangages.m_langagesNumber==2)
 		{
-			frame = MenuParts.CreateBuildFrameParts (283, 6, 0, 0, -2.0f, false, false);
+			frame = MenuParts.CreateBuildFrameParts (283, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 			frame.AddTextMesh (new Vector3 (11.5f, 4, 238f), 9f, TextAlignment.Left, TextAnchor.MiddleLeft, 1.1f);
 		}else{
-			frame = MenuParts.CreateBuildFrameParts (282, 6, 0, 0, -2.0f, false, false);
+			frame = MenuParts.CreateBuildFrameParts (282, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 			frame.AddTextMesh (new Vector3 (11.5f, 4, 240f), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		}
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SHOP_ROOT, (short)MenuPortitemDataDef.paramNo.SHOP_ROOT, item.AddParts (frame, false),(int)MenuPortitemDataDef.anchorNo.SHOP_ROOT);
@@ -148,7 +148,7 @@ public partial class MenuPortItemTable
 		MenuParts frame;
 
 		//加護の書購入用
-		frame = MenuParts.CreateBuildFrameParts (284, 6, 0, 0, -2, false, false);
+		frame = MenuParts.CreateBuildFrameParts (284, eIndent.LeftBottom, 0, 0, -2, false, false);
 		frame.AddTextMesh (new Vector3 (12f, 4, 398.5f) , 9f, TextAlignment.Left  , TextAnchor.MiddleLeft);
 		frame.AddTextMesh (new Vector3 (442.5f, 4, 398.5f), TEXT_SIZE, TextAlignment.Right, TextAnchor.MiddleRight);
 
@@ -186,7 +186,7 @@ public partial class MenuPortItemTable
 
 		// Frame id -1 with the last flag set builds a frame with no preset layout. The three text
 		// slots are placed by hand.
-		frame = MenuParts.CreateBuildFrameParts (-1, 6, 0, 0, -2.0f, false, true);
+		frame = MenuParts.CreateBuildFrameParts (-1, eIndent.LeftBottom, 0, 0, -2.0f, false, true);
 		frame.AddTextMesh (new Vector3 (45, 4, 114), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		frame.AddTextMesh (new Vector3 (269, 4, 471.5f), 9f, TextAlignment.Left, TextAnchor.MiddleLeft, 1.25f);
 		frame.AddTextMesh (new Vector3 (11.5f, 4, 58.5f), 9f, TextAlignment.Left, TextAnchor.UpperLeft, 1.25f);
@@ -219,7 +219,7 @@ public partial class MenuPortItemTable
 		short index;
 		short pNo = 0;
 
-		frame = MenuParts.CreateBuildFrameParts (316, 6, 0, 0, -2.0f, false, false);
+		frame = MenuParts.CreateBuildFrameParts (316, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 
 		// The frame is added before its text meshes. The page and learn params then refer to the
 		// frame's part index, pNo.
@@ -235,13 +235,13 @@ public partial class MenuPortItemTable
 		                           pNo, (int)MenuPortitemDataDef.anchorNo.MEMO_LEARN);
 		//左右ボタン
 		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_CHANGE_L, 0.9f, 0, PAD_L);
-		parts.Build (4, 7, -194f, 4, 92f, frame.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, -194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		
 		// The left and right arrows send PAD_L and PAD_R. Both sit at y 92 and mirror each other
 		// at x ±194.
 		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_CHANGE_R, 0.9f, 0, PAD_R);
-		parts.Build (4, 7, 194f, 4, 92f, frame.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, 194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		
 		
@@ -250,7 +250,7 @@ public partial class MenuPortItemTable
 		parts = MenuParts.CreateButton (90.5f, 24, (short)0, PAD_B);
 		// The extra 7.25 pulls this narrower 90.5-wide button in so that its right edge lines up
 		// with the 100-wide abort buttons on other panels.
-		parts.Build (4, 7, 152f + 0.5f + 7.25f, 4, 34f, frame.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, 152f + 0.5f + 7.25f, 4, 34f, frame.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.MEMO_ROOT, (short)MenuPortitemDataDef.paramNo.MEMO_ABORT, 
 		                           item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.MEMO_ABORT);
@@ -269,7 +269,7 @@ public partial class MenuPortItemTable
 				parts = MenuParts.CreateButton (168f, 14, index, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
 				// -((j<<1)-1) gives +1 for j 0 and -1 for j 1, so the columns land at x -112.5 and
 				// 112.5. Rows step down 62 from y 393: 393, 331, 269 and so on.
-				parts.Build (4, 7, xpos * -((j << 1) - 1), 4, 393 - (62f * i), frame.transform);
+				parts.Build (eIndent.Center, eIndent.CenterBottom, xpos * -((j << 1) - 1), 4, 393 - (62f * i), frame.transform);
 				parts.AddTextMesh (new Vector3 (0, 4, 0), 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
 				
 				pNo = item.AddParts (parts, false);
@@ -295,7 +295,7 @@ public partial class MenuPortItemTable
 		// together.
 		GameObject[] page = new GameObject[3];
 		
-		frame = MenuParts.CreateBuildFrameParts (317, 6, 0, 0, -2.0f, false, false);
+		frame = MenuParts.CreateBuildFrameParts (317, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		short pNoRoot = item.AddParts (frame, false);
 
 		// Two icons stacked 4 apart, both at scale 1.25. The second one starts with icon id 0, and
@@ -303,7 +303,7 @@ public partial class MenuPortItemTable
 		parts = MenuParts.Create (MenuParts.ICON_ITEM, false);
 		parts.AddIcon (0, 0f, 0f, 0.0f, 603, true, 1.25f);
 		parts.AddIcon (0, 0f, 4f, 0.0f, 0, true, 1.25f);
-		parts.Build (4, 8, -59f, 4, 368.255f, frame.transform);
+		parts.Build (eIndent.Center, eIndent.RightBottom, -59f, 4, 368.255f, frame.transform);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_MODE, 
 		                           item.AddParts (parts, false), (int)MenuPortitemDataDef.anchorNo.INFO_MODE);
 		
@@ -322,12 +322,12 @@ public partial class MenuPortItemTable
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_TEXT, pNoRoot, (int)MenuPortitemDataDef.anchorNo.INFO_PAGE_TEXT);
 		
 		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_L, 0.9f, 0, PAD_L);
-		parts.Build (4, 7, -194f, 4, 92f, frame.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, -194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		page [1] = parts.gameObject;
 		
 		parts = MenuParts.CreateButtonIcon ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_PAGE_R, 0.9f, 0, PAD_R);
-		parts.Build (4, 7, 194f, 4, 92f, frame.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, 194f, 4, 92f, frame.transform);
 		item.AddParts (parts, false);
 		page [2] = parts.gameObject;
 		
@@ -355,16 +355,16 @@ public partial class MenuPortItemTable
 		// Type 0 gives a centred text line at y 521. Any other type gives a left-aligned line
 		// further left, at y 461.
 		if (type == 0) {
-			parts = MenuParts.CreateBuildTextMenu (7, -144.2f, 
+			parts = MenuParts.CreateBuildTextMenu (eIndent.CenterBottom, -144.2f, 
 			                                       4.0f, 521f, null, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		} else {
-			parts = MenuParts.CreateBuildTextMenu (7, -212.2f, 
+			parts = MenuParts.CreateBuildTextMenu (eIndent.CenterBottom, -212.2f, 
 			                                       4.0f, 461f, null, 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		}
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.MONSG_TEXT_ROOT, (short)MenuPortitemDataDef.paramNo.MONSG_TEXT_MONSTER, 
 		                           item.AddParts (parts, false), 0);
 
-		MenuParts child = MenuParts.CreateBuildTextMenu (7, -8.5f, 
+		MenuParts child = MenuParts.CreateBuildTextMenu (eIndent.CenterBottom, -8.5f, 
 		                                                 4.0f, 34f, null, 9.5f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		short pNo = item.AddParts(child, false);
 		// Code 0 is tied to the comment text part and code 1 to the button part.
@@ -379,7 +379,7 @@ public partial class MenuPortItemTable
 		child = MenuParts.CreateButton (64, 18, (short)0, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
 		// This button is built with no parent and then attached under the main text part, so its x
 		// 99, y 34 are taken against that part.
-		child.Build (4, 7, 99, 4, 34f, null);
+		child.Build (eIndent.Center, eIndent.CenterBottom, 99, 4, 34f, null);
 		child.AddTextMesh (new Vector3 (0, 4, -0.15f), 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		// Lets the button's text colour change with its state. Both the red and blue params point
 		// at this button.
@@ -404,7 +404,7 @@ public partial class MenuPortItemTable
 		MenuParts frame;
 
 		//ロビーのルイーダお店
-		frame = MenuParts.CreateBuildFrameParts (243, 6, 0, 0, -2.0f, false, false);
+		frame = MenuParts.CreateBuildFrameParts (243, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		frame.AddTextMesh (new Vector3 (11.5f, 4, 186), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		short pNo = item.AddParts (frame, false);
 		
@@ -421,7 +421,7 @@ public partial class MenuPortItemTable
 
 		//アバウトボタン
 		parts = MenuParts.CreateButton (100, 24, (short)MenuPortitemDataDef.btnNo.LUIDA_ABORT, PAD_B);
-		parts.Build (4, 7, 152f + 0.5f, 4, 33f + 0.5f, frame.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, 152f + 0.5f, 4, 33f + 0.5f, frame.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.btnNo.LUIDA_ABORT, (short)MenuPortitemDataDef.paramNo.LUIDA_ABORT, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.LUIDA_ABORT);
 		return item;
@@ -439,7 +439,7 @@ public partial class MenuPortItemTable
 		parts.ChangeParts (MenuParts.ICON_CHAR, false, false);
 		parts.AddIcon (4, 0, 2, 0f, 0, false, 0.95f);
 		// The offset of 54 puts this part just above the message window.
-		parts.Build (0, eIndent.CalcPosition (MenuMessage.m_window.gameObject, 0, -2.0f, 0f, 54f), null);
+		parts.Build (eIndent.LeftTop, eIndent.CalcPosition (MenuMessage.m_window.gameObject, eIndent.LeftTop, -2.0f, 0f, 54f), null);
 		item.AddParts (parts, false);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.MONSG_UP_CHAR, (short)MenuPortitemDataDef.paramNo.MONSG_UP_CHAR, 0, 1);
 
@@ -453,7 +453,7 @@ public partial class MenuPortItemTable
 		MenuParts frame;
 
 		//名前変更お店
-		frame = MenuParts.CreateBuildFrameParts (243, 6, 0, 0, -2.0f, false, false);
+		frame = MenuParts.CreateBuildFrameParts (243, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		frame.AddTextMesh (new Vector3 (11.5f, 4, 186), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.CHANGE_NAME_ROOT, (short)MenuPortitemDataDef.paramNo.CHANGE_NAME_ROOT, 
@@ -468,7 +468,7 @@ public partial class MenuPortItemTable
 		//アバウトボタン
 		parts = MenuParts.CreateButton (100, 24,
 		                                (short)MenuPortitemDataDef.btnNo.CHANGE_NAME_ABORT, PAD_B);
-		parts.Build (4, 7, 152f + 0.5f, 4, 33f + 0.5f, frame.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, 152f + 0.5f, 4, 33f + 0.5f, frame.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.btnNo.CHANGE_NAME_ABORT, 
 		                           (short)MenuPortitemDataDef.paramNo.CHANGE_NAME_ABORT, 
@@ -482,7 +482,7 @@ public partial class MenuPortItemTable
 		MenuParts frame;
 		
 		// Frame 378 with one centred heading at y 317, above a 2x2 grid of character buttons.
-		frame = MenuParts.CreateBuildFrameParts (378, 6, 0, 0, -2.0f, false, false);
+		frame = MenuParts.CreateBuildFrameParts (378, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		frame.AddTextMesh (new Vector3 (225, 4, 317f), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		
 		short pNO = item.AddParts (frame, false);
@@ -512,7 +512,7 @@ public partial class MenuPortItemTable
 		                                       no, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
 		parts.ChangeParts (MenuParts.ICON_CHAR, false, false);
 		parts.AddIcon (0, 8, 2, -4f, 0, false, 1f);
-		parts.Build (4, 7, x, 4, y, parent.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, x, 4, y, parent.transform);
 		//頭変数
 		if (GetLangages.m_langagesNumber != 0) {
 			// APPLY_HERO is static. It is set before the text meshes are added, and nothing here
@@ -540,7 +540,7 @@ public partial class MenuPortItemTable
 		MenuPortItem item = new MenuPortItem (port, type);
 		// The board-game drop panel is a single left-aligned text line. Its param points at part
 		// 0, that line.
-		MenuParts frame = MenuParts.CreateBuildTextMenu (7, -58f, 4, 474f, null, TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
+		MenuParts frame = MenuParts.CreateBuildTextMenu (eIndent.CenterBottom, -58f, 4, 474f, null, TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
 		item.AddParts (frame, false);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SUGOROKU_DROP_ROOT, (short)MenuPortitemDataDef.paramNo.SUGOROKU_DROP_ROOT, 0, 0);
 		
@@ -552,7 +552,7 @@ public partial class MenuPortItemTable
 		
 		parts = MenuParts.CreateButton (130, 24,
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
-		parts.Build (4, 7, x, 4.0f, y, parent.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, x, 4.0f, y, parent.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, -1.5f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleCenter, 1.2f);
 		item.SetTableForItemParam (bid, (short)MenuPortitemDataDef.paramNo.SHOP_BUTTON, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.SLIME_TOUCH_SHOP_BUTTON);
 		
@@ -564,7 +564,7 @@ public partial class MenuPortItemTable
 		MenuParts parts;
 		MenuParts frame;
 
-		frame = MenuParts.CreateBuildFrameParts (282, 6, 0, 0, -2.0f, false, false);
+		frame = MenuParts.CreateBuildFrameParts (282, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		frame.AddTextMesh (new Vector3 (11.5f, 4, 240), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SHOP_ROOT, (short)MenuPortitemDataDef.paramNo.SHOP_ROOT, 
@@ -580,7 +580,7 @@ public partial class MenuPortItemTable
 		                (short)MenuPortitemDataDef.btnNo.SLIME_TOUCH_SHOP_2,   -SHOP_XDIF2,   106.25f);
 		//アバウトボタン
 		parts = MenuParts.CreateButton (100, 24, (short)MenuPortitemDataDef.btnNo.SLIME_TOUCH_SHOP_ABORT, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
-		parts.Build (4, 7, 152f + 0.5f, 4.0f, 33.0f + 0.5f, frame.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, 152f + 0.5f, 4.0f, 33.0f + 0.5f, frame.transform);
 		parts.AddTextMesh (new Vector3 (0, 4, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.btnNo.SLIME_TOUCH_SHOP_ABORT, (short)MenuPortitemDataDef.paramNo.SHOP_ABORT, item.AddParts (parts, false),(int)MenuPortitemDataDef.anchorNo.SHOP_ABORT);
 		
@@ -595,7 +595,7 @@ public partial class MenuPortItemTable
 		short pNo;
 		// Frame 379: a title, three headings at y 347, and three value columns at y 320 with 1.325
 		// line spacing.
-		frame = MenuParts.CreateBuildFrameParts (379, 6, 0, 0, -2.0f, false, false);
+		frame = MenuParts.CreateBuildFrameParts (379, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		pNo = item.AddParts (frame, false);
 		frame.AddTextMesh (7, 0, 4, 380f, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		frame.AddTextMesh (7, -160, 4, 347, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
@@ -631,7 +631,7 @@ public partial class MenuPortItemTable
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_BUTTON_UP);
 		up.ChangeParts (MenuParts.ICON_TRIANGLE, false, true);
 		up.AddIcon (4, 0, 4, 0f, 3, false, 0.3f);
-		up.Build (4, 7, 171.5f, 4.0f, ypos, frame.transform);
+		up.Build (eIndent.Center, eIndent.CenterBottom, 171.5f, 4.0f, ypos, frame.transform);
 		
 		item.AddParts (up, false);
 		
@@ -643,7 +643,7 @@ public partial class MenuPortItemTable
 		parts.AddIcon (4, 0, 4, 0f, 2, false, 0.3f);
 		// The down button is parented to the up button, so x 36.5 is measured from the up button
 		// and not from the frame.
-		parts.Build (4, 7, 36.5f, 4.0f, ypos, up.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, 36.5f, 4.0f, ypos, up.transform);
 		item.AddParts (parts, false);
 
 		return up;
@@ -654,7 +654,7 @@ public partial class MenuPortItemTable
 		MenuParts parts;
 		MenuParts frame;
 		
-		frame = MenuParts.CreateBuildFrameParts (380, 6, 0, 0, -2.0f, false, false);
+		frame = MenuParts.CreateBuildFrameParts (380, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		item.AddParts (frame, false);
 		frame.AddTextMesh (7, 0, 4, 518, 9f, TextAlignment.Left, TextAnchor.UpperCenter,1.2f);
 		
@@ -672,7 +672,7 @@ public partial class MenuPortItemTable
 		                           (short)MenuPortitemDataDef.paramNo.SLIME_RACE_BET_NEXT, 0, (int)MenuPortitemDataDef.anchorNo.SLIME_RACE_BET_NEXT);
 		
 		parts = MenuParts.CreateButton (68.5f, 23.5f, (short)0, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
-		parts.Build (4, 7, 98.5f, 4, 34f, frame.transform);
+		parts.Build (eIndent.Center, eIndent.CenterBottom, 98.5f, 4, 34f, frame.transform);
 		
 		parts.AddTextMesh (new Vector3 (0, 8, 0), 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SLIME_RACE_BET_ROOT, (short)MenuPortitemDataDef.paramNo.SLIME_RACE_BET_OK, 

@@ -31,9 +31,9 @@ public partial class MenuPortItemTable {
 		MenuParts waku = MenuParts.CreateWindow0(MENU_COMMAND_W, h);
 		MenuParts back = MenuParts.CreateWindow0(BACK_WAKU_W, BACK_WAKU_H);
 
-		waku.Build(8, 8, 0f, 0f, MENU_SECOND_BOTTOM, null);
+		waku.Build(eIndent.RightBottom, eIndent.RightBottom, 0f, 0f, MENU_SECOND_BOTTOM, null);
 		item.AddParts(waku, false);
-		back.Build(8, 8, 0f, 0f, 0f, null);
+		back.Build(eIndent.RightBottom, eIndent.RightBottom, 0f, 0f, 0f, null);
 		item.AddParts(back, false);
 		Sub_BackButton(item, false).transform.parent = back.transform;
 
@@ -43,7 +43,7 @@ public partial class MenuPortItemTable {
 	// A full panel: the frame, a centred title as param (id, 0) and the back button. The frame is
 	// the first part, so callers register its further text as part 0.
 	private static MenuParts Sub_Panel(MenuPortItem item, int frameNo, short id) {
-		MenuParts frame = MenuParts.CreateBuildFrameParts(frameNo, 6, 0f, 0f, -2f);
+		MenuParts frame = MenuParts.CreateBuildFrameParts(frameNo, eIndent.LeftBottom, 0f, 0f, -2f);
 
 		// The title of a status page is a member's name.
 		if (GetLangages.m_langagesNumber != 0) {
@@ -60,7 +60,7 @@ public partial class MenuPortItemTable {
 	private static short Sub_Arrow(MenuPortItem item, short buttonId, short pad, Transform parent, float x, float z, float size = MENU_SINGLE_ICON_SIZE) {
 		MenuParts arrow = MenuParts.CreateButtonIcon(MenuParts.ICON_MENU, pad == PAD_L ? 34 : 35, size, buttonId, pad);
 
-		arrow.Build(4, 7, x, 4f, z, parent);
+		arrow.Build(eIndent.Center, eIndent.CenterBottom, x, 4f, z, parent);
 		return item.AddParts(arrow, false);
 	}
 
@@ -71,7 +71,7 @@ public partial class MenuPortItemTable {
 
 		chara.ChangeParts(MenuParts.ICON_CHAR, false, false);
 		chara.AddIcon(3, 8, 2, 0, 0, false, 1f);
-		chara.Build(4, 7, x, 4f, z, parent);
+		chara.Build(eIndent.Center, eIndent.CenterBottom, x, 4f, z, parent);
 		if (GetLangages.m_langagesNumber != 0) {
 			MenuParts.APPLY_HERO = 1;
 		}
@@ -90,7 +90,7 @@ public partial class MenuPortItemTable {
 
 		button.ChangeParts(MenuParts.ICON_ITEM, false, false);
 		button.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
-		button.Build(4, 7, x, 4f, z, parent);
+		button.Build(eIndent.Center, eIndent.CenterBottom, x, 4f, z, parent);
 		button.AddTextMesh(new Vector3(-50f, 4f, 0f), TEXT_SIZE3, TextAlignment.Left, TextAnchor.MiddleLeft);
 		button.AddTextMesh(new Vector3(ITEM_BUTTON_W * 0.5f + 8f, 4f, 0f), TEXT_SIZE3, TextAlignment.Right, TextAnchor.MiddleRight);
 
@@ -101,7 +101,7 @@ public partial class MenuPortItemTable {
 
 	// num party target buttons in rows of two under a title (param (num, 0)), and the back button.
 	private static void Sub_TargetCharaList(MenuPortItem item, int frameNo, short num) {
-		MenuParts frame = MenuParts.CreateBuildFrameParts(frameNo, 6, 0f, 0f, -2f);
+		MenuParts frame = MenuParts.CreateBuildFrameParts(frameNo, eIndent.LeftBottom, 0f, 0f, -2f);
 		float dy = BATTLE_BUTTON_Y1 - BATTLE_BUTTON_Y2;
 		// Each row past the second raises the top row by one row step.
 		float top = BATTLE_BUTTON_Y2 + dy * (num / 2 - 1);
@@ -120,7 +120,7 @@ public partial class MenuPortItemTable {
 		MenuParts waku = Sub_CommandWindow(item, h);
 
 		for (short i = 0; i < num; i++) {
-			Sub_BattleInfo(item, i, waku.transform).position = eIndent.CalcScreenPosition(7, MENU_COMMAND_X, 4f, CalcCommandRowZ(h, i));
+			Sub_BattleInfo(item, i, waku.transform).position = eIndent.CalcScreenPosition(eIndent.CenterBottom, MENU_COMMAND_X, 4f, CalcCommandRowZ(h, i));
 		}
 	}
 
@@ -165,7 +165,7 @@ public partial class MenuPortItemTable {
 
 	public static MenuPortItem Make_Pageing(short port, short type) {
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts page = MenuParts.CreateBuildTextMenu(7, MENU_COMMAND_X, 4f, PAGEING_YPOS, null, TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
+		MenuParts page = MenuParts.CreateBuildTextMenu(eIndent.CenterBottom, MENU_COMMAND_X, 4f, PAGEING_YPOS, null, TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 
 		item.SetTableForItemParam(0, 0, item.AddParts(page, false), 0);
 		// Codes 0 and 1 show or hide the left and the right arrow.
@@ -180,7 +180,7 @@ public partial class MenuPortItemTable {
 		MenuParts waku = MenuParts.CreateWindow0(MENU_COMMAND_W, MAGIC_INFO_H);
 
 		// On top of a full command window: the spell on the left, the caster's MP on the right.
-		waku.Build(8, 8, 0f, 0f, MENU_SECOND_BOTTOM + MENU_COMMAND_H + 24, null);
+		waku.Build(eIndent.RightBottom, eIndent.RightBottom, 0f, 0f, MENU_SECOND_BOTTOM + MENU_COMMAND_H + 24, null);
 		waku.AddTextMesh(new Vector3(-284f, 4f, 61.5f), TEXT_SIZE3, TextAlignment.Left, TextAnchor.UpperLeft, 1.1f);
 		waku.AddTextMesh(new Vector3(-12f, 4f, 61.5f), TEXT_SIZE3, TextAlignment.Right, TextAnchor.UpperRight, 1.1f);
 		Sub_ItemParams(item, 0, 0, item.AddParts(waku, false), 1, 2);
@@ -194,7 +194,7 @@ public partial class MenuPortItemTable {
 
 		for (short i = 0; i < buttons.Length; i++) {
 			MenuParts button = buttons[i] = MenuParts.CreateButton(NAME_BUTTON_W, NAME_BUTTON_H, i, PAD_A);
-			button.Build(4, 7, NAME_BUTTON_X, 4f, NAME_BUTTON_Y - NAME_BUTTON_DY * i, null);
+			button.Build(eIndent.Center, eIndent.CenterBottom, NAME_BUTTON_X, 4f, NAME_BUTTON_Y - NAME_BUTTON_DY * i, null);
 			if (GetLangages.m_langagesNumber != 0) {
 				MenuParts.APPLY_HERO = 1;
 			}
@@ -206,7 +206,7 @@ public partial class MenuPortItemTable {
 		item.SetTableForCode(0, delegate(short code) {
 			NAME_BUTTON_PARAM prm = name_button_param[code];
 			for (int i = 0; i < buttons.Length; i++) {
-				buttons[i].transform.position = eIndent.CalcScreenPosition(7, NAME_BUTTON_X, 4f, prm.m_y - prm.m_dy * i);
+				buttons[i].transform.position = eIndent.CalcScreenPosition(eIndent.CenterBottom, NAME_BUTTON_X, 4f, prm.m_y - prm.m_dy * i);
 				buttons[i].gameObject.SetActiveRecursively(i < prm.m_num);
 			}
 		});
@@ -230,7 +230,7 @@ public partial class MenuPortItemTable {
 	public static MenuPortItem Make_ItemInfo(short port, short type) {
 		MenuPortItem item = new MenuPortItem(port, type);
 		// Across the top of the screen, clear of the lists: the name over the description.
-		MenuParts frame = MenuParts.CreateBuildFrameParts(198, 0, 0f, 0f, 0f);
+		MenuParts frame = MenuParts.CreateBuildFrameParts(198, eIndent.LeftTop, 0f, 0f, 0f);
 
 		frame.AddTextMesh(new Vector3(11.5f, 4f, -24f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
 		frame.AddTextMesh(new Vector3(11.5f, 4f, -44f), TEXT_SIZE3, TextAlignment.Left, TextAnchor.UpperLeft, 1.25f);
@@ -244,7 +244,7 @@ public partial class MenuPortItemTable {
 		MenuParts waku = MenuParts.CreateWindow0(LEFT_LIST_W, 100f);
 
 		// Under the left list: the names of the values, and each value before and after the change.
-		waku.Build(6, 6, 0f, 0f, MENU_SECOND_BOTTOM, null);
+		waku.Build(eIndent.LeftBottom, eIndent.LeftBottom, 0f, 0f, MENU_SECOND_BOTTOM, null);
 		waku.AddTextMesh(new Vector3(12f, 4f, 112f), TEXT_SIZE4, TextAlignment.Left, TextAnchor.UpperLeft, 1.2f);
 		waku.AddTextMesh(new Vector3(LEFT_LIST_W + 12f, 4f, 112f), TEXT_SIZE4, TextAlignment.Right, TextAnchor.UpperRight, 1.2f);
 		Sub_ItemParams(item, 0, 0, item.AddParts(waku, false), 1, 2);
@@ -256,14 +256,14 @@ public partial class MenuPortItemTable {
 		MenuPortItem item = new MenuPortItem(port, type);
 		// The five pages share one layout, each on its own frame, 200 to 204.
 		MenuParts frame = Sub_Panel(item, 200 + type, 0);
-		MenuParts face = MenuParts.CreateIconTexture(0, 0f, 0f, 0f, 48f);
+		MenuParts face = MenuParts.CreateIconTexture(eIndent.LeftTop, 0f, 0f, 0f, 48f);
 
 		frame.AddTextMesh(new Vector3(225f, 4f, 512f), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 		frame.AddTextMesh(new Vector3(24f, 4f, 480f), TEXT_SIZE3, TextAlignment.Left, TextAnchor.UpperLeft, 1.3f);
 		frame.AddTextMesh(new Vector3(237f, 4f, 480f), TEXT_SIZE3, TextAlignment.Left, TextAnchor.UpperLeft, 1.3f);
 		Sub_ItemParams(item, 0, 1, 0, 2, 3, 4);
 
-		face.Build(4, 6, 48f, 4f, 526f, frame.transform);
+		face.Build(eIndent.Center, eIndent.LeftBottom, 48f, 4f, 526f, frame.transform);
 		item.SetTableForItemParam(0, 4, item.AddParts(face, false), 0);
 
 		return item;
@@ -288,7 +288,7 @@ public partial class MenuPortItemTable {
 		// One row per member: the name on the left, the tactic on the right.
 		for (short i = 0; i < 4; i++) {
 			MenuParts button = MenuParts.CreateButton(MENU_COMMAND_W - 72, 20f, i, PAD_A);
-			button.Build(4, 7, MENU_COMMAND_X, 4f, CalcCommandRowZ(MENU_COMMAND_ROOT_H, i), waku.transform);
+			button.Build(eIndent.Center, eIndent.CenterBottom, MENU_COMMAND_X, 4f, CalcCommandRowZ(MENU_COMMAND_ROOT_H, i), waku.transform);
 			if (GetLangages.m_langagesNumber != 0) {
 				MenuParts.APPLY_HERO = 1;
 			}
@@ -331,8 +331,8 @@ public partial class MenuPortItemTable {
 		MenuPortItem item = new MenuPortItem(port, type);
 
 		// Two buttons on the bottom row, left of the back button.
-		Sub_BattleInfo(item, 0, null).position = eIndent.CalcScreenPosition(7, -126f, 4f, 34f);
-		Sub_BattleInfo(item, 1, null).position = eIndent.CalcScreenPosition(7, 57f, 4f, 34f);
+		Sub_BattleInfo(item, 0, null).position = eIndent.CalcScreenPosition(eIndent.CenterBottom, -126f, 4f, 34f);
+		Sub_BattleInfo(item, 1, null).position = eIndent.CalcScreenPosition(eIndent.CenterBottom, 57f, 4f, 34f);
 
 		return item;
 	}
@@ -342,7 +342,7 @@ public partial class MenuPortItemTable {
 		MenuParts waku = MenuParts.CreateWindow0(eIndent.SCREEN_WIDTH - 48f, CHARA_BUTTON_H);
 
 		// On top of the message window, one column per member: the name over the status.
-		waku.Build(7, eIndent.CalcPosition(MenuMessage.m_window.gameObject, 1, 0, 0, 0), null);
+		waku.Build(eIndent.CenterBottom, eIndent.CalcPosition(MenuMessage.m_window.gameObject, eIndent.CenterTop, 0, 0, 0), null);
 		short idx = item.AddParts(waku, false);
 		for (short i = 0; i < 4; i++) {
 			if (GetLangages.m_langagesNumber != 0) {
@@ -354,7 +354,7 @@ public partial class MenuPortItemTable {
 		}
 		// The message window may have moved since build time, so code 0 places the window again.
 		item.SetTableForCode(0, delegate(short code) {
-			waku.transform.position = eIndent.CalcPosition(MenuMessage.m_window.gameObject, 1, 0, 0, 0);
+			waku.transform.position = eIndent.CalcPosition(MenuMessage.m_window.gameObject, eIndent.CenterTop, 0, 0, 0);
 		});
 
 		return item;
@@ -377,7 +377,7 @@ public partial class MenuPortItemTable {
 			bars.AddBar(0, 6, -1, 0f, 0f, -110f * i, 160f, 2f);
 		}
 		// Built around its centre, so the first bar comes 24 under the first value.
-		bars.Build(4, 7, 0f, 4f, 281f, frame.transform);
+		bars.Build(eIndent.Center, eIndent.CenterBottom, 0f, 4f, 281f, frame.transform);
 		short idx = item.AddParts(bars, false);
 		for (short i = 0; i < 4; i++) {
 			item.SetTableForItemParam(i, 2, idx, i);

@@ -19,10 +19,10 @@ public partial class MenuPortItemTable {
 		MenuParts	waku = MenuParts.CreateWindow0(100f + 21.25f, 44f);
 		MenuParts	button = MenuParts.CreateButton(100f, 24f, 0, PAD_A);
 
-		waku.Build(6, 6, 0, 0, 41, null);
+		waku.Build(eIndent.LeftBottom, eIndent.LeftBottom, 0, 0, 41, null);
 		item.AddParts(waku, false);
 
-		button.Build(4, 7, -152.5f, 4f, 75f, waku.transform);
+		button.Build(eIndent.Center, eIndent.CenterBottom, -152.5f, 4f, 75f, waku.transform);
 		button.AddTextMesh(new Vector3(0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter, 1);
 		item.SetTableForItemParam(0, 0, item.AddParts(button, false), 1);
 
@@ -46,7 +46,7 @@ public partial class MenuPortItemTable {
 		MenuParts map = MenuParts.CreateFromTexture("Menu/map/" + file, true);
 
 		// Indent 0 keeps the picture's top-left corner at its origin.
-		map.Build(0, new Vector3(0f, 2f, MAP_TOP), frame.transform);
+		map.Build(eIndent.LeftTop, new Vector3(0f, 2f, MAP_TOP), frame.transform);
 		return map;
 	}
 
@@ -74,7 +74,7 @@ public partial class MenuPortItemTable {
 		MenuParts mark = MenuParts.Create(MenuParts.ICON_ALLOW, false);
 
 		mark.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
-		mark.Build(4, new Vector3(0f, 6f, MAP_TOP), frame.transform);
+		mark.Build(eIndent.Center, new Vector3(0f, 6f, MAP_TOP), frame.transform);
 		item.AddParts(mark, false);
 
 		item.SetTableForCode(1, delegate(short x) {
@@ -104,7 +104,7 @@ public partial class MenuPortItemTable {
 		// V runs upward, so the rectangle's bottom edge gives its start.
 		patch.m_maker.SetUV((float)rect.m_x / diff.width, 1f - (float)(rect.m_y + rect.m_h) / diff.height, (float)rect.m_w / diff.width, (float)rect.m_h / diff.height);
 		patch.m_maker.Apply(true);
-		patch.Build(0, new Vector3(rect.m_x * scale, 0.5f, -rect.m_y * scale), map.transform);
+		patch.Build(eIndent.LeftTop, new Vector3(rect.m_x * scale, 0.5f, -rect.m_y * scale), map.transform);
 
 		return material;
 	}
@@ -158,7 +158,7 @@ public partial class MenuPortItemTable {
 
 	public static MenuPortItem Make_MonsterEncyclopedia(short port, short type) {
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts	frame = MenuParts.CreateBuildFrameParts(266, 6, 0, 0, -2.0f, false, false);
+		MenuParts	frame = MenuParts.CreateBuildFrameParts(266, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		MenuParts	parts;
 		short		pNo = item.AddParts(frame, false);
 
@@ -172,8 +172,8 @@ public partial class MenuPortItemTable {
 		item.SetTableForItemParam(0, 2, pNo, 3);
 
 		// Param (0, 3) picks the monster's picture by number.
-		parts = MenuParts.CreateIconTexture(0, 0f, 0f, 0f, 128f);
-		parts.Build(4, new Vector3(225f, 2f, 340f), frame.transform);
+		parts = MenuParts.CreateIconTexture(eIndent.LeftTop, 0f, 0f, 0f, 128f);
+		parts.Build(eIndent.Center, new Vector3(225f, 2f, 340f), frame.transform);
 		item.SetTableForItemParam(0, 3, item.AddParts(parts, false), 0);
 
 		// Codes 0 and 1 show the left and right arrows; a code of 0 hides one at an end of the book.
@@ -198,7 +198,7 @@ public partial class MenuPortItemTable {
 		Material	material = line.m_maker.GetNowMaterial();
 
 		line.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
-		line.Build(4, 6, 24f, 4f, z, parent);
+		line.Build(eIndent.Center, eIndent.LeftBottom, 24f, 4f, z, parent);
 		line.AddTextMesh(new Vector3(16f, 4f, 0f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
 		item.SetTableForItemParam(no, 0, item.AddParts(line, false), 1);
 
@@ -216,7 +216,7 @@ public partial class MenuPortItemTable {
 	/// </summary>
 	public static MenuPortItem Make_BattleGo(short port, short type) {
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts	mesh = MenuParts.CreateBuildFrameParts(260, 6, 0f, 0f, -2f);
+		MenuParts	mesh = MenuParts.CreateBuildFrameParts(260, eIndent.LeftBottom, 0f, 0f, -2f);
 
 		if (GetLangages.m_langagesNumber != 0) {
 			MenuParts.APPLY_HERO = 1;
@@ -241,7 +241,7 @@ public partial class MenuPortItemTable {
 	/// </summary>
 	public static MenuPortItem Make_BattleChangeInfo(short port, short type) {
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts	mesh = MenuParts.CreateBuildFrameParts(261, 6, 0f, 0f, -2f);
+		MenuParts	mesh = MenuParts.CreateBuildFrameParts(261, eIndent.LeftBottom, 0f, 0f, -2f);
 		short		idx;
 
 		if (GetLangages.m_langagesNumber != 0) {

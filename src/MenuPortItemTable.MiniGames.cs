@@ -19,7 +19,7 @@ public partial class MenuPortItemTable
 	// the title is param (id, 0).
 	private static MenuParts Sub_TitleFrame(MenuPortItem item, int frameNo, short id, float z)
 	{
-		MenuParts frame = MenuParts.CreateBuildFrameParts(frameNo, 6, 0, 0, -2.0f, false, false);
+		MenuParts frame = MenuParts.CreateBuildFrameParts(frameNo, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 
 		frame.AddTextMesh(new Vector3(11.5f, 4f, z), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
 		item.SetTableForItemParam(id, 0, item.AddParts(frame, false), 1);
@@ -39,7 +39,7 @@ public partial class MenuPortItemTable
 		MenuParts parts = MenuParts.CreateButton(w, SHOP_BTN_H, bid, PAD_A);
 		short pNo;
 
-		parts.Build(4, 7, x, 4f, z, frame.transform);
+		parts.Build(eIndent.Center, eIndent.CenterBottom, x, 4f, z, frame.transform);
 		parts.AddTextMesh(new Vector3(0, 4, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 		pNo = item.AddParts(parts, false);
 		item.SetTableForItemParam(bid, 0, pNo, 1);
@@ -57,7 +57,7 @@ public partial class MenuPortItemTable
 			parts.ChangeParts(MenuParts.ICON_ITEM, false, false);
 			parts.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
 		}
-		parts.Build(4, 7, 0, 4f, z, frame.transform);
+		parts.Build(eIndent.Center, eIndent.CenterBottom, 0, 4f, z, frame.transform);
 		no = (short)parts.m_list.Count;
 		parts.AddTextMesh(new Vector3(bIcon ? -140f : -170f, 4f, 0), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
 		parts.AddTextMesh(new Vector3(170f, 4f, 0), TEXT_SIZE, TextAlignment.Right, TextAnchor.MiddleRight);
@@ -246,7 +246,7 @@ public partial class MenuPortItemTable
 		MenuParts waku = MenuParts.CreateWindow0(148f, 35f * 2f);
 		short pNo;
 
-		waku.Build(2, 2, 2f, 0, 2f, null);
+		waku.Build(eIndent.RightTop, eIndent.RightTop, 2f, 0, 2f, null);
 		waku.AddTextMesh(new Vector3(-12f, 4f, -20f), TEXT_SIZE, TextAlignment.Right, TextAnchor.UpperRight);
 		waku.AddTextMesh(new Vector3(-12f, 4f, -55f), TEXT_SIZE, TextAlignment.Right, TextAnchor.UpperRight);
 		pNo = item.AddParts(waku, false);
@@ -291,7 +291,7 @@ public partial class MenuPortItemTable
 		MenuParts frame = Sub_MiniBoard(item, 386 + type, 50f + 100f * type, type != 0);
 
 		if (type == 0) {
-			frame.transform.position = eIndent.CalcScreenPosition(0, 0, 0, -80f);
+			frame.transform.position = eIndent.CalcScreenPosition(eIndent.LeftTop, 0, 0, -80f);
 		}
 		return item;
 	}

@@ -67,7 +67,7 @@ public partial class MenuPortItemTable
 
 		for (int i = 0; i < bids.Length; i++) {
 			MenuParts parts = MenuParts.CreateButton(100, 24, bids[i], (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
-			parts.Build(4, 7, (i * 2 - 1) * CASINO_ENTER_X, 4, 34f + 0.5f, parent);
+			parts.Build(eIndent.Center, eIndent.CenterBottom, (i * 2 - 1) * CASINO_ENTER_X, 4, 34f + 0.5f, parent);
 			parts.AddTextMesh(new Vector3(0, 4, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 			item.SetTableForItemParam(id, (short)(no + i), item.AddParts(parts, false), 1);
 		}
@@ -83,12 +83,12 @@ public partial class MenuPortItemTable
 		float x = CASINO_UD_X - CASINO_UD_DX * no + (bGap ? gap : 0f);
 
 		MenuParts up = Sub_CasinoArrow(place, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_BUTTON_UP, 3);
-		up.Build(4, 7, x, 4, CASINO_UD_Y + CASINO_UD_DY, frame.transform);
+		up.Build(eIndent.Center, eIndent.CenterBottom, x, 4, CASINO_UD_Y + CASINO_UD_DY, frame.transform);
 		up.AddTextMesh(new Vector3(0, 4, -CASINO_UD_DY), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam(no, (short)MenuPortitemDataDef.paramNo.CASINO_NUMBER_LOT, item.AddParts(up, false), anchor);
 
 		MenuParts down = Sub_CasinoArrow(place, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_BUTTON_DOWN, 2);
-		down.Build(4, 7, x, 4, CASINO_UD_Y - CASINO_UD_DY, frame.transform);
+		down.Build(eIndent.Center, eIndent.CenterBottom, x, 4, CASINO_UD_Y - CASINO_UD_DY, frame.transform);
 		item.AddParts(down, false);
 	}
 
@@ -122,7 +122,7 @@ public partial class MenuPortItemTable
 
 		parts.ChangeParts(MenuParts.ICON_CHAR, false, false);
 		parts.AddIcon(0, 8, 2, -4f, 0, false, 1f);
-		parts.Build(4, 7, x, 4, y, parent.transform);
+		parts.Build(eIndent.Center, eIndent.CenterBottom, x, 4, y, parent.transform);
 		parts.AddTextMesh(new Vector3(20, 4, 24), TEXT_SIZE, TextAlignment.Center, TextAnchor.UpperCenter);
 		parts.AddTextMesh(new Vector3(-68, 4, -24), TEXT_SIZE3, TextAlignment.Left, TextAnchor.UpperLeft);
 

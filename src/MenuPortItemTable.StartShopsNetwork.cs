@@ -47,7 +47,7 @@ public partial class MenuPortItemTable
 	{
 		for (short i = 0; i < num; i++) {
 			MenuParts parts = MenuParts.CreateButton(START_BTN_W, START_BTN_H, i, PAD_A);
-			parts.Build(4, 7, 0f, 4f, START_BTN_Y - START_BTN_DY * i, null);
+			parts.Build(eIndent.Center, eIndent.CenterBottom, 0f, 4f, START_BTN_Y - START_BTN_DY * i, null);
 			item.SetTableForCode(i, Sub_StartText(item, parts, i, bSlot));
 		}
 	}
@@ -86,7 +86,7 @@ public partial class MenuPortItemTable
 		MenuPortItem item = new MenuPortItem(port, type);
 		MenuParts waku = MenuParts.CreateWindow0(START_BTN_W, START_BTN_H);
 
-		waku.Build(4, 7, 0f, 4f, START_BTN_Y, null);
+		waku.Build(eIndent.Center, eIndent.CenterBottom, 0f, 4f, START_BTN_Y, null);
 		Sub_StartText(item, waku, 0, true);
 		return item;
 	}
@@ -97,7 +97,7 @@ public partial class MenuPortItemTable
 	{
 		MenuParts key = MenuParts.CreateButton(w, 8f, bid, PAD_A);
 
-		key.Build(4, 7, x, 4f, z, frame.transform);
+		key.Build(eIndent.Center, eIndent.CenterBottom, x, 4f, z, frame.transform);
 		key.AddTextMesh(new Vector3(0, 4f, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam(bid, 0, item.AddParts(key, false), 1);
 		return key;
@@ -160,7 +160,7 @@ public partial class MenuPortItemTable
 	public static MenuPortItem Make_ShopBuy(short port, short type)
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts frame = MenuParts.CreateBuildFrameParts(285, 6, 0, 0, -2.0f, false, false);
+		MenuParts frame = MenuParts.CreateBuildFrameParts(285, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		short pNO;
 
 		frame.AddTextMesh(new Vector3(12f, 4, 398.5f), 9f, TextAlignment.Left, TextAnchor.MiddleLeft);
@@ -214,11 +214,11 @@ public partial class MenuPortItemTable
 	{
 		MenuPortItem item = new MenuPortItem(port, type);
 		MenuParts waku = MenuParts.CreateWindow0(96f, 96f);
-		MenuParts picture = MenuParts.CreateIconTexture(0, 0f, 0f, 0f, 96f);
+		MenuParts picture = MenuParts.CreateIconTexture(eIndent.LeftTop, 0f, 0f, 0f, 96f);
 
-		waku.Build(4, 1, 0f, 0f, -130f, null);
+		waku.Build(eIndent.Center, eIndent.CenterTop, 0f, 0f, -130f, null);
 		item.AddParts(waku, false);
-		picture.Build(4, 1, 0f, 4f, -130f, waku.transform);
+		picture.Build(eIndent.Center, eIndent.CenterTop, 0f, 4f, -130f, waku.transform);
 		item.SetTableForItemParam(0, 0, item.AddParts(picture, false), 0);
 		return item;
 	}
@@ -238,7 +238,7 @@ public partial class MenuPortItemTable
 		MenuPortItem item = new PortalButton(port, type);
 		MenuParts button = MenuParts.CreateButton(100f, 24f, 0, PAD_A);
 
-		button.Build(4, 2, -80f, 4f, -50f, null);
+		button.Build(eIndent.Center, eIndent.RightTop, -80f, 4f, -50f, null);
 		button.AddTextMesh(new Vector3(0, 4f, 0), TEXT_SIZE3, TextAlignment.Center, TextAnchor.MiddleCenter);
 		item.SetTableForItemParam(0, 0, item.AddParts(button, false), 1);
 		return item;

@@ -305,17 +305,17 @@ public partial class MenuPortItemTable {
 	public static MenuPortItem Make_Chapter(short port, short type) {
 		MenuPortItem item = new MenuPortItem(port, type);
 		MenuParts menuBack = MenuParts.CreateFromTexture("Menu/map/hyodai1", true, 1);
-		MenuParts menuText = MenuParts.CreateBuildTextMenu(4, 0, 1, 10, null, 10, TextAlignment.Center, TextAnchor.UpperCenter, 2);
+		MenuParts menuText = MenuParts.CreateBuildTextMenu(eIndent.Center, 0, 1, 10, null, 10, TextAlignment.Center, TextAnchor.UpperCenter, 2);
 
 		// The background is built before the text is added, but it is added to the item after the
 		// text, so its part index comes after every text part.
-		menuBack.Build(4, Vector3.zero, null);
+		menuBack.Build(eIndent.Center, Vector3.zero, null);
 		item.AddParts(menuText, false);
 
 		// Language 1 gets a second, smaller text line, and the table entry below for it exists
 		// only in that case.
 		if (GetLangages.m_langagesNumber == 1) {
-			menuText = MenuParts.CreateBuildTextMenu(4, 0, 1, -2.5f, null, 10, TextAlignment.Center, TextAnchor.MiddleCenter, 1.25f);
+			menuText = MenuParts.CreateBuildTextMenu(eIndent.Center, 0, 1, -2.5f, null, 10, TextAlignment.Center, TextAnchor.MiddleCenter, 1.25f);
 			item.AddParts(menuText, false);
 		}
 
@@ -343,17 +343,17 @@ public partial class MenuPortItemTable {
 
 		waku.AddSquare(Vector3.zero, 0, true, SHOP_BTN_W, SHOP_BTN_H);
 		waku.AddSquare(waku.CalcBoundsPosition(2, 1f, 0, 0), 0, true, SHOP_BTN_W, SHOP_BTN_H);
-		waku.Build(1, eIndent.CalcPosition(MenuMessage.m_window.gameObject, 7, 0, 0, 1), null);
+		waku.Build(eIndent.CenterTop, eIndent.CalcPosition(MenuMessage.m_window.gameObject, eIndent.CenterBottom, 0, 0, 1), null);
 		
 		item.AddParts(waku, false);
 
 		MenuParts text1 = MenuParts.CreateButton(SHOP_BTN_W - 20f, SHOP_BTN_H - 20f, 0, PAD_A);
-		text1.Build(4, new Vector3(-67.5f, 4f, -24.5f), waku.transform);
+		text1.Build(eIndent.Center, new Vector3(-67.5f, 4f, -24.5f), waku.transform);
 		text1.AddTextMesh(new Vector3(0, 6f, 1f), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter, 1);
 		item.AddParts(text1, false);
 
 		MenuParts text2 = MenuParts.CreateButton(SHOP_BTN_W - 20f, SHOP_BTN_H - 20f, 1, PAD_A);
-		text2.Build(4, new Vector3(67.5f, 4f, -24.5f), waku.transform);
+		text2.Build(eIndent.Center, new Vector3(67.5f, 4f, -24.5f), waku.transform);
 		text2.AddTextMesh(new Vector3(0, 6f, 1f), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter, 1);
 		item.AddParts(text2, false);
 
@@ -362,7 +362,7 @@ public partial class MenuPortItemTable {
 		// The frame is placed relative to the message window again each time, because the window
 		// may have moved since build time.
 		item.SetTableForCode(0, delegate(short code) {
-			waku.transform.position = eIndent.CalcPosition(MenuMessage.m_window.gameObject, 7, 0, 0, 1);
+			waku.transform.position = eIndent.CalcPosition(MenuMessage.m_window.gameObject, eIndent.CenterBottom, 0, 0, 1);
 		});
 
 		return item;
@@ -373,7 +373,7 @@ public partial class MenuPortItemTable {
 		MenuPortItem	item = new MenuPortItem(port, type);
 		MenuParts		waku = MenuParts.CreateWindow0(148f, 35f);
 
-		waku.Build(2, 2, 2f, 0, 2f, null);
+		waku.Build(eIndent.RightTop, eIndent.RightTop, 2f, 0, 2f, null);
 		waku.AddTextMesh(new Vector3(-12f, 4f, -20f), TEXT_SIZE, TextAlignment.Right, TextAnchor.UpperRight);
 
 		item.SetTableForItemParam(0, 0, item.AddParts(waku, false), 1);
@@ -412,7 +412,7 @@ public partial class MenuPortItemTable {
 		back.m_externalToggle	= bExternalToggle;
 		back.ChangeParts(MenuParts.ICON_MENU, false, false);
 		back.AddIcon(4, 0, 4, 0, 11, false, 1.3f);
-		back.Build(4, 6, 412.5f, 4f, 34, null);
+		back.Build(eIndent.Center, eIndent.LeftBottom, 412.5f, 4f, 34, null);
 
 		item.AddParts(back, false);
 		return back;
@@ -473,10 +473,10 @@ public partial class MenuPortItemTable {
 
 		back.m_externalToggle = true;
 
-		waku.Build(8, 8, 0, 0, 41, null);
+		waku.Build(eIndent.RightBottom, eIndent.RightBottom, 0, 0, 41, null);
 		item.AddParts(waku, false);
 
-		back.Build(4, 7, 152.5f, 4f, 75f, waku.transform);
+		back.Build(eIndent.Center, eIndent.CenterBottom, 152.5f, 4f, 75f, waku.transform);
 		back.AddTextMesh(new Vector3(0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter, 1);
 
 		item.SetTableForItemParam(0, 0, item.AddParts(back, false), 1);
@@ -495,9 +495,9 @@ public partial class MenuPortItemTable {
 		// The fixed-update variant of the shake frame is used when the boot setting asks for fixed
 		// updates. Both variants are assigned to the same ShakeFrame field.
 		if (Boot.s_useFixedUpdate == true ) {
-			frame = MenuParts.CreateBuildFrameParts<ShakeFrameEx>(216, 0, x, 0f, 0f);
+			frame = MenuParts.CreateBuildFrameParts<ShakeFrameEx>(216, eIndent.LeftTop, x, 0f, 0f);
 		} else {
-			frame = MenuParts.CreateBuildFrameParts<ShakeFrame>(216, 0, x, 0f, 0f);
+			frame = MenuParts.CreateBuildFrameParts<ShakeFrame>(216, eIndent.LeftTop, x, 0f, 0f);
 		}
 
 		MenuParts	bars = MenuParts.Create(MenuParts.ICON_BTL_BAR, false);
@@ -531,8 +531,8 @@ public partial class MenuPortItemTable {
 		item.SetTableForItemParam(no, 3, idx, 3);
 		item.SetTableForItemParam(no, 4, idx, 4);
 
-		MenuParts icon = MenuParts.CreateIconTexture(0, 0f, 0f, 0f, 28.8f);
-		icon.Build(4, 0, 57f + x, 0, -58f + 42.5f, frame.transform);
+		MenuParts icon = MenuParts.CreateIconTexture(eIndent.LeftTop, 0f, 0f, 0f, 28.8f);
+		icon.Build(eIndent.Center, eIndent.LeftTop, 57f + x, 0, -58f + 42.5f, frame.transform);
 		item.SetTableForItemParam(no, 0, item.AddParts(icon, false), 0);
 
 		BattleBar bar_hp = new BattleBar(bars.AddBar(0, 4, 8, 0, 0, 28f, 66f, 2f));
@@ -541,7 +541,7 @@ public partial class MenuPortItemTable {
 		// The HP bar's red part is applied only when the frame's shake ends, so damage is shown
 		// after the shake.
 		frame.m_shakeEndCallback = new ShakeFrame.DAMEGE_APPLY_FUNC(bar_hp.RedApply);
-		bars.Build(4, 6, 0f, 0f, 0f, null);
+		bars.Build(eIndent.Center, eIndent.LeftBottom, 0f, 0f, 0f, null);
 		bars.transform.parent	= frame.transform;
 		bars.transform.localPosition	= new Vector3(MONSTER_NAME_UP_SIZE, 4f, -111.915f);
 		idx = item.AddParts(bars, false);
@@ -569,7 +569,7 @@ public partial class MenuPortItemTable {
 		BattleField field = new BattleField();
 
 		MenuPortItem item = new MenuPortItem(port, type);
-		field.border = MenuParts.CreateBuildDummy(1);
+		field.border = MenuParts.CreateBuildDummy(eIndent.CenterTop);
 		field.cursor = MenuParts.Create<BattleUpCursor>(MenuParts.ICON_ALLOW, true);
 
 		// The hit height grows as the aspect ratio widens. At 16:9 (aspect 1.7778) it gives 150 -
@@ -590,7 +590,7 @@ public partial class MenuPortItemTable {
 		Sub_BattleUpStatus(item, 2, field.border.transform);
 		Sub_BattleUpStatus(item, 3, field.border.transform);
 		field.cursor.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
-		field.cursor.Build(4, 4, 0f, 0f, 0f, field.border.transform);
+		field.cursor.Build(eIndent.Center, eIndent.Center, 0f, 0f, 0f, field.border.transform);
 		item.AddParts(field.cursor, false);
 		item.SetTableForCode(5, field.ShowCursor);
 		return item;
@@ -603,8 +603,8 @@ public partial class MenuPortItemTable {
 
 		action.ChangeParts(MenuParts.ICON_MENU, false, false);
 		action.AddIcon(4, -49 + ix, 4, 0, icon, false, 0.8f);
-		action.Build(4, 7, x, y, z, parent);
-		action.AddTextMesh(eIndent.CalcLocalPosition(action.gameObject, 7, 24 - ix, 4f, 16f), TEXT_SIZE, TextAlignment.Center, TextAnchor.LowerCenter);
+		action.Build(eIndent.Center, eIndent.CenterBottom, x, y, z, parent);
+		action.AddTextMesh(eIndent.CalcLocalPosition(action.gameObject, eIndent.CenterBottom, 24 - ix, 4f, 16f), TEXT_SIZE, TextAlignment.Center, TextAnchor.LowerCenter);
 		idx = item.AddParts(action, false);
 		item.SetTableForCode(buttonId, idx);
 		item.SetTableForItemParam(buttonId, 0, idx, 1);
@@ -614,7 +614,7 @@ public partial class MenuPortItemTable {
 	//--------------------------------------------
 	public static MenuPortItem Make_BattleRoot(short port, short type) {
 		MenuPortItem item = new MenuPortItem(port, type);
-		MenuParts	root = MenuParts.CreateBuildFrameParts(217, 6, 0f, 0f, -2, false, false);
+		MenuParts	root = MenuParts.CreateBuildFrameParts(217, eIndent.LeftBottom, 0f, 0f, -2, false, false);
 		item.AddParts(root, false);
 
 		// The top action button is made wider (341) than the default width of 136.
@@ -631,7 +631,7 @@ public partial class MenuPortItemTable {
 	public static Transform Sub_BattleInfo(MenuPortItem item, short buttonId, Transform parent) {
 		MenuParts	info = MenuParts.CreateButton(136, 20f, buttonId, PAD_A);
 		info.ChangeParts(MenuParts.ICON_MENU, false, false);
-		info.Build(4, 7, 0f, 0f, 0f, parent);
+		info.Build(eIndent.Center, eIndent.CenterBottom, 0f, 0f, 0f, parent);
 		info.AddTextMesh(new Vector3(0, 4, 0), TEXT_SIZE, TextAlignment.Center, TextAnchor.MiddleCenter);
 
 		short idx = item.AddParts(info, false);

@@ -540,7 +540,7 @@ public partial class MenuPortItemTable {
 
 		// The HP bar's red part is applied only when the frame's shake ends, so damage is shown
 		// after the shake.
-		frame.m_shakeEndCallback = new ShakeFrame.DAMEGE_APPLY_FUNC(bar_hp.RedApply);
+		frame.m_shakeEndCallback = new ShakeFrame.DAMAGE_APPLY_FUNC(bar_hp.RedApply);
 		bars.Build(eIndent.Center, eIndent.LeftBottom, 0f, 0f, 0f, null);
 		bars.transform.parent	= frame.transform;
 		bars.transform.localPosition	= new Vector3(MONSTER_NAME_UP_SIZE, 4f, -111.915f);

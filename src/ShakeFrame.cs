@@ -7,10 +7,10 @@ using UnityEngine;
 /// </summary>
 public class ShakeFrame : MenuParts
 {
-	public delegate void DAMEGE_APPLY_FUNC();
+	public delegate void DAMAGE_APPLY_FUNC();
 
 	public int m_shake = 0;
-	public DAMEGE_APPLY_FUNC m_shakeEndCallback;
+	public DAMAGE_APPLY_FUNC m_shakeEndCallback;
 
 	//======================================
 	void Update()

@@ -103,7 +103,7 @@ public class Capture : MonoBehaviour
 			return;
 		case SCREEN_EFFECT_PEGASUS:
 			l_doFunc	= Pegasus( ( screen_effect & 0x8000 ) != 0 );
-			// Pegasus returns before Global.Flag bit 2 is set, unlike the effects that break out
+			// Pegasus returns before FLAG_SCREEN_EFFECT is set, unlike the effects that break out
 			// of the switch.
 			l_self.gameObject.active	= true;
 			l_self.l_lateUpdate			= new dgLateUpdate( l_self.UpdateEffect );
@@ -131,7 +131,7 @@ public class Capture : MonoBehaviour
 		
 		l_self.gameObject.active	= true;
 		l_self.l_lateUpdate			= new dgLateUpdate( l_self.UpdateEffect );
-		// Bit 2 of Global.Flag stays set while an effect coroutine runs. UpdateEffect clears it when
+		// FLAG_SCREEN_EFFECT stays set while an effect coroutine runs. UpdateEffect clears it when
 		// the coroutine ends.
 		Global.Flag					|= Global.FLAG_SCREEN_EFFECT;
 	}
@@ -153,7 +153,7 @@ public class Capture : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Setup waits while Global.Flag bit 0x10000 is set. Until Start finishes, l_self is null, so
+	/// Setup waits while Global.FLAG_PAUSE is set. Until Start finishes, l_self is null, so
 	/// ScreenEffect must not be called before then.
 	/// </summary>
 	IEnumerator Start()

@@ -160,7 +160,7 @@ public partial class MenuPortItemTable
 		MenuParts mesh = MenuParts.CreateButton(142.0f, 20.0f, buttonId, PAD_A);
 		mesh.ChangeParts(MenuParts.ICON_FONT, true);
 		// Each target button uses icon index 5 plus its button id, so ids 0 to 3 use icons 5 to 8.
-		mesh.AddIcon(3, -26.0f, 0.0f, 0.0f, 5 + buttonId, false, 0.5f);
+		mesh.AddIcon(eIndent.LeftCenter, -26.0f, 0.0f, 0.0f, 5 + buttonId, false, 0.5f);
 		mesh.Build(eIndent.Center, eIndent.CenterBottom, x, y, z, parent);
 		
 		// For languages other than 0, the name text gets a tab size of MONSTER_NAME_TAB. Language
@@ -304,9 +304,9 @@ public partial class MenuPortItemTable
 			mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, PAD_A);
 		}
 		mesh.ChangeParts(MenuParts.ICON_ITEM, false);
-		mesh.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
+		mesh.AddIcon(eIndent.LeftCenter, 8, 4, 0, 0, false, 0.8f);
 		mesh.ChangeParts(MenuParts.ICON_FONT, false);
-		mesh.AddIcon(6, 0, 6, 0, 0, false, 0.6f);
+		mesh.AddIcon(eIndent.LeftBottom, 0, 6, 0, 0, false, 0.6f);
 		mesh.Build(eIndent.Center, eIndent.CenterBottom, x, y, z, parent);
 		
 		mesh.AddTextMesh(new Vector3(-36, 4, 0), TEXT_SIZE3, TextAlignment.Left, TextAnchor.MiddleLeft, 1.05f);
@@ -321,10 +321,10 @@ public partial class MenuPortItemTable
 	static public void Sub_BattleTactics(MenuPortItem item, short buttonId, Transform parent, float x, float y, float z)
 	{
 		MenuParts mesh = MenuParts.CreateButton(136.0f, 20.0f, buttonId, PAD_A);
-		mesh.AddChangeIconTexture(3, 41, 4, 15.5f, 26.400002f, false);
+		mesh.AddChangeIconTexture(eIndent.LeftCenter, 41, 4, 15.5f, 26.400002f, false);
 		
 		mesh.ChangeParts(MenuParts.ICON_CHAR, false, true);
-		mesh.AddIcon(4, -42, 4, 4, 24, false, 1.0f);
+		mesh.AddIcon(eIndent.Center, -42, 4, 4, 24, false, 1.0f);
 		
 		mesh.Build(eIndent.Center, eIndent.CenterBottom, x, y, z, parent);
 		
@@ -387,8 +387,8 @@ public partial class MenuPortItemTable
 		MenuParts status = MenuParts.Create(MenuParts.ICON_STATUS, true);
 		
 		var material = status.m_maker.GetNowMaterial();
-		status.AddIcon(0, 0, 4, 0, 0, true, 0.95f);
-		status.AddIcon(0, 0, 4, -16, 0, true, 0.95f);
+		status.AddIcon(eIndent.LeftTop, 0, 4, 0, 0, true, 0.95f);
+		status.AddIcon(eIndent.LeftTop, 0, 4, -16, 0, true, 0.95f);
 		
 		status.Build(eIndent.Center, new Vector3(-53, 4, 8), mesh.transform);
 		

@@ -301,8 +301,8 @@ public partial class MenuPortItemTable
 		// Two icons stacked 4 apart, both at scale 1.25. The second one starts with icon id 0, and
 		// the INFO_MODE param sets what it shows.
 		parts = MenuParts.Create (MenuParts.ICON_ITEM, false);
-		parts.AddIcon (0, 0f, 0f, 0.0f, 603, true, 1.25f);
-		parts.AddIcon (0, 0f, 4f, 0.0f, 0, true, 1.25f);
+		parts.AddIcon (eIndent.LeftTop, 0f, 0f, 0.0f, 603, true, 1.25f);
+		parts.AddIcon (eIndent.LeftTop, 0f, 4f, 0.0f, 0, true, 1.25f);
 		parts.Build (eIndent.Center, eIndent.RightBottom, -59f, 4, 368.255f, frame.transform);
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.INFO_ROOT, (short)MenuPortitemDataDef.paramNo.INFO_MODE, 
 		                           item.AddParts (parts, false), (int)MenuPortitemDataDef.anchorNo.INFO_MODE);
@@ -437,7 +437,7 @@ public partial class MenuPortItemTable
 		parts = MenuParts.Create (MenuParts.PARTS_WINDOW0, false);
 		parts.AddSquare (Vector3.zero, 0, true, 56f, 32f);
 		parts.ChangeParts (MenuParts.ICON_CHAR, false, false);
-		parts.AddIcon (4, 0, 2, 0f, 0, false, 0.95f);
+		parts.AddIcon (eIndent.Center, 0, 2, 0f, 0, false, 0.95f);
 		// The offset of 54 puts this part just above the message window.
 		parts.Build (eIndent.LeftTop, eIndent.CalcPosition (MenuMessage.m_window.gameObject, eIndent.LeftTop, -2.0f, 0f, 54f), null);
 		item.AddParts (parts, false);
@@ -511,7 +511,7 @@ public partial class MenuPortItemTable
 				parts = MenuParts.CreateButton(160, 27,
 		                                       no, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
 		parts.ChangeParts (MenuParts.ICON_CHAR, false, false);
-		parts.AddIcon (0, 8, 2, -4f, 0, false, 1f);
+		parts.AddIcon (eIndent.LeftTop, 8, 2, -4f, 0, false, 1f);
 		parts.Build (eIndent.Center, eIndent.CenterBottom, x, 4, y, parent.transform);
 		//頭変数
 		if (GetLangages.m_langagesNumber != 0) {
@@ -597,13 +597,13 @@ public partial class MenuPortItemTable
 		// line spacing.
 		frame = MenuParts.CreateBuildFrameParts (379, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		pNo = item.AddParts (frame, false);
-		frame.AddTextMesh (7, 0, 4, 380f, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
-		frame.AddTextMesh (7, -160, 4, 347, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
-		frame.AddTextMesh (7, 0, 4, 347, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
-		frame.AddTextMesh (7, 145, 4, 347, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
-		frame.AddTextMesh (7, -147, 4, 320, 9f, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
-		frame.AddTextMesh (7, 0, 4, 320, 9f, TextAlignment.Center, TextAnchor.UpperCenter, 1.325f);
-		frame.AddTextMesh (7, 209.5f, 4, 320f, 9f, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
+		frame.AddTextMesh (eIndent.CenterBottom, 0, 4, 380f, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		frame.AddTextMesh (eIndent.CenterBottom, -160, 4, 347, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		frame.AddTextMesh (eIndent.CenterBottom, 0, 4, 347, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		frame.AddTextMesh (eIndent.CenterBottom, 145, 4, 347, 9f, TextAlignment.Center, TextAnchor.MiddleCenter);
+		frame.AddTextMesh (eIndent.CenterBottom, -147, 4, 320, 9f, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
+		frame.AddTextMesh (eIndent.CenterBottom, 0, 4, 320, 9f, TextAlignment.Center, TextAnchor.UpperCenter, 1.325f);
+		frame.AddTextMesh (eIndent.CenterBottom, 209.5f, 4, 320f, 9f, TextAlignment.Right, TextAnchor.UpperRight, 1.325f);
 		
 		// All seven params share the frame's part index and differ only by anchor, so their anchor
 		// values must match the order of the text meshes above.
@@ -630,7 +630,7 @@ public partial class MenuPortItemTable
 		up = MenuParts.CreateButton (26f, 0,
 		                                          bid, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_BUTTON_UP);
 		up.ChangeParts (MenuParts.ICON_TRIANGLE, false, true);
-		up.AddIcon (4, 0, 4, 0f, 3, false, 0.3f);
+		up.AddIcon (eIndent.Center, 0, 4, 0f, 3, false, 0.3f);
 		up.Build (eIndent.Center, eIndent.CenterBottom, 171.5f, 4.0f, ypos, frame.transform);
 		
 		item.AddParts (up, false);
@@ -640,7 +640,7 @@ public partial class MenuPortItemTable
 
 
 		parts.ChangeParts (MenuParts.ICON_TRIANGLE, false, true);
-		parts.AddIcon (4, 0, 4, 0f, 2, false, 0.3f);
+		parts.AddIcon (eIndent.Center, 0, 4, 0f, 2, false, 0.3f);
 		// The down button is parented to the up button, so x 36.5 is measured from the up button
 		// and not from the frame.
 		parts.Build (eIndent.Center, eIndent.CenterBottom, 36.5f, 4.0f, ypos, up.transform);
@@ -656,12 +656,12 @@ public partial class MenuPortItemTable
 		
 		frame = MenuParts.CreateBuildFrameParts (380, eIndent.LeftBottom, 0, 0, -2.0f, false, false);
 		item.AddParts (frame, false);
-		frame.AddTextMesh (7, 0, 4, 518, 9f, TextAlignment.Left, TextAnchor.UpperCenter,1.2f);
+		frame.AddTextMesh (eIndent.CenterBottom, 0, 4, 518, 9f, TextAlignment.Left, TextAnchor.UpperCenter,1.2f);
 		
 		// The current-bet text is wrapped in IBetText and passed to SLIME_RACE_BET_NOW as an
 		// object, not as a part and anchor.
-		MenuPortItemTable.IBetText betNow = new IBetText (frame.AddTextMesh (6,21, 4, 452, TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft,1.9f).GetComponent<TextMesh>());
-		frame.AddTextMesh (6, 310, 4, 452, TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft, 1.9f);
+		MenuPortItemTable.IBetText betNow = new IBetText (frame.AddTextMesh (eIndent.LeftBottom,21, 4, 452, TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft,1.9f).GetComponent<TextMesh>());
+		frame.AddTextMesh (eIndent.LeftBottom, 310, 4, 452, TEXT_SIZE, TextAlignment.Left, TextAnchor.UpperLeft, 1.9f);
 		
 		
 		item.SetTableForItemParam ((short)MenuPortitemDataDef.itemNo.SLIME_RACE_BET_ROOT, 

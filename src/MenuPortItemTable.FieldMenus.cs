@@ -70,7 +70,7 @@ public partial class MenuPortItemTable {
 		MenuParts chara = MenuParts.CreateButton(CHARA_BUTTON_W, CHARA_BUTTON_H, buttonId, PAD_A);
 
 		chara.ChangeParts(MenuParts.ICON_CHAR, false, false);
-		chara.AddIcon(3, 8, 2, 0, 0, false, 1f);
+		chara.AddIcon(eIndent.LeftCenter, 8, 2, 0, 0, false, 1f);
 		chara.Build(eIndent.Center, eIndent.CenterBottom, x, 4f, z, parent);
 		if (GetLangages.m_langagesNumber != 0) {
 			MenuParts.APPLY_HERO = 1;
@@ -89,7 +89,7 @@ public partial class MenuPortItemTable {
 		MenuParts button = MenuParts.CreateButton(ITEM_BUTTON_W, 16f, buttonId, PAD_A);
 
 		button.ChangeParts(MenuParts.ICON_ITEM, false, false);
-		button.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
+		button.AddIcon(eIndent.LeftCenter, 8, 4, 0, 0, false, 0.8f);
 		button.Build(eIndent.Center, eIndent.CenterBottom, x, 4f, z, parent);
 		button.AddTextMesh(new Vector3(-50f, 4f, 0f), TEXT_SIZE3, TextAlignment.Left, TextAnchor.MiddleLeft);
 		button.AddTextMesh(new Vector3(ITEM_BUTTON_W * 0.5f + 8f, 4f, 0f), TEXT_SIZE3, TextAlignment.Right, TextAnchor.MiddleRight);

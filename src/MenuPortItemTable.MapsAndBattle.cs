@@ -73,7 +73,7 @@ public partial class MenuPortItemTable {
 	private static void Sub_MapMark(MenuPortItem item, MenuParts frame) {
 		MenuParts mark = MenuParts.Create(MenuParts.ICON_ALLOW, false);
 
-		mark.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
+		mark.AddIcon(eIndent.LeftTop, 0f, 0f, 0f, 2, true, 0.5f);
 		mark.Build(eIndent.Center, new Vector3(0f, 6f, MAP_TOP), frame.transform);
 		item.AddParts(mark, false);
 
@@ -197,7 +197,7 @@ public partial class MenuPortItemTable {
 		MenuParts	line = MenuParts.Create(MenuParts.ICON_ALLOW, true);
 		Material	material = line.m_maker.GetNowMaterial();
 
-		line.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
+		line.AddIcon(eIndent.LeftTop, 0f, 0f, 0f, 2, true, 0.5f);
 		line.Build(eIndent.Center, eIndent.LeftBottom, 24f, 4f, z, parent);
 		line.AddTextMesh(new Vector3(16f, 4f, 0f), TEXT_SIZE, TextAlignment.Left, TextAnchor.MiddleLeft);
 		item.SetTableForItemParam(no, 0, item.AddParts(line, false), 1);

@@ -55,7 +55,7 @@ public partial class MenuPortItemTable
 
 		if (bIcon) {
 			parts.ChangeParts(MenuParts.ICON_ITEM, false, false);
-			parts.AddIcon(3, 8, 4, 0, 0, false, 0.8f);
+			parts.AddIcon(eIndent.LeftCenter, 8, 4, 0, 0, false, 0.8f);
 		}
 		parts.Build(eIndent.Center, eIndent.CenterBottom, 0, 4f, z, frame.transform);
 		no = (short)parts.m_list.Count;

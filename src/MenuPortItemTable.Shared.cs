@@ -97,7 +97,7 @@ public partial class MenuPortItemTable
 		MenuParts parts = MenuParts.CreateButton(26f, 0, bid, pad);
 
 		parts.ChangeParts(MenuParts.ICON_TRIANGLE, false, true);
-		parts.AddIcon(4, 0, 4, 0f, icon, false, 0.3f);
+		parts.AddIcon(eIndent.Center, 0, 4, 0f, icon, false, 0.3f);
 		return parts;
 	}
 
@@ -121,7 +121,7 @@ public partial class MenuPortItemTable
 		MenuParts parts = MenuParts.CreateButton(CHARA_BUTTON_W, CHARA_BUTTON_H, (short)no, (short)MenuPortitemDataDef.eBtnFuncNo.MENU_M_ITEM);
 
 		parts.ChangeParts(MenuParts.ICON_CHAR, false, false);
-		parts.AddIcon(0, 8, 2, -4f, 0, false, 1f);
+		parts.AddIcon(eIndent.LeftTop, 8, 2, -4f, 0, false, 1f);
 		parts.Build(eIndent.Center, eIndent.CenterBottom, x, 4, y, parent.transform);
 		parts.AddTextMesh(new Vector3(20, 4, 24), TEXT_SIZE, TextAlignment.Center, TextAnchor.UpperCenter);
 		parts.AddTextMesh(new Vector3(-68, 4, -24), TEXT_SIZE3, TextAlignment.Left, TextAnchor.UpperLeft);

@@ -342,7 +342,7 @@ public partial class MenuPortItemTable {
 		MenuParts	waku = MenuParts.Create(MenuParts.PARTS_WINDOW0, false);
 
 		waku.AddSquare(Vector3.zero, 0, true, SHOP_BTN_W, SHOP_BTN_H);
-		waku.AddSquare(waku.CalcBoundsPosition(2, 1f, 0, 0), 0, true, SHOP_BTN_W, SHOP_BTN_H);
+		waku.AddSquare(waku.CalcBoundsPosition(eIndent.RightTop, 1f, 0, 0), 0, true, SHOP_BTN_W, SHOP_BTN_H);
 		waku.Build(eIndent.CenterTop, eIndent.CalcPosition(MenuMessage.m_window.gameObject, eIndent.CenterBottom, 0, 0, 1), null);
 		
 		item.AddParts(waku, false);
@@ -411,7 +411,7 @@ public partial class MenuPortItemTable {
 
 		back.m_externalToggle	= bExternalToggle;
 		back.ChangeParts(MenuParts.ICON_MENU, false, false);
-		back.AddIcon(4, 0, 4, 0, 11, false, 1.3f);
+		back.AddIcon(eIndent.Center, 0, 4, 0, 11, false, 1.3f);
 		back.Build(eIndent.Center, eIndent.LeftBottom, 412.5f, 4f, 34, null);
 
 		item.AddParts(back, false);
@@ -589,7 +589,7 @@ public partial class MenuPortItemTable {
 		Sub_BattleUpStatus(item, 1, field.border.transform);
 		Sub_BattleUpStatus(item, 2, field.border.transform);
 		Sub_BattleUpStatus(item, 3, field.border.transform);
-		field.cursor.AddIcon(0, 0f, 0f, 0f, 2, true, 0.5f);
+		field.cursor.AddIcon(eIndent.LeftTop, 0f, 0f, 0f, 2, true, 0.5f);
 		field.cursor.Build(eIndent.Center, eIndent.Center, 0f, 0f, 0f, field.border.transform);
 		item.AddParts(field.cursor, false);
 		item.SetTableForCode(5, field.ShowCursor);
@@ -602,7 +602,7 @@ public partial class MenuPortItemTable {
 		short idx;
 
 		action.ChangeParts(MenuParts.ICON_MENU, false, false);
-		action.AddIcon(4, -49 + ix, 4, 0, icon, false, 0.8f);
+		action.AddIcon(eIndent.Center, -49 + ix, 4, 0, icon, false, 0.8f);
 		action.Build(eIndent.Center, eIndent.CenterBottom, x, y, z, parent);
 		action.AddTextMesh(eIndent.CalcLocalPosition(action.gameObject, eIndent.CenterBottom, 24 - ix, 4f, 16f), TEXT_SIZE, TextAlignment.Center, TextAnchor.LowerCenter);
 		idx = item.AddParts(action, false);

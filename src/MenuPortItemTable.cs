@@ -385,17 +385,17 @@ public partial class MenuPortItemTable {
 			switch (code) {
 			case 0:
 			default:
-				indent	= 2;
+				indent	= eIndent.RightTop;
 				diff_x	= 2f;
 				break;
 
 			case 1:
-				indent	= 8;
+				indent	= eIndent.RightBottom;
 				diff_x	= 574.5f;
 				break;
 
 			case 2:
-				indent	= 2;
+				indent	= eIndent.RightTop;
 				diff_x	= -242.5f;
 				break;
 			}

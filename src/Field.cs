@@ -53,7 +53,7 @@ public static class Field {
 	public const float  c_symbolZ = -47f;
 	public const float  c_fieldZ = -49f;
 	public const int    c_symbolsMax = 21;
-	public const int    c_layer = 9;
+	public const int    c_layer = CONST.LAYER_FIELD;
 	public const int    c_vtxOne = 16;
 	public const float  c_symbolSize = 512f;
 	public const int    c_sizeW = 25;
@@ -100,8 +100,8 @@ public static class Field {
 		// Ortho size is derived from the aspect ratio so the view is always 256 units wide.
 		m_orthoOriginalSize = (128) / m_camera.aspect;
 		m_camera.orthographicSize = m_orthoOriginalSize;
-		// 512 is the bit for layer 9, so this camera sees only the field layer.
-		m_camera.cullingMask =  512;
+		// This camera sees only the field layer.
+		m_camera.cullingMask =  1 << c_layer;
 		m_camera.nearClipPlane = 1;
 		m_camera.farClipPlane = c_far;
 		m_camera.depth = 0;

@@ -339,13 +339,13 @@ public class Capture : MonoBehaviour
 		l_capMat.color	= Color.white;
 		
 		l_bBlurFirst	= l_bBlur = l_bCapture = true;
-		// The first yield lets UpdateEffect take the capture and the blur before the mesh replaces what
-		// is on screen.
+		// The first yield lets UpdateEffect take the capture and the blur before the mesh replaces
+		// what is on screen.
 		yield return 0;
 
 		SetMesh( ref vertices, ref colors );
-		// Waits until UpdateEffect has consumed the capture request, so the mesh is never shown with an
-		// empty texture.
+		// Waits until UpdateEffect has consumed the capture request, so the mesh is never shown with
+		// an empty texture.
 		do {
 			yield return 0;
 		} while( l_bCapture );
